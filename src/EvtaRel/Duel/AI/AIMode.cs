@@ -1,0 +1,28 @@
+using ZenviRen.Constant;
+using ZenviRen.DataManager;
+using EvtaRel.Data;
+using EvtaRel.Data.BalanceTable;
+using EvtaRel.Duel.Action;
+using EvtaRel.Duel.Execution;
+using System;
+
+namespace EvtaRel.Duel.AI {
+    /// <summary>
+    /// Default is 0 and Infinity_NoRecruit, the last member, is 12.
+    /// </summary>
+    public enum AIMode {
+        Default,
+        Campaign,
+        Comics,
+        Arena,
+        Challenge,
+        SpecialOps,
+        AIPractice,
+        TurnSkip,
+        Disable, //AI를 사용하지 않고 랜덤한 Action Execute
+        OnlyMove,
+        DirectAttack,
+        Infinity,//무한 대전
+        Infinity_NoRecruit,
+    }
+}

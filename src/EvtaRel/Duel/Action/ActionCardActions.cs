@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using EvtaRel.Data;
+using EvtaRel.Duel.Execution;
+using Newtonsoft.Json;
+using EvtaRel;
+using EvtaRel.Data.BalanceTable;
+using ZenviRen.DataManager;
+using EvtaRel.Duel.AI;
+using ZenviRen.Sound;
+using ZenviRen.Constant;
+using CutMV.Common;
+using ZenviRen.Util;
+
+namespace EvtaRel.Duel.Action {
+    /// <summary>
+    /// Lets the AI tell, through IsSameAction, whether two candidate actions are the same.
+    /// </summary>
+    public interface IDuelAIUsableAction {
+        bool IsSameAction(IDuelAIUsableAction action);
+    }
+    public interface IDuelAction {
+        [JsonProperty]
+        PlayerNo playerNo { get; }
+        List<IExecution> Process(Duel duel);
+        bool Validate(Duel duel);
+    }
+
+    /// <summary>
+    /// Enemy is 0, so an unset filter reads as Enemy.
+    /// </summary>
+    public enum PlayerFilter {
+        Enemy,
+        Ally,
+        All,
+    }
+
+    /// <summary>
+    /// AI is 0 and the default. The other members select by stat or at random.
+    /// </summary>
+    public enum TargetFilter {
+        AI,
+        LowestHp,
+        HighestHp,
+        LowestAttack,
+        HighestAttack,
+        Random,
+    }
+}

@@ -1,0 +1,15 @@
+using Newtonsoft.Json;
+
+namespace ZenviRen.Data
+{
+    /// <summary>
+    /// Per-key My and Opponent flags, loaded from Data/VoiceOptionData by
+    /// LeaderSpeechDataRepository.
+    /// </summary>
+    [JsonObject(MemberSerialization.OptOut)]
+    public class StageOptionData
+    {
+        public readonly bool My;
+        public readonly bool Opponent;
+    }
+}

@@ -1,0 +1,13 @@
+using ZenviRen.Presentation;
+using Silvervine.LivedataContainer.Entities.Relational;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// No fields of its own; the type selects the handling.
+    /// </summary>
+    public class AgamottoCloneCombineTriggerMessage : TriggerPresentationMessageBase
+    {
+        
+    }
+}

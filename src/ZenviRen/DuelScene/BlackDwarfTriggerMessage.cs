@@ -1,0 +1,14 @@
+using ZenviRen.Presentation;
+using EvtaRel;
+using Silvervine.LivedataContainer.Entities.Relational;
+using UnityEngine;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// 파괴(Execution Execute)
+    /// </summary>
+    public class BlackDwarfTriggerMessage : TriggerPresentationMessageBase
+    {
+    }
+}

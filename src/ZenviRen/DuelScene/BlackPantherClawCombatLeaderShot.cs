@@ -1,0 +1,35 @@
+using UnityEngine;
+using ZenviRen.Presentation;
+using ZenviRen.Data.DB;
+using ZenviRen.Data;
+using ZenviRen.Extension;
+
+
+namespace ZenviRen.DuelScene
+{
+    public class BlackPantherClawCombatMessage : PresentationMessageBase
+    {
+        public CombatPresentationData Data;
+        public Vector3 TargetPosition;
+    }
+
+    public class BlackPantherClawCombatShot : MeleeCombatShotBase
+    {
+        public BlackPantherClawCombatShot(CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender) : base(data, attacker, defender)
+        {
+            var timing = data.Timing;
+
+            // The slash runs from its own timing key, not from the melee lunge offsets.
+            messages.Add(timing["SlashStartTime"], new BlackPantherClawCombatMessage
+            {
+                From = attacker.GetSlot(),
+                TargetPosition = defender.GetTargetPosition(),
+                Data = data,
+            });
+
+            // The prefab follows HitStartTime, while Build places the hit message at OnHitStart;
+            // the two coincide only if the data keeps them equal.
+            TriggerMessage.PlayPrefab(messages, timing["HitStartTime"], defender, data.Prefab["Hit"]);
+        }
+    }
+}

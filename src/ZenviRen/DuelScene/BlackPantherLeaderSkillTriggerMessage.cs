@@ -1,0 +1,14 @@
+namespace ZenviRen.DuelScene
+{
+	using EvtaRel;
+	using ZenviRen.Presentation;
+	using ZenviRen.Data;
+	public class BlackPantherLeaderSkillTriggerMessage : PresentationMessageBase
+    {
+        /// <summary>
+        /// Carries the trigger's presentation data to the scene.
+        /// </summary>
+        public TriggerPresentationData Trigger;
+    }
+
+}

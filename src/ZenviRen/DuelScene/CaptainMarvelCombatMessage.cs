@@ -1,0 +1,18 @@
+using ZenviRen.Data;
+using ZenviRen.Presentation;
+using UnityEngine;
+
+/// <summary>
+/// [캡틴마블]
+/// </summary>
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Carries the skill data and the target point for the effect.
+    /// </summary>
+    public class CaptainMarvelCombatMessage : PresentationMessageBase
+    {
+        public CombatPresentationData Data;
+        public Vector3 TargetPosition;
+    }
+}

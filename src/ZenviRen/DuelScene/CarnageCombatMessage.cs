@@ -1,0 +1,10 @@
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Carries the tentacle attack data; the shot sets From.
+    /// </summary>
+    public class CarnageCombatMessage : Presentation.PresentationMessageBase
+    {
+        public Data.CombatPresentationData Data;
+    }
+}

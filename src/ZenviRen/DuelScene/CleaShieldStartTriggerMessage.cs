@@ -1,0 +1,8 @@
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// 실드 상태가 돌입되었을때 프레젠테이션 - 애니메이션, E 파티클 출력(IsAlwaysUsed)
+    /// </summary>
+    public class CleaShieldStartTriggerMessage : TriggerPresentationMessageBase
+    { }
+}

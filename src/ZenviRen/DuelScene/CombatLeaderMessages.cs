@@ -1,0 +1,22 @@
+using ZenviRen.Presentation;
+using ZenviRen.Common;
+using ZenviRen.Data;
+
+namespace ZenviRen.DuelScene
+{
+    public abstract class CombatLeaderMessageBase : PresentationMessageBase
+    {
+        public CombatPresentationData Data;
+    }
+
+    /// <summary>
+    /// Plays one prefab on a target. Pivot is null when the data has no "Pivot" entry.
+    /// </summary>
+    public class PlayPrefabCombatMessage : PresentationMessageBase
+    {
+        public CombatTargetData Target;
+        public TriggerPrefab Prefab;
+        public TriggerPrefab Pivot;
+        public bool ForcePlay = false;
+    }
+}

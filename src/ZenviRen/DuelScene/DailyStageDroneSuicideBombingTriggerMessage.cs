@@ -1,0 +1,9 @@
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// No extra fields; the type selects the handling.
+    /// </summary>
+    public class DailyStageDroneSuicideBombingTriggerMessage : TriggerPresentationMessageBase
+    {
+    }
+}

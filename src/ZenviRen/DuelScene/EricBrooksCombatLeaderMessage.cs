@@ -1,0 +1,16 @@
+using ZenviRen.Data;
+using ZenviRen.Presentation;
+
+/// <summary>
+/// [닥터둠 - 에릭 브룩스]
+/// </summary>
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Carries the absorb skill data; the shot sets From and TargetLeader.
+    /// </summary>
+    public class EricBrooksCombatLeaderMessage : PresentationMessageBase
+    {
+        public CombatPresentationData Data;
+    }
+}

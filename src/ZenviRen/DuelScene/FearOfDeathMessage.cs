@@ -1,0 +1,11 @@
+using ZenviRen.Presentation;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Carries no data. The message type alone identifies this trigger cue.
+    /// </summary>
+    public class FearOfDeathMessage : TriggerPresentationMessageBase
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using ZenviRen.Data;
+using ZenviRen.Presentation;
+using UnityEngine;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Beam shot message: the beam's data plus the world point it aims at.
+    /// </summary>
+    public class FireSingleBeamCombatMessage : PresentationMessageBase
+    {
+        public CombatPresentationData Data;
+        public Vector3 TargetPosition;
+
+        public FireSingleBeamCombatMessage()
+        {
+        }
+    }
+}

@@ -1,0 +1,22 @@
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Three Hulk stages: start shake, speedline toward a point, and the on-hit impact.
+    /// </summary>
+    public class HulkCombatStartShakeMessage : Presentation.PresentationMessageBase
+    {
+        public Data.CombatPresentationData Data;
+    }
+
+    public class HulkCombatSpeedlineMessage : Presentation.PresentationMessageBase
+    {
+        public UnityEngine.Vector3 TargetPosition;
+        public Data.CombatPresentationData Data;
+    }
+
+    public class HulkCombatOnHitMessage : Presentation.PresentationMessageBase
+    {
+        public UnityEngine.Vector3 TargetPosition;
+        public Data.CombatPresentationData Data;
+    }
+}

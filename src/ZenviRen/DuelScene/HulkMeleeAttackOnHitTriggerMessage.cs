@@ -1,0 +1,9 @@
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Carries only the base trigger message data.
+    /// </summary>
+    public class HulkMeleeAttackOnHitTriggerMessage : TriggerPresentationMessageBase
+    {
+    }
+}

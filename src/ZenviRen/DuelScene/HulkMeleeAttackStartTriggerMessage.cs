@@ -1,0 +1,9 @@
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// No fields of its own; the type selects the handling.
+    /// </summary>
+    public class HulkMeleeAttackStartTriggerMessage : TriggerPresentationMessageBase
+    {
+    }
+}

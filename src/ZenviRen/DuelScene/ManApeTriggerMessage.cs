@@ -1,0 +1,11 @@
+using Silvervine.LivedataContainer.Entities.Relational;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// No fields of its own; the type selects the handling.
+    /// </summary>
+    public class ManApeTriggerMessage : TriggerPresentationMessageBase
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using ZenviRen.Presentation;
+using EvtaRel;
+using EvtaRel.Duel.Execution;
+using Silvervine.LivedataContainer.Entities;
+using Silvervine.LivedataContainer.Entities.Relational;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// No extra fields; handling is chosen by the message type.
+    /// </summary>
+    public class NightNurseHealNearbyTriggerMessage : TriggerPresentationMessageBase
+    {
+
+    }
+}

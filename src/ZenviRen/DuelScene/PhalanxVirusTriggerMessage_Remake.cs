@@ -1,0 +1,13 @@
+using ZenviRen.Presentation;
+using UnityEngine;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Carries only the base trigger data; it adds no fields.
+    /// </summary>
+    public class PhalanxVirusTriggerMessage_Remake : TriggerPresentationMessageBase
+    {
+       
+    }
+}

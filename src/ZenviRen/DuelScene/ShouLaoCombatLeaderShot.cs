@@ -1,0 +1,33 @@
+using Melvezo;
+using ZenviRen.Data;
+using ZenviRen.Presentation;
+
+namespace ZenviRen.DuelScene
+{
+    public class ShouLaoCombatLeaderShot : RangeCombatShotBase
+    {
+        public ShouLaoCombatLeaderShot( CombatPresentationData data, CombatTargetData attacker, CombatTargetData defender )
+            : base( data, attacker, defender )
+        {
+            var prefab = data.Prefab;
+            var timing = data.Timing;
+
+            // Start is optional; without it, no start effect is queued.
+            if ( prefab.ContainsKey( "Start" ) )
+            {
+                // OnFireStart is passed as the default for a missing EffectStartTime.
+                float timingEffectStart = timing.GetOrDefault( "EffectStartTime", OnFireStart );
+                messages.Add( timingEffectStart, new PlayPrefabCombatMessage()
+                {
+                    Target = Attacker,
+                    Prefab = prefab[ "Start" ],
+                } );
+            }
+
+            // Overwrites AttackStartTime rather than adding to it, before OnHitStart is read
+            // below.
+            AttackStartTime = timing.GetOrDefault( "AttackStartTime" );
+            TriggerMessage.PlayPrefab( messages, OnHitStart, defender, data.Prefab[ "Hit" ] );
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using ZenviRen.Presentation;
+using EvtaRel.Duel.Execution;
+using Silvervine.LivedataContainer.Entities.Relational;
+using UnityEngine;
+
+namespace ZenviRen.DuelScene
+{
+    public class SpiderManWebShootTriggerMessage : TriggerPresentationMessageBase
+    {
+        /// <summary>
+        /// Explicitly null by default; set only when a target transform exists.
+        /// </summary>
+        public Transform TargetTransform = null;
+    }
+}

@@ -1,0 +1,12 @@
+using ZenviRen.Presentation;
+using Silvervine.LivedataContainer.Entities.Relational;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// No extra fields; only the base trigger data is carried.
+    /// </summary>
+    public class SquirrelGirlSummonSquirrelsTriggerMessage : TriggerPresentationMessageBase
+    {
+    }
+}

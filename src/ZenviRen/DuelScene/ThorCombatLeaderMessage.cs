@@ -1,0 +1,18 @@
+using ZenviRen.Data;
+using ZenviRen.Presentation;
+
+
+/// <summary>
+/// [둠스데이 - 토르]
+/// </summary>
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// Carries the skill data and the defender the skill targets.
+    /// </summary>
+    public class ThorCombatLeaderMessage : PresentationMessageBase
+    {
+        public CombatPresentationData Data;
+        public CombatTargetData Defender;
+    }
+}

@@ -1,0 +1,13 @@
+namespace ZenviRen.DuelScene
+{
+	using ZenviRen.Presentation;
+	using ZenviRen.Data;
+
+	public class ThorLeaderSkillTriggerMessage : PresentationMessageBase
+	{
+		/// <summary>
+		/// Carries the trigger's presentation data to the scene.
+		/// </summary>
+		public TriggerPresentationData Trigger;
+	}
+}

@@ -1,0 +1,14 @@
+using ZenviRen.Presentation;
+using EvtaRel;
+using EvtaRel.Duel.Execution;
+using Silvervine.LivedataContainer.Entities.Relational;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// No extra fields beyond the base trigger message.
+    /// </summary>
+    public class UltronSummonBotOnHitTriggerMessage : TriggerPresentationMessageBase
+    {
+    }
+}

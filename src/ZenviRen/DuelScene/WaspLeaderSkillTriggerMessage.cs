@@ -1,0 +1,13 @@
+namespace ZenviRen.DuelScene
+{
+	using ZenviRen.Data;
+	using ZenviRen.Presentation;
+
+	public class WaspLeaderSkillTriggerMessage : PresentationMessageBase
+	{
+		/// <summary>
+		/// Carries the trigger's presentation data to the scene.
+		/// </summary>
+		public TriggerPresentationData Trigger;
+	}
+}

@@ -1,0 +1,11 @@
+using ZenviRen.Data;
+
+namespace ZenviRen.DuelScene
+{
+    /// <summary>
+    /// No fields of its own; the type selects the handling.
+    /// </summary>
+    public class WinterSoldierBoomTriggerMessage_Remake : TriggerPresentationMessageBase
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace ZenviRen.Sound {
+    /// <summary>
+    /// Draw effect sound.
+    /// </summary>
+    public enum DrawSound {
+        /// <summary>
+        /// None is 2, so an unset field reads as Single.
+        /// </summary>
+        Single,
+        Multiple,
+        None,
+    }
+}

@@ -1,0 +1,26 @@
+using ZenviRen.Data.DB;
+using Silvervine.Client;
+using SilvervineServerEngine;
+
+namespace ZenviRen.UI.Guild
+{
+    public class GuildBasicData
+    {
+        public string ID;
+        public string GuildName;
+
+        public GuildBasicData()
+        {
+
+        }
+
+        /// <summary>
+        /// Field-by-field copy. Both fields are strings, so the copy shares nothing mutable.
+        /// </summary>
+        public GuildBasicData(GuildBasicData copy)
+        {
+            this.ID = copy.ID;
+            this.GuildName = copy.GuildName;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace ZenviRen.UI {
+    /// <summary>
+    /// UseBackButton is read-only, while IsSytemPopup can be set after creation.
+    /// </summary>
+    public interface IPopup {
+        bool UseBackButton { get; }
+        bool IsSytemPopup { get; set; }
+        void OnHandler(ClosePopupRequest msg);
+        void Close();
+        void QuickClose();
+    }
+}
