@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using ZenviRen;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using EvtaRel.Data;
 using Melvezo;
 using DG.Tweening;

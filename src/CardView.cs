@@ -1,7 +1,7 @@
 using System;
 using ZenviRen;
 using ZenviRen.AssetBundle;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using EvtaRel;
 using EvtaRel.Data;
 using Melvezo;

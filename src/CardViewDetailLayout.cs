@@ -19,7 +19,7 @@ using ZenviRen.Sound;
 using ZenviRen.Sound.Component;
 using ZenviRen;
 using System;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using ZenviRen.Localization;

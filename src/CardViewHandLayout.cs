@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.UI;
 using ZenviRen.UI.StateSelector;

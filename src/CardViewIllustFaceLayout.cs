@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using EvtaRel.Data;
 using Melvezo;
 

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using ZenviRen;
 using ZenviRen.AssetBundle;
 using ZenviRen.Cache;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using EvtaRel;
 using EvtaRel.Data;

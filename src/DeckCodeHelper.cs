@@ -1,5 +1,5 @@
 using EvtaRel.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Melvezo;
 using System;
 using System.Collections.Generic;

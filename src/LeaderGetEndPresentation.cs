@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 using EvtaRel.Data;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 using LocalizationDataRepository = ZenviRen.Data.DB.LocalizationDataRepository;
 using DeckModule = ZenviRen.DeckModule;
@@ -92,7 +92,7 @@ public partial class LeaderGetEndPresentation : MonoBehaviour
             // The leader's trigger values fill the placeholders in the localized description.
             List<string> descTriggerValues = LeaderDataRepository.GetLeaderTriggerValue(targetLeaderName);
             descriptionText.SetTextTranslator(leaderData.DescKey, descTriggerValues.ToArray());
-            if (!TriggerDataRepository.IsImplemented(leaderName))
+            if (!DB.TriggerDataRepository.IsImplemented(leaderName))
             {
                 descriptionText.text += " (미구현)";
             }

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 /// <summary>
 /// Sizes the text box within MaxSize so lines come out even. For Chinese and Japanese it inserts

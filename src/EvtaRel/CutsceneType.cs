@@ -1,8 +1,3 @@
-using ZenviRen.Constant;
-using ZenviRen.Manager;
-using ZenviRen.Resource;
-using ZenviRen.UI;
-using Silvervine.Client.NET;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

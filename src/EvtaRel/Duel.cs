@@ -3,11 +3,9 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using EvtaRel;
 using EvtaRel.Duel.Execution;
-using ZenviRen.DataManager;
 using EvtaRel.Data;
 using EvtaRel.Duel.AI;
 using EvtaRel.Duel.Action;
-using EvtaRel.Data.StoryDevelopTable;
 using UnityEngine;
 using EvtaRel.Duel;
 

@@ -1,7 +1,4 @@
-using ZenviRen.DataManager;
-using ZenviRen.Resource;
 using EvtaRel.Data;
-using EvtaRel.Data.CardTable;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using UnityEngine;

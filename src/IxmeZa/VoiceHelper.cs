@@ -1,6 +1,6 @@
 using ZenviRen;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using EvtaRel.Duel;
 using Melvezo;
@@ -203,7 +203,7 @@ namespace IxmeZa
 		{
 			var originalLeaderName = LeaderDataRepository.GetOriginalLeaderName(targetLeaderName);
 
-			if(!LeaderSpeechDataRepository.LeaderSpeechData.TryGetValue(originalLeaderName, out var speechData))
+			if(!DB.LeaderSpeechDataRepository.LeaderSpeechData.TryGetValue(originalLeaderName, out var speechData))
 			{
 				return null;
 			}
@@ -266,7 +266,7 @@ namespace IxmeZa
 
 			var originalLeaderName = LeaderDataRepository.GetOriginalLeaderName(targetLeaderName);
 
-			if(!LeaderSpeechDataRepository.LeaderSpeechData.TryGetValue(originalLeaderName, out var speechData))
+			if(!DB.LeaderSpeechDataRepository.LeaderSpeechData.TryGetValue(originalLeaderName, out var speechData))
 			{
 				return string.Empty;
 			}
@@ -333,7 +333,7 @@ namespace IxmeZa
 		private static string[] GetScript(string originalLeaderName, string voiceType)
 		{
 			// Reflection 을 이용하며, type 으로부터 추정해 낼 수 있는 프로퍼티 이름이 존재하지 않는 경우 null 을 반환한다.
-			if(!LeaderSpeechDataRepository.LeaderSpeechData.TryGetValue(originalLeaderName, out var speechData))
+			if(!DB.LeaderSpeechDataRepository.LeaderSpeechData.TryGetValue(originalLeaderName, out var speechData))
 			{
 				return null;
 			}
@@ -356,7 +356,7 @@ namespace IxmeZa
 
 		public static bool CheckModeAvailability(DuelType duelType, bool isMyLeader)
 		{
-			var availabilityDict = LeaderSpeechDataRepository.StageOptionData;
+			var availabilityDict = DB.LeaderSpeechDataRepository.StageOptionData;
 			string speechAvailabilityKey = null;
 
 			// Any duel type not listed here uses the "PvpMode" options.
@@ -384,7 +384,7 @@ namespace IxmeZa
 
 		public static bool CheckSpeechAvailability(VoiceType voiceType, string keyword)
 		{
-			var availabilityTemplate = LeaderSpeechDataRepository.SpeechAvailabilityTemplates[keyword];
+			var availabilityTemplate = DB.LeaderSpeechDataRepository.SpeechAvailabilityTemplates[keyword];
 			// Reads the member "Allow" + voice type name, e.g. AttackMove -> "AllowAttackMove".
 			// Every VoiceType needs a bool member of that name on SpeechAvailabilityData.
 			MemberInfo[] member = typeof(SpeechAvailabilityData).GetMember(voiceType.ToString().Insert(0, "Allow"));

@@ -280,12 +280,12 @@ namespace Melvezo {
 		public class EventHappened : EventBase {};
 		public partial class SoundHappened : EventBase {};
 		public class SoundStopHappened : EventBase {};
-		public class SoundQuery : QueryBase {};
+		public class SoundQuery : QueryBase { public string Input; public Dictionary<string, string> Conditions; [QueryReply] public string Output; };
 		public class BGMHappened : EventBase {};
 		public class BGMStopHappened : EventBase {};
 		public class BGMNextHappened : EventBase {};
 		public partial class FXHappened : EventBase {};
-		public class FXQuery : QueryBase {}
+		public class FXQuery : QueryBase { public string Input; public Dictionary<string, string> Conditions; [QueryReply] public string Output; }
 
 		public partial class SoundEvent {
 			public SoundEvent() {

@@ -23,6 +23,8 @@ namespace Melvezo
             public bool Async;
             [Reply]
             public bool Success;
+            [Reply]
+            public UnityEngine.Object Object;
         }
 
         public class LoadSceneRequest : RequestBase
@@ -36,6 +38,8 @@ namespace Melvezo
         public class InstantiateRequest : RequestBase
         {
             public string BundleName, PrefabName;
+            [Reply]
+            public GameObject GameObject;
         }
 
         public class ListAssetsRequest : RequestBase

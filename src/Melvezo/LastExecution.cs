@@ -4,6 +4,7 @@ using UnityEngine;
 namespace Melvezo
 {
 [AddComponentMenu("SUF/LastExecution")]
+[DefaultExecutionOrder(32000)]
 public class LastExecution : MonoBehaviour
 {
     void Awake()

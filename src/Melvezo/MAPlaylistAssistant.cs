@@ -10,8 +10,8 @@ public partial class MAPlaylistAssistant : MonoBehaviour
     //==========================================================
     //   Nested classes
     //==========================================================
-    public class SongChanged : MessageBase { public string NewSongName { get; set; } }
-    public class SongEnded : MessageBase { public string SongName { get; set; } }
+    public class SongChanged : MessageBase { public string NewSongName { get; set; } public PlaylistController ListController; }
+    public class SongEnded : MessageBase { public string SongName { get; set; } public PlaylistController ListController; }
 
     //==========================================================
     //   static field

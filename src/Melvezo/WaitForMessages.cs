@@ -201,9 +201,9 @@ namespace Melvezo
         /// <typeparam name="T">MessageCore를 상속한 타입의 T</typeparam>
         /// <param name="filter">필터는 DespatchTo를 사용할 경우 추가로 설정해주는 식별자이다.</param>
         /// <param name="priority">우선순위는 하나 이상의 listener를 갖을경우 우선순위를 갖는다 양의값이 높은 우선순위를 가진다.</param>
-        public void Kind<T>(object filter = null, HandlerPriority priority = HandlerPriority.Default)
+        public WaitForMessages Kind<T>(object filter = null, HandlerPriority priority = HandlerPriority.Default)
         {
-            Kind<T>(filter, (int)priority);
+            return Kind<T>(filter, (int)priority);
         }
         /// <summary>
         /// 대기할 메시지의 타입과 필터, 우선순위를 설정해준다.
@@ -211,7 +211,7 @@ namespace Melvezo
         /// <typeparam name="T">MessageCore를 상속한 타입의 T</typeparam>
         /// <param name="filter">필터는 DespatchTo를 사용할 경우 추가로 설정해주는 식별자이다.</param>
         /// <param name="priority">우선순위는 하나 이상의 listener를 갖을경우 우선순위를 갖는다 양의값이 높은 우선순위를 가진다.</param>
-        public void Kind<T>(object filter, int priority)
+        public WaitForMessages Kind<T>(object filter, int priority)
         {
             Entry entry;
             entry.Type = typeof(T);
@@ -227,6 +227,7 @@ namespace Melvezo
             dispatcher.Register(entry.Type, new System.Action<MessageCore>(Handler),
                            filter,
                            entry.Desc);
+            return this;
         }
 
         /// <summary>

@@ -4,7 +4,7 @@ using System.Linq;
 using ZenviRen.Protocol;
 using Melvezo;
 using SELRINOR.Network;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using EvtaRel.Data;
 
 namespace ZenviRen

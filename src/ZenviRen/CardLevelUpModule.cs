@@ -3,7 +3,7 @@ using Melvezo;
 using ZenviRen.UI;
 using ZenviRen.UI.DeckEditor;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using EvtaRel;
 using ZenviRen.Sound;

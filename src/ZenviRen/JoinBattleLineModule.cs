@@ -8,7 +8,7 @@ using ZenviRen.DuelScene;
 using EvtaRel;
 using ZenviRen.AssetBundle;
 using ZenviRen.Local;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Network;
 using SELRINOR.Network;
 using System.IO;
@@ -338,8 +338,8 @@ namespace ZenviRen
             var deckModule = GameSystem.FindModule<DeckModule>();
             var testingModule = GameSystem.FindModule<TestingModule>();
 
-            var deck1 = InitialDeckDataRepository.Get("PvPDeck01");
-            var deck2 = InitialDeckDataRepository.Get("PvPDeck02");
+            var deck1 = DB.InitialDeckDataRepository.Get("PvPDeck01");
+            var deck2 = DB.InitialDeckDataRepository.Get("PvPDeck02");
 
             var cards = deck1.Cards.ToList();
             var cards2 = deck2.Cards.ToList();

@@ -6,7 +6,7 @@ using ZenviRen.Protocol;
 using EvtaRel.Pvp;
 using EvtaRel;
 using SELRINOR.Network;
-using ZenviRen.Data.DB;
+using DB = ZenviRen.Data.DB;
 using ZenviRen.UI.UILobbySceneModule;
 using ZenviRen.UI.Modal;
 using System.DoveUtil;

@@ -3,7 +3,7 @@ using ZenviRen.Protocol;
 using ZenviRen.UI.Modal;
 using ZenviRen.UI;
 using SELRINOR.Network;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Melvezo;
 using EvtaRel.Duel;
 

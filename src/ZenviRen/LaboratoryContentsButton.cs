@@ -1,7 +1,7 @@
 using EvtaRel.Duel;
 using Melvezo;
 using DG.Tweening;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using System;
 using System.Collections;
 using UnityEngine;

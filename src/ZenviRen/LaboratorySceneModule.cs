@@ -13,7 +13,7 @@ using SELRINOR.BattleSystem;
 using ZenviRen.FeatureMatrix;
 using ZenviRen.DeckEditor;
 using ZenviRen.Utility.Extension;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using ZenviRen.AssetBundle;
 using Melvezo;
 using System;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI.StateSelector;
 using ZenviRen.Localization;
 

@@ -1,7 +1,7 @@
 using ZenviRen;
 using ZenviRen.Cutscene;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using ZenviRen.UI;
 using ZenviRen.UI.HomeMenu;
@@ -39,7 +39,7 @@ namespace ZenviRen
         public override void OnRegistered()
         {
             int userLevel = userLevelData.Level;
-            ModeGuideData guideData = ModeGuideDataRepository.GetData(userLevel);
+            ModeGuideData guideData = DB.ModeGuideDataRepository.GetData(userLevel);
             if(guideData != null && CheckStatus(guideData))
             {
                 MakeBubbleSpeech(guideData);
@@ -114,7 +114,7 @@ namespace ZenviRen
                         {
                             // With no finished history, only the first entry for this target in
                             // repository order is shown.
-                            var guideDataList = ModeGuideDataRepository.GetDatas();
+                            var guideDataList = DB.ModeGuideDataRepository.GetDatas();
                             ModeGuideData data = guideDataList.FirstOrDefault(x => x.Target == guideData.Target);
 
                             return data != null && data.Index == guideData.Index;
@@ -132,7 +132,7 @@ namespace ZenviRen
                         }
                         else
                         {
-                            var guideDataList = ModeGuideDataRepository.GetDatas();
+                            var guideDataList = DB.ModeGuideDataRepository.GetDatas();
                             ModeGuideData data = guideDataList.FirstOrDefault(x => x.Target == guideData.Target);
 
                             return data != null && data.Index == guideData.Index;

@@ -1,6 +1,6 @@
 using ZenviRen;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.Localization;
 using ZenviRen.Presentation;

@@ -10,7 +10,7 @@ namespace ZenviRen
 
 	using ZenviRen.LocalNotification;
 	using ZenviRen.Protocol;
-	using ZenviRen.Data.DB;
+	using static ZenviRen.Data.DB;
 	using ZenviRen.UI;
 
 	using UnityEngine;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Melvezo;
 using ZenviRen.DuelScene;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DataPool;
 using EvtaRel.Duel;
 using ZenviRen.UI;

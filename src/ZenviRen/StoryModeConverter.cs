@@ -3,7 +3,7 @@ using System.Text;
 using System.Linq;
 using Melvezo;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using EvtaRel.Duel;
 

@@ -7,7 +7,7 @@ using EvtaRel.Data;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Action;
 using EvtaRel.Duel.Execution;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.Presentation;
 using UnityEngine;

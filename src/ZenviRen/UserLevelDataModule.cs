@@ -2,7 +2,7 @@ namespace ZenviRen
 {
     using System.Linq;
     using Melvezo;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.Protocol;
     using ZenviRen.UI.Modal;
     using SELRINOR.Network;

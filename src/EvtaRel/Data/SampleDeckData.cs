@@ -33,7 +33,7 @@ namespace EvtaRel.Data
 		/// </summary>
 		/// <param name="deck"></param>
 		/// <returns></returns>
-		public static explicit operator DeckInfo(SampleDeckData deck)
+		public static implicit operator DeckInfo(SampleDeckData deck)
 		{
 			List<CardInfo> cardInfoList = new List<CardInfo>();
 

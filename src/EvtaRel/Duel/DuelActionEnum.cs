@@ -1,5 +1,4 @@
 using EvtaRel.Data;
-using EvtaRel.Data.BalanceTable;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 

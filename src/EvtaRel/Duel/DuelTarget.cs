@@ -2,11 +2,7 @@ using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using EvtaRel.Data;
-using ZenviRen.Constant;
 using EvtaRel.Duel.Execution;
-using EvtaRel.Data.BalanceTable;
-using ZenviRen.DataManager;
-using EvtaRel.Data.CardTable;
 
 namespace EvtaRel.Duel {
     /// <summary>

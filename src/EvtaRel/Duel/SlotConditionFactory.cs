@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using EvtaRel.System;
-using EvtaRel.Utility;
 using EvtaRel.Data;
 using EvtaRel.Duel.Execution;
 

@@ -24,7 +24,7 @@ namespace EvtaRel.Duel
         public readonly int? CharacterId; //誰をターゲットにするか
         public readonly string TargetName;
 
-        public TargetInfo(PlayerNo playerNo, SlotEnum? slotEnum, int? characterId, string targetName)
+        public TargetInfo(PlayerNo playerNo, SlotEnum? slotEnum, int? characterId = null, string targetName = "")
         {
             // A character id outranks the slot, and with neither the target is the leader. A slot
             // with character id 5 gives Character, a slot with no id gives Slot, and no slot with

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Duels;
 using ZenviRen.Duels.Roulette;
 using EvtaRel;

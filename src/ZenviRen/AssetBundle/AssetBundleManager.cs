@@ -8,7 +8,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using Melvezo;
 using ZenviRen;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen.AssetBundle
 {

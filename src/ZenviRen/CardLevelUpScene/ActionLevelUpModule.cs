@@ -4,7 +4,7 @@ using EvtaRel.Data;
 using EvtaRel.Duel;
 using ZenviRen.AssetBundle;
 using ZenviRen.CardLevelUpScene;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Presentation;
 using ZenviRen.UI;

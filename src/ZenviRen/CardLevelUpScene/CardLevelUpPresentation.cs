@@ -16,7 +16,7 @@ using Action = System.Action;
 using MoreMountains.NiceVibrations;
 using EvtaRel;
 using EvtaRel.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Data;
 using EvtaRel.Duel;
 using Melvezo;

@@ -8,7 +8,7 @@ using DG.Tweening;
 using Melvezo;
 using IxmeZa;
 using ZenviRen;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI;
 using ZenviRen.Localization;
 using EvtaRel.Data;

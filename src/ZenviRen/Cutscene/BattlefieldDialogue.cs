@@ -3,7 +3,7 @@ using Melvezo;
 using IxmeZa;
 using ZenviRen.Cutscene;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Dispatch;
 using ZenviRen.DuelScene;
 using ZenviRen.Presentation;

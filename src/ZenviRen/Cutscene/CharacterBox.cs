@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.DuelScene.BattlefieldBackground;
 using ZenviRen.Localization;

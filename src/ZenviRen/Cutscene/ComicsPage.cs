@@ -12,7 +12,7 @@ using IA;
 using ZenviRen;
 using ZenviRen.Character;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Scenario;
 using ZenviRen.UI.Quest;
 

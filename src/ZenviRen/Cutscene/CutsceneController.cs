@@ -9,7 +9,7 @@ using DG.Tweening;
 using EvtaRel;
 using IxmeZa;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI;
 using ZenviRen.Presentation;
 using SELRINOR.Network;

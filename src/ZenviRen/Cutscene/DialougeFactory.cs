@@ -1,5 +1,5 @@
 using ZenviRen.Cutscene.Take;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using EvtaRel;
 using Melvezo;
 using IxmeZa;

@@ -1,7 +1,7 @@
 using DG.Tweening;
 using Melvezo;
 using IxmeZa;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using UnityEngine;
 using UnityEngine.UI;

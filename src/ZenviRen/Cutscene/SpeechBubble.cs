@@ -9,7 +9,7 @@ using IxmeZa;
 using NHyphenator;
 using DG.Tweening;
 using EvtaRel.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.CommonTools;
 using ZenviRen.Sound;

@@ -1,7 +1,6 @@
 using ZenviRen.Protocol;
 using ZenviRen.Data;
 using ZenviRen.DuelScene;
-using CoreMV;
 using UnityEngine;
 namespace ZenviRen.DuelScene {
     /// <summary>

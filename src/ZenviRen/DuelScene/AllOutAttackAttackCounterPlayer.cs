@@ -1,4 +1,4 @@
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Cysharp.Threading.Tasks;
 using Cysharp.Threading.Tasks.Linq;
 using Melvezo;

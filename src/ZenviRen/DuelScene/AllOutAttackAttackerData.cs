@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using EvtaRel;
 using EvtaRel.Duel;
 using Melvezo;

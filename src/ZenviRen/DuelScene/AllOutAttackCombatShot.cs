@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene.MiniStage;
 using ZenviRen.Presentation;
 using EvtaRel;

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.AssetBundle;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.CommonTools;
 using Melvezo;
 using System;

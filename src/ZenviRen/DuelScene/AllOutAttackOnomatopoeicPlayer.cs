@@ -1,5 +1,5 @@
 using ZenviRen.CommonTools;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using Melvezo;
 using DG.Tweening;

@@ -1,6 +1,6 @@
 using ZenviRen.Cutscene;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using EvtaRel;
 using Cysharp.Threading.Tasks;
 using Melvezo;

@@ -1,5 +1,5 @@
 using ZenviRen.Cutscene;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using EvtaRel.Data;
 using Melvezo;
 using System;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using DG.Tweening;
 using ZenviRen.CommonTools;
 using ZenviRen.Presentation;

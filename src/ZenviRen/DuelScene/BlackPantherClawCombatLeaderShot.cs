@@ -1,6 +1,6 @@
 using UnityEngine;
 using ZenviRen.Presentation;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Data;
 using ZenviRen.Extension;
 

@@ -1,6 +1,6 @@
 using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.GraphicsConfigModule;
 using ZenviRen.Presentation;
 using DG.Tweening;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Melvezo;
 using ZenviRen.Presentation;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Data;
 
 namespace ZenviRen.DuelScene

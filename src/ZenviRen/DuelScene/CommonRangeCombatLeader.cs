@@ -2,7 +2,7 @@ using Melvezo;
 using UnityEngine;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 
 namespace ZenviRen.DuelScene

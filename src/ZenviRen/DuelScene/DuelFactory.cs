@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DeckEditor;
 using ZenviRen.Roguelike;
 using ZenviRen.Protocol;
@@ -226,7 +226,7 @@ namespace ZenviRen.DuelScene {
                     
                     
                     if (myDeckInfo == null) {
-                        myDeckInfo = (DeckInfo) InitialDeckDataRepository.Get("Sandbag(Test)");
+                        myDeckInfo = (DeckInfo) DB.InitialDeckDataRepository.Get("Sandbag(Test)");
                     }
 
                     var myLeaderJsonKey = !stageData.MyLeader.IsNullOrEmpty() ? stageData.MyLeader : myDeckInfo.LeaderCard;
@@ -600,7 +600,7 @@ namespace ZenviRen.DuelScene {
             // There is no fallback here if ScriptedDeckInfo is null.
             var deckA = GameSystem.FindModule<DeckModule>().ScriptedDeckInfo;
             var userLevel = GameSystem.FindModule<UserLevelDataModule>();
-            var deckB = OperationDataManager.GetDeckInfo(opData.UserName);
+            var deckB = DB.OperationDataManager.GetDeckInfo(opData.UserName);
 
             var userLeaderHp = CommonConstants.GetOrDefault("LeaderHpDefault", 1000);
             var playerALeaderData = LeaderDataRepository.Find(deckA.LeaderCard);
@@ -609,7 +609,7 @@ namespace ZenviRen.DuelScene {
            
             var playerBLeaderData = LeaderDataRepository.Find(deckB.LeaderCard);
             var playerBLeader = LeaderDataRepository.CreateLogicLeader(deckB.LeaderCard, playerBLeaderData.DefaultHp, playerBLeaderData.LeaderSkillUsable, null);
-            var opponentUserLevel = OperationDataManager.GetOpponentLevel(opData.UserName);
+            var opponentUserLevel = DB.OperationDataManager.GetOpponentLevel(opData.UserName);
             var playerBHp = DuelParameterFactory.GetPlayerHp(userLeaderHp, opponentUserLevel, playerBLeader.DefaultLeaderHp);
             
             var defaultResource = 1;
@@ -762,7 +762,7 @@ namespace ZenviRen.DuelScene {
 
             var playerBLeader = AILeaderFactory.CreateAILeader(deckInfoA.LeaderCard, false, false);
 
-            var deckInfoBArea = (DeckInfo)InitialDeckDataRepository.Get("SampleSlotMachineDeck2");
+            var deckInfoBArea = (DeckInfo)DB.InitialDeckDataRepository.Get("SampleSlotMachineDeck2");
             // The opponent's level is floored at 5. For example, level 3 becomes 5 and level 8
             // stays 8.
             var playerBHp = DuelParameterFactory.GetPlayerHp(userLeaderHp, Mathf.Max(userLevel.Level, 5), playerBLeader.DefaultLeaderHp);
@@ -844,7 +844,7 @@ namespace ZenviRen.DuelScene {
             // logged and setup continues.
             if (stageId == JoinBattleLineModule.TUTORIAL_AI_PRACTICE_ID) {
                 playerBLeader = AILeaderFactory.CreateAILeader(deckInfoA.LeaderCard, true, false);
-                deckInfoB = (DeckInfo) InitialDeckDataRepository.Get("StarterDeck");
+                deckInfoB = (DeckInfo) DB.InitialDeckDataRepository.Get("StarterDeck");
                 if (deckInfoB == null) {
                     Debug.LogError("StarterDeck is not available");
                 }
@@ -853,7 +853,7 @@ namespace ZenviRen.DuelScene {
             } else {
                 playerBLeader = AILeaderFactory.CreateAILeader(deckInfoA.LeaderCard, false, true);
                 // Outside the tutorial, the practice deck is chosen by the AI leader's name.
-                deckInfoB = InitialDeckDataRepository.GetAIPracticeDeck(playerBLeader.Name);
+                deckInfoB = DB.InitialDeckDataRepository.GetAIPracticeDeck(playerBLeader.Name);
                 
                 playerBHp = DuelParameterFactory.GetPlayerHp(userLeaderHp, Mathf.Max(userLevel.Level, 5), playerBLeader.DefaultLeaderHp);
             }

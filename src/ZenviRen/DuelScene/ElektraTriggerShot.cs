@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Silvervine.DatabaseReplication.NET.Client;
 using Newtonsoft.Json;
 using EvtaRel.Duel;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 

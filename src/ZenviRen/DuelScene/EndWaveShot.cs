@@ -1,7 +1,7 @@
 namespace ZenviRen.DuelScene
 {
 	using ZenviRen.Data;
-	using ZenviRen.Data.DB;
+	using static ZenviRen.Data.DB;
 	using ZenviRen.Presentation;
 	using EvtaRel.Duel.Wave;
 

@@ -3,7 +3,7 @@ using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using Silvervine.DatabaseReplication.NET.Client;
 using Newtonsoft.Json;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 

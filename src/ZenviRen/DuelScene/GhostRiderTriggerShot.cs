@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using EvtaRel.Duel;
 using Silvervine.DatabaseReplication.NET.Client;
 using Newtonsoft.Json;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 

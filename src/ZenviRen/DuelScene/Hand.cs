@@ -8,7 +8,7 @@ using EvtaRel.Duel;
 using Melvezo;
 using UnityEngine;
 using ZenviRen.AssetBundle;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation.Lobby;
 using ZenviRen.UI;
 using DG.Tweening;

@@ -4,7 +4,7 @@ using UnityEngine;
 using EvtaRel.Data;
 using ZenviRen.Data;
 using Melvezo;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI;
 using Sirenix.Utilities;
 using UnityEngine.Rendering;

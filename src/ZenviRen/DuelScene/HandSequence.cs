@@ -5,7 +5,7 @@ using Sirenix.OdinInspector;
 
 using Melvezo;
 using ZenviRen.Sound;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using IxmeZa;
 using EvtaRel.Duel;
 

@@ -3,7 +3,7 @@ using EvtaRel.Duel;
 using Silvervine.DatabaseReplication.NET.Client;
 using Newtonsoft.Json;
 using Melvezo;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using EvtaRel.Duel.Execution;

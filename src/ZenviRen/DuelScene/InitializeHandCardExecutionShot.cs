@@ -1,7 +1,7 @@
 namespace ZenviRen.DuelScene
 {
 	using System.Collections.Generic;
-	using ZenviRen.Data.DB;
+	using static ZenviRen.Data.DB;
 	using ZenviRen.Presentation;
 	using ZenviRen.Presentation.GameObjectComponent;
 	using EvtaRel;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 
 namespace ZenviRen.DuelScene

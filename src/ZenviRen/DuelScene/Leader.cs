@@ -4,7 +4,7 @@ using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
 using ZenviRen.Cutscene;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.Localization;
 using ZenviRen.Presentation;

@@ -2,7 +2,7 @@ using UnityEngine;
 using EvtaRel;
 using EvtaRel.Duel;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.DuelScene

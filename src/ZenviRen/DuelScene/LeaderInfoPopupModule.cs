@@ -5,7 +5,7 @@ using ZenviRen.UI;
 using ZenviRen.UI.Modal;
 using ZenviRen.UI.StateSelector;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using IxmeZa;
 using DG.Tweening;

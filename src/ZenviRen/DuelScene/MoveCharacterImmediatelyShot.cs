@@ -5,7 +5,7 @@ using IxmeZa;
 
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.DuelScene

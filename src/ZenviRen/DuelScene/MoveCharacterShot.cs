@@ -1,6 +1,6 @@
 namespace ZenviRen.DuelScene
 {
-	using ZenviRen.Data.DB;
+	using static ZenviRen.Data.DB;
 	using ZenviRen.Presentation;
 	using ZenviRen.Utility;
 	using EvtaRel;

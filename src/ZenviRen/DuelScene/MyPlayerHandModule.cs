@@ -25,7 +25,7 @@ using DG.Tweening;
 using ZenviRen.UI.Android;
 using UnityEngine.EventSystems;
 using ZenviRen.Effect;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Platform;
 

@@ -12,7 +12,7 @@ using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.CommonTools;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
 using ZenviRen.UI;

@@ -5,7 +5,7 @@ using EvtaRel.Duel;
 
 using ZenviRen.Protocol;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.DuelScene

@@ -1,5 +1,5 @@
 using EvtaRel;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.DuelScene

@@ -5,7 +5,7 @@ using EvtaRel.Snapshot;
 
 using Melvezo;
 
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using ZenviRen.Presentation;
 

@@ -4,7 +4,7 @@ using Newtonsoft.Json;
 using UnityEngine;
 using EvtaRel.Duel;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.DuelScene

@@ -2,7 +2,7 @@ using ZenviRen.Battle;
 using ZenviRen.Battle.Exception;
 using ZenviRen.Cutscene;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Data.ES3;
 using ZenviRen.Localization;
 using ZenviRen.Presentation;

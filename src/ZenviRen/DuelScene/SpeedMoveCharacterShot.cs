@@ -4,7 +4,7 @@ using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.DuelScene

@@ -3,7 +3,7 @@ using Silvervine.DatabaseReplication.NET.Client;
 using Newtonsoft.Json;
 using EvtaRel.Duel;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.DuelScene

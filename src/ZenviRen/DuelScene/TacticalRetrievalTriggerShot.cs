@@ -4,7 +4,7 @@ using Silvervine.DatabaseReplication.NET.Client;
 using Newtonsoft.Json;
 using Melvezo;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
 

@@ -1,7 +1,7 @@
 using EvtaRel.Duel;
 using Silvervine.DatabaseReplication.NET.Client;
 using Newtonsoft.Json;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using ZenviRen.UI;

@@ -4,7 +4,7 @@ using System.Reflection;
 using ZenviRen.AssetBundle;
 using ZenviRen.Cutscene;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using EvtaRel;
 using EvtaRel.Data;

@@ -9,7 +9,7 @@ using IxmeZa;
 using Melvezo;
 using ZenviRen.Cutscene;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI;
 using ZenviRen.DuelScene;
 using ZenviRen.Presentation;

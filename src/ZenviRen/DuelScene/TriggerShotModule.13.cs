@@ -10,7 +10,7 @@ using ZenviRen.Data;
 using ZenviRen.AssetBundle;
 using ZenviRen.Sound;
 using ZenviRen.CommonTools;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using System;
 using System.Linq;
 using System.Collections.Generic;

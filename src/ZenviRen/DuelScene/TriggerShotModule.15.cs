@@ -1,7 +1,7 @@
 using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
 using EvtaRel;

@@ -12,7 +12,7 @@ using ZenviRen.GameData;
 using IxmeZa;
 using ZenviRen.Data;
 using Melvezo;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.CommonTools;
 using ZenviRen.Presentation;
 using ZenviRen.DuelScene.UI;

@@ -4,7 +4,7 @@ using System.Linq;
 using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Data.DB.AssetBundle;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;

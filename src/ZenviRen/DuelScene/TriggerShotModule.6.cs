@@ -3,7 +3,7 @@ using ZenviRen;
 using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using DG.Tweening;
 using IxmeZa;

@@ -1,6 +1,6 @@
 using EvtaRel;
 using EvtaRel.Duel;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.DuelScene

@@ -10,7 +10,7 @@ using Sprite = IxmeZa.Sprite;
 using System;
 using ZenviRen.UI;
 using AtkPair = System.Collections.Generic.KeyValuePair<EvtaRel.SlotEnum, int>;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen.DuelScene
 {

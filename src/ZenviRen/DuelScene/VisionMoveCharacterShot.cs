@@ -8,7 +8,7 @@ using EvtaRel.Duel.Execution;
 using IxmeZa;
 
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.Presentation;
 

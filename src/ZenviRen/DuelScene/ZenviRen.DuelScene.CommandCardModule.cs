@@ -9,7 +9,7 @@ using ZenviRen.CommonTools;
 using ZenviRen.Effects;
 using ZenviRen.Client;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI;
 using EvtaRel;
 using EvtaRel.Duel;

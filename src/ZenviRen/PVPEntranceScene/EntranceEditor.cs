@@ -8,7 +8,7 @@ namespace ZenviRen.PVPEntranceScene
     using ZenviRen.DebugMenu;
     using Melvezo;
     using IxmeZa;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.UI.CardUi;
     using EvtaRel.Duel;
     using ZenviRen.Localization;

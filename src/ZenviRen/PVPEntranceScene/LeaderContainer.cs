@@ -8,7 +8,7 @@ namespace ZenviRen.PVPEntranceScene
     using TMPro;
     using ZenviRen.UI.CardUi;
     using ZenviRen.AssetBundle;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.Localization;
     using ZenviRen.Data;
     using Melvezo;
@@ -70,12 +70,12 @@ namespace ZenviRen.PVPEntranceScene
             // Speech data is keyed by the original leader name, so alias leaders share their base
             // character's lines; -1 means there are none.
             var originalChar = LeaderDataRepository.GetOriginalLeaderName(this.LeaderName);
-            if (!LeaderSpeechDataRepository.LeaderSpeechData.ContainsKey(originalChar))
+            if (!DB.LeaderSpeechDataRepository.LeaderSpeechData.ContainsKey(originalChar))
             {
                 return -1.0f;
             }
 
-            string counterpartChar = LeaderSpeechDataRepository.LeaderSpeechData[originalChar].CounterpartLeader;
+            string counterpartChar = DB.LeaderSpeechDataRepository.LeaderSpeechData[originalChar].CounterpartLeader;
             string originalChar2 = LeaderDataRepository.GetOriginalLeaderName(opponentLeader);
             // Both names are reduced to their originals, so a counterpart match ignores aliases.
             if (!counterpartChar.IsNullOrEmpty() && counterpartChar.Equals(originalChar2))

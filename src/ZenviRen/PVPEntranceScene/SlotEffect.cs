@@ -9,7 +9,7 @@ using Random = UnityEngine.Random;
 using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 
 namespace ZenviRen.PVPEntranceScene

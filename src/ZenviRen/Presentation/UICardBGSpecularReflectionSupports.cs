@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Melvezo;
 using ZenviRen;
 using ZenviRen.GyroModule;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using DamperFunction = System.Func<float, UnityEngine.Quaternion, UnityEngine.Quaternion>;
 
 namespace ZenviRen.Presentation

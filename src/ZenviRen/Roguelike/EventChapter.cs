@@ -1,5 +1,5 @@
 using IxmeZa;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Data;
 using System;
 using System.Collections.Generic;

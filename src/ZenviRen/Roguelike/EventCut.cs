@@ -1,6 +1,6 @@
 using ZenviRen.DuelScene;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen.Roguelike
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using ZenviRen;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.UI.Modal;
 using Melvezo;

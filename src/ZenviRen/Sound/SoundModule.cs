@@ -7,7 +7,7 @@ using DG.Tweening;
 using Newtonsoft.Json;
 using IxmeZa;
 using ZenviRen.AssetBundle;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using DarkTonic.MasterAudio;
 
 #region Sound Utils

@@ -3,7 +3,7 @@ using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using ZenviRen.Localization;
 

@@ -1,7 +1,7 @@
 using Melvezo;
 using UnityEngine;
 using ZenviRen.CardModule;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen.UI
 {

@@ -13,7 +13,7 @@ using UnityEngine.UI.Extensions.Examples;
 using EnhancedUI.EnhancedScroller;
 using IxmeZa;
 using ZenviRen.Localization;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
 
 namespace ZenviRen.UI

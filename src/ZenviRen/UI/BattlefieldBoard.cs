@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ZenviRen.CommonTools;
 using ZenviRen.Cutscene;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Data.Manager.Preset;
 using ZenviRen.DuelScene;
 using ZenviRen.DuelScene.Leader;

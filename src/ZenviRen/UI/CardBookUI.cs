@@ -1,6 +1,6 @@
 namespace ZenviRen.UI
 {
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.Localization;
     using ZenviRen.Protocol;
     using ZenviRen.ReddotIndicator;

@@ -9,7 +9,7 @@ using EvtaRel.Duel;
 using ZenviRen.MoneyModule;
 using ZenviRen.Localization;
 using ZenviRen.UI.StateSelector;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen.UI
 {

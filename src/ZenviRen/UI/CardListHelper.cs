@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using ZenviRen.Data;
 using EvtaRel;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Melvezo;
 using System.Linq;
 using EvtaRel.Data;

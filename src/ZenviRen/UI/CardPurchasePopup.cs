@@ -8,7 +8,7 @@ namespace ZenviRen.UI
     using UnityEngine.UI;
 
     using EvtaRel.Data;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.Localization;
     using ZenviRen.UI.StateSelector;
     using ZenviRen.Sound;

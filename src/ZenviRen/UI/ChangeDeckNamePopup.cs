@@ -6,7 +6,7 @@ namespace ZenviRen.UI
     using UnityEngine.UI;
 
     using ZenviRen.Protocol;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using EvtaRel.Data;
     using ZenviRen.Sound;
 

@@ -11,7 +11,7 @@ namespace ZenviRen.UI
     using EvtaRel.Data;
     using I2.Loc;
     using ZenviRen.MV;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using DG.Tweening;
     using ZenviRen.Sound;
     using CS;

@@ -10,7 +10,7 @@ namespace ZenviRen.UI
     using ZenviRen.Protocol;
     using DG.Tweening;
     using EvtaRel.Data;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.UI.DeckEditor;
     using ZenviRen.Sound;
     using CS;

@@ -8,7 +8,7 @@ using Melvezo;
 
 using IxmeZa;
 
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 namespace ZenviRen.UI
 {
     using System;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.DeckEditor;
     using ZenviRen.Sound;
     using ZenviRen.UI.StateSelector;

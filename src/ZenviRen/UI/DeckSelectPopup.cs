@@ -2,7 +2,7 @@ namespace ZenviRen.UI
 {
     using System;
     using System.Collections.Generic;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.DeckEditor;
     using ZenviRen.DeckModule;
     using ZenviRen.Sound;

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Melvezo;
 using ZenviRen.Sound;
 using EvtaRel;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 
 namespace ZenviRen.UI

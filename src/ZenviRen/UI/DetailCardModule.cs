@@ -7,7 +7,7 @@ using ZenviRen.Cutscene;
 using ZenviRen.StoryDuel;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.Sound;
 using ZenviRen.UI.Modal;

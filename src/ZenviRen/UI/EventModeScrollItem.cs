@@ -2,7 +2,7 @@ namespace ZenviRen.UI
 {
     using ZenviRen.AssetBundle;
     using ZenviRen.Data;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.EventModeSceneModule;
     using ZenviRen.Localization;
     using ZenviRen.Protocol;

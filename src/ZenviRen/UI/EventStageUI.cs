@@ -1,5 +1,5 @@
 using ZenviRen.AssetBundle;
-using ZenviRen.Data.DB;
+using DB = ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using Melvezo;
 using DG.Tweening;

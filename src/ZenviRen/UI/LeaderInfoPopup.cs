@@ -4,7 +4,7 @@ using Melvezo;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using EvtaRel.Data;
 using ZenviRen.Data;
 using ZenviRen.Utility.Extension;

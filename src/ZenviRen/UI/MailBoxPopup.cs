@@ -2,7 +2,7 @@ namespace ZenviRen.UI
 {
     using System;
     using System.Collections.Generic;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.Game.Displayer;
     using ZenviRen.Loader;
     using ZenviRen.Sound;

@@ -2,7 +2,7 @@ namespace ZenviRen.UI
 {
     using System;
     using System.Linq;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.Localization;
     using ZenviRen.Sound;
     using DG.Tweening;

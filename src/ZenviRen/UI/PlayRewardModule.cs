@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using EvtaRel;
 using EvtaRel.Data;
 using ZenviRen.UI.Modal;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Melvezo;
 using IxmeZa;
 using DG.Tweening;

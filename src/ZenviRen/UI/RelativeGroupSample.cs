@@ -1,6 +1,6 @@
 using System.Linq;
 using Melvezo;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.TacticsFunction;
 using ZenviRen.UI.Figurine;

@@ -4,7 +4,7 @@ using ZenviRen.UI.StateSelector;
 using ZenviRen.UI.DeulResult;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using IxmeZa;
 
 namespace ZenviRen.UI

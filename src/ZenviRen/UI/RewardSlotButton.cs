@@ -2,7 +2,7 @@ using Melvezo;
 using ZenviRen.UI.StateSelector;
 using ZenviRen.UI.DeulResult;
 using ZenviRen.UI.UIPointerHandler;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Data;
 using ZenviRen.Sound;
 using DG.Tweening;

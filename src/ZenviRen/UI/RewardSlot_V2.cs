@@ -3,7 +3,7 @@ using Melvezo;
 using ZenviRen.UI.StateSelector;
 using ZenviRen.UI.DeulResult;
 using ZenviRen.CardModule;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using EvtaRel.Data;
 using IxmeZa;

@@ -1,5 +1,5 @@
 using ZenviRen.UI.Modal;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Melvezo;
 using System.Collections;
 using System.Collections.Generic;

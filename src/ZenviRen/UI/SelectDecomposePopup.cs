@@ -1,5 +1,5 @@
 using Melvezo;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using ZenviRen.UI.StateSelector;

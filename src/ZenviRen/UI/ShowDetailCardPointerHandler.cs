@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using ZenviRen.UI.Modal.ModalModule;
 using EvtaRel;

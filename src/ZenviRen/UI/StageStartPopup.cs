@@ -15,7 +15,7 @@ namespace ZenviRen.UI
     using ZenviRen.Sound;
     using ZenviRen.DuelScene;
     using Data; 
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using Protocol;
     using ZenviRen.MoneyUI;
     using ZenviRen.AssetBundle;

@@ -9,7 +9,7 @@ using System.Linq;
 using ZenviRen.Cosmetic;
 using EvtaRel.Data;
 using ZenviRen.UI;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Data.Server;
 using ZenviRen.GameData;
 using Melvezo.ToyModule;

@@ -8,7 +8,7 @@ namespace ZenviRen.Unlock
     using System.Text;
     using UnityEngine;
     using ZenviRen.Data;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.Localization;
     using ZenviRen.Protocol;
     using ZenviRen.UI.Modal;

@@ -4,7 +4,7 @@ namespace ZenviRen.Worldmap
     using UnityEngine.UI;
     using Melvezo;
     using ZenviRen.Data;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using ZenviRen.Localization;
     using ZenviRen.UI;
     using ZenviRen.UI.SpecialMission;

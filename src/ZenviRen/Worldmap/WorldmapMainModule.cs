@@ -1,7 +1,7 @@
 using BansheeGz.BGSpline.Components;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.GUI;
 using ZenviRen.Log;

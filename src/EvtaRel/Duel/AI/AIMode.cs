@@ -1,14 +1,11 @@
-using ZenviRen.Constant;
-using ZenviRen.DataManager;
 using EvtaRel.Data;
-using EvtaRel.Data.BalanceTable;
 using EvtaRel.Duel.Action;
 using EvtaRel.Duel.Execution;
 using System;
 
 namespace EvtaRel.Duel.AI {
     /// <summary>
-    /// Default is 0 and Infinity_NoRecruit, the last member, is 12.
+    /// Default is 0 and Smart, the last member, is 15.
     /// </summary>
     public enum AIMode {
         Default,
@@ -24,5 +21,8 @@ namespace EvtaRel.Duel.AI {
         DirectAttack,
         Infinity,//무한 대전
         Infinity_NoRecruit,
+        AutoDuel,
+        RandomPractice,
+        Smart,
     }
 }

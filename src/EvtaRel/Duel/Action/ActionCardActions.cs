@@ -4,13 +4,7 @@ using EvtaRel.Data;
 using EvtaRel.Duel.Execution;
 using Newtonsoft.Json;
 using EvtaRel;
-using EvtaRel.Data.BalanceTable;
-using ZenviRen.DataManager;
 using EvtaRel.Duel.AI;
-using ZenviRen.Sound;
-using ZenviRen.Constant;
-using CutMV.Common;
-using ZenviRen.Util;
 
 namespace EvtaRel.Duel.Action {
     /// <summary>
@@ -36,10 +30,10 @@ namespace EvtaRel.Duel.Action {
     }
 
     /// <summary>
-    /// AI is 0 and the default. The other members select by stat or at random.
+    /// BestAIScore is 0 and the default. The other members select by stat or at random.
     /// </summary>
     public enum TargetFilter {
-        AI,
+        BestAIScore,
         LowestHp,
         HighestHp,
         LowestAttack,

@@ -15,7 +15,7 @@ namespace EvtaRel.Duel.Action {
 		public SetLeaderHpScript(
 			PlayerNo playerNo,
 			int hp,
-			int damage
+			int damage = 0
 		)
 			: base(
 				playerNo

@@ -1,4 +1,3 @@
-using ZenviRen.DataManager;
 using EvtaRel.Data;
 using EvtaRel.Duel.Execution;
 using Newtonsoft.Json;

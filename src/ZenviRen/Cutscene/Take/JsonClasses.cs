@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using ZenviRen.Cutscene;
 using ZenviRen.Cutscene.Take;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using DG.Tweening;
 using IxmeZa;
 using Newtonsoft.Json;

@@ -1,6 +1,6 @@
 using System;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using UnityEngine;
 using UnityEngine.UI;

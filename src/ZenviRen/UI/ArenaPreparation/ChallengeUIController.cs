@@ -2,7 +2,7 @@ using UnityEngine.UI;
 using Melvezo;
 using ZenviRen.UI.Tab;
 using ZenviRen.Sound;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Data;
 using ZenviRen.UI.Modal;
 using ZenviRen.Protocol;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI.DeckEditor;
 using EvtaRel;
 using EvtaRel.Data;

@@ -1,6 +1,6 @@
 using Melvezo;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using UnityEngine.UI;
 using EvtaRel;
 using UnityEngine;

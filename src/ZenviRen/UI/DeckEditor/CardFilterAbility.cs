@@ -1,7 +1,7 @@
 namespace ZenviRen.UI.DeckEditor
 {
     using EvtaRel.Data;
-    using ZenviRen.Data.DB;
+    using static ZenviRen.Data.DB;
     using Melvezo;
     using System;
     using System.Collections.Generic;

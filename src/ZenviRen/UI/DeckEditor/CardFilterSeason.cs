@@ -10,7 +10,7 @@ using ZenviRen.Localization;
 using IxmeZa;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using ZenviRen.DeckEditor;
 

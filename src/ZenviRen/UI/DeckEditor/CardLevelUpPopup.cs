@@ -7,7 +7,7 @@ using IxmeZa;
 using ZenviRen.Localization;
 using ZenviRen.UI.StateSelector;
 using ZenviRen.Sound;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 
 namespace ZenviRen.UI.DeckEditor

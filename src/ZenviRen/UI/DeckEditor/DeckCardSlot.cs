@@ -7,7 +7,7 @@ using IxmeZa;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using ZenviRen.Localization;
 

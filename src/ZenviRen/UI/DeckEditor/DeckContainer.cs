@@ -11,7 +11,7 @@ using ZenviRen.UI.Common;
 using ZenviRen.UI.StateSelector;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI.Modal;
 using ZenviRen.ReddotMessage;
 

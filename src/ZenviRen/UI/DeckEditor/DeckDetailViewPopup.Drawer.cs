@@ -8,7 +8,7 @@ using ZenviRen.UI;
 using System.Collections.Generic;
 using System;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DeckEditor;
 using ZenviRen.Localization;
 using ZenviRen.UI.Modal.ModalModule;

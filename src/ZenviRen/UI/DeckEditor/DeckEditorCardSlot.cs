@@ -4,7 +4,7 @@ using DG.Tweening;
 using Melvezo;
 using ZenviRen.DeckEditor;
 using ZenviRen.UI.Modal.ModalModule;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using EvtaRel;
 using EvtaRel.Data;
 using ZenviRen.Sound;

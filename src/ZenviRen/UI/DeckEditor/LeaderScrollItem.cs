@@ -1,6 +1,6 @@
 using ZenviRen.DeckModule;
 using ZenviRen.Sound;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using UnityEngine;
 using Melvezo;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Text;
 
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using ZenviRen.DuelScene;
 using ZenviRen.Presentation.SceneTransition;
@@ -640,7 +640,7 @@ namespace ZenviRen.UI.DeulResult
 
 				case DuelType.Trial:
 				{
-					return stageID == OperationDataManager.GetLastStageID();
+					return stageID == DB.OperationDataManager.GetLastStageID();
 				}
 
 				case DuelType.OriginalStory:

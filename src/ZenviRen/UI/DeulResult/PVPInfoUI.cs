@@ -2,7 +2,7 @@ using System;
 using Melvezo;
 using EvtaRel;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.LocalNotificationModule;
 using ZenviRen.Sound;
 using ZenviRen.Localization;

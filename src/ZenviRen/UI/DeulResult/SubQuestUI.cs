@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Melvezo;
 using EvtaRel;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using IxmeZa;
 using ZenviRen.LocalNotificationModule;
 using ZenviRen.Sound;

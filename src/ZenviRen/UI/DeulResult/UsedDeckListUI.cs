@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Melvezo;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using EvtaRel.Data;
 using ZenviRen.LocalNotificationModule;
 using ZenviRen.Localization;

@@ -1,4 +1,4 @@
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.UI.StateSelector;
 using Melvezo;

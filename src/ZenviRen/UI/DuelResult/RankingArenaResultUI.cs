@@ -1,6 +1,6 @@
 using Melvezo;
 using ZenviRen;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.UI.StateSelector;
 using UnityEngine;

@@ -6,7 +6,7 @@ using ZenviRen.Protocol;
 using ZenviRen.Sound;
 using ZenviRen.UI.Guild.GuildMessage;
 using EvtaRel.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen.UI.Guild
 {

@@ -1,5 +1,5 @@
 using ZenviRen.AssetBundle;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Scene;
 using ZenviRen.Sound;
 using Melvezo;

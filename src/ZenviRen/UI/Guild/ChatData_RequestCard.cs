@@ -1,6 +1,6 @@
 using ZenviRen.AssetBundle;
 using ZenviRen.Character;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
 using ZenviRen.Scene;

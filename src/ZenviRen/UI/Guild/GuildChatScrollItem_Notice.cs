@@ -1,5 +1,5 @@
 using Melvezo;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Melvezo;
 using IxmeZa;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Silvervine.ExcelProtocol;
 
 namespace ZenviRen.UI.Guild

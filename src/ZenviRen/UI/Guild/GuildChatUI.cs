@@ -7,7 +7,7 @@ using Melvezo;
 using ZenviRen.UI;
 using ZenviRen.Data;
 using ZenviRen.Protocol;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Silvervine.ExcelProtocol;
 using SilvervineServerEngine;
 using ZenviRen.Localization;

@@ -1,6 +1,6 @@
 using ZenviRen.AssetBundle;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using ZenviRen.Sound;
 using ZenviRen.UI.Guild;

@@ -2,7 +2,7 @@ using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.UI;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 
 namespace ZenviRen.UI.Guild

@@ -6,7 +6,7 @@ using ZenviRen.UI;
 using ZenviRen.ReddotIndicator;
 using ZenviRen.Data;
 using ZenviRen.Localization;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 
 namespace ZenviRen.UI.Guild
 {

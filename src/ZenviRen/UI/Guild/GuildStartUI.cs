@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Sirenix.OdinInspector;
 using Melvezo;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using ZenviRen.Sound.STTable;
 using ZenviRen.UI.Guild.GuildMessage;

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Sirenix.OdinInspector;
 using Melvezo;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.ReddotIndicator;
 using ZenviRen.UI.Tab;
 

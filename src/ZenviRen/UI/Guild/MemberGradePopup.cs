@@ -7,7 +7,7 @@ using Sirenix.Utilities;
 using DG.Tweening;
 using Melvezo;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI.Modal;
 
 namespace ZenviRen.UI.Guild

@@ -1,5 +1,5 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
 using ZenviRen.Sound;

@@ -2,7 +2,7 @@ using ZenviRen.Localization;
 using ZenviRen.Sound;
 using ZenviRen.UI.StateSelector;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI.Modal;
 using ZenviRen.UI.Modal.ModalModule;
 using Melvezo;

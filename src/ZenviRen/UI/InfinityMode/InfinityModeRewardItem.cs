@@ -4,7 +4,7 @@ using ZenviRen.UI.StateSelector;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 
 namespace ZenviRen.UI.InfinityMode

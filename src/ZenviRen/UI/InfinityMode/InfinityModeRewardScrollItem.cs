@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI;
 using ZenviRen.UI.StateSelector;
 using Melvezo;

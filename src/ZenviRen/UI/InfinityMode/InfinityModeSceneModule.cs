@@ -5,7 +5,7 @@ using ZenviRen.Protocol;
 using UnityEngine;
 using Melvezo;
 using EvtaRel;
-using ZenviRen.Data.DB;
+using DB = ZenviRen.Data.DB;
 using ZenviRen.UI;
 using ZenviRen.UI.Modal;
 using ZenviRen.DuelScene;

@@ -1,5 +1,5 @@
 using ZenviRen;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DeckEditor;
 using ZenviRen.DuelScene;
 using ZenviRen.Localization;

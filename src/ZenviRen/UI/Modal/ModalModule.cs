@@ -13,7 +13,7 @@ using ZenviRen.DeckEditor;
 using ZenviRen.Protocol;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI.Rank;
 using ZenviRen.UI.DeckEditor;
 using ZenviRen.UI.SpecialMission;

@@ -1,7 +1,7 @@
 using ZenviRen.AssetBundle;
 using ZenviRen.Battle;
 using ZenviRen.Communication;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DebugMenu;
 using ZenviRen.DuelScene;
 using ZenviRen.GameData;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;

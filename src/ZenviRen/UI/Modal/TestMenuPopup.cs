@@ -1,7 +1,7 @@
 using Melvezo;
 using Sirenix.Utilities;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DailyMission;
 using ZenviRen.DuelScene;
 using ZenviRen.Inspectors;
@@ -258,7 +258,7 @@ namespace ZenviRen.UI.Modal
             // Only trial stages after the last finished one are offered, in ascending ID order.
             // When the query fails, lastFinished stays 0 and every stage with a positive ID is
             // listed.
-            var list = OperationDataManager.OperationDataTable.Values
+            var list = DB.OperationDataManager.OperationDataTable.Values
                 .Where(x => x.ID > lastFinished)
                 .OrderBy(x => x.ID)
                 .ToList();
@@ -740,11 +740,11 @@ namespace ZenviRen.UI.Modal
                     foreach (var missionObjective in mission.ObjectiveDatas)
                     {
                         // The format string for the objective type.
-                        var objectiveTitle = MissionObjectiveDataRepository.GetObjectiveDesc(missionObjective.Type);
+                        var objectiveTitle = DB.MissionObjectiveDataRepository.GetObjectiveDesc(missionObjective.Type);
                         // Text for the objective target.
-                        var targetDesc = MissionTargetDataRepository.GetTargetDesc(missionObjective.Type, missionObjective.Target);
+                        var targetDesc = DB.MissionTargetDataRepository.GetTargetDesc(missionObjective.Type, missionObjective.Target);
                         // Text for the objective condition.
-                        var conditionDesc = MissionTargetDataRepository.GetConditionDesc(missionObjective.Type, missionObjective.Condition);
+                        var conditionDesc = DB.MissionTargetDataRepository.GetConditionDesc(missionObjective.Type, missionObjective.Condition);
                         // The objective description is a format string filled with the count, the
                         // target text and the condition text.
                         var desc = string.Format(objectiveTitle, missionObjective.Count, targetDesc, conditionDesc);
@@ -1679,7 +1679,7 @@ namespace ZenviRen.UI.Modal
             var lastFinished =
                 result.Query()
                     ? result.LastID
-                    : OperationDataManager.OperationDataTable.Keys.First();
+                    : DB.OperationDataManager.OperationDataTable.Keys.First();
             // clearTo is the upper bound of the stages to play, inclusive.
             var clearTo = 0;
             // A failed parse leaves clearTo at 0.
@@ -1687,7 +1687,7 @@ namespace ZenviRen.UI.Modal
 
             // The list is taken with ToList before the loop, so the stages are fixed when the
             // coroutine starts.
-            foreach (var stageId in OperationDataManager.OperationDataTable.Keys.Where(x => x > lastFinished && x <= clearTo).ToList())
+            foreach (var stageId in DB.OperationDataManager.OperationDataTable.Keys.Where(x => x > lastFinished && x <= clearTo).ToList())
             {
                 if (stageId >= lastFinished)
                 {

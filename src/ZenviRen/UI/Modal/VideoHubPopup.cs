@@ -6,7 +6,7 @@
 using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
 
 namespace ZenviRen.UI.Modal

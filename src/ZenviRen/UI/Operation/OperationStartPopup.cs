@@ -12,7 +12,7 @@ using BudgetDeck = EvtaRel.BudgetDeck;
 using CardInfo = EvtaRel.CardInfo;
 using DeckInfo = EvtaRel.DeckInfo;
 using ZenviRen;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.UI;
 using EvtaRel.Message.UI;
 using EvtaRel.Slot;

@@ -4,7 +4,7 @@ using System.Linq;
 using ZenviRen.Protocol;
 using ZenviRen.Data;
 using ZenviRen.Localization;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;

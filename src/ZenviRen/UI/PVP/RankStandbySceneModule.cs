@@ -6,7 +6,7 @@ namespace ZenviRen.UI.PVP
 
 	using Melvezo;
 	using SELRINOR.Network;
-	using ZenviRen.Data.DB;
+	using static ZenviRen.Data.DB;
 	using IxmeZa;
 	using ZenviRen.UI.Rank;
 	using EvtaRel;

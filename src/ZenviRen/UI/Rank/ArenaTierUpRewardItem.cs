@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;

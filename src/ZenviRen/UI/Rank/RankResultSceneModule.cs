@@ -7,7 +7,7 @@ namespace ZenviRen.UI.Rank
 	using EvtaRel;
 	using ZenviRen.DuelScene;
 	using ZenviRen.Protocol;
-	using ZenviRen.Data.DB;
+	using static ZenviRen.Data.DB;
 	using ZenviRen.UI.PVP.ResultView;
 	using ZenviRen.UI.Modal;
 	using EvtaRel.Duel;

@@ -7,7 +7,7 @@ using ZenviRen.UI.ArenaPreparation.DeckCardList;
 using EvtaRel;
 using ZenviRen.DeckModule;
 using EvtaRel.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using ZenviRen.UI;
 

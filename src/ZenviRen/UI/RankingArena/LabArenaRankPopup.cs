@@ -1,5 +1,5 @@
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using ZenviRen.Sound;
 using ZenviRen.UI.Tab;

@@ -4,7 +4,7 @@ using ZenviRen.UI.StateSelector;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using SilvervineServerEngine;
 using SELRINOR.Network;
 using System;

@@ -1,6 +1,6 @@
 using ZenviRen;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Presentation;
 using ZenviRen.Protocol;

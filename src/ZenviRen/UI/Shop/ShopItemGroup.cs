@@ -5,7 +5,7 @@ using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
 using ZenviRen.Sound;

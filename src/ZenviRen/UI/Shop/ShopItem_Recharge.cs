@@ -1,7 +1,7 @@
 #region
 
 using System;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Log;
 using ZenviRen.Protocol;

@@ -10,7 +10,7 @@ using IxmeZa;
 using SilvervineServerEngine;
 using ZenviRen.UI.StateSelector;
 using System.Linq;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Log;
 using ZenviRen.UI.Modal.ModalModule;
 using ZenviRen.Sound;

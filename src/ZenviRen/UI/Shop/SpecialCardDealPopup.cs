@@ -12,7 +12,7 @@ using ZenviRen.UI.Modal;
 using ZenviRen.TestingModule;
 using ZenviRen.Data;
 using ZenviRen.MoneyModule;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.CardModule;
 using ZenviRen.LevelModule;
 using ZenviRen.ItemModule;

@@ -3,7 +3,7 @@ using EvtaRel;
 using EvtaRel.Data;
 using Melvezo;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.UI.Modal;
 using EvtaRel;

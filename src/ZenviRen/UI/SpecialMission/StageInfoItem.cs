@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Melvezo;
 using DG.Tweening;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Data;
 using ZenviRen.Localization;
 using ZenviRen.Sound;

@@ -4,7 +4,7 @@ using Sirenix.OdinInspector;
 using Melvezo;
 using DG.Tweening;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 
 namespace ZenviRen.UI.SpecialMission

@@ -1,7 +1,7 @@
 using Melvezo;
 using System.Collections.Generic;
 using ZenviRen.Data;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using ZenviRen.Localization;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using EvtaRel;
-using ZenviRen.Data.DB;
+using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using ZenviRen.UI.Modal.ModalModule;
 using UnityEngine;

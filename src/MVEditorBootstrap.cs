@@ -1,0 +1,64 @@
+using Melvezo;
+using UnityEngine;
+using ZenviRen;
+
+/// <summary>
+/// The game's bootstrap, named by FirstAwake: it starts GameSystem, keeps the Execution object
+/// across scene loads, reads the config and registers the modules the game keeps for its whole
+/// run.
+/// </summary>
+public class MVEditorBootstrap : IBootstrap
+{
+    const string CONFIG_PATH = "Config";
+
+    public MVEditorBootstrap()
+    {
+    }
+
+    public void BeginHook()
+    {
+    }
+
+    public void EndHook()
+    {
+    }
+
+    public void InitializeSystem()
+    {
+        GameSystem.Initialize();
+
+        // The frame calls come from this object, so it has to outlive every scene.
+        var execution = GameObject.Find("Execution");
+        if (execution != null)
+            Object.DontDestroyOnLoad(execution);
+    }
+
+    /// <summary>
+    /// Config is the "key=value" text at Resources/Config, when there is one.
+    /// </summary>
+    public void InitializeEnvironment()
+    {
+        var config = Resources.Load<TextAsset>(CONFIG_PATH);
+        if (config != null)
+            GameSystem.Config.Load(config.text);
+    }
+
+    public void InitializeAssemblyCatalog(AssemblyCatalog catalog)
+    {
+    }
+
+    public void InitializeSerializer(MessageSerializer serializer)
+    {
+        serializer.Protocol = GameSystem.AssemblyCatalog.CreateDefaultProtocol();
+    }
+
+    public void InitializeWatcher()
+    {
+    }
+
+    public void InitializeModule()
+    {
+        GameSystem.RegisterModule(new ResolutionModule());
+        GameSystem.RegisterModule(new SeasonalControlModule());
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Melvezo
+{
+    /// <summary>
+    /// A dictionary keyed by an enum.
+    /// </summary>
+    public class EnumDictionary<TEnum, TValue> : Dictionary<TEnum, TValue>
+    {
+    }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+namespace Melvezo
+{
+    public static class FloatExtMethod
+    {
+        public static bool Approximately(this float a, float b)
+        {
+            return Mathf.Approximately(a, b);
+        }
+
+        /// <summary>
+        /// Equal within tolerance.
+        /// </summary>
+        public static bool Approximately(this float a, float b, float tolerance)
+        {
+            return Mathf.Abs(a - b) <= tolerance;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using DarkTonic.MasterAudio;
+
+namespace Melvezo
+{
+    public partial class MAPlaylistAssistant
+    {
+        PlaylistController listController;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Melvezo
+{
+    public partial class NodeForwarder
+    {
+        NodeForwardComponent forwardCompo;
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Melvezo
+{
+    public partial class ObjectList
+    {
+        public List<Object> Objects;
+    }
+}

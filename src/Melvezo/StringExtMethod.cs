@@ -1,0 +1,77 @@
+using System.Globalization;
+using System.Text;
+using System.Text.RegularExpressions;
+using UnityEngine;
+
+namespace Melvezo
+{
+    public static class StringExtMethod
+    {
+        static readonly Regex numberPattern = new Regex(@"[-+]?(\d+\.?\d*|\.\d+)([eE][-+]?\d+)?");
+
+        public static bool IsNullOrEmpty(this string str)
+        {
+            return string.IsNullOrEmpty(str);
+        }
+
+        /// <summary>
+        /// Reads the numbers of "x,y", "(x, y)" and the like; missing ones are 0.
+        /// </summary>
+        public static Vector2 ToVector2(this string str)
+        {
+            var v = ParseNumbers(str, 2);
+            return new Vector2(v[0], v[1]);
+        }
+
+        public static Vector3 ToVector3(this string str)
+        {
+            var v = ParseNumbers(str, 3);
+            return new Vector3(v[0], v[1], v[2]);
+        }
+
+        public static Vector4 ToVector4(this string str)
+        {
+            var v = ParseNumbers(str, 4);
+            return new Vector4(v[0], v[1], v[2], v[3]);
+        }
+
+        /// <summary>
+        /// Four numbers are x, y, z, w; three are Euler angles in degrees.
+        /// </summary>
+        public static Quaternion ToQuaternion(this string str)
+        {
+            var matches = numberPattern.Matches(str ?? string.Empty);
+            var v = ParseNumbers(str, 4);
+            if (matches.Count == 3)
+                return Quaternion.Euler(v[0], v[1], v[2]);
+            return new Quaternion(v[0], v[1], v[2], v[3]);
+        }
+
+        static float[] ParseNumbers(string str, int count)
+        {
+            var result = new float[count];
+            if (str == null)
+                return result;
+            var matches = numberPattern.Matches(str);
+            for (int i = 0; i < count && i < matches.Count; ++i)
+                result[i] = float.Parse(matches[i].Value, CultureInfo.InvariantCulture);
+            return result;
+        }
+    }
+
+    public static class StringBuilderExtMethod
+    {
+        /// <summary>
+        /// Appends count spaces.
+        /// </summary>
+        public static StringBuilder Indent(this StringBuilder sb, int count)
+        {
+            return sb.Append(' ', count);
+        }
+    }
+
+    public static class Separator
+    {
+        public static readonly char[] DOT_SEPARATORS = { '.' };
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Melvezo
+{
+    public partial class UnityAssistant
+    {
+        static List<UnityAssistantBase> compoBuffer;
+    }
+}

@@ -1,0 +1,86 @@
+using Melvezo;
+using SilvervineServerEngine;
+using ZenviRen.Connect;
+
+namespace SELRINOR.Network
+{
+    /// <summary>
+    /// The game's calls to its server, by category: rpc.Story.StartAIPracticeAsync(deckIndex,
+    /// callback, errorCallback). Every call goes through the one connection this module opens, and
+    /// answers and errors come back from Update. A connection failure is dispatched as
+    /// ConnectionErrorOccur.
+    /// </summary>
+    public class RPCModule : Module
+    {
+        private readonly SilvervineConnection connection;
+
+        public AnonymousCategory Anonymous { get; private set; }
+        public AccountCategory Account { get; private set; }
+        public AIDuelCategory AIDuel { get; private set; }
+        public BoosterCategory Booster { get; private set; }
+        public CardBoxCategory CardBox { get; private set; }
+        public ChallengeCategory Challenge { get; private set; }
+        public DailyMissionCategory DailyMission { get; private set; }
+        public StoryCategory Story { get; private set; }
+
+        public Connection.State State { get { return connection.State; } }
+
+        public RPCModule()
+        {
+            connection = new SilvervineConnection();
+            connection.ErrorOccurred += OnConnectionError;
+
+            Anonymous = new AnonymousCategory(connection);
+            Account = new AccountCategory(connection);
+            AIDuel = new AIDuelCategory(connection);
+            Booster = new BoosterCategory(connection);
+            CardBox = new CardBoxCategory(connection);
+            Challenge = new ChallengeCategory(connection);
+            DailyMission = new DailyMissionCategory(connection);
+            Story = new StoryCategory(connection);
+        }
+
+        public override void OnUnregistering()
+        {
+            connection.Close();
+            base.OnUnregistering();
+        }
+
+        public override void Update()
+        {
+            connection.Update();
+        }
+
+        /// <summary>
+        /// Opens a session with the server at the address; a failure comes as ConnectionErrorOccur.
+        /// </summary>
+        public void Connect(string address)
+        {
+            connection.Connect(address);
+        }
+
+        public void Disconnect()
+        {
+            connection.Close();
+        }
+
+        public void TrySessonRepair()
+        {
+            connection.RepairSession();
+        }
+
+        private void OnConnectionError(ConnectionError error, int code)
+        {
+            new ConnectionErrorOccur { ErrorCode = error, Code = code }.Dispatch();
+        }
+    }
+
+    /// <summary>
+    /// The server connection failed: ErrorCode says how, Code is the engine's own code for it.
+    /// </summary>
+    public class ConnectionErrorOccur : MessageBase
+    {
+        public ConnectionError ErrorCode;
+        public int Code;
+    }
+}

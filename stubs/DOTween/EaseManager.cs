@@ -1,0 +1,77 @@
+// Stand-in for DOTween's easing: the standard easing formulas.
+using System;
+
+namespace DG.Tweening
+{
+    internal static class EaseManager
+    {
+        private const float BackOvershoot = 1.70158f;
+        private const float HalfPi = (float)(Math.PI / 2.0);
+        private const float Pi = (float)Math.PI;
+
+        // Eases t (0..1) into the eased progress (may leave 0..1 for Back and Elastic).
+        public static float Evaluate(Ease ease, float t)
+        {
+            if (t <= 0f) return 0f;
+            if (t >= 1f) return 1f;
+            switch (ease)
+            {
+                case Ease.Linear: return t;
+                case Ease.InSine: return 1f - (float)Math.Cos(t * HalfPi);
+                case Ease.OutSine: return (float)Math.Sin(t * HalfPi);
+                case Ease.InOutSine: return -0.5f * ((float)Math.Cos(Pi * t) - 1f);
+                case Ease.InQuad: return t * t;
+                case Ease.OutQuad: return -t * (t - 2f);
+                case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : -1f + (4f - 2f * t) * t;
+                case Ease.InCubic: return t * t * t;
+                case Ease.OutCubic: { float u = t - 1f; return u * u * u + 1f; }
+                case Ease.InOutCubic: return t < 0.5f ? 4f * t * t * t : 1f + 4f * (t - 1f) * (t - 1f) * (t - 1f);
+                case Ease.InQuart: return t * t * t * t;
+                case Ease.OutQuart: { float u = t - 1f; return 1f - u * u * u * u; }
+                case Ease.InOutQuart: { if (t < 0.5f) return 8f * t * t * t * t; float u = t - 1f; return 1f - 8f * u * u * u * u; }
+                case Ease.InQuint: return t * t * t * t * t;
+                case Ease.OutQuint: { float u = t - 1f; return 1f + u * u * u * u * u; }
+                case Ease.InOutQuint: { if (t < 0.5f) return 16f * t * t * t * t * t; float u = t - 1f; return 1f + 16f * u * u * u * u * u; }
+                case Ease.InExpo: return (float)Math.Pow(2.0, 10.0 * (t - 1.0));
+                case Ease.OutExpo: return 1f - (float)Math.Pow(2.0, -10.0 * t);
+                case Ease.InOutExpo:
+                    return t < 0.5f ? 0.5f * (float)Math.Pow(2.0, 20.0 * t - 10.0) : 1f - 0.5f * (float)Math.Pow(2.0, -20.0 * t + 10.0);
+                case Ease.InCirc: return 1f - (float)Math.Sqrt(1f - t * t);
+                case Ease.OutCirc: { float u = t - 1f; return (float)Math.Sqrt(1f - u * u); }
+                case Ease.InOutCirc:
+                    { if (t < 0.5f) return 0.5f * (1f - (float)Math.Sqrt(1f - 4f * t * t)); float u = 2f * t - 2f; return 0.5f * ((float)Math.Sqrt(1f - u * u) + 1f); }
+                case Ease.InElastic: return -(float)(Math.Pow(2.0, 10.0 * (t - 1.0)) * Math.Sin((t - 1.075) * (2.0 * Math.PI) / 0.3));
+                case Ease.OutElastic: return (float)(Math.Pow(2.0, -10.0 * t) * Math.Sin((t - 0.075) * (2.0 * Math.PI) / 0.3)) + 1f;
+                case Ease.InOutElastic:
+                    {
+                        double u = 2.0 * t - 1.0;
+                        if (u < 0) return (float)(-0.5 * Math.Pow(2.0, 10.0 * u) * Math.Sin((u - 0.1125) * (2.0 * Math.PI) / 0.45));
+                        return (float)(0.5 * Math.Pow(2.0, -10.0 * u) * Math.Sin((u - 0.1125) * (2.0 * Math.PI) / 0.45) + 1.0);
+                    }
+                case Ease.InBack: return t * t * ((BackOvershoot + 1f) * t - BackOvershoot);
+                case Ease.OutBack: { float u = t - 1f; return u * u * ((BackOvershoot + 1f) * u + BackOvershoot) + 1f; }
+                case Ease.InOutBack:
+                    {
+                        float s = BackOvershoot * 1.525f;
+                        float u = t * 2f;
+                        if (u < 1f) return 0.5f * (u * u * ((s + 1f) * u - s));
+                        u -= 2f;
+                        return 0.5f * (u * u * ((s + 1f) * u + s) + 2f);
+                    }
+                case Ease.InBounce: return 1f - OutBounce(1f - t);
+                case Ease.OutBounce: return OutBounce(t);
+                case Ease.InOutBounce: return t < 0.5f ? 0.5f * (1f - OutBounce(1f - 2f * t)) : 0.5f * OutBounce(2f * t - 1f) + 0.5f;
+                default: return -t * (t - 2f); // Unset: the default ease, OutQuad
+            }
+        }
+
+        private static float OutBounce(float t)
+        {
+            if (t < 1f / 2.75f) return 7.5625f * t * t;
+            if (t < 2f / 2.75f) { t -= 1.5f / 2.75f; return 7.5625f * t * t + 0.75f; }
+            if (t < 2.5f / 2.75f) { t -= 2.25f / 2.75f; return 7.5625f * t * t + 0.9375f; }
+            t -= 2.625f / 2.75f;
+            return 7.5625f * t * t + 0.984375f;
+        }
+    }
+}

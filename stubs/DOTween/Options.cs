@@ -1,0 +1,8 @@
+// Stand-in for DOTween's plug-in options (DG.Tweening.Plugins.Options).
+namespace DG.Tweening.Plugins.Options
+{
+    public struct FloatOptions
+    {
+        public bool snapping;
+    }
+}

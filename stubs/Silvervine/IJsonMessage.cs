@@ -1,0 +1,7 @@
+// Stand-in for Silvervine's SilvervineServerEngine.IJsonMessage (marks a message sent as JSON).
+namespace SilvervineServerEngine
+{
+    public interface IJsonMessage
+    {
+    }
+}

@@ -1,0 +1,48 @@
+// Stand-in for the game's server: the calls a session may make before it logs in (category "Anonymous").
+using Newtonsoft.Json.Linq;
+
+namespace SilvervineServerEngine.InProcess
+{
+    public static class AnonymousCalls
+    {
+        public static void Register(GameServer server)
+        {
+            server.Handle("Anonymous", "NewUser", NewUser);
+            server.Handle("Anonymous", "LoginSession", LoginSession);
+        }
+
+        /// <summary>
+        /// {name} -> {userId, token}: a new user with the starting content.
+        /// </summary>
+        private static JObject NewUser(ServerSession session, JObject arg)
+        {
+            var name = (string)arg["name"];
+            if (string.IsNullOrEmpty(name))
+            {
+                throw new LogicException("INVALID_NAME");
+            }
+            var user = session.Server.CreateUser(name);
+            return new JObject { ["userId"] = user.Id, ["token"] = user.Token };
+        }
+
+        /// <summary>
+        /// {token} -> {userId, resyncList}: the session acts for the user from now on; the reply
+        /// carries the user's whole document.
+        /// </summary>
+        private static JObject LoginSession(ServerSession session, JObject arg)
+        {
+            var user = session.Server.FindUserByToken((string)arg["token"]);
+            if (user == null)
+            {
+                throw new LogicException("INVALID_USER_TOKEN");
+            }
+            session.Server.Login(session, user);
+            user.Document.TakePatch();
+            return new JObject
+            {
+                ["userId"] = user.Id,
+                ["resyncList"] = JArray.FromObject(user.Document.ResyncAll()),
+            };
+        }
+    }
+}

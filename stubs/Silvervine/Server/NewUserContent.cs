@@ -1,0 +1,71 @@
+// Stand-in for the game's server: what a new user starts with (the server's own master data, in its plainest form).
+using Newtonsoft.Json.Linq;
+
+namespace SilvervineServerEngine.InProcess
+{
+    public static class NewUserContent
+    {
+        /// <summary>
+        /// Money by type (free amounts), leaders, cards, and the decks by slot.
+        /// </summary>
+        public static string Json = @"{
+            ""level"": 1,
+            ""money"": { ""Gold"": 1000, ""Gem"": 100 },
+            ""leaders"": [ ""WaspJanetVanDyne"" ],
+            ""cards"": [
+                ""SpiderManPeterParker"", ""ThorThorOdinson"", ""SquirrelGirlDoreenAlleneGreen"",
+                ""DoctorStrangeStephenVincentStrange"", ""SpiderManSpiderPunkPeterParker"", ""IronManBlackAndGoldArmorTonyStark""
+            ],
+            ""decks"": [
+                {
+                    ""name"": ""Deck 1"",
+                    ""leaderName"": ""WaspJanetVanDyne"",
+                    ""cardNames"": [
+                        ""SpiderManPeterParker"", ""ThorThorOdinson"", ""SquirrelGirlDoreenAlleneGreen"",
+                        ""DoctorStrangeStephenVincentStrange"", ""SpiderManSpiderPunkPeterParker"", ""IronManBlackAndGoldArmorTonyStark""
+                    ]
+                }
+            ]
+        }";
+
+        internal static void Give(ServerUser user)
+        {
+            var content = JObject.Parse(Json);
+            var document = user.Document;
+            var now = ServerClock.Now.RawValue;
+
+            document.Write("levelAndExp", "", new JObject { ["level"] = content["level"], ["exp"] = 0 });
+            foreach (var money in (JObject)content["money"])
+            {
+                document.Write("money", money.Key, new JObject { ["moneyType"] = money.Key, ["cash"] = 0, ["free"] = money.Value });
+            }
+            foreach (var leader in content["leaders"])
+            {
+                document.Write("leader", (string)leader, new JObject { ["leaderName"] = leader });
+            }
+            foreach (var card in content["cards"])
+            {
+                document.Write("card", (string)card, new JObject
+                {
+                    ["cardName"] = card,
+                    ["level"] = 1,
+                    ["extra"] = 0,
+                    ["firstCreatedAt"] = now,
+                    ["lastUpdatedAt"] = now,
+                });
+            }
+            var decks = (JArray)content["decks"];
+            for (var i = 0; i < decks.Count; i++)
+            {
+                var deck = (JObject)decks[i].DeepClone();
+                deck["deckIndex"] = i;
+                document.Write("deck", i.ToString(), deck);
+            }
+        }
+    }
+
+    public static class ServerClock
+    {
+        public static Timestamp Now { get { return Timestamp.FromDateTime(System.DateTime.UtcNow, Timezone.UTC); } }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for Unity's UnityEngine.Profiling.Profiler: memory sizes from what the stand-in holds.
+namespace UnityEngine.Profiling
+{
+    public sealed class Profiler
+    {
+        public static long GetRuntimeMemorySizeLong(Object o)
+        {
+            if (o is Texture2D t)
+                return (long)t.width * t.height * 4;
+            if (o is TextAsset text)
+                return text.bytes.Length;
+            return 0;
+        }
+    }
+}

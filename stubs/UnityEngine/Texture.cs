@@ -1,0 +1,163 @@
+// Stand-in for Unity's textures and sprites: state holders with a size; no pixels are drawn.
+using System;
+
+namespace UnityEngine
+{
+    public enum TextureFormat
+    {
+        Alpha8 = 1,
+        RGB24 = 3,
+        RGBA32 = 4,
+        ARGB32 = 5,
+    }
+
+    public enum FilterMode
+    {
+        Point = 0,
+        Bilinear = 1,
+        Trilinear = 2,
+    }
+
+    public enum TextureWrapMode
+    {
+        Repeat = 0,
+        Clamp = 1,
+        Mirror = 2,
+        MirrorOnce = 3,
+    }
+
+    public abstract class Texture : Object
+    {
+        internal int m_Width;
+        internal int m_Height;
+        FilterMode m_FilterMode = FilterMode.Bilinear;
+        TextureWrapMode m_WrapMode = TextureWrapMode.Repeat;
+
+        public virtual int width { get { return m_Width; } set { m_Width = value; } }
+        public virtual int height { get { return m_Height; } set { m_Height = value; } }
+        public FilterMode filterMode { get { return m_FilterMode; } set { m_FilterMode = value; } }
+        public TextureWrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
+        // The stand-in has no graphics device; the instance id stands for the native handle.
+        public IntPtr GetNativeTexturePtr() { return new IntPtr(GetInstanceID()); }
+    }
+
+    public class Texture2D : Texture
+    {
+        TextureFormat m_Format = TextureFormat.RGBA32;
+        Color[] m_Pixels = new Color[0];
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) {}
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        {
+            m_Width = width;
+            m_Height = height;
+            m_Format = textureFormat;
+            m_Pixels = new Color[Math.Max(0, width * height)];
+        }
+
+        // A blank texture: what the engine gives for art it has not got.
+        internal Texture2D() : this(4, 4) {}
+
+        public TextureFormat format { get { return m_Format; } }
+
+        public Color GetPixel(int x, int y)
+        {
+            if (m_Width == 0 || m_Height == 0)
+                return Color.clear;
+            x = Mathf.Clamp(x, 0, m_Width - 1);
+            y = Mathf.Clamp(y, 0, m_Height - 1);
+            return m_Pixels[y * m_Width + x];
+        }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (x < 0 || y < 0 || x >= m_Width || y >= m_Height)
+                return;
+            m_Pixels[y * m_Width + x] = color;
+        }
+
+        public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
+
+        public void SetPixels(Color[] colors)
+        {
+            if (colors.Length != m_Pixels.Length)
+                throw new ArgumentException("Array size must be at least width*height");
+            Array.Copy(colors, m_Pixels, colors.Length);
+        }
+
+        public void Apply() {}
+        public void Apply(bool updateMipmaps) {}
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) {}
+
+        public bool Resize(int width, int height)
+        {
+            m_Width = width;
+            m_Height = height;
+            m_Pixels = new Color[Math.Max(0, width * height)];
+            return true;
+        }
+
+        // The stand-in reads the size from a PNG header; the pixels stay blank.
+        public bool LoadImage(byte[] data) { return LoadImage(data, false); }
+
+        public bool LoadImage(byte[] data, bool markNonReadable)
+        {
+            if (data == null || data.Length < 24 || data[0] != 0x89 || data[1] != (byte)'P' || data[2] != (byte)'N' || data[3] != (byte)'G')
+                return false;
+            int w = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
+            int h = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
+            Resize(w, h);
+            return true;
+        }
+    }
+
+    public sealed class Sprite : Object
+    {
+        Texture2D m_Texture;
+        Rect m_Rect;
+        Vector2 m_Pivot;
+        float m_PixelsPerUnit = 100f;
+        Vector4 m_Border;
+
+        // A blank sprite: what the engine gives for art it has not got.
+        internal Sprite()
+        {
+            m_Texture = new Texture2D();
+            m_Rect = new Rect(0f, 0f, m_Texture.width, m_Texture.height);
+            m_Pivot = new Vector2(m_Rect.width / 2f, m_Rect.height / 2f);
+        }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return Create(texture, rect, pivot, 100f);
+        }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            var sprite = new Sprite();
+            sprite.m_Texture = texture;
+            sprite.m_Rect = rect;
+            // The pivot is given normalised and kept in pixels, as the engine reports it.
+            sprite.m_Pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
+            sprite.m_PixelsPerUnit = pixelsPerUnit;
+            return sprite;
+        }
+
+        public Texture2D texture { get { return m_Texture; } }
+        public Rect rect { get { return m_Rect; } }
+        public Rect textureRect { get { return m_Rect; } }
+        public Vector2 pivot { get { return m_Pivot; } }
+        public Vector4 border { get { return m_Border; } }
+
+        public Bounds bounds
+        {
+            get
+            {
+                Vector2 size = new Vector2(m_Rect.width / m_PixelsPerUnit, m_Rect.height / m_PixelsPerUnit);
+                Vector2 center = new Vector2((m_Rect.width / 2f - m_Pivot.x) / m_PixelsPerUnit, (m_Rect.height / 2f - m_Pivot.y) / m_PixelsPerUnit);
+                return new Bounds(center, size);
+            }
+        }
+    }
+}
