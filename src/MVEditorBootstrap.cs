@@ -1,4 +1,5 @@
 using Melvezo;
+using SELRINOR.Network;
 using UnityEngine;
 using ZenviRen;
 
@@ -60,5 +61,13 @@ public class MVEditorBootstrap : IBootstrap
     {
         GameSystem.RegisterModule(new ResolutionModule());
         GameSystem.RegisterModule(new SeasonalControlModule());
+        GameSystem.RegisterModule(new MVSceneLoadModule());
+        GameSystem.RegisterModule(new MVStateModule());
+        GameSystem.RegisterModule(new ZenviRen.AssetBundle.AssetBundleModule());
+        GameSystem.RegisterModule(new BackgroundDownloadIndicatorModule());
+        GameSystem.RegisterModule(new RPCModule());
+        GameSystem.RegisterModule(new ServerDataModule());
+        GameSystem.RegisterModule(new LoginModule());
+        GameSystem.RegisterModule(new ToyModule());
     }
 }

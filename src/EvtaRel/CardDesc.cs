@@ -79,6 +79,7 @@ namespace EvtaRel
         [JsonProperty] public int RecruitCount { get; set; }
         [JsonProperty] public int KnockoutCount { get; set; }
 
+        [JsonIgnore]
         public bool IsToken
         {
             get { return CardId >= TokenIdStart; }

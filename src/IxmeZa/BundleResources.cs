@@ -5,7 +5,6 @@ using Melvezo;
 using UnityEngine;
 using UnityEngine.Assertions;
 using ZenviRen.Data;
-using UniRx;
 using UnityEngine.SceneManagement;
 
 namespace IxmeZa
@@ -39,6 +38,37 @@ namespace IxmeZa
                 yield return ChoreReturn.Return(node.Value);
             }
             yield return ChoreReturn.Return<T>(null);
+        }
+
+        /// <summary>
+        /// The bundle resources of this build are the ones under Resources. As in LoadAsync, a
+        /// component type is taken from the GameObject at the path.
+        /// </summary>
+        public static T Load<T>(string assetPath) where T : UnityEngine.Object
+        {
+            if (typeof(T).IsSubclassOf(typeof(Component)))
+            {
+                var node = Resources.Load<GameObject>(assetPath);
+                return node != null ? node.GetComponent(typeof(T)) as T : null;
+            }
+            return Resources.Load<T>(assetPath);
+        }
+
+        /// <summary>
+        /// Loads into field only while it holds nothing, and returns what it holds.
+        /// </summary>
+        public static T LoadIfNull<T>(ref T field, string assetPath) where T : UnityEngine.Object
+        {
+            if (field == null)
+                field = Load<T>(assetPath);
+            return field;
+        }
+
+        static IEnumerator<ChoreReturn<T>> LoadAsyncInternal<T>(string assetPath) where T : UnityEngine.Object
+        {
+            var request = Resources.LoadAsync<T>(assetPath);
+            yield return ChoreReturn.Control(WaitFor.Async(request));
+            yield return ChoreReturn.Return(request.asset as T);
         }
     }    
 }

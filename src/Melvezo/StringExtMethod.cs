@@ -15,6 +15,14 @@ namespace Melvezo
         }
 
         /// <summary>
+        /// The first length characters.
+        /// </summary>
+        public static string FromLeft(this string str, int length)
+        {
+            return str.Substring(0, length);
+        }
+
+        /// <summary>
         /// Reads the numbers of "x,y", "(x, y)" and the like; missing ones are 0.
         /// </summary>
         public static Vector2 ToVector2(this string str)
@@ -73,5 +81,6 @@ namespace Melvezo
     public static class Separator
     {
         public static readonly char[] DOT_SEPARATORS = { '.' };
+        public static readonly char[] DIRECTORY_SEPARATORS = { '/', '\\' };
     }
 }

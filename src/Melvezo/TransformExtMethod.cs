@@ -5,6 +5,13 @@ namespace Melvezo
 {
     public static class TransformExtMethod
     {
+        public static void SetLocalScaleX(this Transform tr, float x)
+        {
+            var scale = tr.localScale;
+            scale.x = x;
+            tr.localScale = scale;
+        }
+
         /// <summary>
         /// The first descendant with the name, depth first, inactive ones included; null when
         /// there is none.

@@ -22,7 +22,11 @@ namespace ZenviRen
         }
 
         [SceneObject("AssetBundleWaiting")]
+        private GameObject root;
+        [SceneObject("AssetBundleWaiting")]
         private Canvas canvas;
+        [SceneObject("AssetBundleWaiting/Contents")]
+        private GameObject contents;
 
         [SceneObject("AssetBundleWaiting/Overlay")]
         private Image overlayImage;

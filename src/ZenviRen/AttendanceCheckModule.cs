@@ -5,7 +5,7 @@ using ZenviRen.UI;
 using ZenviRen.UI.Modal;
 using EvtaRel;
 using Melvezo;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using IxmeZa;
 using SELRINOR.Network;
 using System;

@@ -18,6 +18,8 @@ namespace ZenviRen
             public bool Visible;
         }
 
+        [SceneObject("BackgroundDownloadIndicator")]
+        private UnityEngine.GameObject root;
         [SceneObject("BackgroundDownloadIndicator/ProgressText")]
         private Text progressText;
 

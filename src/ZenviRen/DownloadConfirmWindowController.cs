@@ -1,12 +1,10 @@
 using UnityEngine.UI;
 using UnityEngine;
-using ZenviRen.Logic;
 using ZenviRen.UI.StateSelector;
 using System.Collections;
 using Melvezo;
 using ZenviRen.UI;
 using ZenviRen.Localization;
-using ZenviRen.Localization.LocalizedSpriteComponent;
 using ZenviRen.Presentation;
 
 namespace ZenviRen

@@ -4,7 +4,6 @@ using ZenviRen.AssetBundle;
 using Melvezo;
 using System;
 using static ZenviRen.Data.DB;
-using ZenviRen.UI.StateSelector;
 using ZenviRen.Localization;
 
 namespace ZenviRen

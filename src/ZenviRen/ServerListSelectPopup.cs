@@ -2,7 +2,7 @@ using ZenviRen;
 using ZenviRen.Sound;
 using ZenviRen.UI;
 using ZenviRen.UI.Modal;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using Melvezo;
 using IxmeZa;
 using System.Collections.Generic;

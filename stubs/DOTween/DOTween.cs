@@ -1,5 +1,4 @@
-// Stand-in for DOTween's DOTween class: creates tweens and keeps the running ones, advanced once a
-// frame by a hidden manager object, as the library hooks into Unity's player loop.
+// Stand-in for DOTween's DOTween class: makes tweens and keeps the running ones, which a hidden manager object advances every frame.
 using System.Collections.Generic;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
@@ -55,10 +54,10 @@ namespace DG.Tweening
 
         // Shakes a Vector3 value around its start and brings it back there.
         public static Tweener Shake(DOGetter<Vector3> getter, DOSetter<Vector3> setter, float duration, float strength,
-            int vibrato = 10, float randomness = 90f, bool ignoreZAxis = true, bool fadeOut = true)
+            int vibrato = 10, float randomness = 90f, bool snapping = false, bool fadeOut = true)
         {
-            var strengths = new Vector3(strength, strength, ignoreZAxis ? 0f : strength);
-            return Register(Shakes.Shake(getter, setter, duration, strengths, vibrato, randomness, false, fadeOut));
+            var strengths = new Vector3(strength, strength, strength);
+            return Register(Shakes.Shake(getter, setter, duration, strengths, vibrato, randomness, snapping, fadeOut));
         }
 
         public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
@@ -114,7 +113,7 @@ namespace DG.Tweening
 
         private static bool Matches(Tween tween, object targetOrId)
         {
-            return targetOrId != null && (Equals(tween.target, targetOrId) || Equals(tween.id, targetOrId));
+            return targetOrId != null && Equals(tween.target, targetOrId);
         }
 
         internal static T Register<T>(T tween) where T : Tween

@@ -3,6 +3,5 @@ namespace DG.Tweening.Plugins.Options
 {
     public struct FloatOptions
     {
-        public bool snapping;
     }
 }

@@ -71,7 +71,7 @@ namespace DG.Tweening
             return true;
         }
 
-        internal override void Render(int loopIndex, float loopPosition, bool forward)
+        internal override void Render(int loopIndex, float loopPosition)
         {
             float local = EasedProgress(loopIndex, loopPosition) * duration;
             if (loopIndex > lastLoop)

@@ -127,24 +127,34 @@ namespace DG.Tweening
             return ShakeTween(target, () => target.localPosition, v => target.localPosition = v, duration, strength, vibrato, randomness, snapping, fadeOut);
         }
 
-        public static Tweener DOShakeRotation(this Transform target, float duration, float strength = 90f, int vibrato = 10, float randomness = 90f, bool fadeOut = true)
-        {
-            return DOShakeRotation(target, duration, new Vector3(strength, strength, strength), vibrato, randomness, fadeOut);
-        }
-
         public static Tweener DOShakeRotation(this Transform target, float duration, Vector3 strength, int vibrato = 10, float randomness = 90f, bool fadeOut = true)
         {
             return ShakeTween(target, () => target.localEulerAngles, v => target.localEulerAngles = v, duration, strength, vibrato, randomness, false, fadeOut);
         }
 
-        public static Tweener DOShakeScale(this Transform target, float duration, float strength = 1f, int vibrato = 10, float randomness = 90f, bool fadeOut = true)
-        {
-            return DOShakeScale(target, duration, new Vector3(strength, strength, strength), vibrato, randomness, fadeOut);
-        }
-
         public static Tweener DOShakeScale(this Transform target, float duration, Vector3 strength, int vibrato = 10, float randomness = 90f, bool fadeOut = true)
         {
             return ShakeTween(target, () => target.localScale, v => target.localScale = v, duration, strength, vibrato, randomness, false, fadeOut);
+        }
+
+        // Camera
+
+        public static Tweener DOOrthoSize(this Camera target, float endValue, float duration)
+        {
+            return new TweenerCore<float, float, NoOptions>(() => target.orthographicSize, v => target.orthographicSize = v, endValue, duration, new FloatPlugin()).On(target);
+        }
+
+        public static Tweener DOShakeRotation(this Camera target, float duration, Vector3 strength, int vibrato = 10, float randomness = 90f, bool fadeOut = true)
+        {
+            Transform t = target.transform;
+            return ShakeTween(target, () => t.localEulerAngles, v => t.localEulerAngles = v, duration, strength, vibrato, randomness, false, fadeOut);
+        }
+
+        // Material
+
+        public static Tweener DOFloat(this Material target, float endValue, string property, float duration)
+        {
+            return new TweenerCore<float, float, NoOptions>(() => target.GetFloat(property), v => target.SetFloat(property, v), endValue, duration, new FloatPlugin()).On(target);
         }
 
         // Control of the tweens that work on a target

@@ -5,8 +5,7 @@ namespace DG.Tweening
 {
     public abstract class Tween
     {
-        public object id;
-        public object target;
+        internal object target;
         public float timeScale = 1f;
 
         internal Sequence parent;
@@ -31,12 +30,10 @@ namespace DG.Tweening
 
         internal TweenCallback onStart;
         internal TweenCallback onPlay;
-        internal TweenCallback onPause;
         internal TweenCallback onUpdate;
         public TweenCallback onStepComplete;
         public TweenCallback onComplete;
         internal TweenCallback onKill;
-        internal TweenCallback onRewind;
 
         internal bool IsInfinite { get { return loops < 0; } }
 
@@ -50,7 +47,7 @@ namespace DG.Tweening
         internal abstract bool Startup();
 
         // Draws the tween at a position inside one loop (0..duration), loop index given.
-        internal abstract void Render(int loopIndex, float loopPosition, bool forward);
+        internal abstract void Render(int loopIndex, float loopPosition);
 
         // Advances a tween that the manager owns by one frame.
         internal void Advance(float deltaTime)
@@ -88,6 +85,8 @@ namespace DG.Tweening
             if (!playedOnce)
             {
                 playedOnce = true;
+                Invoke(onPlay);
+                if (isKilled) return;
                 Invoke(onStart);
                 if (isKilled) return;
             }
@@ -122,7 +121,7 @@ namespace DG.Tweening
             completedLoops = newCompleted;
             isComplete = reachedEnd;
 
-            if (!SafeRender(loopIndex, loopPosition, to >= from)) return;
+            if (!SafeRender(loopIndex, loopPosition)) return;
 
             if (fireUpdate)
             {
@@ -143,7 +142,7 @@ namespace DG.Tweening
             }
         }
 
-        internal bool SafeRender(int loopIndex, float loopPosition, bool forward)
+        internal bool SafeRender(int loopIndex, float loopPosition)
         {
             if (DOTween.IsDestroyedTarget(target))
             {
@@ -152,7 +151,7 @@ namespace DG.Tweening
             }
             try
             {
-                Render(loopIndex, loopPosition, forward);
+                Render(loopIndex, loopPosition);
                 return true;
             }
             catch (Exception e)
@@ -190,7 +189,7 @@ namespace DG.Tweening
             {
                 fullPosition = 0f;
                 completedLoops = 0;
-                SafeRender(0, 0f, false);
+                SafeRender(0, 0f);
             }
             ResetPosition(includeDelay);
         }

@@ -23,22 +23,16 @@ namespace DG.Tweening
         {
             if (t == null || t.isKilled || !t.isPlaying) return t;
             t.isPlaying = false;
-            Tween.Invoke(t.onPause);
             return t;
         }
 
+        // Resumes a paused tween (OnPlay is called again once it has started).
         public static T Play<T>(this T t) where T : Tween
         {
             if (t == null || t.isKilled || t.isPlaying || t.isComplete) return t;
             t.isPlaying = true;
-            Tween.Invoke(t.onPlay);
+            if (t.playedOnce) Tween.Invoke(t.onPlay);
             return t;
-        }
-
-        public static void TogglePause(this Tween t)
-        {
-            if (t == null || t.isKilled) return;
-            if (t.isPlaying) t.Pause(); else t.Play();
         }
 
         public static void Rewind(this Tween t, bool includeDelay = true)
@@ -46,7 +40,6 @@ namespace DG.Tweening
             if (t == null || t.isKilled) return;
             t.isPlaying = false;
             t.RewindInternal(includeDelay);
-            Tween.Invoke(t.onRewind);
         }
 
         public static void Restart(this Tween t, bool includeDelay = true, float changeDelayTo = -1f)
@@ -55,7 +48,7 @@ namespace DG.Tweening
             if (changeDelayTo >= 0f) t.delay = changeDelayTo;
             t.RewindInternal(includeDelay);
             t.isPlaying = true;
-            Tween.Invoke(t.onPlay);
+            if (t.playedOnce) Tween.Invoke(t.onPlay);
         }
 
         // Jumps to a position (delay excluded; beyond the end it stops at the end).
@@ -83,20 +76,9 @@ namespace DG.Tweening
             return t != null && !t.isKilled && t.isComplete;
         }
 
-        public static bool IsInitialized(this Tween t)
-        {
-            return t != null && !t.isKilled && t.startupDone;
-        }
-
         public static int Loops(this Tween t)
         {
             return t == null || t.isKilled ? 0 : t.loops;
-        }
-
-        public static float Duration(this Tween t, bool includeLoops = true)
-        {
-            if (t == null || t.isKilled) return 0f;
-            return includeLoops ? t.FullDuration : t.duration;
         }
 
         public static float Elapsed(this Tween t, bool includeLoops = true)

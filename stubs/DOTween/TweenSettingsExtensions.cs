@@ -105,14 +105,6 @@ namespace DG.Tweening
             return s;
         }
 
-        public static Sequence Prepend(this Sequence s, Tween t)
-        {
-            if (s == null || t == null || t.parent != null) return s;
-            s.Shift(t.SpanInSequence);
-            s.AddTween(0f, t);
-            return s;
-        }
-
         public static Sequence AppendInterval(this Sequence s, float interval)
         {
             if (s != null) s.Extend(s.duration + interval);

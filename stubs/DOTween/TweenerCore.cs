@@ -6,12 +6,11 @@ namespace DG.Tweening.Core
 {
     public class TweenerCore<T1, T2, TPlugOptions> : Tweener where TPlugOptions : struct
     {
-        public DOGetter<T1> getter;
-        public DOSetter<T1> setter;
-        public T2 startValue;
-        public T2 endValue;
-        public T2 changeValue;
-        public TPlugOptions plugOptions;
+        internal DOGetter<T1> getter;
+        internal DOSetter<T1> setter;
+        internal T2 startValue;
+        internal T2 endValue;
+        internal T2 changeValue;
 
         internal readonly TweenPlugin<T1, T2> plugin;
         private bool hasStartValue;
@@ -34,7 +33,7 @@ namespace DG.Tweening.Core
             return true;
         }
 
-        internal override void Render(int loopIndex, float loopPosition, bool forward)
+        internal override void Render(int loopIndex, float loopPosition)
         {
             float eased = EasedProgress(loopIndex, loopPosition);
             setter(plugin.ToValue(plugin.Evaluate(startValue, changeValue, eased), getter));
@@ -202,7 +201,7 @@ namespace DG.Tweening.Core
         public override Vector3 Evaluate(Vector3 start, Vector3 change, float eased) { return start + change * eased; }
     }
 
-    // DOText: the new text replaces the old one character by character.
+    // DOText: the new text replaces the old one character by character, and what is left of the old one shrinks away.
     internal sealed class StringPlugin : TweenPlugin<string, string>
     {
         public override string FromValue(string value) { return value ?? string.Empty; }
@@ -212,9 +211,11 @@ namespace DG.Tweening.Core
         public override string Evaluate(string start, string change, float eased)
         {
             string end = change ?? string.Empty;
-            int count = (int)Math.Round(end.Length * Mathf.Clamp01(eased));
+            float t = Mathf.Clamp01(eased);
+            int count = (int)Math.Round(end.Length * t);
+            int kept = start.Length - (int)Math.Round(start.Length * t);
             string head = end.Substring(0, count);
-            return start.Length > count ? head + start.Substring(count) : head;
+            return start.Length > count ? head + start.Substring(count, Math.Min(start.Length - count, kept)) : head;
         }
         public override string FromObject(object value) { return value as string ?? string.Empty; }
     }

@@ -39,6 +39,12 @@ namespace NPA
             return string.IsNullOrEmpty(name) ? "en_US" : name.Replace('-', '_');
         }
 
+        // How the player signed in: here always as a guest.
+        public NPLoginType LoginType
+        {
+            get { return NPLoginType.Guest; }
+        }
+
         // Opens a web page in the SDK's browser; with no browser here it is only logged.
         public void ShowWeb(string title, string url)
         {

@@ -9,6 +9,14 @@ namespace SilvervineServerEngine
 
         public TimeSpan Offset { get; private set; }
 
+        /// <summary>
+        /// The zone at this offset from UTC.
+        /// </summary>
+        public static Timezone FromOffset(TimeSpan offset)
+        {
+            return offset == TimeSpan.Zero ? UTC : new Timezone(offset);
+        }
+
         private Timezone(TimeSpan offset)
         {
             Offset = offset;

@@ -7,6 +7,19 @@ namespace TapjoyUnity
         {
         }
     }
+
+    // An ad placement; no ad content is ever there.
+    public class TJPlacement
+    {
+        public static TJPlacement CreatePlacement(string placementName)
+        {
+            return new TJPlacement();
+        }
+
+        public void RequestContent()
+        {
+        }
+    }
 }
 
 namespace TapjoyUnity.Internal

@@ -99,6 +99,16 @@ namespace UnityEngine
             return request;
         }
 
+        // The bundle lists no assets: the request holds an empty array of the asked type.
+        public AssetBundleRequest LoadAllAssetsAsync<T>()
+        {
+            var request = new AssetBundleRequest();
+            request.m_AllAssets = new T[0] as Object[];
+            request.m_Step = o => true;
+            EngineCore.AddOperation(request);
+            return request;
+        }
+
         public Object[] LoadAllAssets() { return new Object[0]; }
         public Object[] LoadAllAssets(Type type) { return new Object[0]; }
         public T[] LoadAllAssets<T>() where T : Object { return new T[0]; }
@@ -113,7 +123,9 @@ namespace UnityEngine
 
     public class AssetBundleRequest : ResourceRequest
     {
-        public Object[] allAssets { get { return m_Asset != null ? new[] { m_Asset } : new Object[0]; } }
+        internal Object[] m_AllAssets;
+
+        public Object[] allAssets { get { return m_AllAssets ?? (m_Asset != null ? new[] { m_Asset } : new Object[0]); } }
     }
 
     public class AssetBundleManifest : Object

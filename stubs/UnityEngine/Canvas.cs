@@ -18,12 +18,14 @@ namespace UnityEngine
         int m_SortingOrder;
         bool m_OverrideSorting;
         float m_PlaneDistance = 100f;
+        Camera m_WorldCamera;
 
         public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
         public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = value; } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
         public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
         public float planeDistance { get { return m_PlaneDistance; } set { m_PlaneDistance = value; } }
+        public Camera worldCamera { get { return m_WorldCamera; } set { m_WorldCamera = value; } }
 
         public Canvas rootCanvas
         {
@@ -32,7 +34,7 @@ namespace UnityEngine
                 Canvas root = this;
                 for (Transform t = transform.parent; t != null; t = t.parent)
                 {
-                    Canvas c = t.GetComponent<Canvas>();
+                    var c = (Canvas)t.gameObject.FindComponent(typeof(Canvas));
                     if (c != null)
                         root = c;
                 }

@@ -30,6 +30,10 @@ namespace UnityEngine
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { m_GameObject.GetComponentsInChildren(includeInactive, result); }
         public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
 
+        public bool TryGetComponent<T>(out T component) { return m_GameObject.TryGetComponent(out component); }
+        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+        public bool CompareTag(string tag) { return m_GameObject.CompareTag(tag); }
+
         public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
         public void BroadcastMessage(string methodName) { m_GameObject.BroadcastMessage(methodName); }
     }

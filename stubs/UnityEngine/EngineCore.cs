@@ -129,6 +129,14 @@ namespace UnityEngine
             }
         }
 
+        // An object's first component: its Transform (a RectTransform when asked), for an object made bare.
+        internal static void AddBareTransform(GameObject go, bool rect)
+        {
+            var t = (Transform)CreateInstance(rect ? typeof(RectTransform) : typeof(Transform));
+            t.m_GameObject = go;
+            go.m_Components.Add(t);
+        }
+
         // A new object gets its Transform and sits at the root of the active scene.
         internal static void CreateGameObject(GameObject go)
         {
@@ -138,7 +146,7 @@ namespace UnityEngine
             AddRoot(s_ActiveScene, go);
         }
 
-        static void AddRoot(SceneData scene, GameObject go)
+        internal static void AddRoot(SceneData scene, GameObject go)
         {
             go.m_Scene = scene;
             scene.Roots.Add(go);
@@ -168,6 +176,13 @@ namespace UnityEngine
         }
 
         internal static Component AddComponent(GameObject go, Type type)
+        {
+            return AddComponent(go, type, -1);
+        }
+
+        // fillDepth >= 0: the component is made for a placeholder, and its missing references are filled
+        // with placeholders (see Placeholders) before it wakes.
+        internal static Component AddComponent(GameObject go, Type type, int fillDepth)
         {
             if (go.m_Destroyed)
                 throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
@@ -203,14 +218,17 @@ namespace UnityEngine
             {
                 foreach (Type required in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                 {
-                    if (required != null && required != type && go.GetComponent(required) == null)
-                        AddComponent(go, required);
+                    if (required != null && required != type && go.FindComponent(required) == null)
+                        AddComponent(go, required, fillDepth);
                 }
             }
 
             var component = (Component)CreateInstance(type);
             component.m_GameObject = go;
             go.m_Components.Add(component);
+            SerializedDefaults.Fill(component);
+            if (fillDepth >= 0)
+                Placeholders.FillReferences(component, fillDepth);
             if (component is MonoBehaviour mb)
             {
                 AddBehaviour(mb);
@@ -582,6 +600,14 @@ namespace UnityEngine
 
         internal static GameObject FindGameObject(string name)
         {
+            GameObject found = FindExisting(name);
+            if (found == null && name != null && s_ActiveScene != null && s_ActiveScene.IsBlank)
+                found = Placeholders.MaterializePath(name);
+            return found;
+        }
+
+        static GameObject FindExisting(string name)
+        {
             if (name == null)
                 return null;
             if (name.IndexOf('/') < 0)
@@ -868,6 +894,8 @@ namespace UnityEngine
             var go = new GameObject(source.name, true);
             go.m_ActiveSelf = source.m_ActiveSelf;
             go.m_Layer = source.m_Layer;
+            go.tag = source.tag;
+            go.m_Placeholder = source.m_Placeholder;
             map[source] = go;
             foreach (Component c in source.m_Components)
             {
@@ -1101,7 +1129,7 @@ namespace UnityEngine
                 scene.IsLoaded = true;
                 SetActiveScene(scene);
                 s_LevelLoadTime = s_Time;
-                EngineHost.LayOut(name);
+                scene.IsBlank = !EngineHost.LayOut(name);
             }
             else
             {
@@ -1110,7 +1138,7 @@ namespace UnityEngine
                 // The layout's objects go into the new scene, not the active one.
                 SceneData active = s_ActiveScene;
                 s_ActiveScene = scene;
-                try { EngineHost.LayOut(name); }
+                try { scene.IsBlank = !EngineHost.LayOut(name); }
                 finally { s_ActiveScene = active; }
             }
             SceneManager.RaiseSceneLoaded(new Scene(scene), mode);
@@ -1163,6 +1191,8 @@ namespace UnityEngine
                     animation.Advance(s_DeltaTime);
                 else if (b is Animator animator)
                     animator.Update(s_DeltaTime);
+                else if (b is Playables.PlayableDirector director)
+                    director.Advance(s_DeltaTime, s_UnscaledDeltaTime);
             }
             Playables.PlayableGraph.EvaluatePlaying(s_DeltaTime, s_UnscaledDeltaTime);
         }
@@ -1293,7 +1323,7 @@ namespace UnityEngine
             }
         }
 
-        static bool IsSerialized(FieldInfo f)
+        internal static bool IsSerialized(FieldInfo f)
         {
             if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false))
                 return false;

@@ -34,6 +34,9 @@ namespace UnityEngine
             Screen.Reset();
             Random.InitState(0);
             SceneManager.ResetEvents();
+            EventSystems.EventSystem.ResetAll();
+            Camera.ResetAll();
+            RenderTexture.ResetAll();
         }
 
         /// <summary>
@@ -52,13 +55,14 @@ namespace UnityEngine
             return new Scene(EngineCore.LoadSceneNow(name, LoadSceneMode.Single));
         }
 
-        internal static void LayOut(string name)
+        // Runs the scene's layout; false when none is registered (the scene is blank).
+        internal static bool LayOut(string name)
         {
-            if (s_SceneLayouts.TryGetValue(name, out Action layout))
-            {
-                try { layout(); }
-                catch (Exception e) { Debug.LogException(e); }
-            }
+            if (!s_SceneLayouts.TryGetValue(name, out Action layout))
+                return false;
+            try { layout(); }
+            catch (Exception e) { Debug.LogException(e); }
+            return true;
         }
 
         /// <summary>Runs one frame of the player loop.</summary>

@@ -17,6 +17,12 @@ namespace UnityEngine
         [NonSerialized] internal int m_Layer;
         // Set for root objects only: the scene that holds them.
         [NonSerialized] internal SceneManagement.SceneData m_Scene;
+        [NonSerialized] string m_Tag = "Untagged";
+        // A blank stand-in for an object that no written scene or prefab holds: it makes the children and
+        // components asked of it (see Placeholders). Copies of it are placeholders too.
+        [NonSerialized] internal bool m_Placeholder;
+        // A prefab asset: in no scene, never active; its copies are.
+        [NonSerialized] internal bool m_IsAsset;
 
         public GameObject() : this("New Game Object") {}
 
@@ -52,7 +58,7 @@ namespace UnityEngine
         {
             get
             {
-                if (m_Destroyed || !m_ActiveSelf)
+                if (m_Destroyed || !m_ActiveSelf || m_IsAsset)
                     return false;
                 Transform t = transform;
                 Transform p = t != null ? t.m_Parent : null;
@@ -85,6 +91,14 @@ namespace UnityEngine
             }
         }
 
+        public string tag
+        {
+            get { return m_Tag; }
+            set { m_Tag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
+        }
+
+        public bool CompareTag(string tag) { return m_Tag == tag; }
+
         public SceneManagement.Scene scene
         {
             get
@@ -115,12 +129,28 @@ namespace UnityEngine
 
         public Component GetComponent(Type type)
         {
+            Component found = FindComponent(type);
+            if (found == null && m_Placeholder)
+                found = Placeholders.Materialize(this, type);
+            return found;
+        }
+
+        // The lookup without making anything: what the engine itself uses.
+        internal Component FindComponent(Type type)
+        {
             foreach (Component c in m_Components)
             {
                 if (!c.m_Destroyed && type.IsInstanceOfType(c))
                     return c;
             }
             return null;
+        }
+
+        // Asks whether the component is there: nothing is made.
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = (T)(object)FindComponent(typeof(T));
+            return component != null;
         }
 
         public T[] GetComponents<T>()
@@ -146,6 +176,8 @@ namespace UnityEngine
         {
             var list = new List<T>();
             Collect(this, includeInactive, list, true);
+            if (list.Count == 0 && m_Placeholder)
+                return (T)(object)Placeholders.Materialize(this, typeof(T));
             return list.Count > 0 ? list[0] : default(T);
         }
 

@@ -52,6 +52,8 @@ namespace UnityEngine
             return m;
         }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+        public static float Log(float f, float p) { return (float)Math.Log(f, p); }
+        public static float Log(float f) { return (float)Math.Log(f); }
         public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
         // Unity rounds half to even, as System.Math.Round does by default.

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Resources: reads the "Resources" folder beside the running assembly.
-// Text files load as TextAsset; missing art is a blank placeholder of the asked type.
+// Text files load as TextAsset; missing art is a blank placeholder of the asked type, a missing prefab a
+// blank placeholder prefab.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -144,7 +145,23 @@ namespace UnityEngine
             }
             // The engine does not decode art: a file that is there and one that is missing both give
             // a blank object of the asked type.
+            if (type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface))
+                return LoadPrefab(path, name, type);
             return MakePlaceholder(type, name);
+        }
+
+        // No prefab is written: a path gives one blank placeholder prefab, which holds each component type
+        // asked of it.
+        static Object LoadPrefab(string path, string name, Type type)
+        {
+            string key = "prefab|" + path;
+            if (!s_Loaded.TryGetValue(key, out Object cached) || cached == null)
+            {
+                cached = Placeholders.CreatePrefab(name);
+                s_Loaded[key] = cached;
+            }
+            var prefab = (GameObject)cached;
+            return type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
         }
 
         // A blank object of an art type, or null for types that are not art.

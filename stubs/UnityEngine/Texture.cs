@@ -37,6 +37,7 @@ namespace UnityEngine
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
         public FilterMode filterMode { get { return m_FilterMode; } set { m_FilterMode = value; } }
         public TextureWrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
+        public float mipMapBias { get; set; }
         // The stand-in has no graphics device; the instance id stands for the native handle.
         public IntPtr GetNativeTexturePtr() { return new IntPtr(GetInstanceID()); }
     }
@@ -48,8 +49,12 @@ namespace UnityEngine
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) {}
 
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
+            : this(width, height, textureFormat, mipChain) {}
+
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
+            m_MipChain = mipChain;
             m_Width = width;
             m_Height = height;
             m_Format = textureFormat;
@@ -59,7 +64,33 @@ namespace UnityEngine
         // A blank texture: what the engine gives for art it has not got.
         internal Texture2D() : this(4, 4) {}
 
+        bool m_MipChain = true;
+
         public TextureFormat format { get { return m_Format; } }
+
+        // Levels halve down to 1x1.
+        public int mipmapCount
+        {
+            get
+            {
+                if (!m_MipChain)
+                    return 1;
+                int levels = 1;
+                for (int size = Math.Max(m_Width, m_Height); size > 1; size >>= 1)
+                    levels++;
+                return levels;
+            }
+        }
+
+        // Copies the active render target's pixels; nothing is drawn into one, so they are clear.
+        public void ReadPixels(Rect source, int destX, int destY) { ReadPixels(source, destX, destY, true); }
+
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
+        {
+            for (int y = 0; y < (int)source.height; y++)
+                for (int x = 0; x < (int)source.width; x++)
+                    SetPixel(destX + x, destY + y, Color.clear);
+        }
 
         public Color GetPixel(int x, int y)
         {
@@ -103,6 +134,11 @@ namespace UnityEngine
 
         public bool LoadImage(byte[] data, bool markNonReadable)
         {
+            if (ImageConversion.JpegSize(data, out int jw, out int jh))
+            {
+                Resize(jw, jh);
+                return true;
+            }
             if (data == null || data.Length < 24 || data[0] != 0x89 || data[1] != (byte)'P' || data[2] != (byte)'N' || data[3] != (byte)'G')
                 return false;
             int w = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
@@ -145,6 +181,30 @@ namespace UnityEngine
         }
 
         public Texture2D texture { get { return m_Texture; } }
+
+        // The sprite's mesh: its rect as a quad around the pivot, in world units.
+        public Vector2[] vertices
+        {
+            get
+            {
+                float l = -m_Pivot.x / m_PixelsPerUnit, b = -m_Pivot.y / m_PixelsPerUnit;
+                float r = (m_Rect.width - m_Pivot.x) / m_PixelsPerUnit, t = (m_Rect.height - m_Pivot.y) / m_PixelsPerUnit;
+                return new[] { new Vector2(l, t), new Vector2(r, t), new Vector2(r, b), new Vector2(l, b) };
+            }
+        }
+
+        public Vector2[] uv
+        {
+            get
+            {
+                float w = m_Texture != null && m_Texture.width > 0 ? m_Texture.width : 1f;
+                float h = m_Texture != null && m_Texture.height > 0 ? m_Texture.height : 1f;
+                float l = m_Rect.xMin / w, r = m_Rect.xMax / w, b = m_Rect.yMin / h, t = m_Rect.yMax / h;
+                return new[] { new Vector2(l, t), new Vector2(r, t), new Vector2(r, b), new Vector2(l, b) };
+            }
+        }
+
+        public ushort[] triangles { get { return new ushort[] { 0, 1, 2, 2, 3, 0 }; } }
         public Rect rect { get { return m_Rect; } }
         public Rect textureRect { get { return m_Rect; } }
         public Vector2 pivot { get { return m_Pivot; } }

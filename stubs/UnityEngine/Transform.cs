@@ -281,7 +281,11 @@ namespace UnityEngine
                     }
                 }
                 if (found == null)
-                    return null;
+                {
+                    if (!t.gameObject.m_Placeholder || t.m_Destroyed)
+                        return null;
+                    found = Placeholders.CreateChild(t, part);
+                }
                 t = found;
             }
             return t;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Melvezo;
 using Newtonsoft.Json;
 
 namespace EvtaRel.Duel
@@ -26,9 +27,6 @@ namespace EvtaRel.Duel
         [JsonProperty("areaConditions")]
         private readonly List<AreaCondition> areaConditions;
 
-        [JsonProperty("floorEffects")]
-        private readonly Dictionary<SlotEnum, SlotFloorEffect> floorEffects;
-
         public Battlefield()
         {
             slots = new Dictionary<SlotEnum, Slot>();
@@ -38,17 +36,14 @@ namespace EvtaRel.Duel
                 slots[slotEnum] = new Slot(slotEnum);
             }
             areaConditions = new List<AreaCondition>();
-            floorEffects = new Dictionary<SlotEnum, SlotFloorEffect>();
             BattlefieldType = BattlefieldType.Standard;
         }
 
         [JsonConstructor]
-        public Battlefield(Dictionary<SlotEnum, Slot> slots, List<AreaCondition> areaConditions,
-            Dictionary<SlotEnum, SlotFloorEffect> floorEffects, BattlefieldType battlefieldType)
+        public Battlefield(Dictionary<SlotEnum, Slot> slots, List<AreaCondition> areaConditions, BattlefieldType battlefieldType)
         {
             this.slots = slots ?? new Dictionary<SlotEnum, Slot>();
             this.areaConditions = areaConditions ?? new List<AreaCondition>();
-            this.floorEffects = floorEffects ?? new Dictionary<SlotEnum, SlotFloorEffect>();
             BattlefieldType = battlefieldType;
         }
 
@@ -220,6 +215,23 @@ namespace EvtaRel.Duel
             return lines;
         }
 
+        /// <summary>
+        /// The shards lying on each slot that holds a cosmic cube.
+        /// </summary>
+        public EnumDictionary<SlotEnum, int> FindCosmicCubeSlot()
+        {
+            var result = new EnumDictionary<SlotEnum, int>();
+            foreach (var slotEnum in GetSlotEnumList())
+            {
+                var slot = slots[slotEnum];
+                if (slot.HasResource())
+                {
+                    result[slotEnum] = slot.GetResource();
+                }
+            }
+            return result;
+        }
+
         public List<AreaCondition> GetAreaConditions()
         {
             return areaConditions;
@@ -243,17 +255,6 @@ namespace EvtaRel.Duel
             areaConditions.RemoveAll(condition => condition.ConditionId == conditionId);
         }
 
-        public SlotFloorEffect GetFloorEffect(SlotEnum slotEnum)
-        {
-            SlotFloorEffect effect;
-            return floorEffects.TryGetValue(slotEnum, out effect) ? effect : SlotFloorEffect.Normal;
-        }
-
-        public void SetFloorEffect(SlotEnum slotEnum, SlotFloorEffect effect)
-        {
-            floorEffects[slotEnum] = effect;
-        }
-
         public object Clone()
         {
             var slotCopy = new Dictionary<SlotEnum, Slot>();
@@ -261,8 +262,7 @@ namespace EvtaRel.Duel
             {
                 slotCopy[pair.Key] = (Slot)pair.Value.Clone();
             }
-            return new Battlefield(slotCopy, CopyCollection.Clone(areaConditions) as List<AreaCondition>,
-                new Dictionary<SlotEnum, SlotFloorEffect>(floorEffects), BattlefieldType);
+            return new Battlefield(slotCopy, CopyCollection.Clone(areaConditions) as List<AreaCondition>, BattlefieldType);
         }
     }
 }

@@ -29,11 +29,13 @@ namespace EvtaRel.Duel
             return new List<CardDesc>(cards);
         }
 
+        [JsonIgnore]
         public List<int> CardIdList
         {
             get { return cards.Select(card => card.CardId).ToList(); }
         }
 
+        [JsonIgnore]
         public bool IsEmpty
         {
             get { return cards.Count == 0; }

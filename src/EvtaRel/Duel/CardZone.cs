@@ -23,11 +23,13 @@ namespace EvtaRel.Duel
             this.cardIds = cardIds ?? new List<int>();
         }
 
+        [JsonIgnore]
         public List<int> CardIdList
         {
             get { return cardIds; }
         }
 
+        [JsonIgnore]
         public int Count
         {
             get { return cardIds.Count; }
@@ -123,6 +125,7 @@ namespace EvtaRel.Duel
         {
         }
 
+        [JsonIgnore]
         public int? Top
         {
             get { return cardIds.Count > 0 ? cardIds[0] : (int?)null; }

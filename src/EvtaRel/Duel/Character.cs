@@ -96,11 +96,13 @@ namespace EvtaRel.Duel
         [JsonProperty("conditions", ItemTypeNameHandling = TypeNameHandling.Auto)]
         private readonly List<Condition> conditions;
 
+        [JsonIgnore]
         public bool IsToken
         {
             get { return CardId >= CardDesc.TokenIdStart; }
         }
 
+        [JsonIgnore]
         public bool IsRange
         {
             get { return CardType == CardType.RangeCharacterCard; }
@@ -121,11 +123,6 @@ namespace EvtaRel.Duel
             return !HasFlag(CharacterFlag.CanNotTrigger);
         }
 
-        public bool IsKnockedOut()
-        {
-            return Hp <= 0 && !HasFlag(CharacterFlag.Immortal);
-        }
-
         /// <summary>
         /// Each SetFlag raises the flag's count; UnsetFlag clears it whatever the count.
         /// </summary>
@@ -144,13 +141,6 @@ namespace EvtaRel.Duel
         public bool HasFlag(CharacterFlag flag)
         {
             return flags.ContainsKey(flag);
-        }
-
-        public int GetFlagCount(CharacterFlag flag)
-        {
-            int count;
-            flags.TryGetValue(flag, out count);
-            return count;
         }
 
         public EnumDictionary<CharacterFlag, int> GetFlags()

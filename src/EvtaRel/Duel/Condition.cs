@@ -289,12 +289,8 @@ namespace EvtaRel.Duel
         {
             var sourceDesc = sourceId < 0 ? null : duel.FindCardDesc(sourceId);
             string sourceName = sourceDesc == null ? string.Empty : sourceDesc.Name;
-            return new ConditionTriggerExecution(sourceId < 0 ? -1 : sourceId, sourceName, conditionId, targets, TriggerTypeOf(status), status);
-        }
-
-        private static EvtaRel.Data.TriggerType TriggerTypeOf(ConditionStatus status)
-        {
-            return EvtaRel.Data.TriggerType.ConditionChanged;
+            return new ConditionTriggerExecution(sourceId < 0 ? -1 : sourceId, sourceName, conditionId, targets,
+                EvtaRel.Data.TriggerType.ConditionChanged, status);
         }
 
         /// <summary>

@@ -511,7 +511,7 @@ namespace EvtaRel.Duel
             return ToItems(executions);
         }
 
-        public static List<DuelExecutionItem> ToItems(List<IExecution> executions)
+        private static List<DuelExecutionItem> ToItems(List<IExecution> executions)
         {
             return executions.Select(execution => new DuelExecutionItem(execution.GetType().Name,
                 JsonConvert.SerializeObject(execution, SerializerSettings))).ToList();

@@ -677,7 +677,8 @@ namespace EvtaRel.Duel
 
         /// <summary>
         /// Turn begin for the player: resource, flag and condition durations, per-turn character
-        /// marks, slot effects, cosmic cubes.
+        /// marks, slot effects, cosmic cubes. Every condition counts the turn; one whose Duration
+        /// is reached goes (a Duration of 0 or none lasts).
         /// </summary>
         public static void AddTurnBeginExecutions(ExecutionBuilder builder, PlayerNo playerNo)
         {
@@ -697,7 +698,7 @@ namespace EvtaRel.Duel
             {
                 int elapsed = condition.ElapsedTurn + 1;
                 builder.Add(new SetPlayerConditionElapsedTurn(playerNo, condition.ConditionId, elapsed));
-                if (condition.Duration.HasValue && elapsed >= condition.Duration.Value)
+                if (condition.Duration.GetValueOrDefault() > 0 && elapsed >= condition.Duration.Value)
                 {
                     var current = builder.Duel.GetPlayer(playerNo).FindCondition(condition.ConditionId);
                     builder.AddRange(PlayerConditionFactory.CreateRemoveConditionExecution(builder.Duel, playerNo, current));
@@ -719,7 +720,7 @@ namespace EvtaRel.Duel
                 {
                     int elapsed = condition.ElapsedTurn + 1;
                     builder.Add(new SetConditionElapsedTurn(character.CardId, condition.ConditionId, elapsed));
-                    if (condition.Duration.HasValue && elapsed >= condition.Duration.Value)
+                    if (condition.Duration.GetValueOrDefault() > 0 && elapsed >= condition.Duration.Value)
                     {
                         builder.AddRange(ConditionFactory.CreateRemoveConditionExecution(builder.Duel, character.CardId, condition));
                     }
@@ -737,7 +738,7 @@ namespace EvtaRel.Duel
                     condition = builder.Duel.Battlefield.GetSlot(slotEnum).FindConditionById(conditionId);
                     builder.AddRange(condition.ProcessEndTurnBeginPhase(builder.Duel, slotEnum));
                     condition = builder.Duel.Battlefield.GetSlot(slotEnum).FindConditionById(conditionId);
-                    if (condition != null && condition.Duration.HasValue && elapsed >= condition.Duration.Value)
+                    if (condition != null && condition.Duration.GetValueOrDefault() > 0 && elapsed >= condition.Duration.Value)
                     {
                         builder.AddRange(SlotConditionFactory.CreateRemoveSlotConditionExecutions(builder.Duel, slotEnum, conditionId));
                     }
@@ -748,7 +749,7 @@ namespace EvtaRel.Duel
             {
                 int elapsed = area.ElapsedTurn + 1;
                 builder.Add(new SetAreaConditionElapsedTurn(area.ConditionId, elapsed));
-                if (area.Duration.HasValue && elapsed >= area.Duration.Value)
+                if (area.Duration.GetValueOrDefault() > 0 && elapsed >= area.Duration.Value)
                 {
                     builder.Add(new RemoveAreaCondition(area.ConditionId));
                 }

@@ -139,36 +139,5 @@ namespace EvtaRel.Duel
         {
             return new DuelActionEndMainPhase(playerNo, false).Validate(duel);
         }
-
-        /// <summary>
-        /// Every action the player may take in the current state: playing each hand card on each
-        /// slot (or without a target), each move, and ending the phase.
-        /// </summary>
-        public static List<IDuelAction> GetAvailableActions(Duel duel, PlayerNo playerNo)
-        {
-            var actions = new List<IDuelAction>();
-            var player = duel.GetPlayer(playerNo);
-            foreach (var card in player.GetHand().GetCardList())
-            {
-                var cardType = duel.CardFactory.GetCardData(card).cardType;
-                if (cardType == CardType.EventCard)
-                {
-                    actions.Add(CreateUseCardAction(duel.DuelType, playerNo, card.CardId, null, cardType));
-                }
-                foreach (var slotEnum in duel.Battlefield.GetSlotEnumList())
-                {
-                    actions.Add(CreateUseCardAction(duel.DuelType, playerNo, card.CardId, slotEnum, cardType));
-                }
-            }
-            foreach (var slot in duel.Battlefield.GetCharacterSlots(playerNo))
-            {
-                foreach (var end in GetMovableSlotList(duel, playerNo, slot.SlotEnum))
-                {
-                    actions.Add(new DuelActionMoveCharacter(playerNo, slot.SlotEnum, end.SlotEnum));
-                }
-            }
-            actions.Add(duel.CreateEndPhaseAction(playerNo, duel.Phase, false));
-            return actions.Where(action => ValidateAction(duel, action)).ToList();
-        }
     }
 }

@@ -29,7 +29,6 @@ namespace EvtaRel.Duel
             ResourceCount = initialResource;
             MaxResourceCount = DuelConstant.MaxResourceCount;
             MaxHandAfterDraw = DuelConstant.MaxHandCount;
-            deck = new Deck(duel, deckInfo, playerNo, GetDeckStartId(playerNo));
             tokenCards = new List<CardDesc>();
             flags = new Dictionary<PlayerFlag, int>();
             conditions = new List<PlayerCondition>();
@@ -38,13 +37,7 @@ namespace EvtaRel.Duel
             ActionRecords = new Dictionary<string, int>();
             UseCardRecords = new List<string>();
             SynergyCounts = new Dictionary<string, int>();
-
-            var ids = deck.GetCards().Select(card => card.CardId).OrderBy(id => random.Next()).ToList();
-            int handCount = Math.Min(DuelConstant.InitialHandCount, ids.Count);
-            hand = new Hand(ids.Take(handCount).ToList());
-            library = new Library(ids.Skip(handCount).ToList());
-            usedZone = new UsedZone();
-            BindZones();
+            Deal(duel, deckInfo, random);
         }
 
         [JsonConstructor]
@@ -118,6 +111,15 @@ namespace EvtaRel.Duel
         /// How many of the player's characters on the field belong to each synergy team.
         /// </summary>
         [JsonProperty] public Dictionary<string, int> SynergyCounts { get; private set; }
+
+        /// <summary>
+        /// Whether a character of the synergy team stands on the player's side.
+        /// </summary>
+        public bool HasSynergy(string collectionTeam)
+        {
+            int count;
+            return collectionTeam != null && SynergyCounts.TryGetValue(collectionTeam, out count) && count > 0;
+        }
 
         [JsonProperty] public PlayerRecord Records { get; private set; }
 
@@ -199,8 +201,13 @@ namespace EvtaRel.Duel
         /// </summary>
         public void SetNewDeck(Duel duel, DeckInfo deckInfo)
         {
+            Deal(duel, deckInfo, duel.Random);
+        }
+
+        private void Deal(Duel duel, DeckInfo deckInfo, Random random)
+        {
             deck = new Deck(duel, deckInfo, PlayerNo, GetDeckStartId(PlayerNo));
-            var ids = deck.GetCards().Select(card => card.CardId).OrderBy(id => duel.Random.Next()).ToList();
+            var ids = deck.GetCards().Select(card => card.CardId).OrderBy(id => random.Next()).ToList();
             int handCount = Math.Min(DuelConstant.InitialHandCount, ids.Count);
             hand = new Hand(ids.Take(handCount).ToList());
             library = new Library(ids.Skip(handCount).ToList());
@@ -262,12 +269,6 @@ namespace EvtaRel.Duel
         public void UnsetFlag(PlayerFlag flag)
         {
             flags.Remove(flag);
-        }
-
-        public int GetFlagDuration(PlayerFlag flag)
-        {
-            int duration;
-            return flags.TryGetValue(flag, out duration) ? duration : 0;
         }
 
         public List<KeyValuePair<PlayerFlag, int>> GetFlags()

@@ -69,6 +69,12 @@ namespace EvtaRel.Duel
                 return builder.Executions;
             }
 
+            AddSynergyExecutions(builder);
+            if (builder.Executions.Count > 0)
+            {
+                return builder.Executions;
+            }
+
             if (builder.Duel.UsedEventCardInfos.Count > 0)
             {
                 var info = builder.Duel.UsedEventCardInfos.Peek();
@@ -76,6 +82,46 @@ namespace EvtaRel.Duel
                 builder.AddRange(ProcessEventCard(builder.Duel, info));
             }
             return builder.Executions;
+        }
+
+        /// <summary>
+        /// Keeps each player's count of characters per synergy team in step with the battlefield.
+        /// </summary>
+        private static void AddSynergyExecutions(ExecutionBuilder builder)
+        {
+            var duel = builder.Duel;
+            if (duel.SynergyTable == null || duel.SynergyTable.SynergyDataTable == null)
+            {
+                return;
+            }
+
+            foreach (var player in duel.Players)
+            {
+                var counts = new Dictionary<string, int>();
+                var lastCard = new Dictionary<string, int>();
+                foreach (var character in duel.Battlefield.GetCharacters(player.PlayerNo))
+                {
+                    var synergy = duel.SynergyTable.GetSynergyTeam(character.Name);
+                    if (synergy == null) continue;
+                    int count;
+                    counts.TryGetValue(synergy.Name, out count);
+                    counts[synergy.Name] = count + 1;
+                    lastCard[synergy.Name] = character.CardId;
+                }
+
+                foreach (var team in counts.Keys.Union(player.SynergyCounts.Keys).ToList())
+                {
+                    int now, before;
+                    counts.TryGetValue(team, out now);
+                    player.SynergyCounts.TryGetValue(team, out before);
+                    if (now != before)
+                    {
+                        int cardId;
+                        lastCard.TryGetValue(team, out cardId);
+                        builder.Add(new SetSynergy(player.PlayerNo, cardId, team, now, now > before));
+                    }
+                }
+            }
         }
 
         /// <summary>

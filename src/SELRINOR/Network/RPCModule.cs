@@ -25,6 +25,15 @@ namespace SELRINOR.Network
 
         public Connection.State State { get { return connection.State; } }
 
+        /// <summary>
+        /// Every call's Ret, before the call's own callback gets it.
+        /// </summary>
+        public event System.Action<object> Replied
+        {
+            add { connection.Replied += value; }
+            remove { connection.Replied -= value; }
+        }
+
         public RPCModule()
         {
             connection = new SilvervineConnection();

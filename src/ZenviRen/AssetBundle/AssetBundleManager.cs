@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 using Melvezo;
 using ZenviRen;
@@ -85,7 +84,7 @@ namespace ZenviRen.AssetBundle
         /// <summary>
         /// Looks up the asset under assetName unchanged, in the bundle BundleNameOfCardData gives.
         /// </summary>
-        private static IEnumerator<ChoreReturn<T>> LoadDefaultResolutionCardAssetAsync<T>(string cardName, string assetName, bool showErrorLog = true) where T : UnityEngine.Object
+        public static IEnumerator<ChoreReturn<T>> LoadDefaultResolutionCardAssetAsync<T>(string cardName, string assetName, bool showErrorLog = true) where T : UnityEngine.Object
         {
             string bundleName = BundleNameOfCardData(cardName, false);
 
@@ -94,7 +93,7 @@ namespace ZenviRen.AssetBundle
             yield return ChoreReturn.Return<T>(control.Value);
         }
 
-        private static IEnumerator<ChoreReturn<T>> LoadHQCardAssetAsync<T>(string cardName, string assetName, bool showErrorLog = true) where T : UnityEngine.Object
+        public static IEnumerator<ChoreReturn<T>> LoadHQCardAssetAsync<T>(string cardName, string assetName, bool showErrorLog = true) where T : UnityEngine.Object
         {
             string bundleName = BundleNameOfHQCardData(cardName, false);
 

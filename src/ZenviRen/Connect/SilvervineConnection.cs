@@ -31,6 +31,11 @@ namespace ZenviRen.Connect
         /// </summary>
         public event ErrorNotifier ErrorOccurred;
 
+        /// <summary>
+        /// A call's Ret arrived; raised before the call's own callback.
+        /// </summary>
+        public event Action<object> Replied;
+
         public Connection.State State { get { return connection.CurrentState; } }
 
         public SilvervineConnection()
@@ -104,6 +109,10 @@ namespace ZenviRen.Connect
                 {
                     errorCallback(new LogicError("InvalidReply: " + (e.InnerException ?? e).Message));
                     return;
+                }
+                if (Replied != null)
+                {
+                    Replied(ret);
                 }
                 callback(ret);
             });

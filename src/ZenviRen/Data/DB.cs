@@ -42,6 +42,7 @@ namespace ZenviRen.Data
 
             CommonConstants = BundleResources.LoadEncodedJson<Dictionary<string, int>>("Data/CommonConstants");
             TurnTime = BundleResources.LoadEncodedJson<List<int>>("Data/TurnTime");
+            LocalizationDataRepository.Initialize();
 
             CardDataRepository = new CardDataRepository();
             LeaderDataRepository = new LeaderDataRepository();

@@ -13,7 +13,7 @@ using EvtaRel.Duel;
 using EvtaRel.Duel.AI;
 using EvtaRel.Duel.Scenario;
 using ZenviRen.Cutscene;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene {

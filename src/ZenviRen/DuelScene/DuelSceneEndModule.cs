@@ -15,7 +15,7 @@ using ZenviRen.UI.PVP.ResultView;
 using ZenviRen.UI.Story;
 using Melvezo;
 using ZenviRen.Presentation;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene

@@ -4,7 +4,6 @@ using static ZenviRen.Data.DB;
 using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using Language = ZenviRen.Localization.Language;
 using System.Text.RegularExpressions;
 

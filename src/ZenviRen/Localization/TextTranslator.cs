@@ -1,8 +1,4 @@
 using Melvezo;
-using Silvervine;
-using Silvervine.Client;
-using ZenviRen.Extensions;
-using EvtaRel.Controller;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -159,7 +159,7 @@ namespace ZenviRen.Localization
         {
             get
             {
-                if (DB.LocalizationDataRepository == null)
+                if (!DB.LocalizationDataRepository.IsInitialized)
                 {
                     return Language.English;
                 }

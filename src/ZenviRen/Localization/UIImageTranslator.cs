@@ -18,7 +18,7 @@ namespace ZenviRen.Localization
         public void ApplyTranslate(Language? forceLanguage = null)
         {
             Language effectiveLanguage = Language.English;
-            if (ZenviRen.Data.DB.LocalizationDataRepository != null)
+            if (ZenviRen.Data.DB.LocalizationDataRepository.IsInitialized)
             {
                 effectiveLanguage = ZenviRen.Data.DB.LocalizationDataRepository.TargetLanguage;
             }

@@ -112,7 +112,13 @@ namespace ZenviRen.Presentation
         InjectionHelper injectionHelper = new InjectionHelper();
 
         [SceneObject("SceneTransition")]
+        private GameObject sceneTransition;
+
+        [SceneObject("SceneTransition")]
         private Canvas canvas;
+
+        [SceneObject("SceneTransition/InputBlock")]
+        private GameObject inputBlock;
 
         [SceneObject("SceneTransition/Background")]
         private RawImage backgroundImage;

@@ -1,13 +1,9 @@
 using UnityEngine.UI;
-using ZenviRen.AccountData;
 using ZenviRen.Data;
 using EvtaRel;
 using Melvezo;
 using ZenviRen.UI;
 using ZenviRen.UI.Modal;
-using ZenviRen.DB;
-using ZenviRen.DataPool;
-using ZenviRen.Guild;
 
 namespace ZenviRen.ReddotIndicator
 {

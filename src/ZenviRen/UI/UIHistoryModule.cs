@@ -6,13 +6,10 @@ using ZenviRen;
 using System.Collections;
 using UnityEngine.Events;
 using System.Linq;
-using ZenviRen.Cosmetic;
 using EvtaRel.Data;
 using ZenviRen.UI;
 using static ZenviRen.Data.DB;
-using ZenviRen.Data.Server;
-using ZenviRen.GameData;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using ZenviRen.Cutscene;
 using ZenviRen.UI.Modal;
 

@@ -9,14 +9,12 @@ using EvtaRel.Data;
 using EvtaRel;
 using ZenviRen;
 using ZenviRen.Data;
-using ZenviRen.UI.Modal.ModalModule;
-using UI.Modal.ModalModule;
-using ZenviRen.UI.UIHistoryModule;
-using ZenviRen.Effect;
+using static ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.UIHistoryModule;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
 using System;
-using ZenviRen.MoneyModule;
+using static ZenviRen.MoneyModule;
 
 namespace ZenviRen.UI
 {

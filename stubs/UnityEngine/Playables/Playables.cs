@@ -490,6 +490,10 @@ namespace UnityEngine.Playables
         }
 
         public static void SetSpeed<U>(this U playable, double value) where U : struct, IPlayable { Data(playable).Speed = value; }
+
+
+        // Curves that animate the playable's fields: the stand-in evaluates no curves.
+        public static void SetAnimatedProperties<U>(this U playable, AnimationClip clip) where U : struct, IPlayable { Data(playable); }
         public static double GetDuration<U>(this U playable) where U : struct, IPlayable { return Data(playable).Duration; }
 
         public static int GetInputCount<U>(this U playable) where U : struct, IPlayable { return Data(playable).Inputs.Count; }

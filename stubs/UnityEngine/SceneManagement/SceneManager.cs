@@ -18,6 +18,8 @@ namespace UnityEngine.SceneManagement
         internal readonly string Name;
         internal readonly int BuildIndex;
         internal bool IsLoaded;
+        // Loaded by name with no layout registered: the game's lookups make what they ask for in it.
+        internal bool IsBlank;
         internal readonly List<GameObject> Roots = new List<GameObject>();
 
         internal SceneData(int handle, string name, int buildIndex)

@@ -226,34 +226,59 @@ namespace EvtaRel.Duel.Action
     }
 
     /// <summary>
-    /// Several scripted recruits at once; each must be valid when its turn comes.
+    /// Several recruits from the hand at once, slot to hand card id, each paid for. Every slot must
+    /// take a recruit and every card must be in the hand.
     /// </summary>
     public class RecruitMultipleCharacterScript : DuelActionBase
     {
         [JsonProperty]
-        public readonly List<DuelActionRecruitCharacterScript> recruitList;
+        public readonly Dictionary<SlotEnum, int> recruitList;
 
-        public RecruitMultipleCharacterScript(PlayerNo playerNo, List<DuelActionRecruitCharacterScript> recruitList) : base(playerNo)
+        public RecruitMultipleCharacterScript(PlayerNo playerNo, Dictionary<SlotEnum, int> recruitList) : base(playerNo)
         {
-            this.recruitList = recruitList ?? new List<DuelActionRecruitCharacterScript>();
+            this.recruitList = recruitList ?? new Dictionary<SlotEnum, int>();
         }
 
         public override bool Validate(Duel duel)
         {
-            return recruitList.Count > 0 && recruitList[0].Validate(duel);
+            if (duel.IsDuelEnd || recruitList.Count == 0)
+            {
+                return false;
+            }
+
+            var player = duel.GetPlayer(playerNo);
+            int cost = 0;
+            foreach (var pair in recruitList)
+            {
+                var card = player.GetHand().FindCardById(pair.Value);
+                if (card == null || !DuelCalculator.IsRecruitableSlot(duel, pair.Key)
+                    || !duel.CardFactory.GetCardData(card).cardType.IsCharacterCard())
+                {
+                    return false;
+                }
+                cost += player.GetCardCost(card.CardCost);
+            }
+            return player.IgnoreConsumeResource || cost <= player.ResourceCount;
         }
 
         public override List<IExecution> Process(Duel duel)
         {
-            var builder = new ExecutionBuilder(duel);
-            foreach (var recruit in recruitList)
+            var executions = new List<IExecution>();
+            var player = duel.GetPlayer(playerNo);
+            var aiPlayer = duel.GetAIPlayer(playerNo);
+            int resource = player.ResourceCount;
+            foreach (var pair in recruitList)
             {
-                if (recruit.Validate(builder.Duel))
-                {
-                    builder.AddRange(recruit.Process(builder.Duel));
-                }
+                var card = player.GetHand().FindCardById(pair.Value);
+                int cost = player.IgnoreConsumeResource ? 0 : player.GetCardCost(card.CardCost);
+                resource -= cost;
+                executions.Add(new SetPlayerResourceCount(playerNo, resource, -cost, -1, false));
+                var option = aiPlayer == null ? null : aiPlayer.GetRecruitOption(card.Name);
+                executions.Add(new RecruitCharacterScript(playerNo, card.CardId, pair.Key, option, true, true,
+                    option == null ? WaveOrder.None : option.WaveOrder));
+                executions.Add(new ShowedCardRecord(playerNo, card.Name, card.Level));
             }
-            return builder.Executions;
+            return executions;
         }
     }
 

@@ -363,3 +363,27 @@ namespace EvtaRel.Duel.Execution
         }
     }
 }
+
+namespace EvtaRel.Duel.Execution
+{
+    /// <summary>
+    /// Debug: ends the current wave at once; the AI's waiting wave enemies are dropped and the
+    /// next wave begins.
+    /// </summary>
+    public class SkipWave : ExecutionBase
+    {
+        public override void Execute(Duel duel)
+        {
+            if (duel.Wave == null)
+            {
+                return;
+            }
+            foreach (var aiPlayer in duel.AIPlayers)
+            {
+                if (aiPlayer.WaveDeck != null) aiPlayer.WaveDeckIndex = aiPlayer.WaveDeck.Count;
+            }
+            duel.Wave = new Wave(duel.Wave.No + 1, false);
+            duel.WaveTurn = 0;
+        }
+    }
+}

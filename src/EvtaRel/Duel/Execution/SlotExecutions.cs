@@ -54,6 +54,9 @@ namespace EvtaRel.Duel.Execution
         }
     }
 
+    /// <summary>
+    /// Shows a floor effect on slots; the effect itself is the slot condition behind it.
+    /// </summary>
     public class SetSlotEffectScript : ExecutionBase
     {
         public readonly List<SlotEnum> SlotEnums;
@@ -63,14 +66,6 @@ namespace EvtaRel.Duel.Execution
         {
             SlotEnums = slotEnums;
             SlotFloorEffect = slotFloorEffect;
-        }
-
-        public override void Execute(Duel duel)
-        {
-            foreach (var slotEnum in SlotEnums)
-            {
-                duel.Battlefield.SetFloorEffect(slotEnum, SlotFloorEffect);
-            }
         }
     }
 

@@ -1,5 +1,5 @@
 using Melvezo;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

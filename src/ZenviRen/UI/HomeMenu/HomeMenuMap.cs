@@ -1,4 +1,4 @@
-using ZenviRen.Presentation.SceneTransition;
+using static ZenviRen.Presentation.SceneTransition;
 using UnityEngine;
 using UnityEngine.UI;
 using Melvezo;
@@ -7,18 +7,13 @@ using ZenviRen.CommonTools;
 using DG.Tweening;
 using System.Linq;
 using ZenviRen.Sound;
-using MVStateModule;
+using static MVStateModule;
 using ZenviRen.UI.Modal;
 using ZenviRen.UI.StateSelector;
-using ZenviRen.UI.ShopMenu;
 using EvtaRel;
-using MVUIInputModule;
+using static MVUIInputModule;
 using IxmeZa;
-using ZenviRen.UI.EventNews;
-using ZenviRen.UI.EventMode;
-using ZenviRen.UI.MailBox;
-using ZenviRen.UI.DailyMission;
-using ZenviRen.MainMenuModule;
+using static ZenviRen.MainMenuModule;
 using ZenviRen.ReddotIndicator;
 using System;
 using ZenviRen.Protocol;
@@ -106,6 +101,23 @@ namespace ZenviRen.UI.HomeMenu
 
         [SceneObject("./BlackCover")]
         Image blackCover;
+
+        [SceneObject("./Content/Button_Challenge/Button/ProgressState/SeasonInfo/Preparing/DateText")]
+        Localization.TextTranslator button_Challenge_ProgressState_SeasonInfo_Preparing_DateText;
+        [SceneObject("./Content/Button_Challenge/Button/ProgressState/SeasonInfo/Progress/StatusText")]
+        Localization.TextTranslator button_Challenge_ProgressState_SeasonInfo_Progress_StatusText;
+        [SceneObject("./Content/Button_Challenge/Button/ProgressState/SeasonInfo/Progress/DateText")]
+        Localization.TextTranslator button_Challenge_ProgressState_SeasonInfo_Progress_DateText;
+        [SceneObject("./Content/Button_RankedPVP/Button/ProgressState/SeasonInfo/Preparing/DateText")]
+        Localization.TextTranslator button_RankedPVP_ProgressState_SeasonInfo_Preparing_DateText;
+        [SceneObject("./Content/Button_RankedPVP/Button/ProgressState/SeasonInfo/Progress/StatusText")]
+        Localization.TextTranslator button_RankedPVP_ProgressState_SeasonInfo_Progress_StatusText;
+        [SceneObject("./Content/Button_RankedPVP/Button/ProgressState/SeasonInfo/Progress/DateText")]
+        Localization.TextTranslator button_RankedPVP_ProgressState_SeasonInfo_Progress_DateText;
+        [SceneObject("./Content/EventBanner")]
+        GameObject eventBanner;
+        [SceneObject("./InputBlock")]
+        GameObject inputBlock;
 
         [SerializeField, BoxGroup("EntryScroll"), Range(0f, 1f)] float entryNormalizedPosition = 0f;
         [SerializeField, BoxGroup("EntryScroll")] float entryDuration;

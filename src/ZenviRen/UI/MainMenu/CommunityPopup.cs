@@ -1,4 +1,3 @@
-using ZenviRen.DataManager;
 using ZenviRen.UI.Friend;
 using ZenviRen.UI.Guild;
 using UnityEngine;
@@ -19,5 +18,6 @@ namespace ZenviRen.UI.MainMenu {
         Show,
         Mini,
         Hide,
+        Non,
     }
 }

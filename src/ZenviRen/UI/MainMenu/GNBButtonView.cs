@@ -1,4 +1,4 @@
-using ZenviRen.UI.MainMenu.BottomMainMenu;
+using static ZenviRen.UI.MainMenu.BottomMainMenu;
 using ZenviRen.ReddotIndicator;
 using ReddotIndicatorMsg = ZenviRen.ReddotMessage.CheckBottomMenuIndicatorMessage;
 using ZenviRen.Data;
@@ -6,7 +6,7 @@ using ZenviRen.Localization;
 using UnityEngine;
 using UnityEngine.UI;
 using Melvezo;
-using MVUIInputModule;
+using static MVUIInputModule;
 
 namespace ZenviRen.UI.MainMenu
 {

@@ -16,7 +16,7 @@ using ZenviRen.UI.Shop;
 using ZenviRen.UI.Tab;
 using Melvezo;
 using Melvezo.DataModule;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using DG.Tweening;
 using SELRINOR.Network;
 using UnityEngine;

@@ -8,7 +8,6 @@ using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.UI.Modal.ModalModule;
-using Melvezo.ToyModule;
 using IxmeZa;
 
 namespace ZenviRen.UI.Modal

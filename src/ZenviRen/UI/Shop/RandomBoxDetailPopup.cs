@@ -19,7 +19,7 @@ using UnityEngine.UI;
 using SilvervineServerEngine;
 using EvtaRel;
 using Melvezo;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using UnityEngine.EventSystems;
 
 namespace ZenviRen.UI.Shop

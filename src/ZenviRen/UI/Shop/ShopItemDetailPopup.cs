@@ -9,7 +9,7 @@ using ZenviRen.UI.Modal;
 using EvtaRel.Data;
 using DG.Tweening;
 using Melvezo;
-using Melvezo.ToyModule;
+using static Melvezo.ToyModule;
 using IxmeZa;
 using NPA;
 using SilvervineServerEngine;

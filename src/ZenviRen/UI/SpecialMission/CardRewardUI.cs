@@ -9,7 +9,6 @@ using Melvezo.Network;
 using Melvezo.Scene;
 using Melvezo.Security;
 using App.Modal;
-using Melvezo.ToyModule;
 using NPA;
 using MiniJSON;
 using System;

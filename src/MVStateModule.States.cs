@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using Melvezo;
+
+/// <summary>
+/// The states' table: each state's scene and the modules it registers while it is current.
+/// A screen joins by adding its modules to its state's case in CreateStateModules once they are
+/// in the build.
+/// </summary>
+public partial class MVStateModule
+{
+    static readonly Dictionary<State, string> sceneNames = new Dictionary<State, string>
+    {
+        { State.Start, "StartScene" },
+        { State.Registration, "RegistrationScene" },
+        { State.Reconnect, "StartScene" },
+        { State.MainMenu, "MainMenuScene" },
+        { State.Battle, "BattleScene" },
+        { State.DeckEditor, "DeckEditorScene" },
+        { State.ContentsDeckEditor, "ContentsDeckEditorScene" },
+        { State.Shop, "ShopScene" },
+        { State.Guild, "GuildScene" },
+        { State.Friend, "FriendScene" },
+        { State.CardBook, "CardBookScene" },
+        { State.Decompose, "DecomposeScene" },
+        { State.Worldmap, "WorldmapScene" },
+        { State.CampaignComics, "ComicsScene" },
+        { State.Duel, "DuelScene" },
+        { State.DuelResult, "DuelResultScene" },
+        { State.RankResult, "RankResultScene" },
+        { State.LabArenaResult, "LabArenaResultScene" },
+        { State.SpecialMission, "SpecialMissionScene" },
+        { State.SpecialMissionIntro, "ComicsScene" },
+        { State.Operation, "OperationScene" },
+        { State.Infinity, "InfinityModeScene" },
+        { State.EventMode, "EventModeScene" },
+        { State.Laboratory, "LaboratoryScene" },
+        { State.Matching, "MatchingScene" },
+        { State.RankStandby, "RankStandbyScene" },
+        { State.ArenaPreparation, "ArenaPreparationScene" },
+        { State.Roguelike, "RoguelikeScene" },
+    };
+
+    /// <summary>
+    /// The scenes under the bottom menu: its buttons lead to their states.
+    /// </summary>
+    static readonly HashSet<string> mainUIScenes = new HashSet<string>
+    {
+        "MainMenuScene", "BattleScene", "DeckEditorScene", "GuildScene", "ShopScene",
+    };
+
+    /// <summary>
+    /// Comics name their own scene.
+    /// </summary>
+    static string GetSceneName(State state, MessageBase msg)
+    {
+        var comics = msg as SwitchToCampaignComics;
+        if (comics != null && !string.IsNullOrEmpty(comics.SceneName))
+            return comics.SceneName;
+        var intro = msg as SwitchToSpecialMissionIntro;
+        if (intro != null && !string.IsNullOrEmpty(intro.SceneName))
+            return intro.SceneName;
+        return sceneNames[state];
+    }
+
+    /// <summary>
+    /// The states whose module ends the scene transition itself, with ManualWaitFinish, once its
+    /// data are in.
+    /// </summary>
+    static bool IsManualWait(State state)
+    {
+        return state == State.Laboratory;
+    }
+
+    /// <summary>
+    /// The state's modules, made from the message that switched to it, in registration order;
+    /// onEntered runs once they are registered.
+    /// </summary>
+    static List<IModule> CreateStateModules(State state, MessageBase msg, out Action onEntered)
+    {
+        var modules = new List<IModule>();
+        onEntered = null;
+        switch (state)
+        {
+            case State.Start:
+            case State.Reconnect:
+                modules.Add(new ZenviRen.StartSceneModule());
+                break;
+        }
+        return modules;
+    }
+}

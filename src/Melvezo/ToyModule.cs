@@ -1,0 +1,176 @@
+using System;
+using NPA;
+using TapjoyUnity;
+using UnityEngine;
+
+namespace Melvezo
+{
+    /// <summary>
+    /// The game's front to the platform: the account SDK (sign-in, country, web pages), the ad
+    /// placements, tracking events and local pushes. Screens send its messages; it answers the
+    /// requests from the SDKs.
+    /// </summary>
+    public class ToyModule : Module
+    {
+        public enum LocalPushType
+        {
+            AttendanceReward,
+            ChallengeClose,
+            ChallengeReward,
+            LabArenaClose,
+        }
+
+        /// <summary>
+        /// Shows the ad placement of that name, when the ad service has one.
+        /// </summary>
+        public class CreateTapjoyPlacement : MessageBase
+        {
+            public string placementID;
+        }
+
+        public class ZENMETIXTrackingEvent : MessageBase
+        {
+            public string eventName;
+        }
+
+        public class NXATrackingEvent : MessageBase
+        {
+            public string eventName;
+        }
+
+        public class ShowWebPage : MessageBase
+        {
+            public string pageTitle;
+            public string pageUrl;
+        }
+
+        public class ShowhelpCenter : MessageBase
+        {
+        }
+
+        /// <summary>
+        /// The store's payment notice for an in-app item, before it is bought.
+        /// </summary>
+        public class CheckBillingPolicy : MessageBase
+        {
+            public string productId;
+            public string itemLocalName;
+            public string itemLocalPrice;
+        }
+
+        /// <summary>
+        /// A notification the device shows at sendTime, or at the hour of the next day when hour
+        /// is set.
+        /// </summary>
+        public class ToyLocalPush : MessageBase
+        {
+            public LocalPushType localPushType;
+            public string pushMsg;
+            public DateTime sendTime;
+            public int hour;
+        }
+
+        public class UnRegisterToyDev : MessageBase
+        {
+        }
+
+        /// <summary>
+        /// Answered with the device's country, as a two-letter code.
+        /// </summary>
+        public class RequestGetCountryCode : RequestBase
+        {
+            [RequestReply]
+            public string CountryCode;
+        }
+
+        /// <summary>
+        /// Answered with how the player signed in.
+        /// </summary>
+        public class RequestToyLoginType : RequestBase
+        {
+            [RequestReply]
+            public NPLoginType CurrentLoginType;
+        }
+
+        public ToyCountryCode Country
+        {
+            get
+            {
+                ToyCountryCode country;
+                return Enum.TryParse(GetCountryCode(), out country) ? country : ToyCountryCode.None;
+            }
+        }
+
+        [Handler]
+        void OnHandle(CreateTapjoyPlacement msg)
+        {
+            TJPlacement.CreatePlacement(msg.placementID).RequestContent();
+        }
+
+        [Handler]
+        void OnHandle(ZENMETIXTrackingEvent msg)
+        {
+            Debug.Log("[Toy] tracking " + msg.eventName);
+        }
+
+        [Handler]
+        void OnHandle(NXATrackingEvent msg)
+        {
+            Debug.Log("[Toy] tracking " + msg.eventName);
+        }
+
+        [Handler]
+        void OnHandle(ShowWebPage msg)
+        {
+            NPAccount.Instance.ShowWeb(msg.pageTitle, msg.pageUrl);
+        }
+
+        [Handler]
+        void OnHandle(ShowhelpCenter msg)
+        {
+            Debug.Log("[Toy] help center");
+        }
+
+        [Handler]
+        void OnHandle(CheckBillingPolicy msg)
+        {
+            Debug.Log("[Toy] billing policy " + msg.productId + " " + msg.itemLocalName + " " + msg.itemLocalPrice);
+        }
+
+        [Handler]
+        void OnHandle(ToyLocalPush msg)
+        {
+            Debug.Log("[Toy] local push " + msg.localPushType + " " + (msg.hour > 0 ? msg.hour + ":00" : msg.sendTime.ToString()) + " " + msg.pushMsg);
+        }
+
+        [Handler]
+        void OnHandle(UnRegisterToyDev msg)
+        {
+            Debug.Log("[Toy] unregister dev device");
+        }
+
+        [RequestHandler]
+        void OnHandle(RequestGetCountryCode msg)
+        {
+            msg.CountryCode = GetCountryCode();
+            msg.Reply();
+        }
+
+        [RequestHandler]
+        void OnHandle(RequestToyLoginType msg)
+        {
+            msg.CurrentLoginType = NPAccount.Instance.LoginType;
+            msg.Reply();
+        }
+
+        /// <summary>
+        /// The country part of the device locale ("ko_KR" gives "KR").
+        /// </summary>
+        static string GetCountryCode()
+        {
+            var locale = NPAccount.Instance.getLocale();
+            var index = locale.LastIndexOf('_');
+            return index < 0 ? string.Empty : locale.Substring(index + 1);
+        }
+    }
+}

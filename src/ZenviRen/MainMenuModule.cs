@@ -1,0 +1,159 @@
+using Melvezo;
+using ZenviRen.Sound;
+using ZenviRen.UI.HomeMenu;
+using ZenviRen.UI.Modal;
+using static MVUIInputModule;
+
+namespace ZenviRen
+{
+    /// <summary>
+    /// The home screen, state MainMenu: the map's buttons lead to the game's modes, states and
+    /// popups, and the challenge button shows its season. Registered only while the main menu is
+    /// current.
+    /// </summary>
+    public class MainMenuModule : Module
+    {
+        public class ReceiveChallengeReward : MessageBase { }
+        public class ReceiveRankingArenaReward : MessageBase { }
+
+        [SceneObject("HomeMenuMap")]
+        HomeMenuMap homeMenuMap;
+
+        [Injection]
+        ChallengeModule challengeModule;
+        [Injection]
+        AttendanceCheckModule attendanceCheckModule;
+        [Injection]
+        DeckModule deckModule;
+
+        public override void OnRegistered()
+        {
+            homeMenuMap.Init();
+
+            new ReddotMessage.InitIndicatorMessage().Dispatch();
+            new AttendanceCheckModule.AutoRewardCall().Dispatch();
+
+            challengeModule.ReadSeasonInfo((season, schedule) =>
+            {
+                challengeModule.ReadRewardInfo((isAvailable, rank, record) =>
+                {
+                    homeMenuMap.InitChallenge(season, schedule, isAvailable);
+                });
+            });
+        }
+
+        [Handler]
+        void OnHandle(ReceiveChallengeReward msg)
+        {
+            challengeModule.ReceiveReward(() => homeMenuMap.SetReceivedChallengeReward());
+        }
+
+        [Handler("GoChallenge")]
+        void OnChallenge(MVUIClick msg)
+        {
+            SoundModule.PlayUISound(UISound.Click);
+            MoveToHelper.MoveToScene(MVStateModule.State.ArenaPreparation);
+        }
+
+        [Handler("GoRankedPvp")]
+        void OnRankedPvp(MVUIClick msg)
+        {
+            SoundModule.PlayUISound(UISound.Click);
+            MoveToHelper.MoveToScene(MVStateModule.State.RankStandby);
+        }
+
+        [Handler("GoTrial")]
+        void OnTrial(MVUIClick msg)
+        {
+            SoundModule.PlayUISound(UISound.Click);
+            MoveToHelper.MoveToScene(MVStateModule.State.Operation);
+        }
+
+        [Handler("GoSpecialMission")]
+        void OnSpecialMission(MVUIClick msg)
+        {
+            SoundModule.PlayUISound(UISound.Click);
+            MoveToHelper.MoveToScene(MVStateModule.State.SpecialMission);
+        }
+
+        [Handler("GoInfinityMode")]
+        void OnInfinityMode(MVUIClick msg)
+        {
+            SoundModule.PlayUISound(UISound.Click);
+            MoveToHelper.MoveToScene(MVStateModule.State.Infinity);
+        }
+
+        [Handler("GoLaboratory")]
+        void OnLaboratory(MVUIClick msg)
+        {
+            SoundModule.PlayUISound(UISound.Click);
+            MoveToHelper.MoveToScene(MVStateModule.State.Laboratory);
+        }
+
+        [Handler("Mission/Play Campaign")]
+        void OnCampaign(MVUIClick msg)
+        {
+            SoundModule.PlayUISound(UISound.Click);
+            MoveToHelper.MoveToScene(MVStateModule.State.CampaignComics);
+        }
+
+        [Handler("EventMode/Show")]
+        void OnEventMode(MVUIClick msg)
+        {
+            SoundModule.PlayUISound(UISound.Click);
+            MoveToHelper.MoveToScene(MVStateModule.State.EventMode);
+        }
+
+        /// <summary>
+        /// The deck is picked first; the match is then looked for with it.
+        /// </summary>
+        [Handler("GoRandomPvp")]
+        void OnRandomPvp(MVUIClick msg)
+        {
+            SoundModule.PlayUISound(UISound.Click);
+
+            var unlockQuery = new UnlockMessage.IsAvailableProgressQuery("Matching", true);
+            if (unlockQuery.Query() && !unlockQuery.IsAvailable)
+            {
+                return;
+            }
+
+            new ModalModule.OpenDeckSelectPopup()
+            {
+                OnClickSelect = () =>
+                {
+                    deckModule.ScriptedDeckInfo = deckModule.CurrentDeckInfo;
+                    RecentDeckHandler.SaveCurrentDuel(deckModule.ScriptedDeckInfo, EvtaRel.Duel.DuelType.RandomPVP);
+                    new MVStateModule.SwitchToMatching(EvtaRel.Duel.DuelType.RandomPVP).Dispatch();
+                }
+            }.Dispatch();
+        }
+
+        [Handler("AttendanceCheck/Show")]
+        void OnAttendanceCheck(MVUIClick msg)
+        {
+            SoundModule.PlayUISound(UISound.Click);
+            attendanceCheckModule.OpenAttendanceCheckPopup();
+        }
+
+        /// <summary>
+        /// The friends popup is a step of the main menu's history: come back to the main menu with
+        /// it open and it opens again; closing it pops the step.
+        /// </summary>
+        [Handler("Friends/Show")]
+        void OnFriends(MVUIClick msg)
+        {
+            SoundModule.PlayUISound(UISound.Click);
+            System.Action open = () => new ModalModule.OpenFriendPopup().Dispatch();
+            new MVStateModule.AddHistory { Name = "Friend", Action = open }.Dispatch();
+            open();
+        }
+
+        [Handler("MailBox/Show")]
+        void OnMailBox(MVUIClick msg)
+        {
+            SoundModule.PlayUISound(UISound.Click);
+            new ModalModule.OpenMailBoxPopup().Dispatch();
+        }
+    }
+}

@@ -1,0 +1,254 @@
+// Part of the engine stand-in (no Unity type): the blank forms of what no written scene or prefab holds,
+// and the default values Unity gives a new object's serialized fields.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    // Unity's serializer fills a new object's serialized fields that are null: a string with "", an array
+    // or list with an empty one, a serializable plain class with a new instance (to its depth limit).
+    // References to engine objects stay null.
+    internal static class SerializedDefaults
+    {
+        const int MaxDepth = 10;
+        static readonly Assembly s_EngineAssembly = typeof(Object).Assembly;
+        static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
+
+        // The fields Unity saves for an object of this type, base classes included.
+        internal static FieldInfo[] SerializedFields(Type type)
+        {
+            if (s_Fields.TryGetValue(type, out FieldInfo[] cached))
+                return cached;
+            var list = new List<FieldInfo>();
+            for (Type t = type; t != null && t != typeof(Object) && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (ObjectCloner.IsSerialized(f))
+                        list.Add(f);
+                }
+            }
+            FieldInfo[] fields = list.ToArray();
+            s_Fields[type] = fields;
+            return fields;
+        }
+
+        internal static void Fill(object target) { Fill(target, 0); }
+
+        static void Fill(object target, int depth)
+        {
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+            {
+                Type t = f.FieldType;
+                object value = f.GetValue(target);
+                if (value == null)
+                {
+                    value = DefaultFor(t, depth);
+                    if (value != null)
+                        f.SetValue(target, value);
+                }
+                else if (IsPlainStruct(t) && depth < MaxDepth)
+                {
+                    // The field holds a copy: fill it and store it back.
+                    Fill(value, depth + 1);
+                    f.SetValue(target, value);
+                }
+            }
+        }
+
+        static bool IsPlainStruct(Type t)
+        {
+            return t.IsValueType && !t.IsPrimitive && !t.IsEnum && t != typeof(decimal) && t.Assembly != s_EngineAssembly;
+        }
+
+        static object DefaultFor(Type t, int depth)
+        {
+            if (t == typeof(string))
+                return string.Empty;
+            if (typeof(Object).IsAssignableFrom(t) || t.IsValueType)
+                return null;
+            if (t.IsArray)
+                return Array.CreateInstance(t.GetElementType(), 0);
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                return Activator.CreateInstance(t);
+            if (depth >= MaxDepth || t.IsAbstract)
+                return null;
+            object instance = EngineCore.CreateInstance(t);
+            Fill(instance, depth + 1);
+            return instance;
+        }
+    }
+
+    // Placeholders: the blank stand-ins for objects that no written scene or prefab holds. A blank
+    // scene (loaded by name with no layout) makes what GameObject.Find asks of it; a placeholder object
+    // makes the children Transform.Find asks for and the components GetComponent asks for, and a
+    // component made so gets placeholders for its missing references. Objects the game makes itself
+    // never make anything.
+    internal static class Placeholders
+    {
+        // How deep a made component's component references are made in turn.
+        const int MaxFillDepth = 3;
+        static readonly Assembly s_EngineAssembly = typeof(Object).Assembly;
+
+        static bool CanAdd(Type type)
+        {
+            return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters;
+        }
+
+        // GetComponent on a placeholder: the component is added, and wakes as on any object.
+        internal static Component Materialize(GameObject go, Type type)
+        {
+            if (go.m_Destroyed || !CanAdd(type))
+                return null;
+            return EngineCore.AddComponent(go, type, 0);
+        }
+
+        // A placeholder child; under a RectTransform it gets one too, as UI objects have.
+        internal static Transform CreateChild(Transform parent, string name)
+        {
+            return CreateChild(parent, name, parent is RectTransform);
+        }
+
+        static Transform CreateChild(Transform parent, string name, bool rect)
+        {
+            var go = new GameObject(name, true);
+            EngineCore.AddBareTransform(go, rect);
+            go.m_Placeholder = true;
+            Transform t = go.transform;
+            t.m_Parent = parent;
+            parent.m_Children.Add(t);
+            return t;
+        }
+
+        // GameObject.Find in a blank active scene: the path's missing objects are made in that scene,
+        // below the deepest active object of the scene that the path already reaches.
+        internal static GameObject MaterializePath(string path)
+        {
+            bool rooted = path.StartsWith("/");
+            var parts = new List<string>(path.Split('/'));
+            parts.RemoveAll(p => p.Length == 0);
+            if (parts.Count == 0)
+                return null;
+
+            SceneData scene = EngineCore.s_ActiveScene;
+            Transform best = null;
+            int matched = 0;
+            var objects = new List<GameObject>();
+            foreach (GameObject root in scene.Roots.ToArray())
+            {
+                if (!root.m_Destroyed)
+                    EngineCore.CollectHierarchy(root, objects);
+            }
+            foreach (GameObject go in objects)
+            {
+                if (go.name != parts[0] || !go.activeInHierarchy || (rooted && !ReferenceEquals(go.transform.m_Parent, null)))
+                    continue;
+                Transform t = go.transform;
+                int n = 1;
+                while (n < parts.Count)
+                {
+                    Transform next = null;
+                    foreach (Transform child in t.m_Children)
+                    {
+                        if (!child.m_Destroyed && child.gameObject.name == parts[n] && child.gameObject.activeInHierarchy)
+                        {
+                            next = child;
+                            break;
+                        }
+                    }
+                    if (next == null)
+                        break;
+                    t = next;
+                    n++;
+                }
+                if (n > matched)
+                {
+                    best = t;
+                    matched = n;
+                }
+            }
+            if (best == null)
+            {
+                var root = new GameObject(parts[0], true);
+                EngineCore.AddBareTransform(root, false);
+                root.m_Placeholder = true;
+                EngineCore.AddRoot(scene, root);
+                best = root.transform;
+                matched = 1;
+            }
+            for (int i = matched; i < parts.Count; i++)
+                best = CreateChild(best, parts[i]);
+            return best.gameObject;
+        }
+
+        // A component made for a placeholder: each reference field of the game's own that is empty gets a
+        // placeholder. A GameObject or Transform field gets a child named after the field; a component
+        // field gets such a child holding that component (made in turn, to MaxFillDepth); an art field gets
+        // the blank art. Arrays and lists stay empty; references the engine's own components keep stay
+        // as they are.
+        internal static void FillReferences(Component component, int depth)
+        {
+            FillReferences(component, component, depth, 0);
+        }
+
+        static void FillReferences(Component owner, object target, int depth, int nesting)
+        {
+            foreach (FieldInfo f in SerializedDefaults.SerializedFields(target.GetType()))
+            {
+                if (f.DeclaringType.Assembly == s_EngineAssembly)
+                    continue;
+                Type t = f.FieldType;
+                object current = f.GetValue(target);
+                if (!typeof(Object).IsAssignableFrom(t))
+                {
+                    // A serializable plain class or struct: its own references are filled too.
+                    if (current != null && nesting < MaxFillDepth && !t.IsArray && !t.IsPrimitive && !t.IsEnum && t != typeof(string) &&
+                        !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
+                    {
+                        FillReferences(owner, current, depth, nesting + 1);
+                        if (t.IsValueType)
+                            f.SetValue(target, current);
+                    }
+                    continue;
+                }
+                if (!ReferenceEquals(current, null))
+                    continue;
+                Object value = MakeReference(owner, t, f.Name, depth);
+                if (value != null)
+                    f.SetValue(target, value);
+            }
+        }
+
+        static Object MakeReference(Component owner, Type type, string name, int depth)
+        {
+            Transform parent = owner.transform;
+            if (type == typeof(GameObject))
+                return CreateChild(parent, name).gameObject;
+            if (type == typeof(Transform))
+                return CreateChild(parent, name);
+            if (type == typeof(RectTransform))
+                return CreateChild(parent, name, true);
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                if (depth >= MaxFillDepth || !CanAdd(type))
+                    return null;
+                Transform child = CreateChild(parent, name);
+                return EngineCore.AddComponent(child.gameObject, type, depth + 1);
+            }
+            return Resources.MakePlaceholder(type, name);
+        }
+
+        // A missing prefab: a template in no scene, never active, named after the asset; its copies are
+        // placeholders.
+        internal static GameObject CreatePrefab(string name)
+        {
+            var go = new GameObject(name, true);
+            EngineCore.AddBareTransform(go, false);
+            go.m_Placeholder = true;
+            go.m_IsAsset = true;
+            return go;
+        }
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using Melvezo;
+using UnityEngine;
+using Xunit;
+using ZenviRen.AssetBundle;
+using ZenviRen.Data;
+
+namespace Program.Tests.Assets
+{
+    /// <summary>
+    /// Job 2: the start (StartSceneModule) settles the asset bundles through the AssetBundleModule
+    /// the bootstrap registers; with the AssetBundleSimulator (the default) nothing is downloaded,
+    /// the loading steps report their progress, the tables load and the play starts.
+    /// </summary>
+    public class AssetBundleTests : IDisposable
+    {
+        readonly List<string> messages = new List<string>();
+
+        public AssetBundleTests()
+        {
+            EngineHost.Reset();
+            GameSystem.Cleanup();
+        }
+
+        public void Dispose()
+        {
+            GameSystem.Cleanup();
+            EngineHost.Reset();
+        }
+
+        static void RunUntil(Func<bool> done, int maxFrames = 300)
+        {
+            for (int i = 0; i < maxFrames && !done(); ++i)
+                EngineHost.Frame();
+            Assert.True(done(), "not reached in " + maxFrames + " frames");
+        }
+
+        [Fact]
+        public void StartSettlesTheBundlesAndInitializesTheTables()
+        {
+            // The example's Program class is hidden here by this project's Program namespace.
+            Type.GetType("Program, Example", true).GetMethod("LoadStartScene").Invoke(null, null);
+            RunUntil(() => GameSystem.IsInitialized);
+            var bundles = GameSystem.FindModule<AssetBundleModule>();
+            Assert.Same(bundles, AssetBundleManager.Module);
+            Assert.Equal(AssetBundleModule.Status.None, bundles.CurrentStatus);
+            var dispatcher = GameSystem.Dispatcher;
+            dispatcher.RegisterHandler<AssetBundleModule.LoadingProgress>(m => messages.Add("Loading " + m.CurrentLoadingCount + "/" + m.TotalLoadingCount));
+            dispatcher.RegisterHandler<AssetBundleModule.DownloadableAssetBundleSizeMessage>(m => messages.Add("Download " + m.DownloadTotalSize));
+            dispatcher.RegisterHandler<AssetBundleModule.LoadingCompleteMessage>(m => messages.Add("Complete " + DB.IsInitialized));
+            dispatcher.RegisterHandler<AssetBundleModule.StartPlayMessage>(m => messages.Add("Play"));
+
+            RunUntil(() => bundles.CurrentStatus == AssetBundleModule.Status.ReadyFully);
+
+            Assert.Equal(new[] { "Loading 0/0", "Download 0", "Loading 0/0", "Complete True", "Play" }, messages);
+            Assert.True(AssetBundleManager.IsReady && AssetBundleManager.IsDownloadCompleted);
+            Assert.Equal("SpiderManPeterParker", DB.LeaderDataRepository.Find("SpiderManPeterParker").Name);
+            var size = new AssetBundleModule.TryGetDownloadableAssetBundleSizeQuery();
+            Assert.True(size.Query());
+            Assert.Equal(0L, size.DownloadTotalSize);
+        }
+    }
+}
