@@ -63,11 +63,14 @@ public class MVEditorBootstrap : IBootstrap
         GameSystem.RegisterModule(new SeasonalControlModule());
         GameSystem.RegisterModule(new MVSceneLoadModule());
         GameSystem.RegisterModule(new MVStateModule());
+        GameSystem.RegisterModule(new MVUIInputModule());
         GameSystem.RegisterModule(new ZenviRen.AssetBundle.AssetBundleModule());
         GameSystem.RegisterModule(new BackgroundDownloadIndicatorModule());
         GameSystem.RegisterModule(new RPCModule());
         GameSystem.RegisterModule(new ServerDataModule());
         GameSystem.RegisterModule(new LoginModule());
         GameSystem.RegisterModule(new ToyModule());
+        GameSystem.RegisterModule(new ZenviRen.Sound.SoundSceneController());
+        GameSystem.RegisterModule(new ZenviRen.Sound.SoundModule());
     }
 }

@@ -295,6 +295,7 @@ public partial class MVStateModule : Module
     {
         yield return null;
 
+        OnStateSwitching(State.None, State.Start);
         EnterState(State.Start, null);
         FinishSwitch(State.Start, State.None);
     }

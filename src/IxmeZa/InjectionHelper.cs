@@ -6,8 +6,8 @@ using UnityEngine;
 namespace IxmeZa
 {
     /// <summary>
-    /// The attributes of a class shown with its own prefab. They are Melvezo's, so a file that
-    /// imports both Melvezo and InjectionHelper names one attribute either way.
+    /// InjectionHelper's attributes, kinds of Melvezo's. They stand in this base so that "using
+    /// static IxmeZa.InjectionHelper" does not put them beside Melvezo's of the same names.
     /// </summary>
     public class InjectionHelperAttributes
     {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace Melvezo
@@ -13,6 +14,86 @@ namespace Melvezo
             {
                 list.Add(item);
             }
+        }
+
+        /// <summary>
+        /// Adds the item unless it is null.
+        /// </summary>
+        public static void AddIfNotNull<T>(this List<T> list, T item) where T : class
+        {
+            if (item != null)
+            {
+                list.Add(item);
+            }
+        }
+
+        public static bool IsEmpty<T>(this List<T> list)
+        {
+            return list.Count == 0;
+        }
+
+        public static T LastElement<T>(this List<T> list)
+        {
+            return list[list.Count - 1];
+        }
+
+        /// <summary>
+        /// Adds count default items.
+        /// </summary>
+        public static void Fill<T>(this List<T> list, int count)
+        {
+            for (var i = 0; i < count; i++)
+            {
+                list.Add(default(T));
+            }
+        }
+
+        /// <summary>
+        /// Puts the items in a random order, each order as likely.
+        /// </summary>
+        public static void Shuffle<T>(this List<T> list)
+        {
+            for (var i = list.Count - 1; i > 0; i--)
+            {
+                var j = UnityEngine.Random.Range(0, i + 1);
+                var item = list[i];
+                list[i] = list[j];
+                list[j] = item;
+            }
+        }
+
+        /// <summary>
+        /// Removes the items that are a T and match, and returns them in their order.
+        /// </summary>
+        public static List<T> PopAll<T>(this System.Collections.IList list, Func<T, bool> match)
+        {
+            var popped = new List<T>();
+            for (var i = 0; i < list.Count; )
+            {
+                if (list[i] is T item && match(item))
+                {
+                    popped.Add(item);
+                    list.RemoveAt(i);
+                }
+                else
+                {
+                    i++;
+                }
+            }
+            return popped;
+        }
+
+        /// <summary>
+        /// A new list of each item converted.
+        /// </summary>
+        public static List<TResult> Convert<T, TResult>(this List<T> list, Func<T, TResult> convert)
+        {
+            var result = new List<TResult>(list.Count);
+            foreach (var item in list)
+            {
+                result.Add(convert(item));
+            }
+            return result;
         }
 
         /// <summary>

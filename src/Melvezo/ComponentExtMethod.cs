@@ -11,5 +11,15 @@ namespace Melvezo
         {
             component.gameObject.SetActive(value);
         }
+
+        public static bool GetActiveSelf(this Component component)
+        {
+            return component.gameObject.activeSelf;
+        }
+
+        public static T GetOrAddComponent<T>(this Component component) where T : Component
+        {
+            return component.gameObject.GetOrAddComponent<T>();
+        }
     }
 }

@@ -22,6 +22,14 @@ namespace Melvezo
                 return defaultValue;
             return value;
         }
+
+        /// <summary>
+        /// Sets the value under key, adding the key when it is missing.
+        /// </summary>
+        public static void AddOrUpdate<TKey, TValue>(this IDictionary<TKey, TValue> dict, TKey key, TValue value)
+        {
+            dict[key] = value;
+        }
     }
 
     public static class ListExtMethod

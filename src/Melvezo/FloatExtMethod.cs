@@ -16,5 +16,13 @@ namespace Melvezo
         {
             return Mathf.Abs(a - b) <= tolerance;
         }
+
+        /// <summary>
+        /// A number: neither NaN nor infinite.
+        /// </summary>
+        public static bool IsValid(this float a)
+        {
+            return !float.IsNaN(a) && !float.IsInfinity(a);
+        }
     }
 }

@@ -181,6 +181,11 @@ namespace Melvezo
 	{
 		public MessageBase() { }
 
+		/// <summary>
+		/// The object the message comes from, set by the assistant that sends it.
+		/// </summary>
+		public GameObject GameObject;
+
 
 
 

@@ -15,6 +15,30 @@ namespace Melvezo
         }
 
         /// <summary>
+        /// The string without prefix at its start; unchanged when it does not start with it.
+        /// </summary>
+        public static string RemovePrefix(this string str, string prefix)
+        {
+            return str.StartsWith(prefix, System.StringComparison.Ordinal) ? str.Substring(prefix.Length) : str;
+        }
+
+        /// <summary>
+        /// The string without suffix at its end; unchanged when it does not end with it.
+        /// </summary>
+        public static string RemoveSuffix(this string str, string suffix)
+        {
+            return str.EndsWith(suffix, System.StringComparison.Ordinal) ? str.Substring(0, str.Length - suffix.Length) : str;
+        }
+
+        /// <summary>
+        /// The characters from startIndex up to endIndex, that one excluded.
+        /// </summary>
+        public static string SubstringByIndex(this string str, int startIndex, int endIndex)
+        {
+            return str.Substring(startIndex, endIndex - startIndex);
+        }
+
+        /// <summary>
         /// The first length characters.
         /// </summary>
         public static string FromLeft(this string str, int length)
@@ -53,6 +77,39 @@ namespace Melvezo
             if (matches.Count == 3)
                 return Quaternion.Euler(v[0], v[1], v[2]);
             return new Quaternion(v[0], v[1], v[2], v[3]);
+        }
+
+        /// <summary>
+        /// The number the string holds, or defaultValue when it holds none.
+        /// </summary>
+        public static int ToInt(this string str, int defaultValue = 0)
+        {
+            int value;
+            return int.TryParse(str, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+        }
+
+        public static long ToLong(this string str, long defaultValue = 0)
+        {
+            long value;
+            return long.TryParse(str, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+        }
+
+        /// <summary>
+        /// The enum value of that name; an unknown name throws.
+        /// </summary>
+        public static T Parse<T>(this string str) where T : struct, System.Enum
+        {
+            return (T)System.Enum.Parse(typeof(T), str);
+        }
+
+        /// <summary>
+        /// Creates the folders a file path needs.
+        /// </summary>
+        public static void AssurePath(this string path)
+        {
+            var directory = System.IO.Path.GetDirectoryName(path);
+            if (!string.IsNullOrEmpty(directory))
+                System.IO.Directory.CreateDirectory(directory);
         }
 
         static float[] ParseNumbers(string str, int count)

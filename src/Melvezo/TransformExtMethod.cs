@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Melvezo
@@ -10,6 +11,65 @@ namespace Melvezo
             var scale = tr.localScale;
             scale.x = x;
             tr.localScale = scale;
+        }
+
+        public static void SetLocalScaleY(this Transform tr, float y)
+        {
+            var scale = tr.localScale;
+            scale.y = y;
+            tr.localScale = scale;
+        }
+
+        public static void SetLocalPositionX(this Transform tr, float x)
+        {
+            var position = tr.localPosition;
+            position.x = x;
+            tr.localPosition = position;
+        }
+
+        public static void SetLocalPositionY(this Transform tr, float y)
+        {
+            var position = tr.localPosition;
+            position.y = y;
+            tr.localPosition = position;
+        }
+
+        public static void SetLocalPositionZ(this Transform tr, float z)
+        {
+            var position = tr.localPosition;
+            position.z = z;
+            tr.localPosition = position;
+        }
+
+        /// <summary>
+        /// The descendant at a path below this one ("A/B"), or null.
+        /// </summary>
+        public static Transform FindChildByPath(this Transform tr, string path)
+        {
+            return tr.Find(path);
+        }
+
+        public static T FindChildByPath<T>(this Transform tr, string path) where T : Component
+        {
+            var found = tr.Find(path);
+            return found != null ? found.GetComponent<T>() : null;
+        }
+
+        /// <summary>
+        /// Every T on this object and below it, inactive ones included.
+        /// </summary>
+        public static List<T> FindChilds<T>(this Transform tr) where T : Component
+        {
+            return new List<T>(tr.GetComponentsInChildren<T>(true));
+        }
+
+        /// <summary>
+        /// Destroys every child; they are gone at the end of the frame.
+        /// </summary>
+        public static void ClearChildren(this Transform tr)
+        {
+            for (var i = tr.childCount - 1; i >= 0; i--)
+                UnityEngine.Object.Destroy(tr.GetChild(i).gameObject);
         }
 
         /// <summary>
@@ -93,6 +153,67 @@ namespace Melvezo
         {
             var found = gameObj.transform.Find(path);
             return found != null ? found.gameObject : null;
+        }
+
+        public static T FindChild<T>(this GameObject gameObj, string path) where T : Component
+        {
+            var found = gameObj.transform.Find(path);
+            return found != null ? found.GetComponent<T>() : null;
+        }
+
+        /// <summary>
+        /// The first T on this object or below it, inactive ones included.
+        /// </summary>
+        public static T GetComponentDeep<T>(this GameObject gameObj) where T : Component
+        {
+            return gameObj.GetComponentInChildren<T>(true);
+        }
+
+        /// <summary>
+        /// The first T on this object or below it, inactive ones included.
+        /// </summary>
+        public static T FindDownward<T>(this GameObject gameObj) where T : Component
+        {
+            return gameObj.GetComponentInChildren<T>(true);
+        }
+
+        /// <summary>
+        /// A new empty child at the parent's origin; a RectTransform one under a RectTransform.
+        /// </summary>
+        public static GameObject AddChild(this GameObject gameObj, string name)
+        {
+            var child = gameObj.transform is RectTransform ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+            child.transform.SetParent(gameObj.transform, false);
+            return child;
+        }
+
+        /// <summary>
+        /// A copy of the object under that name, at the root until it is given a parent.
+        /// </summary>
+        public static GameObject Clone(this GameObject gameObj, string name)
+        {
+            var clone = UnityEngine.Object.Instantiate(gameObj);
+            clone.name = name;
+            return clone;
+        }
+
+        public static void Activate(this GameObject gameObj)
+        {
+            gameObj.SetActive(true);
+        }
+
+        public static void Deactivate(this GameObject gameObj)
+        {
+            gameObj.SetActive(false);
+        }
+
+        /// <summary>
+        /// Puts this object and everything below it on the layer.
+        /// </summary>
+        public static void SetLayerToChildren(this GameObject gameObj, int layer)
+        {
+            foreach (var tr in gameObj.GetComponentsInChildren<Transform>(true))
+                tr.gameObject.layer = layer;
         }
     }
 }

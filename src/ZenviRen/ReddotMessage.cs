@@ -1,6 +1,6 @@
+using ZenviRen.UI.MainMenu;
 using ZenviRen.Data;
 using Melvezo;
-using ZenviRen.UI.MainMenu;
 
 namespace ZenviRen
 {

@@ -1,10 +1,9 @@
 using ZenviRen.Sound;
 using EvtaRel;
-using ZenviRen.MoneyModule;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
-using MVStateModule;
+using static MVStateModule;
 
 namespace ZenviRen
 {

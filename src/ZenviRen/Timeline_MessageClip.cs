@@ -1,7 +1,5 @@
 using System;
 using Melvezo;
-using Melvezo.Core.Collection;
-using Melvezo.Core.Runtime;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Playables;

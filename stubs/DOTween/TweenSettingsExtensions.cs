@@ -44,6 +44,19 @@ namespace DG.Tweening
             return t;
         }
 
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            if (t != null) t.target = target;
+            return t;
+        }
+
+        // True moves the tween by unscaled time.
+        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
+        {
+            if (t != null) t.isIndependentUpdate = isIndependentUpdate;
+            return t;
+        }
+
         public static T SetAs<T>(this T t, TweenParams tweenParams) where T : Tween
         {
             if (t == null || tweenParams == null) return t;

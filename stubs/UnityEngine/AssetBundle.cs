@@ -1,6 +1,6 @@
 // Stand-in for Unity's asset bundles: state holders. A bundle file that exists opens as a bundle the
 // engine cannot look into: it lists no assets; art asked from it is a blank placeholder of the asked
-// type, other assets are not there.
+// type, a prefab a blank placeholder prefab; other assets are not there.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -81,6 +81,17 @@ namespace UnityEngine
             string key = type.FullName + "|" + name;
             if (m_Assets.TryGetValue(key, out Object cached) && cached != null)
                 return cached;
+            if (Placeholders.IsPrefabType(type))
+            {
+                // A prefab the bundle has not got: one blank placeholder prefab per name.
+                string prefabKey = "prefab|" + name;
+                if (!m_Assets.TryGetValue(prefabKey, out Object prefab) || prefab == null)
+                {
+                    prefab = Placeholders.CreatePrefab(Path.GetFileNameWithoutExtension(name));
+                    m_Assets[prefabKey] = prefab;
+                }
+                return Placeholders.FromPrefab((GameObject)prefab, type);
+            }
             Object asset = Resources.MakePlaceholder(type, Path.GetFileNameWithoutExtension(name));
             if (asset != null)
                 m_Assets[key] = asset;

@@ -298,6 +298,8 @@ namespace UnityEngine
             }
             old.m_Children.Clear();
             old.m_Destroyed = true;
+            if (t is RectTransform rect)
+                rect.AnchoredPositionFromPlace();
             go.m_Components[0] = t;
             return t;
         }
@@ -529,6 +531,9 @@ namespace UnityEngine
                 AddRoot(scene, go);
             else
                 parent.m_Children.Add(t);
+            // A UI object keeps its anchored position in its new parent.
+            if (t is RectTransform rect)
+                rect.PlaceFromAnchoredPosition();
 
             if (worldPositionStays)
             {
@@ -866,6 +871,8 @@ namespace UnityEngine
             {
                 ct.m_Parent = parent;
                 parent.m_Children.Add(ct);
+                if (ct is RectTransform rect)
+                    rect.PlaceFromAnchoredPosition();
                 if (position.HasValue)
                 {
                     ct.position = position.Value;
@@ -882,6 +889,8 @@ namespace UnityEngine
                 AddRoot(s_ActiveScene, clone);
                 ct.m_LocalPosition = position ?? worldPosition;
                 ct.m_LocalRotation = rotation ?? worldRotation;
+                if (ct is RectTransform rect)
+                    rect.AnchoredPositionFromPlace();
             }
 
             if (clone.activeInHierarchy)

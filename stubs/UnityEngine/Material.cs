@@ -79,8 +79,6 @@ namespace UnityEngine
         public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name), default(Color)); }
         public Color GetColor(int nameID) { return GetColor(nameID, default(Color)); }
         Color GetColor(int nameID, Color fallback) { return m_Properties.TryGetValue(nameID, out object v) && v is Color c ? c : fallback; }
-        public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
-        public Vector4 GetVector(int nameID) { return m_Properties.TryGetValue(nameID, out object v) && v is Vector4 c ? c : Vector4.zero; }
         public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
 
         public Texture GetTexture(int nameID)
@@ -100,6 +98,5 @@ namespace UnityEngine
 
         public void EnableKeyword(string keyword) { m_Keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
     }
 }

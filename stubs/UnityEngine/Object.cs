@@ -98,6 +98,9 @@ namespace UnityEngine
             EngineCore.ScheduleDestroy(obj, t);
         }
 
+        // The older name of Destroy, which the code still calls.
+        public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
+
         public static void DestroyImmediate(Object obj)
         {
             if (ReferenceEquals(obj, null) || obj.m_Destroyed)

@@ -304,9 +304,7 @@ namespace UnityEngine
         public bool isPlaying { get { return m_Playing && !m_Paused; } }
         public bool isPaused { get { return m_Paused; } }
         public bool isStopped { get { return !m_Playing && !m_Paused; } }
-        public bool isEmitting { get { return isPlaying; } }
         public float time { get { return m_Time; } set { m_Time = value; } }
-        public int particleCount { get { return 0; } }
 
         // This system and, when asked, the systems below it.
         List<ParticleSystem> Systems(bool withChildren)
@@ -374,8 +372,6 @@ namespace UnityEngine
                 ps.m_Paused = true;
             }
         }
-
-        public void Emit(int count) {}
 
         public bool IsAlive() { return IsAlive(true); }
 

@@ -44,7 +44,7 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        [NonSerialized] bool m_Enabled = true;
+        [SerializeField] bool m_Enabled = true;
         [SerializeField] bool m_IsTrigger;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }

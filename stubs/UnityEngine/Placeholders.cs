@@ -75,7 +75,16 @@ namespace UnityEngine
                 return Activator.CreateInstance(t);
             if (depth >= MaxDepth || t.IsAbstract)
                 return null;
-            object instance = EngineCore.CreateInstance(t);
+            object instance;
+            try
+            {
+                instance = EngineCore.CreateInstance(t);
+            }
+            catch (Exception)
+            {
+                // A constructor that throws leaves the field empty.
+                return null;
+            }
             Fill(instance, depth + 1);
             return instance;
         }
@@ -238,6 +247,18 @@ namespace UnityEngine
                 return EngineCore.AddComponent(child.gameObject, type, depth + 1);
             }
             return Resources.MakePlaceholder(type, name);
+        }
+
+        // A GameObject or a component that can be added: what a prefab asset is loaded as.
+        internal static bool IsPrefabType(Type type)
+        {
+            return type == typeof(GameObject) || CanAdd(type);
+        }
+
+        // The prefab, or the component of the asked type on it (made when missing).
+        internal static Object FromPrefab(GameObject prefab, Type type)
+        {
+            return type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
         }
 
         // A missing prefab: a template in no scene, never active, named after the asset; its copies are

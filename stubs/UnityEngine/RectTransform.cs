@@ -20,10 +20,11 @@ namespace UnityEngine
 
         RectTransform() {}
 
-        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
+        // The anchored position is kept when anchors or pivot change; the local position follows.
+        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; PlaceFromAnchoredPosition(); } }
+        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; PlaceFromAnchoredPosition(); } }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
-        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
+        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; PlaceFromAnchoredPosition(); } }
 
         public Vector2 anchoredPosition
         {
@@ -31,8 +32,7 @@ namespace UnityEngine
             set
             {
                 m_AnchoredPosition = value;
-                Vector3 p = localPosition;
-                localPosition = new Vector3(value.x, value.y, p.z);
+                PlaceFromAnchoredPosition();
             }
         }
 
@@ -42,8 +42,40 @@ namespace UnityEngine
             set
             {
                 m_AnchoredPosition = new Vector2(value.x, value.y);
-                localPosition = value;
+                Vector2 reference = AnchorReference;
+                localPosition = new Vector3(reference.x + value.x, reference.y + value.y, value.z);
             }
+        }
+
+        // The point in the parent's space that the anchored position is measured from: the anchors'
+        // reference point (between them, by the pivot) in the parent's rect. A root has none.
+        Vector2 AnchorReference
+        {
+            get
+            {
+                var parentRect = parent as RectTransform;
+                if (parentRect == null)
+                    return Vector2.zero;
+                Rect p = parentRect.rect;
+                return new Vector2(
+                    p.xMin + p.width * Mathf.Lerp(m_AnchorMin.x, m_AnchorMax.x, m_Pivot.x),
+                    p.yMin + p.height * Mathf.Lerp(m_AnchorMin.y, m_AnchorMax.y, m_Pivot.y));
+            }
+        }
+
+        // The local position for the anchored position (after a change of anchors, pivot or parent).
+        internal void PlaceFromAnchoredPosition()
+        {
+            Vector2 reference = AnchorReference;
+            Vector3 p = localPosition;
+            localPosition = new Vector3(reference.x + m_AnchoredPosition.x, reference.y + m_AnchoredPosition.y, p.z);
+        }
+
+        // The anchored position for the local position (after the local or world position was set).
+        internal void AnchoredPositionFromPlace()
+        {
+            Vector2 reference = AnchorReference;
+            m_AnchoredPosition = new Vector2(m_LocalPosition.x - reference.x, m_LocalPosition.y - reference.y);
         }
 
         Vector2 ParentSize

@@ -1,6 +1,5 @@
-// Stand-in for Unity's renderers, meshes and lights (Renderer, MeshRenderer, SkinnedMeshRenderer,
-// TrailRenderer, SpriteRenderer, MeshFilter, Mesh, MaterialPropertyBlock, TextMesh, Light): state
-// holders; nothing is drawn.
+// Stand-in for Unity's renderers and meshes (Renderer, MeshRenderer, SkinnedMeshRenderer, TrailRenderer,
+// MeshFilter, Mesh, MaterialPropertyBlock, TextMesh): state holders; nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -9,16 +8,13 @@ namespace UnityEngine
     public class Renderer : Component
     {
         [SerializeField] Material[] m_Materials = new Material[0];
-        [NonSerialized] bool m_Enabled = true;
+        [SerializeField] bool m_Enabled = true;
         [SerializeField] int m_SortingOrder;
-        [SerializeField] int m_SortingLayerID;
         [NonSerialized] MaterialPropertyBlock m_Block;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-        public int sortingLayerID { get { return m_SortingLayerID; } set { m_SortingLayerID = value; } }
-        public string sortingLayerName { get { return SortingLayer.IDToName(m_SortingLayerID); } set { m_SortingLayerID = SortingLayer.NameToID(value); } }
 
         public Material sharedMaterial
         {
@@ -79,21 +75,6 @@ namespace UnityEngine
         public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
         public void SetPropertyBlock(MaterialPropertyBlock properties) { m_Block = properties; }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            if (dest == null)
-                return;
-            dest.Clear();
-            if (m_Block != null)
-                dest.CopyFrom(m_Block);
-        }
-    }
-
-    public static class SortingLayer
-    {
-        public static int NameToID(string name) { return name == "Default" || string.IsNullOrEmpty(name) ? 0 : Animator.StringToHash(name); }
-        public static string IDToName(int id) { return id == 0 ? "Default" : string.Empty; }
     }
 
     public class MeshRenderer : Renderer {}
@@ -114,19 +95,6 @@ namespace UnityEngine
         public bool emitting { get { return m_Emitting; } set { m_Emitting = value; } }
 
         public void Clear() {}
-    }
-
-    public sealed class SpriteRenderer : Renderer
-    {
-        [SerializeField] Sprite m_Sprite;
-        [SerializeField] Color m_Color = Color.white;
-        [SerializeField] bool m_FlipX;
-        [SerializeField] bool m_FlipY;
-
-        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public Color color { get { return m_Color; } set { m_Color = value; } }
-        public bool flipX { get { return m_FlipX; } set { m_FlipX = value; } }
-        public bool flipY { get { return m_FlipY; } set { m_FlipY = value; } }
     }
 
     public sealed class MeshFilter : Component
@@ -203,7 +171,6 @@ namespace UnityEngine
             m_Normals = normals;
         }
 
-        public void RecalculateBounds() {}
     }
 
     public sealed class MaterialPropertyBlock
@@ -213,12 +180,6 @@ namespace UnityEngine
         public bool isEmpty { get { return m_Values.Count == 0; } }
 
         public void Clear() { m_Values.Clear(); }
-
-        internal void CopyFrom(MaterialPropertyBlock other)
-        {
-            foreach (KeyValuePair<int, object> pair in other.m_Values)
-                m_Values[pair.Key] = pair.Value;
-        }
 
         public void SetFloat(string name, float value) { m_Values[Shader.PropertyToID(name)] = value; }
         public void SetFloat(int nameID, float value) { m_Values[nameID] = value; }
@@ -263,25 +224,5 @@ namespace UnityEngine
         public float characterSize { get { return m_CharacterSize; } set { m_CharacterSize = value; } }
         public float lineSpacing { get { return m_LineSpacing; } set { m_LineSpacing = value; } }
         public Color color { get { return m_Color; } set { m_Color = value; } }
-    }
-
-    public enum LightType
-    {
-        Spot = 0,
-        Directional = 1,
-        Point = 2,
-    }
-
-    public sealed class Light : Behaviour
-    {
-        [SerializeField] LightType m_Type = LightType.Point;
-        [SerializeField] Color m_Color = Color.white;
-        [SerializeField] float m_Intensity = 1f;
-        [SerializeField] float m_Range = 10f;
-
-        public LightType type { get { return m_Type; } set { m_Type = value; } }
-        public Color color { get { return m_Color; } set { m_Color = value; } }
-        public float intensity { get { return m_Intensity; } set { m_Intensity = value; } }
-        public float range { get { return m_Range; } set { m_Range = value; } }
     }
 }

@@ -145,7 +145,7 @@ namespace UnityEngine
             }
             // The engine does not decode art: a file that is there and one that is missing both give
             // a blank object of the asked type.
-            if (type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface))
+            if (Placeholders.IsPrefabType(type))
                 return LoadPrefab(path, name, type);
             return MakePlaceholder(type, name);
         }
@@ -160,8 +160,7 @@ namespace UnityEngine
                 cached = Placeholders.CreatePrefab(name);
                 s_Loaded[key] = cached;
             }
-            var prefab = (GameObject)cached;
-            return type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
+            return Placeholders.FromPrefab((GameObject)cached, type);
         }
 
         // A blank object of an art type, or null for types that are not art.

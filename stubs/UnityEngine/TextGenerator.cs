@@ -148,12 +148,5 @@ namespace UnityEngine
             Populate(str, settings);
             return m_Size.x;
         }
-
-        public float GetPreferredHeight(string str, TextGenerationSettings settings)
-        {
-            settings.verticalOverflow = VerticalWrapMode.Overflow;
-            Populate(str, settings);
-            return m_Size.y;
-        }
     }
 }

@@ -28,7 +28,13 @@ namespace UnityEngine
         public Vector3 localPosition
         {
             get { return m_LocalPosition; }
-            set { m_LocalPosition = value; Changed(); }
+            set
+            {
+                m_LocalPosition = value;
+                if (this is RectTransform rect)
+                    rect.AnchoredPositionFromPlace();
+                Changed();
+            }
         }
 
         public Quaternion localRotation

@@ -21,9 +21,9 @@ namespace ZenviRen.AssetBundle
     ///
     /// With the config AssetBundleSimulator on (the default) no bundle file is read: every bundle
     /// counts as present and settled, and the asset "b" of the bundle "x/a@app" is the bundle
-    /// resource "x/a/b". With it off, the bundles are the files in the local bundle folder
-    /// (persistentDataPath/DLC), each loaded when first settled. Nothing in either is missing, so
-    /// the download size is 0 and nothing is downloaded.
+    /// resource "x/a/b"; no bundle is listed as valid. With it off, the bundles are the files in
+    /// the local bundle folder (persistentDataPath/DLC), each loaded when first settled. Nothing
+    /// in either is missing, so the download size is 0 and nothing is downloaded.
     /// </summary>
     public partial class AssetBundleModule
     {
@@ -285,13 +285,8 @@ namespace ZenviRen.AssetBundle
             if (IsSimulator)
                 return Resources.LoadAll<UnityEngine.Object>(SimulatedPath(bundleName)).Select(asset => asset.name).ToArray();
 
-            if (!SettleAssetBundle(bundleName))
-            {
-                if (showErrorLog)
-                    Debug.LogErrorFormat("에셋번들 {0}이 존재하지 않습니다.", bundleName);
-                return null;
-            }
-            return bundles[bundleName].AssetBundle.GetAllAssetNames();
+            var bundle = SettledBundle(bundleName, showErrorLog);
+            return bundle != null ? bundle.GetAllAssetNames() : null;
         }
 
         public T LoadAsset<T>(string bundleName, string assetName, bool showErrorLog = true) where T : UnityEngine.Object
@@ -299,13 +294,8 @@ namespace ZenviRen.AssetBundle
             if (IsSimulator)
                 return BundleResources.Load<T>(SimulatedPath(bundleName, assetName));
 
-            if (!SettleAssetBundle(bundleName))
-            {
-                if (showErrorLog)
-                    Debug.LogErrorFormat("에셋번들 {0}이 존재하지 않습니다.", bundleName);
-                return null;
-            }
-            return bundles[bundleName].AssetBundle.LoadAsset<T>(assetName);
+            var bundle = SettledBundle(bundleName, showErrorLog);
+            return bundle != null ? bundle.LoadAsset<T>(assetName) : null;
         }
 
         public IEnumerator<ChoreReturn<T>> LoadAssetAsync<T>(string bundleName, string assetName, bool showErrorLog = true) where T : UnityEngine.Object
@@ -318,15 +308,14 @@ namespace ZenviRen.AssetBundle
                 yield break;
             }
 
-            if (!SettleAssetBundle(bundleName))
+            var bundle = SettledBundle(bundleName, showErrorLog);
+            if (bundle == null)
             {
-                if (showErrorLog)
-                    Debug.LogErrorFormat("에셋번들 {0}이 존재하지 않습니다.", bundleName);
                 yield return ChoreReturn.ReturnNull<T>();
                 yield break;
             }
 
-            var request = bundles[bundleName].AssetBundle.LoadAssetAsync<T>(assetName);
+            var request = bundle.LoadAssetAsync<T>(assetName);
             yield return ChoreReturn.Control(WaitFor.Async(request));
             yield return ChoreReturn.Return(request.asset as T);
         }
@@ -436,6 +425,18 @@ namespace ZenviRen.AssetBundle
                 }.Dispatch();
                 yield return null;
             }
+        }
+
+        /// <summary>
+        /// The bundle, settled; null when it is not there, logged when showErrorLog is true.
+        /// </summary>
+        private UnityEngine.AssetBundle SettledBundle(string bundleName, bool showErrorLog)
+        {
+            if (SettleAssetBundle(bundleName))
+                return bundles[bundleName].AssetBundle;
+            if (showErrorLog)
+                Debug.LogErrorFormat("에셋번들 {0}이 존재하지 않습니다.", bundleName);
+            return null;
         }
 
         /// <summary>

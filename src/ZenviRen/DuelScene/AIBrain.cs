@@ -7,7 +7,6 @@ using EvtaRel.Duel;
 using EvtaRel.Duel.Action;
 using EvtaRel.Duel.AI;
 using Melvezo;
-using Melvezo.RandomEx;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene
@@ -50,7 +49,7 @@ namespace ZenviRen.DuelScene
                 CardType cardType = cardData.cardType;
                 switch (cardType)
                 {
-                    case CardType.CharacterCard:
+                    case CardType.MeleeCharacterCard:
                     case CardType.RangeCharacterCard:
                         {
                             foreach (var emptySlot in emptySlots)
@@ -122,7 +121,7 @@ namespace ZenviRen.DuelScene
         private IEnumerator PrepareBattleLineAttack()
         {
             HashSet<SlotEnum> candidatesSlots = new HashSet<SlotEnum>();
-            List<List<Slot>> candidatesLines = new List<List<Slot>>();
+            List<List<EvtaRel.Duel.Slot>> candidatesLines = new List<List<EvtaRel.Duel.Slot>>();
 
             var lines = duel.Battlefield.GetAllLines();
             foreach (var line in lines)
@@ -133,10 +132,10 @@ namespace ZenviRen.DuelScene
 
                 int allyCount = 0;
                 int enemyCount = 0;
-                Slot enemySlot = null;
+                EvtaRel.Duel.Slot enemySlot = null;
                 foreach (var slot in line)
                 {
-                    Character character = slot.GetCharacter();
+                    EvtaRel.Duel.Character character = slot.GetCharacter();
                     if (character != null)
                     {
                         if (character.Controller == playerNo)
@@ -209,7 +208,7 @@ namespace ZenviRen.DuelScene
             int attackMax = 0;
             SlotEnum? attackSlot = null;
             bool isBattleLineWin = false;
-            List<Slot> enemySlots = duel.Battlefield.GetCharacterSlots(playerNo.GetOppositePlayerNo());
+            List<EvtaRel.Duel.Slot> enemySlots = duel.Battlefield.GetCharacterSlots(playerNo.GetOppositePlayerNo());
             foreach (var slot in enemySlots)
             {
                 // BattleLineWin 은 그냥 포기하도록
@@ -601,7 +600,7 @@ namespace ZenviRen.DuelScene
                 switch (cardType)
                 {
                     // Character cards are skipped on purpose, so only event cards become actions.
-                    case CardType.CharacterCard:
+                    case CardType.MeleeCharacterCard:
                     case CardType.RangeCharacterCard:
                     {
                     }break;

@@ -1,4 +1,3 @@
-using CoreMV;
 namespace ZenviRen.Presentation
 {
     public interface IHolderable

@@ -270,7 +270,7 @@ namespace ZenviRen.Presentation
 
                 Chore chore = null;
 
-                if (playingData.Timing == Transition.TimingType.Squential)
+                if (playingData.Timing == Transition.TimingType.Sequential)
                 {
                     chore = Chore.Execute(SquentialTransit(msg.NextSceneName, showLoadingIcon, msg.OnLoadComplete, msg.OnTransitComplete, msg.ManualWait));
                 }

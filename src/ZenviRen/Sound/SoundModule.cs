@@ -1800,6 +1800,15 @@ namespace ZenviRen.Sound
         #endregion Sound Utils
 
         #region Handler
+        /// <summary>
+        /// Each screen state plays its music once the switch to it is complete.
+        /// </summary>
+        [Handler]
+        private void OnHandle(MVStateModule.StateSwitchComplete msg)
+        {
+            OnStateSwitch(msg.State);
+        }
+
         [Handler("PlaySoundGroup")]
         private void TimelineHandler(OnGraphStartMessage msg)
         {

@@ -1,6 +1,6 @@
 using Melvezo;
 using UnityEngine;
-using ZenviRen.CardModule;
+using static ZenviRen.CardModule;
 using static ZenviRen.Data.DB;
 
 namespace ZenviRen.UI

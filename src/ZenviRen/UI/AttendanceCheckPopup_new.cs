@@ -4,7 +4,6 @@ using ZenviRen.UI.Tab;
 using ZenviRen.ReddotIndicator;
 using ZenviRen.Sound;
 using EvtaRel;
-using Crewship_UIS;
 using Melvezo;
 using DG.Tweening;
 using UnityEngine;

@@ -3,8 +3,7 @@ using DG.Tweening;
 using ZenviRen.UI.Modal;
 using UnityEngine;
 using Sirenix.OdinInspector;
-using ZenviRen.Localization.Data;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using Melvezo;
 namespace ZenviRen.UI
 {

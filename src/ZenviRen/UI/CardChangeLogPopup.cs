@@ -6,7 +6,6 @@ using Melvezo;
 using ZenviRen.Sound;
 using EvtaRel.Data;
 using EvtaRel.Duel;
-using ZenviRen.MoneyModule;
 using ZenviRen.Localization;
 using ZenviRen.UI.StateSelector;
 using static ZenviRen.Data.DB;

@@ -4,7 +4,6 @@ using Sirenix.OdinInspector;
 using Melvezo;
 using IxmeZa;
 using ZenviRen.Localization;
-using ZenviRen.FX;
 using ZenviRen.UI.Modal;
 
 namespace ZenviRen.UI

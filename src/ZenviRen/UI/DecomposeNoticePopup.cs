@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Sirenix.Utilities;
-using SilvervineLogger.Logging;
 using Client = ZenviRen.Data.DB;
 
 using Melvezo;

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using static ZenviRen.Data.DB;
 using EvtaRel.Data;
 using ZenviRen.Data;
-using ZenviRen.Utility.Extension;
 
 namespace ZenviRen.UI
 {

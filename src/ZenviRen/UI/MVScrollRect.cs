@@ -1,6 +1,5 @@
 using Melvezo;
 using DG.Tweening;
-using Silvervine;
 using System;
 using System.Collections;
 using System.Collections.Generic;

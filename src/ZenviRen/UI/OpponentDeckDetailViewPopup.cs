@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using SilvervineLogger.Logging;
 using Melvezo;
 using ZenviRen.Sound;
 using DG.Tweening;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Melvezo;
 using ZenviRen.UI.StateSelector;
-using ZenviRen.UI.DeulResult;
 using UnityEngine;
 using UnityEngine.UI;
 using static ZenviRen.Data.DB;

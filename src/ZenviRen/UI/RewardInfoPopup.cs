@@ -1,7 +1,7 @@
 using DG.Tweening;
 using UnityEngine;
 using ZenviRen.UI.Modal;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using ZenviRen.UI.StateSelector;
 
 namespace ZenviRen.UI

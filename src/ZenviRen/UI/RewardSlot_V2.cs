@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using Melvezo;
 using ZenviRen.UI.StateSelector;
-using ZenviRen.UI.DeulResult;
-using ZenviRen.CardModule;
+using static ZenviRen.CardModule;
 using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
 using EvtaRel.Data;

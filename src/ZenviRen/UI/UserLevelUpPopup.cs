@@ -1,14 +1,10 @@
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
-using SWNetwork.Vegas;
 using System;
 using ZenviRen.Localization;
-using ZenviRen.Message;
 using ZenviRen.Sound;
 using EvtaRel;
 using Melvezo;
-using T3Common.Data;
-using ZenviRen.TutorialModule;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,7 @@ using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.UI.StateSelector;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using ZenviRen.Sound;
 
 namespace ZenviRen.UI

@@ -13,8 +13,6 @@ namespace UnityEngine.EventSystems
     {
         static readonly List<EventSystem> s_Systems = new List<EventSystem>();
 
-        [SerializeField] GameObject m_FirstSelected;
-        [SerializeField] bool m_sendNavigationEvents = true;
         [SerializeField] int m_DragThreshold = 10;
 
         [NonSerialized] GameObject m_CurrentSelected;
@@ -43,10 +41,8 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public bool sendNavigationEvents { get { return m_sendNavigationEvents; } set { m_sendNavigationEvents = value; } }
         public int pixelDragThreshold { get { return m_DragThreshold; } set { m_DragThreshold = value; } }
         public BaseInputModule currentInputModule { get { return m_CurrentInputModule; } }
-        public GameObject firstSelectedGameObject { get { return m_FirstSelected; } set { m_FirstSelected = value; } }
         public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
         public bool alreadySelecting { get { return m_SelectionGuard; } }
 
@@ -87,16 +83,6 @@ namespace UnityEngine.EventSystems
             });
         }
 
-        // Whether the pointer is over a UI object: the stand-in has no pointer.
-        public bool IsPointerOverGameObject() { return IsPointerOverGameObject(-1); }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return m_CurrentInputModule != null && m_CurrentInputModule.IsPointerOverGameObject(pointerId);
-        }
-
-        internal void SetInputModule(BaseInputModule module) { m_CurrentInputModule = module; }
-
         protected override void OnEnable()
         {
             base.OnEnable();
@@ -125,39 +111,13 @@ namespace UnityEngine.EventSystems
     [RequireComponent(typeof(EventSystem))]
     public abstract class BaseInputModule : UIBehaviour
     {
-        [NonSerialized] protected List<RaycastResult> m_RaycastResultCache = new List<RaycastResult>();
-
         protected EventSystem eventSystem { get { return GetComponent<EventSystem>(); } }
 
         public abstract void Process();
-
-        public virtual bool IsPointerOverGameObject(int pointerId) { return false; }
-
-        protected static RaycastResult FindFirstRaycast(List<RaycastResult> candidates)
-        {
-            foreach (RaycastResult r in candidates)
-            {
-                if (r.gameObject != null)
-                    return r;
-            }
-            return new RaycastResult();
-        }
     }
 
     public abstract class PointerInputModule : BaseInputModule
     {
-        public const int kMouseLeftId = -1;
-        public const int kMouseRightId = -2;
-        public const int kMouseMiddleId = -3;
-        public const int kFakeTouchesId = -4;
-
-        protected Dictionary<int, PointerEventData> m_PointerData = new Dictionary<int, PointerEventData>();
-
-        public override bool IsPointerOverGameObject(int pointerId)
-        {
-            return m_PointerData.TryGetValue(pointerId, out PointerEventData data) && data.pointerEnter != null;
-        }
-
         // A drag begins once the pointer has moved past the event system's threshold.
         protected virtual void ProcessDrag(PointerEventData pointerEvent)
         {
@@ -186,21 +146,7 @@ namespace UnityEngine.EventSystems
     // No mouse, keyboard or touch reaches the stand-in, so a frame's processing finds no input.
     public class StandaloneInputModule : PointerInputModule
     {
-        [SerializeField] string m_HorizontalAxis = "Horizontal";
-        [SerializeField] string m_VerticalAxis = "Vertical";
-        [SerializeField] string m_SubmitButton = "Submit";
-        [SerializeField] string m_CancelButton = "Cancel";
-        [SerializeField] float m_InputActionsPerSecond = 10f;
-        [SerializeField] float m_RepeatDelay = 0.5f;
-
         protected StandaloneInputModule() {}
-
-        public string horizontalAxis { get { return m_HorizontalAxis; } set { m_HorizontalAxis = value; } }
-        public string verticalAxis { get { return m_VerticalAxis; } set { m_VerticalAxis = value; } }
-        public string submitButton { get { return m_SubmitButton; } set { m_SubmitButton = value; } }
-        public string cancelButton { get { return m_CancelButton; } set { m_CancelButton = value; } }
-        public float inputActionsPerSecond { get { return m_InputActionsPerSecond; } set { m_InputActionsPerSecond = value; } }
-        public float repeatDelay { get { return m_RepeatDelay; } set { m_RepeatDelay = value; } }
 
         public override void Process() {}
     }
@@ -366,31 +312,6 @@ namespace UnityEngine.EventSystems
                 }
             }
             return handlers.Count > 0;
-        }
-
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
-            {
-                if (Execute(t.gameObject, eventData, callbackFunction))
-                    return t.gameObject;
-            }
-            return null;
-        }
-
-        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler
-        {
-            return GetEventList<T>(go).Count > 0;
-        }
-
-        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-        {
-            for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
-            {
-                if (CanHandleEvent<T>(t.gameObject))
-                    return t.gameObject;
-            }
-            return null;
         }
     }
 }

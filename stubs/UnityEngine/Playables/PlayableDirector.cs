@@ -6,13 +6,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Playables
 {
-    public enum DirectorWrapMode
-    {
-        Hold = 0,
-        Loop = 1,
-        None = 2,
-    }
-
     public interface IPlayableAsset
     {
         Playable CreatePlayable(PlayableGraph graph, GameObject owner);
@@ -48,9 +41,6 @@ namespace UnityEngine.Playables
     {
         [SerializeField] ScriptableObject m_PlayableAsset;
         [SerializeField] DirectorUpdateMode m_UpdateMode = DirectorUpdateMode.GameTime;
-        [SerializeField] DirectorWrapMode m_WrapMode = DirectorWrapMode.None;
-        [SerializeField] bool m_PlayOnAwake = true;
-        [SerializeField] double m_InitialTime;
 
         [NonSerialized] readonly Dictionary<Object, Object> m_Bindings = new Dictionary<Object, Object>();
         [NonSerialized] PlayableGraph m_Graph;
@@ -75,9 +65,6 @@ namespace UnityEngine.Playables
         }
 
         public DirectorUpdateMode timeUpdateMode { get { return m_UpdateMode; } set { m_UpdateMode = value; } }
-        public DirectorWrapMode extrapolationMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
-        public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
-        public double initialTime { get { return m_InitialTime; } set { m_InitialTime = value; } }
         public PlayState state { get { return m_State; } }
         public PlayableGraph playableGraph { get { return m_Graph; } }
 
@@ -116,18 +103,6 @@ namespace UnityEngine.Playables
             if (ReferenceEquals(key, null))
                 return null;
             return m_Bindings.TryGetValue(key, out Object value) ? value : null;
-        }
-
-        public void ClearGenericBinding(Object key)
-        {
-            if (!ReferenceEquals(key, null))
-                m_Bindings.Remove(key);
-        }
-
-        public void RebuildGraph()
-        {
-            DestroyGraph();
-            BuildGraph();
         }
 
         void BuildGraph()
@@ -170,12 +145,6 @@ namespace UnityEngine.Playables
             Play();
         }
 
-        public void Play(PlayableAsset asset, DirectorWrapMode mode)
-        {
-            m_WrapMode = mode;
-            Play(asset);
-        }
-
         public void Play()
         {
             if (playableAsset == null)
@@ -213,7 +182,7 @@ namespace UnityEngine.Playables
             bool hadGraph = m_Graph.IsValid();
             m_State = PlayState.Paused;
             DestroyGraph();
-            m_Time = m_InitialTime;
+            m_Time = 0.0;
             if (hadGraph && stopped != null)
                 stopped(this);
         }
@@ -238,22 +207,13 @@ namespace UnityEngine.Playables
             double speed = m_Root.IsValid() ? m_Root.GetHandle().m_Data.Speed : 1.0;
             m_Time += dt * speed;
             double end = duration;
+            // At the end the director stops (the engine's default wrap mode, None).
             if (m_Time >= end)
             {
-                switch (m_WrapMode)
-                {
-                    case DirectorWrapMode.Loop:
-                        m_Time = end > 0.0 ? m_Time % end : 0.0;
-                        break;
-                    case DirectorWrapMode.Hold:
-                        m_Time = end;
-                        break;
-                    default:
-                        m_Time = end;
-                        Evaluate();
-                        Stop();
-                        return;
-                }
+                m_Time = end;
+                Evaluate();
+                Stop();
+                return;
             }
             if (m_Graph.IsValid())
             {

@@ -42,11 +42,8 @@ namespace UnityEngine.Rendering
     public sealed class SortingGroup : Behaviour
     {
         [SerializeField] int m_SortingOrder;
-        [SerializeField] int m_SortingLayerID;
 
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-        public int sortingLayerID { get { return m_SortingLayerID; } set { m_SortingLayerID = value; } }
-        public string sortingLayerName { get { return SortingLayer.IDToName(m_SortingLayerID); } set { m_SortingLayerID = SortingLayer.NameToID(value); } }
     }
 }
 

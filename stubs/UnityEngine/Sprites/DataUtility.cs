@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Sprites.DataUtility: a sprite's UVs and padding, from its rects.
+// Stand-in for Unity's UnityEngine.Sprites.DataUtility: a sprite's inner UVs, from its rects.
 namespace UnityEngine.Sprites
 {
     public sealed class DataUtility
@@ -12,15 +12,6 @@ namespace UnityEngine.Sprites
             Rect r = sprite.textureRect;
             Vector4 b = sprite.border;
             return new Vector4((r.x + b.x) / tex.width, (r.y + b.y) / tex.height, (r.xMax - b.z) / tex.width, (r.yMax - b.w) / tex.height);
-        }
-
-        public static Vector4 GetOuterUV(Sprite sprite)
-        {
-            Texture2D tex = sprite.texture;
-            if (tex == null || tex.width == 0 || tex.height == 0)
-                return new Vector4(0f, 0f, 1f, 1f);
-            Rect r = sprite.textureRect;
-            return new Vector4(r.x / tex.width, r.y / tex.height, r.xMax / tex.width, r.yMax / tex.height);
         }
     }
 }

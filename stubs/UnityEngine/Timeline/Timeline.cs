@@ -72,7 +72,6 @@ namespace UnityEngine.Timeline
         [SerializeField] Object m_Asset;
         [SerializeField] double m_Duration;
         [SerializeField] double m_TimeScale = 1.0;
-        [SerializeField] TrackAsset m_ParentTrack;
         [SerializeField] string m_DisplayName;
         [SerializeField] AnimationClip m_AnimationCurves;
 
@@ -83,9 +82,7 @@ namespace UnityEngine.Timeline
         public double timeScale { get { return m_TimeScale; } set { m_TimeScale = value; } }
         public string displayName { get { return m_DisplayName; } set { m_DisplayName = value; } }
         public Object asset { get { return m_Asset; } set { m_Asset = value; } }
-        public Object underlyingAsset { get { return m_Asset; } set { m_Asset = value; } }
-        public TrackAsset parentTrack { get { return m_ParentTrack; } internal set { m_ParentTrack = value; } }
-        public AnimationClip curves { get { return m_AnimationCurves; } internal set { m_AnimationCurves = value; } }
+        public AnimationClip curves { get { return m_AnimationCurves; } }
     }
 
     [Serializable]
@@ -95,7 +92,6 @@ namespace UnityEngine.Timeline
         [SerializeField] List<TimelineClip> m_Clips = new List<TimelineClip>();
 
         public bool muted { get { return m_Muted; } set { m_Muted = value; } }
-        public bool isEmpty { get { return m_Clips.Count == 0; } }
 
         public IEnumerable<TimelineClip> GetClips() { return m_Clips.ToArray(); }
 
@@ -108,21 +104,6 @@ namespace UnityEngine.Timeline
                     end = Math.Max(end, clip.end);
                 return end;
             }
-        }
-
-        // A clip of the asked asset type, placed after the last clip.
-        public TimelineClip CreateClip<T>() where T : ScriptableObject, IPlayableAsset
-        {
-            var asset = ScriptableObject.CreateInstance<T>();
-            var clip = new TimelineClip();
-            clip.asset = asset;
-            clip.displayName = typeof(T).Name;
-            clip.parentTrack = this;
-            clip.start = duration;
-            double d = asset.duration;
-            clip.duration = double.IsInfinity(d) || d <= 0.0 ? 1.0 : d;
-            m_Clips.Add(clip);
-            return clip;
         }
 
         public virtual Playable CreateTrackMixer(PlayableGraph graph, GameObject go, int inputCount)
@@ -189,20 +170,6 @@ namespace UnityEngine.Timeline
         [SerializeField] List<TrackAsset> m_Tracks = new List<TrackAsset>();
 
         public ClipCaps clipCaps { get { return ClipCaps.None; } }
-
-        public int outputTrackCount { get { return m_Tracks.Count; } }
-
-        public IEnumerable<TrackAsset> GetRootTracks() { return m_Tracks.ToArray(); }
-
-        public IEnumerable<TrackAsset> GetOutputTracks() { return m_Tracks.ToArray(); }
-
-        public T CreateTrack<T>(string trackName) where T : TrackAsset, new()
-        {
-            var track = ScriptableObject.CreateInstance<T>();
-            track.name = trackName ?? typeof(T).Name;
-            m_Tracks.Add(track);
-            return track;
-        }
 
         public override double duration
         {

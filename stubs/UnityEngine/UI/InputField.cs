@@ -63,8 +63,6 @@ namespace UnityEngine.UI
             set { SetText(value, true); }
         }
 
-        public void SetTextWithoutNotify(string input) { SetText(input, false); }
-
         void SetText(string value, bool sendCallback)
         {
             string v = value ?? string.Empty;
@@ -158,7 +156,6 @@ namespace UnityEngine.UI
         public class DropdownEvent : UnityEvent<int> {}
 
         [SerializeField] Text m_CaptionText;
-        [SerializeField] Image m_CaptionImage;
         [SerializeField] int m_Value;
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
@@ -166,7 +163,6 @@ namespace UnityEngine.UI
         protected Dropdown() {}
 
         public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
-        public Image captionImage { get { return m_CaptionImage; } set { m_CaptionImage = value; RefreshShownValue(); } }
         public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
@@ -175,8 +171,6 @@ namespace UnityEngine.UI
             get { return m_Value; }
             set { Set(value, true); }
         }
-
-        public void SetValueWithoutNotify(int input) { Set(input, false); }
 
         void Set(int value, bool sendCallback)
         {
@@ -196,11 +190,6 @@ namespace UnityEngine.UI
             OptionData data = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value] : null;
             if (m_CaptionText != null)
                 m_CaptionText.text = data != null && data.text != null ? data.text : string.Empty;
-            if (m_CaptionImage != null)
-            {
-                m_CaptionImage.sprite = data != null ? data.image : null;
-                m_CaptionImage.enabled = m_CaptionImage.sprite != null;
-            }
         }
 
         public void AddOptions(List<OptionData> options)
@@ -258,8 +247,6 @@ namespace UnityEngine.UI
             set { SetValue(value, true); }
         }
 
-        public virtual void SetValueWithoutNotify(float input) { SetValue(input, false); }
-
         void SetValue(float input, bool sendCallback)
         {
             float v = Mathf.Clamp01(input);
@@ -301,7 +288,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_DecelerationRate = 0.135f;
         [SerializeField] float m_ScrollSensitivity = 1f;
         [SerializeField] RectTransform m_Viewport;
-        [SerializeField] Scrollbar m_HorizontalScrollbar;
         [SerializeField] Scrollbar m_VerticalScrollbar;
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
@@ -322,7 +308,6 @@ namespace UnityEngine.UI
         public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
         public float scrollSensitivity { get { return m_ScrollSensitivity; } set { m_ScrollSensitivity = value; } }
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-        public Scrollbar horizontalScrollbar { get { return m_HorizontalScrollbar; } set { m_HorizontalScrollbar = value; } }
         public Scrollbar verticalScrollbar { get { return m_VerticalScrollbar; } set { m_VerticalScrollbar = value; } }
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }

@@ -235,21 +235,10 @@ namespace UnityEngine.UI
     [DisallowMultipleComponent]
     public class AspectRatioFitter : UIBehaviour, ILayoutSelfController
     {
-        public enum AspectMode
-        {
-            None = 0,
-            WidthControlsHeight = 1,
-            HeightControlsWidth = 2,
-            FitInParent = 3,
-            EnvelopeParent = 4,
-        }
-
-        [SerializeField] AspectMode m_AspectMode = AspectMode.None;
         [SerializeField] float m_AspectRatio = 1f;
 
         protected AspectRatioFitter() {}
 
-        public AspectMode aspectMode { get { return m_AspectMode; } set { m_AspectMode = value; } }
         public float aspectRatio { get { return m_AspectRatio; } set { m_AspectRatio = value; } }
 
         public virtual void SetLayoutHorizontal() {}
@@ -259,7 +248,6 @@ namespace UnityEngine.UI
     public static class LayoutUtility
     {
         public static float GetPreferredSize(RectTransform rect, int axis) { return axis == 0 ? GetPreferredWidth(rect) : GetPreferredHeight(rect); }
-        public static float GetMinSize(RectTransform rect, int axis) { return axis == 0 ? GetMinWidth(rect) : GetMinHeight(rect); }
         public static float GetMinWidth(RectTransform rect) { return GetValue(rect, e => e.minWidth, 0f); }
         public static float GetMinHeight(RectTransform rect) { return GetValue(rect, e => e.minHeight, 0f); }
         public static float GetPreferredWidth(RectTransform rect) { return Mathf.Max(GetMinWidth(rect), GetValue(rect, e => e.preferredWidth, 0f)); }

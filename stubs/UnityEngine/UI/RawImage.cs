@@ -61,8 +61,6 @@ namespace UnityEngine.UI
         public bool showMaskGraphic { get { return m_ShowMaskGraphic; } set { m_ShowMaskGraphic = value; } }
         public Graphic graphic { get { return GetComponent<Graphic>(); } }
 
-        public virtual bool MaskEnabled() { return IsActive() && graphic != null; }
-
         public virtual Material GetModifiedMaterial(Material baseMaterial) { return baseMaterial; }
     }
 
@@ -71,16 +69,12 @@ namespace UnityEngine.UI
     public class RectMask2D : UIBehaviour
     {
         [SerializeField] Vector4 m_Padding;
-        [SerializeField] Vector2Int m_Softness;
 
         protected RectMask2D() {}
 
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         public Vector4 padding { get { return m_Padding; } set { m_Padding = value; } }
-        public Vector2Int softness { get { return m_Softness; } set { m_Softness = value; } }
         public Rect canvasRect { get { return rectTransform.rect; } }
-
-        public void PerformClipping() {}
     }
 
     // Finds the raycast-target graphics of its canvas whose rect holds the screen point (a screen-space
@@ -88,21 +82,11 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : BaseRaycaster
     {
-        public enum BlockingObjects
-        {
-            None = 0,
-            TwoD = 1,
-            ThreeD = 2,
-            All = 3,
-        }
-
         [SerializeField] bool m_IgnoreReversedGraphics = true;
-        [SerializeField] BlockingObjects m_BlockingObjects = BlockingObjects.None;
 
         protected GraphicRaycaster() {}
 
         public bool ignoreReversedGraphics { get { return m_IgnoreReversedGraphics; } set { m_IgnoreReversedGraphics = value; } }
-        public BlockingObjects blockingObjects { get { return m_BlockingObjects; } set { m_BlockingObjects = value; } }
 
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
@@ -166,7 +150,6 @@ namespace UnityEngine.UI
         public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Mathf.Max(0.01f, value); Handle(); } }
         public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; Handle(); } }
         public ScreenMatchMode screenMatchMode { get { return m_ScreenMatchMode; } set { m_ScreenMatchMode = value; Handle(); } }
-        public float matchWidthOrHeight { get { return m_MatchWidthOrHeight; } set { m_MatchWidthOrHeight = value; Handle(); } }
 
         protected override void OnEnable()
         {

@@ -433,8 +433,6 @@ namespace UnityEngine.UI
             set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
         }
 
-        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
-
         protected virtual void Set(float input, bool sendCallback = true)
         {
             float newValue = Mathf.Clamp(input, m_MinValue, m_MaxValue);

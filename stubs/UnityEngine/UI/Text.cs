@@ -46,15 +46,6 @@ namespace UnityEngine.UI
             get { return new TextGenerator().GetPreferredWidth(m_Text, GetGenerationSettings(Vector2.zero)); }
         }
 
-        public virtual float preferredHeight
-        {
-            get
-            {
-                float width = rectTransform != null ? rectTransform.rect.size.x : 0f;
-                return new TextGenerator().GetPreferredHeight(m_Text, GetGenerationSettings(new Vector2(width, 0f)));
-            }
-        }
-
         public virtual string text
         {
             get { return m_Text; }

@@ -59,6 +59,9 @@ namespace Program.Tests.Assets
             var size = new AssetBundleModule.TryGetDownloadableAssetBundleSizeQuery();
             Assert.True(size.Query());
             Assert.Equal(0L, size.DownloadTotalSize);
+            // Nothing downloads in the background: the indicator is hidden.
+            var indicator = Array.Find(Resources.FindObjectsOfTypeAll<GameObject>(), go => go.name == "BackgroundDownloadIndicator" && go.scene.isLoaded);
+            Assert.False(indicator.activeSelf);
         }
     }
 }

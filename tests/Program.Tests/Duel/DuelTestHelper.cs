@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using EvtaRel;
@@ -8,6 +9,8 @@ using EvtaRel.Duel.Action;
 using EvtaRel.Duel.AI;
 using ZenviRen.Data;
 using EvtaRel.Duel.Execution;
+using Melvezo;
+using AIBrain = ZenviRen.DuelScene.AIBrain;
 
 namespace Program.Tests.Duel
 {
@@ -17,7 +20,7 @@ namespace Program.Tests.Duel
     /// </summary>
     internal static class DuelTestHelper
     {
-        public static DuelParameter CreateParameter(DuelType type, string deck1, string deck2, int seed, int hp = 30)
+        public static DuelParameter CreateParameter(DuelType type, string deck1, string deck2, int seed, int hp = 30, AIMode[] aiModes = null)
         {
             if (DB.CardDataRepository == null)
             {
@@ -32,8 +35,8 @@ namespace Program.Tests.Duel
                 leaders[i] = DB.LeaderDataRepository.CreateLogicLeader(decks[i].LeaderCard, leaderData.DefaultHp, leaderData.LeaderSkillUsable, null);
             }
 
-            var aiModes = new[] { AIMode.Default, AIMode.Default };
-            var aiScores = new[] { DB.AIDataRepository.GetAIScore(AIMode.Default), DB.AIDataRepository.GetAIScore(AIMode.Default) };
+            aiModes = aiModes ?? new[] { AIMode.Default, AIMode.Default };
+            var aiScores = new[] { DB.AIDataRepository.GetAIScore(aiModes[0]), DB.AIDataRepository.GetAIScore(aiModes[1]) };
             var parameter = new DuelParameter(type, PlayerNo.Player1, leaders, new[] { hp, hp }, new[] { hp, hp }, decks, aiModes, aiScores, 0,
                 new[] { 1, 1 }, 2, DB.TurnTime, type.IsDebugUsable());
             parameter.RandomSeed = seed;
@@ -55,46 +58,18 @@ namespace Program.Tests.Duel
         }
 
         /// <summary>
-        /// One step of the duel as the duel scene drives it: a phase that ends by itself is ended,
-        /// a main phase is played by the AI over the player's legal actions.
+        /// Runs one of the brain's routines as the program does, a chore resumed on each frame's
+        /// update, and returns what the brain chose.
         /// </summary>
-        public static IDuelAction NextAction(EvtaRel.Duel.Duel duel)
+        public static IDuelAction RunBrain(AIBrain brain, IEnumerator routine)
         {
-            var playerNo = duel.TurnSide;
-            if (duel.IsAutoStartPhase(duel.GetNextPhase(duel.Phase)))
+            var chore = Chore.Execute(routine);
+            for (int frames = 0; !chore.IsDone && frames < 100000; frames++)
             {
-                return duel.CreateEndPhaseAction(false);
+                GameSystem.Update();
             }
-
-            var actions = LegalActions(duel, playerNo);
-            return AICalculator.CalculateAction(duel, playerNo, duel.GetAIPlayer(playerNo), ref actions);
-        }
-
-        /// <summary>
-        /// Every action the engine accepts from the player now: each hand card on each slot (an
-        /// event card also without a target), each move, and ending the phase.
-        /// </summary>
-        public static List<IDuelAction> LegalActions(EvtaRel.Duel.Duel duel, PlayerNo playerNo)
-        {
-            var actions = new List<IDuelAction>();
-            foreach (var card in duel.GetPlayer(playerNo).GetHand().GetCardList())
-            {
-                var cardType = duel.CardFactory.GetCardData(card).cardType;
-                actions.Add(DuelProcessor.CreateUseCardAction(duel.DuelType, playerNo, card.CardId, null, cardType));
-                foreach (var slotEnum in duel.Battlefield.GetSlotEnumList())
-                {
-                    actions.Add(DuelProcessor.CreateUseCardAction(duel.DuelType, playerNo, card.CardId, slotEnum, cardType));
-                }
-            }
-            foreach (var slot in duel.Battlefield.GetCharacterSlots(playerNo))
-            {
-                foreach (var end in DuelProcessor.GetMovableSlotList(duel, playerNo, slot.SlotEnum))
-                {
-                    actions.Add(new DuelActionMoveCharacter(playerNo, slot.SlotEnum, end.SlotEnum));
-                }
-            }
-            actions.Add(duel.CreateEndPhaseAction(playerNo, duel.Phase, false));
-            return actions.Where(action => DuelProcessor.ValidateAction(duel, action)).ToList();
+            Xunit.Assert.True(chore.IsDone);
+            return brain.SelectedAction;
         }
     }
 }

@@ -1,5 +1,5 @@
 using System;
-using ZenviRen.AssetBundle.AssetBundleModule;
+using static ZenviRen.AssetBundle.AssetBundleModule;
 using ZenviRen.Presentation;
 using Melvezo;
 using IxmeZa;

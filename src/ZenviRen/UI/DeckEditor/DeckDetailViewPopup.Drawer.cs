@@ -11,7 +11,7 @@ using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using ZenviRen.DeckEditor;
 using ZenviRen.Localization;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using DG.Tweening;
 using ZenviRen.Sound;
 using IxmeZa;

@@ -4,7 +4,7 @@ using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
-using ZenviRen.StoryHistoryModule;
+using static ZenviRen.StoryHistoryModule;
 using EvtaRel.Duel;
 using Melvezo;
 using DG.Tweening;

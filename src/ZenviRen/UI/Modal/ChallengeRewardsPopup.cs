@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using Melvezo;
-using ZenviRen.UI.Battle.BattleModule;
+using static ZenviRen.UI.Battle.BattleModule;
 using EvtaRel;
 using IxmeZa;
 using Sirenix.OdinInspector;

@@ -6,7 +6,6 @@ using ZenviRen.Localization;
 using ZenviRen.ReddotIndicator;
 using ZenviRen.Sound;
 using Melvezo;
-using Melvezo.UI;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

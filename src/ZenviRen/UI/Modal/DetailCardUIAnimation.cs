@@ -1,5 +1,4 @@
 using ZenviRen;
-using ZenviRen.Log;
 using Melvezo;
 using DG.Tweening;
 using UnityEngine;

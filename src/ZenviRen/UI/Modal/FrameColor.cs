@@ -1,9 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
-using ZenviRen.Constant;
-using ZenviRen.Manager;
 using EvtaRel.Data;
-using ZenviRen.DataManager;
 using Sirenix.OdinInspector;
 
 namespace ZenviRen.UI.Modal { 

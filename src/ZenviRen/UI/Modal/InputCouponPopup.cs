@@ -1,4 +1,3 @@
-using ZenviRen.ResolutionModule;
 using ZenviRen.Sound;
 using Melvezo;
 using MessageBase = Melvezo.MessageBase;

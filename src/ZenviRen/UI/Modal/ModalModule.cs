@@ -21,13 +21,10 @@ using ZenviRen.UI.Friend;
 using ZenviRen.UI.Shop;
 using ZenviRen.UI.RankingArena;
 using ZenviRen.UI.InfinityMode;
-using ZenviRen.UI.EventMode;
 using ZenviRen.ReddotIndicator;
 using EvtaRel;
 using EvtaRel.Data;
 using SELRINOR.Network;
-using SELRINOR.Chat;
-using SELRINOR.Battle;
 using SilvervineServerEngine;
 
 namespace ZenviRen.UI.Modal

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
-using ZenviRen.UI.Battle.BattleModule;
+using static ZenviRen.UI.Battle.BattleModule;
 using Melvezo;
 using IxmeZa;
 using UnityEngine;

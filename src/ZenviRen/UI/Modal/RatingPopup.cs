@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using Melvezo;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
-using ZenviRen.PresentationFlow;
-using ZenviRen.UI.Modal.ModalModule;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.UI.Modal

@@ -7,7 +7,7 @@ using static ZenviRen.Data.DB;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using IxmeZa;
 
 namespace ZenviRen.UI.Modal

@@ -1,0 +1,10 @@
+namespace TapjoyUnity.Internal
+{
+    public sealed partial class TapjoyUnityInit
+    {
+        /// <summary>
+        /// Set by the first Awake of the run.
+        /// </summary>
+        private static bool initialized;
+    }
+}

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using DG.Tweening;
+using UnityEngine;
+
+namespace ZenviRen.Presentation
+{
+    /// <summary>
+    /// Keeps the presentation's running tweens and particles in one place. Finished tweens are
+    /// dropped as new ones come in.
+    /// </summary>
+    public static class Holder
+    {
+        private static readonly List<Tween> tweens = new List<Tween>();
+        private static readonly List<ParticleSystem> particles = new List<ParticleSystem>();
+
+        public static void Add(Tween tween)
+        {
+            tweens.RemoveAll(t => !t.IsActive());
+            tweens.Add(tween);
+        }
+
+        public static void Add(ParticleSystem particle)
+        {
+            particles.Add(particle);
+        }
+
+        public static void Remove(ParticleSystem particle)
+        {
+            particles.Remove(particle);
+        }
+    }
+}
