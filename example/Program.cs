@@ -1,6 +1,8 @@
 // The start: does Unity's part and no more. It lays out StartScene as the player loads it and runs
 // the player loop until the program quits or the frame count is reached.
 using System;
+using DarkTonic.MasterAudio;
+using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -25,8 +27,8 @@ public static class Program
 
     /// <summary>
     /// Registers StartScene's layout with the engine and loads it as the first scene: a root holding
-    /// the "StartSceneCanvas" (Contents/Background/Image with its Image) and the splash loader.
-    /// A later load of "StartScene" lays it out again.
+    /// the "StartSceneCanvas" (Contents/Background/Image with its Image) and the splash loader, and
+    /// the sound manager with its playlist controller. A later load of "StartScene" lays it out again.
     /// </summary>
     public static void LoadStartScene()
     {
@@ -48,6 +50,29 @@ public static class Program
         Child(root, "SplashLoader", typeof(SplashLoader));
 
         root.SetActive(true);
+        LayOutSoundManager();
+    }
+
+    // The sound manager and the playlist controller are roots of their own, which the sound modules
+    // keep across scene loads. The playlists are the ones SoundModule names; their clips are blank.
+    static void LayOutSoundManager()
+    {
+        if (MasterAudio.Instance != null)
+            return;
+        var manager = new GameObject("MasterAudio");
+        manager.SetActive(false);
+        var masterAudio = manager.AddComponent<MasterAudio>();
+        manager.AddComponent<SoundInspector>();
+        foreach (string bus in new[] { "Voice", "Ambient", "MenuUI" })
+            masterAudio.groupBuses.Add(new GroupBus { busName = bus });
+        foreach (string name in new[] { "MainMenuScene", "DeckEditor", "WorldMapScene", "CombatTheme1", "Shop" })
+        {
+            var playlist = new MasterAudio.Playlist { playlistName = name };
+            playlist.MusicSettings.Add(new MusicSetting { songName = name + "1", clip = Resources.Load<AudioClip>("Sounds/Music/" + name + "1") });
+            masterAudio.musicPlaylists.Add(playlist);
+        }
+        manager.SetActive(true);
+        new GameObject("PlaylistController").AddComponent<MAPlaylistAssistant>();
     }
 
     // The object is placed under its parent before its components are added, so they wake with

@@ -3,6 +3,7 @@ using ZenviRen;
 using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.UI;
+using StateSelector = ZenviRen.UI.StateSelector;
 using EvtaRel.Data;
 using EvtaRel.Duel;
 using Melvezo;

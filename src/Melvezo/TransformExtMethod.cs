@@ -161,6 +161,12 @@ namespace Melvezo
             return found != null ? found.GetComponent<T>() : null;
         }
 
+        public static Component FindChild(this GameObject gameObj, Type type, string path)
+        {
+            var found = gameObj.transform.Find(path);
+            return found != null ? found.GetComponent(type) : null;
+        }
+
         /// <summary>
         /// The first T on this object or below it, inactive ones included.
         /// </summary>

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ZenviRen.Localization;
 using ZenviRen.UI;
+using StateSelector = ZenviRen.UI.StateSelector;
 using ZenviRen.UI.Modal;
 using Melvezo;
 using DG.Tweening;

@@ -1,4 +1,3 @@
-using Ara;
 using ZenviRen;
 using ZenviRen.UI;
 using EvtaRel.Data;

@@ -3,6 +3,7 @@ namespace ZenviRen.UI {
     /// UseBackButton is read-only, while IsSytemPopup can be set after creation.
     /// </summary>
     public interface IPopup {
+        UnityEngine.GameObject GameObject { get; }
         bool UseBackButton { get; }
         bool IsSytemPopup { get; set; }
         void OnHandler(ClosePopupRequest msg);
