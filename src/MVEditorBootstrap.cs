@@ -70,6 +70,11 @@ public class MVEditorBootstrap : IBootstrap
         GameSystem.RegisterModule(new ServerDataModule());
         GameSystem.RegisterModule(new LoginModule());
         GameSystem.RegisterModule(new ToyModule());
+        GameSystem.RegisterModule(new PlayerPrefsModule());
+        GameSystem.RegisterModule(new MoneyModule());
+        GameSystem.RegisterModule(new DeckModule());
+        GameSystem.RegisterModule(new ChallengeModule());
+        GameSystem.RegisterModule(new TutorialModule());
         GameSystem.RegisterModule(new ZenviRen.Sound.SoundSceneController());
         GameSystem.RegisterModule(new ZenviRen.Sound.SoundModule());
     }

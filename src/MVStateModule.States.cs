@@ -50,6 +50,18 @@ public partial class MVStateModule
     };
 
     /// <summary>
+    /// The bottom menu's button of each of its states.
+    /// </summary>
+    static readonly Dictionary<State, ZenviRen.UI.MainMenu.ButtonType> mainUIButtons = new Dictionary<State, ZenviRen.UI.MainMenu.ButtonType>
+    {
+        { State.MainMenu, ZenviRen.UI.MainMenu.ButtonType.Mission },
+        { State.Battle, ZenviRen.UI.MainMenu.ButtonType.Battle },
+        { State.DeckEditor, ZenviRen.UI.MainMenu.ButtonType.DeckEditor },
+        { State.Guild, ZenviRen.UI.MainMenu.ButtonType.Community },
+        { State.Shop, ZenviRen.UI.MainMenu.ButtonType.Shop },
+    };
+
+    /// <summary>
     /// Comics name their own scene.
     /// </summary>
     static string GetSceneName(State state, MessageBase msg)

@@ -76,6 +76,10 @@ public partial class MVStateModule : Module
         /// The stage whose map opens; null opens the map of the next stage to play.
         /// </summary>
         public int? InitialStageID;
+        /// <summary>
+        /// The stage whose start popup opens once the map is shown; null opens none.
+        /// </summary>
+        public int? AutoStartStageID;
     }
 
     public class SwitchToCampaignComics : MessageBase
@@ -295,7 +299,6 @@ public partial class MVStateModule : Module
     {
         yield return null;
 
-        OnStateSwitching(State.None, State.Start);
         EnterState(State.Start, null);
         FinishSwitch(State.Start, State.None);
     }
@@ -305,7 +308,6 @@ public partial class MVStateModule : Module
         State prev = CurrentState;
         Debug.Log("MVStateModule: " + prev + " -> " + next);
 
-        OnStateSwitching(prev, next);
         UnregisterStateModules();
 
         bool loaded = false;
@@ -332,6 +334,11 @@ public partial class MVStateModule : Module
         while (!loaded || !transited)
             yield return null;
 
+        IEnumerator mainUI = null;
+        UpdateMainUI(next, sceneName, ref mainUI);
+        if (mainUI != null)
+            yield return mainUI;
+
         FinishSwitch(next, prev);
     }
 
@@ -355,7 +362,6 @@ public partial class MVStateModule : Module
     void FinishSwitch(State next, State prev)
     {
         switching = null;
-        OnStateSwitched(prev, next);
         new StateSwitchComplete { State = next, PrevState = prev }.Dispatch(next.ToString());
 
         // A switch asked for meanwhile goes on now.
@@ -396,8 +402,8 @@ public partial class MVStateModule : Module
     partial void TransitScene(string sceneName, Action onLoadComplete, Action onTransitComplete, bool manualWait, ref bool handled);
 
     /// <summary>
-    /// What other parts do as a switch begins and once it is complete (MVStateModule.States.cs).
+    /// Shows or hides the bottom menu over the state's scene (MVStateModule.MainUI.cs); wait is
+    /// set when its scene has to load first.
     /// </summary>
-    partial void OnStateSwitching(State prev, State next);
-    partial void OnStateSwitched(State prev, State next);
+    partial void UpdateMainUI(State next, string sceneName, ref IEnumerator wait);
 }

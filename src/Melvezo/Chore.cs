@@ -68,6 +68,11 @@ namespace Melvezo
         public bool IsDone { get { return state == State.Done; } }
         public bool IsCanceled { get { return state == State.Canceled; } }
 
+        /// <summary>
+        /// Called once the chore has ended, done or canceled.
+        /// </summary>
+        public Action<Chore> OnFinished;
+
         Chore(Func<IEnumerator> factory, IEnumerator routine)
         {
             this.factory = factory;
@@ -132,7 +137,7 @@ namespace Melvezo
             stack.Clear();
             if (start == null)
             {
-                state = State.Done;
+                Finish(State.Done);
                 return this;
             }
 
@@ -150,9 +155,9 @@ namespace Melvezo
         {
             if (state != State.Executing)
                 return;
-            state = State.Canceled;
             Leave();
             stack.Clear();
+            Finish(State.Canceled);
         }
 
         /// <summary>
@@ -218,13 +223,20 @@ namespace Melvezo
         //----------------------------------------------------------
         //   Stepping
         //----------------------------------------------------------
+        void Finish(State end)
+        {
+            state = end;
+            if (OnFinished != null)
+                OnFinished(this);
+        }
+
         void Step()
         {
             while (state == State.Executing)
             {
                 if (stack.Count == 0)
                 {
-                    state = State.Done;
+                    Finish(State.Done);
                     return;
                 }
 
@@ -238,8 +250,8 @@ namespace Melvezo
                 catch (Exception e)
                 {
                     Debug.LogException(e);
-                    state = State.Canceled;
                     stack.Clear();
+                    Finish(State.Canceled);
                     return;
                 }
 
@@ -283,8 +295,8 @@ namespace Melvezo
                         Enter(Wait.Update, TimeEx.Time + instruction.Seconds);
                         return true;
                     case ChoreInstructionType.Exit:
-                        state = State.Done;
                         stack.Clear();
+                        Finish(State.Done);
                         return true;
                     default:
                         Enter(Wait.Update, 0f);

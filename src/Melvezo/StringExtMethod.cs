@@ -133,6 +133,14 @@ namespace Melvezo
         {
             return sb.Append(' ', count);
         }
+
+        /// <summary>
+        /// Puts "prefix/" in front: "Close" under "Popup" gives "Popup/Close".
+        /// </summary>
+        public static StringBuilder InsertHierarchyPrefix(this StringBuilder sb, string prefix)
+        {
+            return sb.Insert(0, prefix + "/");
+        }
     }
 
     public static class Separator

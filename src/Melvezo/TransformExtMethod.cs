@@ -64,6 +64,21 @@ namespace Melvezo
         }
 
         /// <summary>
+        /// The nearest T above this object and below bound, the two themselves left out; with no
+        /// bound, up to the root.
+        /// </summary>
+        public static T FindUpward<T>(this Transform tr, Transform bound) where T : Component
+        {
+            for (var parent = tr.parent; parent != null && parent != bound; parent = parent.parent)
+            {
+                var component = parent.GetComponent<T>();
+                if (component != null)
+                    return component;
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Destroys every child; they are gone at the end of the frame.
         /// </summary>
         public static void ClearChildren(this Transform tr)

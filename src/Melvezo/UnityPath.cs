@@ -7,7 +7,7 @@ namespace Melvezo
     /// </summary>
     public static class UnityPath
     {
-        public static string PlatformCombine(string a, string b)
+        public static string PlatformCombine(this string a, string b)
         {
             return Path.Combine(a ?? string.Empty, b ?? string.Empty);
         }

@@ -8,7 +8,6 @@ using ZenviRen.Protocol;
 using EvtaRel;
 using ZenviRen.Sound;
 using ZenviRen.UI.Modal;
-using ZenviRen.UI.Modal.Basic;
 using IxmeZa;
 using SELRINOR.Network;
 using UnityEngine;

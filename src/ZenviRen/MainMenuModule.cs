@@ -52,56 +52,56 @@ namespace ZenviRen
         void OnChallenge(MVUIClick msg)
         {
             SoundModule.PlayUISound(UISound.Click);
-            MoveToHelper.MoveToScene(MVStateModule.State.ArenaPreparation);
+            new MVStateModule.SwitchToState(MVStateModule.State.ArenaPreparation).Dispatch();
         }
 
         [Handler("GoRankedPvp")]
         void OnRankedPvp(MVUIClick msg)
         {
             SoundModule.PlayUISound(UISound.Click);
-            MoveToHelper.MoveToScene(MVStateModule.State.RankStandby);
+            new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch();
         }
 
         [Handler("GoTrial")]
         void OnTrial(MVUIClick msg)
         {
             SoundModule.PlayUISound(UISound.Click);
-            MoveToHelper.MoveToScene(MVStateModule.State.Operation);
+            new MVStateModule.SwitchToState(MVStateModule.State.Operation).Dispatch();
         }
 
         [Handler("GoSpecialMission")]
         void OnSpecialMission(MVUIClick msg)
         {
             SoundModule.PlayUISound(UISound.Click);
-            MoveToHelper.MoveToScene(MVStateModule.State.SpecialMission);
+            new MVStateModule.SwitchToSpecialMission { StageId = null }.Dispatch();
         }
 
         [Handler("GoInfinityMode")]
         void OnInfinityMode(MVUIClick msg)
         {
             SoundModule.PlayUISound(UISound.Click);
-            MoveToHelper.MoveToScene(MVStateModule.State.Infinity);
+            new MVStateModule.SwitchToState(MVStateModule.State.Infinity).Dispatch();
         }
 
         [Handler("GoLaboratory")]
         void OnLaboratory(MVUIClick msg)
         {
             SoundModule.PlayUISound(UISound.Click);
-            MoveToHelper.MoveToScene(MVStateModule.State.Laboratory);
+            new MVStateModule.SwitchToState(MVStateModule.State.Laboratory).Dispatch();
         }
 
         [Handler("Mission/Play Campaign")]
         void OnCampaign(MVUIClick msg)
         {
             SoundModule.PlayUISound(UISound.Click);
-            MoveToHelper.MoveToScene(MVStateModule.State.CampaignComics);
+            new MVStateModule.SwitchToWorldmap().Dispatch();
         }
 
         [Handler("EventMode/Show")]
         void OnEventMode(MVUIClick msg)
         {
             SoundModule.PlayUISound(UISound.Click);
-            MoveToHelper.MoveToScene(MVStateModule.State.EventMode);
+            new MVStateModule.SwitchToEventMode { StageGroupId = null, IsDailyEvent = true }.Dispatch();
         }
 
         /// <summary>
@@ -123,7 +123,6 @@ namespace ZenviRen
                 OnClickSelect = () =>
                 {
                     deckModule.ScriptedDeckInfo = deckModule.CurrentDeckInfo;
-                    RecentDeckHandler.SaveCurrentDuel(deckModule.ScriptedDeckInfo, EvtaRel.Duel.DuelType.RandomPVP);
                     new MVStateModule.SwitchToMatching(EvtaRel.Duel.DuelType.RandomPVP).Dispatch();
                 }
             }.Dispatch();

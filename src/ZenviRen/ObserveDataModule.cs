@@ -5,7 +5,6 @@ using EvtaRel.Duel;
 using EvtaRel.Duel.Action;
 using EvtaRel.Duel.Execution;
 using Melvezo;
-using Melvezo.GameSystem;
 using Newtonsoft.Json;
 
 namespace ZenviRen

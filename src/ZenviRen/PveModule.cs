@@ -6,7 +6,7 @@ using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Action;
 using EvtaRel.Duel.Execution;
-using Melvezo.GameSystem;
+using static Melvezo.GameSystem;
 
 namespace ZenviRen
 {

@@ -10,7 +10,7 @@ namespace UnityEngine
         public Vector3 normal;
         public Vector4 tangent;
         public Color32 color;
-        public Vector4 uv0;
+        public Vector2 uv0;
         public Vector4 uv1;
         public Vector4 uv2;
         public Vector4 uv3;
@@ -21,7 +21,7 @@ namespace UnityEngine
             normal = Vector3.back,
             tangent = new Vector4(1f, 0f, 0f, -1f),
             color = new Color32(255, 255, 255, 255),
-            uv0 = Vector4.zero,
+            uv0 = Vector2.zero,
             uv1 = Vector4.zero,
             uv2 = Vector4.zero,
             uv3 = Vector4.zero,

@@ -3,7 +3,7 @@ using UnityEngine.Video;
 
 using ZenviRen.Cutscene;
 using ZenviRen;
-using ZenviRen.BackgroundDownloadIndicatorModule;
+using static ZenviRen.BackgroundDownloadIndicatorModule;
 
 namespace CientMV.Cutscene
 {

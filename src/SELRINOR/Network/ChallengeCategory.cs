@@ -14,5 +14,20 @@ namespace SELRINOR.Network
         {
             Call("FinishDuel", new Challenge_FinishDuel.Arg(challengeType, result, finishRecord), callback, errorCallback);
         }
+
+        public void ReadSeasonInfoAsync(ChallengeType challengeType, Action<Challenge_ReadSeasonInfo.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("ReadSeasonInfo", new Challenge_ReadSeasonInfo.Arg(challengeType), callback, errorCallback);
+        }
+
+        public void ReadRewardInfoAsync(Action<Challenge_ReadRewardInfo.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("ReadRewardInfo", new Challenge_ReadRewardInfo.Arg(), callback, errorCallback);
+        }
+
+        public void ReceiveRewardAsync(Action<Challenge_ReceiveReward.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("ReceiveReward", new Challenge_ReceiveReward.Arg(), callback, errorCallback);
+        }
     }
 }

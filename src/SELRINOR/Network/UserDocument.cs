@@ -29,6 +29,8 @@ namespace SELRINOR.Network
         public DocumentTable<string, SeasonRecordRow> SeasonRecord { get; private set; }
         public DocumentSingleton<LastPlayTimeRow> LastPlayTime { get; private set; }
         public DocumentTable<string, ShopItemRow> ShopItem { get; private set; }
+        public DocumentTable<int, DeckRow> Deck { get; private set; }
+        public DocumentTable<AttendanceRewardType, AttendanceRewardRow> AttendanceReward { get; private set; }
 
         public UserDocument()
         {
@@ -50,6 +52,8 @@ namespace SELRINOR.Network
             SeasonRecord = Add(new DocumentTable<string, SeasonRecordRow>("seasonRecord"));
             LastPlayTime = Add(new DocumentSingleton<LastPlayTimeRow>("lastPlayTime"));
             ShopItem = Add(new DocumentTable<string, ShopItemRow>("shopItem"));
+            Deck = Add(new DocumentTable<int, DeckRow>("deck"));
+            AttendanceReward = Add(new DocumentTable<AttendanceRewardType, AttendanceRewardRow>("attendanceReward"));
         }
 
         /// <summary>

@@ -1,23 +1,15 @@
 using System.Collections.Generic;
 using static ZenviRen.Data.DB;
-using ZenviRen.Duels;
-using ZenviRen.Duels.Roulette;
 using EvtaRel;
 using EvtaRel.Data;
 using EvtaRel.Duel;
-using EvtaRel.Packets.Server;
-using EvtaRel.Packets.Server.Duel;
 using Melvezo;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.Utility;
-using EvtaRel.Packets.Client;
 using ZenviRen.UI;
-using EvtaRel.Packets.Client.Duel;
 using ZenviRen.Data;
 using ZenviRen;
-using static SELRINOR.UI.CostMarksBack;
 
 namespace SELRINOR.UI
 {

@@ -3349,11 +3349,6 @@ namespace ZenviRen.DuelScene
 			public EvtaRel.Duel.Action.DuelActionBase Action;
 		}
 
-		public class UpdateAfterUseCardMessage : Presentation.PresentationMessageBase
-		{
-			public PlayerNo PlayerNo;
-		}
-
 		public class UpdateMoveRecommendationMessage : MessageBase
 		{
 			public int CardId;

@@ -3,7 +3,7 @@ using Melvezo;
 using UnityEngine;
 
 using static ZenviRen.Data.DB;
-using ZenviRen.GyroModule;
+using static ZenviRen.GyroModule;
 
 namespace ZenviRen.DuelScene
 {

@@ -2,10 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using ZenviRen.Protocol;
 using ZenviRen.Data;
-using ZenviRen.Roguelike;
-using EvtaRel.Character.Entity;
-using EvtaRel.Character.Ability;
-using EvtaRel.Duel.Player;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 namespace ZenviRen.DuelScene {

@@ -120,6 +120,7 @@ namespace ZenviRen.Presentation
         /// Message is readonly and is set once in the constructor together with the ribbon type.
         /// </summary>
         public readonly string Message;
+        public readonly RibbonMessage.Type Type;
 
         public ShowRibbonMessage(string msg, RibbonMessage.Type type)
         {

@@ -1,9 +1,6 @@
-using CoreMV;
-using CoreMV.Presentation;
 using EvtaRel.Duel;
 using ZenviRen.Data;
 using UnityEngine;
-using EvtaRel.Duel.Zone;
 namespace ZenviRen.Presentation
 {
     /// <summary>

@@ -12,7 +12,6 @@ using ZenviRen.UI.StateSelector;
 using ZenviRen.CommonTools;
 using ZenviRen.UI.Modal;
 using ZenviRen.UI;
-using ZenviRen.UI.Animation;
 using UnityEngine.Timeline;
 using static IxmeZa.InjectionHelper;
 

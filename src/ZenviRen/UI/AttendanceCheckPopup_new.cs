@@ -8,7 +8,6 @@ using Melvezo;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using IxmeZa;
 using ZenviRen.Localization;
 

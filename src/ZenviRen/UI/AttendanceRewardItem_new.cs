@@ -3,7 +3,6 @@ using EvtaRel;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using Melvezo;
 using static ZenviRen.Data.DB;
 using ZenviRen.Localization;

@@ -7,8 +7,6 @@ using Melvezo;
 using DG.Tweening;
 using EvtaRel;
 using Sirenix.OdinInspector;
-using UnityEngine.UI.Extensions;
-using UnityEngine.UI.Extensions.Examples;
 using IxmeZa;
 using ZenviRen.Localization;
 using static ZenviRen.Data.DB;

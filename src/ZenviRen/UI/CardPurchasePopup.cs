@@ -1,4 +1,4 @@
-namespace ZenviRen.UI
+namespace ZenviRen.UI.Shop
 {
     using System;
     using System.Collections.Generic;

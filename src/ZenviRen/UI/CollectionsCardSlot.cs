@@ -3,14 +3,11 @@ namespace ZenviRen.UI
     using System;
     using Melvezo;
     using UnityEngine.UI;
-    using ZenviRen.MV;
-    using EvtaRel.Card.Slot;
 
     using EvtaRel.Data;
     using ZenviRen.Data;
 
     using ZenviRen.Protocol;
-    using Spine.Unity;
     using DG.Tweening;
     using UnityEngine;
 
@@ -18,7 +15,6 @@ namespace ZenviRen.UI
 
     using ZenviRen.Sound;
     using ZenviRen.UI.DeckEditor;
-    using BrideVia;
     using Object = UnityEngine.Object;
 
     public partial class CollectionsCardSlot : MVUIPartBehaviour

@@ -4,7 +4,6 @@ namespace ZenviRen.UI
     using System.Collections.Generic;
     using System;
     using ZenviRen.UI.StateSelector;
-    using BrideVia;
     using UnityEngine;
     using UnityEngine.UI;
     using ZenviRen.Protocol;
@@ -13,7 +12,6 @@ namespace ZenviRen.UI
     using static ZenviRen.Data.DB;
     using ZenviRen.UI.DeckEditor;
     using ZenviRen.Sound;
-    using CS;
 
     /// <summary>
     /// Row data for one collection in the scroll list; the card name lists and reward data are held

@@ -2,7 +2,7 @@ namespace ZenviRen.UI
 {
     using System.Collections.Generic;
     using ZenviRen.DeckEditor;
-    using ZenviRen.DeckModule;
+    using static ZenviRen.DeckModule;
     using ZenviRen.Sound;
     using ZenviRen.UI.Modal;
     using EvtaRel;

@@ -4,7 +4,7 @@ namespace ZenviRen.UI
     using System.Collections.Generic;
     using static ZenviRen.Data.DB;
     using ZenviRen.DeckEditor;
-    using ZenviRen.DeckModule;
+    using static ZenviRen.DeckModule;
     using ZenviRen.Sound;
     using ZenviRen.UI.Modal;
     using EvtaRel;

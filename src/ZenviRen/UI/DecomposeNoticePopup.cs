@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Sirenix.Utilities;
+using SilvervineServerEngine;
 using Client = ZenviRen.Data.DB;
 
 using Melvezo;

@@ -3,8 +3,6 @@ namespace ZenviRen.UI
     using System;
     using System.Collections.Generic;
     using static ZenviRen.Data.DB;
-    using ZenviRen.Game.Displayer;
-    using ZenviRen.Loader;
     using ZenviRen.Sound;
     using DG.Tweening;
     using Melvezo;

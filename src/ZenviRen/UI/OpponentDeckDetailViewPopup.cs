@@ -50,7 +50,7 @@ namespace ZenviRen.UI
             cardList = new List<CardView>(deckGroup.GetComponentsInChildren<CardView>());
         }
 
-        public void Initialize(string userName, int userLevel, DeckEditor.DeckType deckType, EvtaRel.DeckInfo deckInfo)
+        public void Initialize(string userName, int userLevel, ZenviRen.DeckEditor.DeckType deckType, EvtaRel.DeckInfo deckInfo)
         {
             titleText.SetTextTranslator("Text/ViewProfile/Deck", userName);
 

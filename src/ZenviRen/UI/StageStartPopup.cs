@@ -1,6 +1,7 @@
 namespace ZenviRen.UI
 {
     using ZenviRen.UI.Modal;
+    using EvtaRel;
     using EvtaRel.Duel;
     using Melvezo;
     using DG.Tweening;
@@ -17,9 +18,7 @@ namespace ZenviRen.UI
     using Data; 
     using static ZenviRen.Data.DB;
     using Protocol;
-    using ZenviRen.MoneyUI;
     using ZenviRen.AssetBundle;
-    using ZenviRen.StoryDataUI.StageChangeAssetLoadScreen;
     using ZenviRen.Cutscene;
     using ZenviRen.Presentation;
 

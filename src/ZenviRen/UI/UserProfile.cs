@@ -50,6 +50,8 @@ namespace ZenviRen.UI
         }
         [SceneObject("./")]
         StatusSelector statusSelector;
+        [SceneObject("./ExpBarGroup")]
+        GameObject expBarGroup;
         [SceneObject("./ExpBarGroup/BarFill")]
         MVProgressBar expBar;
         [SceneObject("./ExpText")]
@@ -78,6 +80,8 @@ namespace ZenviRen.UI
         Text menuNameText;
         [SceneObject("./Button_Back")]
         Button backButton;
+        [SceneObject("./ResourcesGroup")]
+        GameObject resourcesGroup;
         [SceneObject("./GemGroup")]
         ValueTextUpdater gemUpdater;
         [SceneObject("./GoldGroup")]
@@ -227,7 +231,7 @@ namespace ZenviRen.UI
         [Handler]
         void Handler(SetMenuButtonVisible msg)
         {
-            button.SetActive(msg.IsVisible);
+            menuButton.SetActive(msg.IsVisible);
         }
 
         /// <summary>

@@ -37,6 +37,8 @@ namespace SilvervineServerEngine.InProcess
 
         public IEnumerable<ServerUser> Users { get { return users.Values; } }
 
+        public Timestamp StartedAt { get; private set; }
+
         /// <summary>
         /// The server at this address; the first request for an address starts it.
         /// </summary>
@@ -59,9 +61,12 @@ namespace SilvervineServerEngine.InProcess
         {
             Address = address;
             Reachable = true;
+            StartedAt = ServerClock.Now;
             AnonymousCalls.Register(this);
             StoryCalls.Register(this);
             AIDuelCalls.Register(this);
+            ChallengeCalls.Register(this);
+            AccountCalls.Register(this);
         }
 
         public void Handle(string category, string method, CallHandler handler)

@@ -155,5 +155,24 @@ namespace UnityEngine.SceneManagement
             EngineCore.AddOperation(op);
             return op;
         }
+
+        // The scene's objects go and the scene is dropped on the next frame, as in Unity.
+        public static AsyncOperation UnloadSceneAsync(Scene scene)
+        {
+            var op = new AsyncOperation();
+            op.m_Step = o =>
+            {
+                if (scene.Data != null)
+                    EngineCore.UnloadSceneNow(scene.Data);
+                return true;
+            };
+            EngineCore.AddOperation(op);
+            return op;
+        }
+
+        public static AsyncOperation UnloadSceneAsync(string sceneName)
+        {
+            return UnloadSceneAsync(GetSceneByName(sceneName));
+        }
     }
 }

@@ -256,7 +256,7 @@ namespace ZenviRen.UI.HomeMenu
                 // When the ChallengeSeasonView feature is off, numbers 9 and up are shown shifted
                 // down by 8, so 9 is shown as 1 and 12 as 4. Numbers below 9 are shown as they
                 // are.
-                if (FeatureMatrix.Get("ChallengeSeasonView") == FeatureMatrix.State.Off && seasonNumber >= 9)
+                if (FeatureMatrix.Get("ChallengeSeasonView") == FeatureOption.Disable && seasonNumber >= 9)
                 {
                     seasonNumber -= 8;
                 }

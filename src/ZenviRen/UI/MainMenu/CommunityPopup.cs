@@ -1,5 +1,3 @@
-using ZenviRen.UI.Friend;
-using ZenviRen.UI.Guild;
 using UnityEngine;
 
 namespace ZenviRen.UI.MainMenu {

@@ -1,0 +1,65 @@
+using System.Collections;
+using Melvezo;
+using ZenviRen.UI.MainMenu;
+
+/// <summary>
+/// The bottom menu over the screens: its additive "MainUI" scene loads with the first state whose
+/// scene shows it, and MainUIModule stays registered from then on. Each switch shows it, with the
+/// state's button selected, or hides it; a duel takes it down and the next state that shows it
+/// loads it again.
+/// </summary>
+public partial class MVStateModule
+{
+    const string MAIN_UI_SCENE = "MainUI";
+
+    partial void UpdateMainUI(State next, string sceneName, ref IEnumerator wait)
+    {
+        var mainUI = GameSystem.FindModule<MainUIModule>();
+        bool connected = mainUI != null && !mainUI.IsDisconnected;
+
+        if (next == State.Duel)
+        {
+            if (connected)
+                mainUI.Disconnect();
+            return;
+        }
+
+        if (!IsShowMainUI(sceneName))
+        {
+            if (connected)
+                mainUI.ShowMainMenu(ZenviRen.UI.MainMenu.State.Hide);
+            return;
+        }
+
+        if (connected)
+            ShowMainUI(mainUI, next);
+        else
+            wait = LoadMainUI(mainUI, next);
+    }
+
+    IEnumerator LoadMainUI(MainUIModule mainUI, State next)
+    {
+        sceneLoadModule.Load(MAIN_UI_SCENE);
+        yield return WaitFor.Message<MVSceneLoadModule.LoadCompleted>(MAIN_UI_SCENE);
+
+        if (mainUI == null)
+        {
+            mainUI = new MainUIModule();
+            GameSystem.RegisterModule(mainUI);
+        }
+        else
+        {
+            mainUI.Reconnect();
+        }
+        ShowMainUI(mainUI, next);
+    }
+
+    static void ShowMainUI(MainUIModule mainUI, State state)
+    {
+        mainUI.ShowMainMenu(ZenviRen.UI.MainMenu.State.Show);
+
+        ButtonType button;
+        if (mainUIButtons.TryGetValue(state, out button))
+            mainUI.SelectButton(button);
+    }
+}

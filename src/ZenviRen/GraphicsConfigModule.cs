@@ -1,0 +1,79 @@
+using Melvezo;
+
+namespace ZenviRen
+{
+    /// <summary>
+    /// The graphics options and the message that tells of a change. GraphicsConfig reads and
+    /// writes them.
+    /// </summary>
+    public partial class GraphicsConfigModule : Module
+    {
+        public enum ConfigType
+        {
+            Quality,
+            HandGlowing,
+            CardViewDetailReflection,
+        }
+
+        public enum QualityOption
+        {
+            LowQuality,
+            NormalQuality,
+            HighQuality,
+        }
+
+        /// <summary>
+        /// Sent after an option's value changed.
+        /// </summary>
+        public class GraphicsConfigChangedBroadcast : MessageBase
+        {
+            public ConfigType ConfigType;
+        }
+    }
+
+    /// <summary>
+    /// The graphics options as strings kept in PlayerPrefs ("GraphicsConfig_" + option); an option
+    /// never set reads as its default: normal quality, every effect on.
+    /// </summary>
+    public static class GraphicsConfig
+    {
+        const string KEY_PREFIX = "GraphicsConfig_";
+
+        public static string GetConfigValue(GraphicsConfigModule.ConfigType configType)
+        {
+            return UnityEngine.PlayerPrefs.GetString(KEY_PREFIX + configType, DefaultValue(configType));
+        }
+
+        public static void SetConfigValue(GraphicsConfigModule.ConfigType configType, string value)
+        {
+            UnityEngine.PlayerPrefs.SetString(KEY_PREFIX + configType, value);
+            new GraphicsConfigModule.GraphicsConfigChangedBroadcast { ConfigType = configType }.Dispatch();
+        }
+
+        static string DefaultValue(GraphicsConfigModule.ConfigType configType)
+        {
+            if (configType == GraphicsConfigModule.ConfigType.Quality)
+                return GraphicsConfigModule.QualityOption.NormalQuality.ToString();
+
+            return bool.TrueString;
+        }
+    }
+
+    public static class GraphicsConfigValueExtMethod
+    {
+        public static bool GetValueBool(this string value)
+        {
+            bool result;
+            return bool.TryParse(value, out result) && result;
+        }
+
+        /// <summary>
+        /// An unknown value reads as normal quality.
+        /// </summary>
+        public static GraphicsConfigModule.QualityOption GetValueQualityOption(this string value)
+        {
+            GraphicsConfigModule.QualityOption result;
+            return System.Enum.TryParse(value, out result) ? result : GraphicsConfigModule.QualityOption.NormalQuality;
+        }
+    }
+}
