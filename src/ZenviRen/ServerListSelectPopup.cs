@@ -8,6 +8,7 @@ using IxmeZa;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using ZenviRen.Localization;
 
 namespace ZenviRen
 {

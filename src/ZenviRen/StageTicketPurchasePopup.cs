@@ -1,5 +1,6 @@
 using ZenviRen.Sound;
 using EvtaRel;
+using static ZenviRen.MoneyModule;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;

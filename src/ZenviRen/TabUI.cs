@@ -162,7 +162,7 @@ namespace ZenviRen
 
                             if (MuteCount < 1)
                             {
-                                SoundModule.PlayToggleSound();
+                                SoundModule.PlayToggleSound(value);
                             }
 
                         });

@@ -9,8 +9,6 @@ using UnityEngine;
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
-using ZenviRen.Module;
-using ZenviRen.Module.Duel;
 
 namespace ZenviRen.DuelScene
 {

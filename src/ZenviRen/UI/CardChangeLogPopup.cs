@@ -6,6 +6,7 @@ using Melvezo;
 using ZenviRen.Sound;
 using EvtaRel.Data;
 using EvtaRel.Duel;
+using static ZenviRen.MoneyModule;
 using ZenviRen.Localization;
 using ZenviRen.UI.StateSelector;
 using static ZenviRen.Data.DB;

@@ -12,6 +12,7 @@ namespace ZenviRen.UI
     using SELRINOR.Network;
     using UnityEngine;
     using UnityEngine.UI;
+    using ZenviRen.Localization;
 
     /// <summary>
     /// Shows the current deck's leader, leader text and cards. The select and cancel callbacks are

@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using static ZenviRen.Data.DB;
 using EvtaRel.Data;
 using ZenviRen.Data;
+using ZenviRen.Localization;
 
 namespace ZenviRen.UI
 {
@@ -17,6 +18,9 @@ namespace ZenviRen.UI
 
 		[SerializeField]
 		int offsetY = 100;
+
+		[SerializeField]
+		GameObject popup;
 
 		[SceneObject("./")]
 		PopupUIAnimation popupUIAnimation;

@@ -4,7 +4,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using ZenviRen.UI;
 using Melvezo;
-using RectTransformExtension;
 
 namespace ZenviRen.UI
 {

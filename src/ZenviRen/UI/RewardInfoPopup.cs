@@ -23,6 +23,7 @@ namespace ZenviRen.UI
 		[Melvezo.SceneObject("./InfoGroup/RewardDiscription")]
 		private StateSelector_V3 descStateSelector;
 
+		[SerializeField] GameObject popup;
 		[SerializeField] int margin = 30;
 		[SerializeField] int offsetY = 100;
 

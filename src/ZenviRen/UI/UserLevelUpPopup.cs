@@ -5,6 +5,7 @@ using ZenviRen.Localization;
 using ZenviRen.Sound;
 using EvtaRel;
 using Melvezo;
+using static ZenviRen.TutorialModule;
 using UnityEngine;
 using UnityEngine.UI;
 

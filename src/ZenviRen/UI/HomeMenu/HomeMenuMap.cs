@@ -175,7 +175,7 @@ namespace ZenviRen.UI.HomeMenu
             Button_Collection.onClick.AddListener(() =>
             {
                 SoundModule.PlayUISound(UISound.Click);
-                new SwitchToState(State.CardBook).Dispatch();
+                new SwitchToState(MVStateModule.State.CardBook).Dispatch();
             });
 
             Button_Video.onClick.AddListener(() =>

@@ -1,3 +1,4 @@
+using static ZenviRen.ResolutionModule;
 using ZenviRen.Sound;
 using Melvezo;
 using MessageBase = Melvezo.MessageBase;

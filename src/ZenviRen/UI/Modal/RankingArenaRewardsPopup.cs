@@ -6,6 +6,7 @@ using Melvezo;
 using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;
+using ZenviRen.Localization;
 using ZenviRen.UI.StateSelector;
 
 namespace ZenviRen.UI.Modal

@@ -5,6 +5,7 @@ using System.Linq;
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
+using static ZenviRen.MoneyModule;
 using ZenviRen.Sound;
 using ZenviRen.UI.Modal;
 using ZenviRen.UI.StateSelector;

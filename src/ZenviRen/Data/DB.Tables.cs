@@ -1,0 +1,54 @@
+using ZenviRen.Repositories;
+
+namespace ZenviRen.Data
+{
+    public static partial class DB
+    {
+        public static PresentationDataRepository PresentationDataRepository { get; private set; }
+        public static CutsceneDataRepository CutsceneDataRepository { get; private set; }
+        public static CampaignStageDataManager CampaignStageDataManager { get; private set; }
+        public static SpecialMissionDataManager SpecialMissionDataManager { get; private set; }
+        public static InfinityModeDataRepository InfinityModeDataRepository { get; private set; }
+        public static EventModeDataRepository EventModeDataRepository { get; private set; }
+        public static CompetitiveArenaDataRepository CompetitiveArenaDataRepository { get; private set; }
+        public static PVPMainRuleLaboratoryDataRepository PVPMainRuleLaboratoryDataRepository { get; private set; }
+        public static PVPTierDataRepository PVPTierDataRepository { get; private set; }
+        public static TipSentenceDataRepository TipSentenceDataRepository { get; private set; }
+        public static ModeGuideDataRepository ModeGuideDataRepository { get; private set; }
+        public static LeaderSpeechDataRepository LeaderSpeechDataRepository { get; private set; }
+        public static MissionObjectiveDataRepository MissionObjectiveDataRepository { get; private set; }
+        public static MissionTargetDataRepository MissionTargetDataRepository { get; private set; }
+        public static RewardDataRepository RewardDataRepository { get; private set; }
+        public static AdvancedArenaDataRepository AdvancedArenaDataRepository { get; private set; }
+
+        /// <summary>
+        /// The tables of the app bundle.
+        /// </summary>
+        static void LoadAppTables()
+        {
+            PresentationDataRepository = new PresentationDataRepository();
+            CutsceneDataRepository = new CutsceneDataRepository();
+            TipSentenceDataRepository = new TipSentenceDataRepository();
+            LeaderSpeechDataRepository = new LeaderSpeechDataRepository();
+        }
+
+        /// <summary>
+        /// The tables that come with the downloaded bundles.
+        /// </summary>
+        static void LoadBundleTables()
+        {
+            CampaignStageDataManager = new CampaignStageDataManager();
+            SpecialMissionDataManager = new SpecialMissionDataManager();
+            InfinityModeDataRepository = new InfinityModeDataRepository();
+            EventModeDataRepository = new EventModeDataRepository();
+            CompetitiveArenaDataRepository = new CompetitiveArenaDataRepository();
+            PVPMainRuleLaboratoryDataRepository = new PVPMainRuleLaboratoryDataRepository();
+            PVPTierDataRepository = new PVPTierDataRepository();
+            ModeGuideDataRepository = new ModeGuideDataRepository();
+            MissionObjectiveDataRepository = new MissionObjectiveDataRepository();
+            MissionTargetDataRepository = new MissionTargetDataRepository();
+            RewardDataRepository = new RewardDataRepository();
+            AdvancedArenaDataRepository = new AdvancedArenaDataRepository();
+        }
+    }
+}

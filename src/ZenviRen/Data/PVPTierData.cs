@@ -1,0 +1,20 @@
+namespace ZenviRen.Data
+{
+    /// <summary>
+    /// A tier of ranked PVP, from Index 0 (the lowest) up. Trophy is how many wins a promotion
+    /// needs; StreakBonus the extra trophies of a winning streak.
+    /// </summary>
+    public class PVPTierData
+    {
+        public string Name;
+        public int Index;
+        public string DisplayName;
+        public string DisplayNameKey;
+        public string Icon;
+        public string Image;
+        public int Trophy;
+        public int StreakBonus;
+        public string WinRewardName;
+        public string PromoteRewardName;
+    }
+}
