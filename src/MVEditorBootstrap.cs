@@ -69,7 +69,7 @@ public class MVEditorBootstrap : IBootstrap
         GameSystem.RegisterModule(new RPCModule());
         GameSystem.RegisterModule(new ServerDataModule());
         GameSystem.RegisterModule(new LoginModule());
-        GameSystem.RegisterModule(new ToyModule());
+        GameSystem.RegisterModule(IxmeZa.RestartManager.toyModule ?? new ToyModule());
         GameSystem.RegisterModule(new PlayerPrefsModule());
         GameSystem.RegisterModule(new MoneyModule());
         GameSystem.RegisterModule(new DeckModule());

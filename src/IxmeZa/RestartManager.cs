@@ -53,6 +53,7 @@ namespace IxmeZa
 			 
 			GameSystem.FindModule<AssetBundleModule>().StopDownloadAdditional();
 			EffectPrefabPool.Cleanup();
+			Handlers.Unregister(null);
 			Holder.Unregister();
 			Scheduler.Clear();
 

@@ -14,5 +14,14 @@ namespace Melvezo
         {
             return Random.Next(2) == 0;
         }
+
+        /// <summary>
+        /// True with the chance given in percent, as the game's rates are (50: one in two; 100 or
+        /// more: always; 0 or less: never).
+        /// </summary>
+        public static bool RandomResult(float ratePercent)
+        {
+            return Random.NextDouble() * 100.0 < ratePercent;
+        }
     }
 }

@@ -75,6 +75,39 @@ namespace Melvezo
         }
 
         /// <summary>
+        /// The platform's account screens: linking the account, the help and service board.
+        /// </summary>
+        public class ShowAccountMenuRequest : MessageBase
+        {
+        }
+
+        public class ShowBasePlateRequest : MessageBase
+        {
+        }
+
+        /// <summary>
+        /// Signs the player out of the platform account.
+        /// </summary>
+        public class LogoutRequest : MessageBase
+        {
+        }
+
+        /// <summary>
+        /// Removes the player's platform account.
+        /// </summary>
+        public class UnRegisterToy : MessageBase
+        {
+        }
+
+        /// <summary>
+        /// The language the platform's screens use.
+        /// </summary>
+        public class SetToyLocale : MessageBase
+        {
+            public ZenviRen.Localization.Language language;
+        }
+
+        /// <summary>
         /// Answered with the device's country, as a two-letter code.
         /// </summary>
         public class RequestGetCountryCode : RequestBase
@@ -147,6 +180,36 @@ namespace Melvezo
         void OnHandle(UnRegisterToyDev msg)
         {
             Debug.Log("[Toy] unregister dev device");
+        }
+
+        [Handler]
+        void OnHandle(ShowAccountMenuRequest msg)
+        {
+            Debug.Log("[Toy] account menu");
+        }
+
+        [Handler]
+        void OnHandle(ShowBasePlateRequest msg)
+        {
+            Debug.Log("[Toy] base plate");
+        }
+
+        [Handler]
+        void OnHandle(LogoutRequest msg)
+        {
+            Debug.Log("[Toy] logout");
+        }
+
+        [Handler]
+        void OnHandle(UnRegisterToy msg)
+        {
+            Debug.Log("[Toy] unregister");
+        }
+
+        [Handler]
+        void OnHandle(SetToyLocale msg)
+        {
+            Debug.Log("[Toy] locale " + msg.language);
         }
 
         [RequestHandler]

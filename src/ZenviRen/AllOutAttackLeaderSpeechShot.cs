@@ -1,4 +1,3 @@
-using Leader;
 using IxmeZa;
 using ZenviRen.Cutscene;
 using ZenviRen.Presentation;

@@ -16,7 +16,7 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.UI.StateSelector;
-using ZenviRen.DuelScene.BattlefieldModule;
+using static ZenviRen.DuelScene.BattlefieldModule;
 
 namespace ZenviRen
 {

@@ -6,7 +6,6 @@ using ZenviRen.Protocol;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Action;
 using EvtaRel.Duel.Execution;
-using Melvezo.GameSystem;
 
 namespace ZenviRen
 {

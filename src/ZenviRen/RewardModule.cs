@@ -3,15 +3,10 @@ using Melvezo;
 using ZenviRen.DuelScene;
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
-using ZenviRen.DataPool;
 using EvtaRel.Duel;
 using ZenviRen.UI;
-using ZenviRen.Data.Popup;
 using EvtaRel;
-using ZenviRen.Cheat;
 using IxmeZa;
-using ZenviRen.AccountData;
-using ZenviRen.ClientHistory;
 
 namespace ZenviRen
 {

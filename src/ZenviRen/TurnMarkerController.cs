@@ -14,7 +14,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Melvezo;
-using MelvezoUtility;
 using SELRINOR.Network;
 
 namespace ZenviRen

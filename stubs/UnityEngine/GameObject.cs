@@ -247,12 +247,17 @@ namespace UnityEngine
 
         public void BroadcastMessage(string methodName)
         {
+            BroadcastMessage(methodName, SendMessageOptions.RequireReceiver);
+        }
+
+        public void BroadcastMessage(string methodName, SendMessageOptions options)
+        {
             var targets = new List<GameObject>();
             EngineCore.CollectHierarchy(this, targets);
             bool received = false;
             foreach (GameObject go in targets)
                 received |= EngineCore.SendMessageTo(go, methodName, null);
-            if (!received)
+            if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }
 

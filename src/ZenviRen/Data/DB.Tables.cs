@@ -20,6 +20,13 @@ namespace ZenviRen.Data
         public static MissionTargetDataRepository MissionTargetDataRepository { get; private set; }
         public static RewardDataRepository RewardDataRepository { get; private set; }
         public static AdvancedArenaDataRepository AdvancedArenaDataRepository { get; private set; }
+        public static SubObjectiveDataRepository SubObjectiveDataRepository { get; private set; }
+        public static ShopItemDataRepository ShopItemDataRepository { get; private set; }
+        public static RandomBoxDataRepository RandomBoxDataRepository { get; private set; }
+        public static CardRarityDataRepository CardRarityDataRepository { get; private set; }
+        public static CardRenewalDataRepository CardRenewalDataRepository { get; private set; }
+        public static SynergyIconDataRepository SynergyIconDataRepository { get; private set; }
+        public static QuickExitButtonOptionRepository QuickExitButtonOptionRepository { get; private set; }
 
         /// <summary>
         /// The tables of the app bundle.
@@ -49,6 +56,19 @@ namespace ZenviRen.Data
             MissionTargetDataRepository = new MissionTargetDataRepository();
             RewardDataRepository = new RewardDataRepository();
             AdvancedArenaDataRepository = new AdvancedArenaDataRepository();
+            SubObjectiveDataRepository = new SubObjectiveDataRepository();
+            ShopItemDataRepository = new ShopItemDataRepository();
+            RandomBoxDataRepository = new RandomBoxDataRepository();
+            CardRarityDataRepository = new CardRarityDataRepository();
+            CardRenewalDataRepository = new CardRenewalDataRepository();
+            SynergyIconDataRepository = new SynergyIconDataRepository();
+            QuickExitButtonOptionRepository = new QuickExitButtonOptionRepository();
+            LoadOperationTable();
         }
+
+        /// <summary>
+        /// DB.Operation.cs, built once the trial ladder's server side (StoryModule) is.
+        /// </summary>
+        static partial void LoadOperationTable();
     }
 }

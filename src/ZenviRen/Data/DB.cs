@@ -54,10 +54,13 @@ namespace ZenviRen.Data
             CardLevelUpRepository = new CardLevelUpRepository();
             CardLevelEnhanceDataRepository = new CardLevelEnhanceDataRepository();
             CosmicFragmentDropRatioDataRepository = new CosmicFragmentDropRatioDataRepository();
+            AttendanceRewardDataRepository = new AttendanceRewardDataRepository();
+            LoadAppTables();
         }
 
         public static void PostAssetBundleInit()
         {
+            LoadBundleTables();
             IsInitialized = true;
         }
     }

@@ -24,7 +24,8 @@ namespace ZenviRen.Data
             // and do not translate a second time.
             currentLanguage = DB.LocalizationDataRepository.TargetLanguage;
             LeaderSpeechData = IxmeZa.BundleResources
-                .LoadEncodedJson<Dictionary<string, LeaderSpeechData>>("Data/LeaderSpeechData");
+                .LoadEncodedJson<Dictionary<string, LeaderSpeechData>>("Data/LeaderSpeechData")
+                ?? new Dictionary<string, LeaderSpeechData>();
             SetLanguage();
         }
 

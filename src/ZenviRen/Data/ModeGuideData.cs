@@ -6,7 +6,7 @@ namespace ZenviRen.Data
     /// One guide entry. Index sets the display order, and PlayerLevel sets the lowest level at
     /// which the entry applies.
     /// </summary>
-    [JsonObject(MemberSerialization.OptOut)]
+    [JsonObject(MemberSerialization.Fields)]
     public class ModeGuideData
     {
         public readonly int Index;

@@ -1,4 +1,3 @@
-using ZenviRen.Presentation.Notice;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 

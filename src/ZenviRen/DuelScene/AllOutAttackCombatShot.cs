@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using static ZenviRen.Data.DB;
-using ZenviRen.DuelScene.MiniStage;
 using ZenviRen.Presentation;
 using EvtaRel;
 using EvtaRel.Data;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ZenviRen.Presentation.Ace;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 

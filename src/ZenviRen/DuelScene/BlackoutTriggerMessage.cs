@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ZenviRen.Presentation;
 using EvtaRel.Duel.Execution;
-using Silvervine.LivedataContainer.Entities.Relational;
 
 namespace ZenviRen.DuelScene
 {

@@ -1,5 +1,4 @@
 using ZenviRen.Presentation;
-using ZenviRen.TitleScene.UI;
 
 namespace ZenviRen.DuelScene
 {

@@ -1,4 +1,3 @@
-using Silvervine.LivedataContainer.Entities;
 
 namespace ZenviRen.DuelScene
 {

@@ -4,7 +4,6 @@ using EvtaRel.Duel;
 using Melvezo;
 using IxmeZa;
 using UnityEngine;
-using SlotSet = EvtaRel.Duel.SlotMachine.SlotSet;
 
 namespace ZenviRen.DuelScene
 {

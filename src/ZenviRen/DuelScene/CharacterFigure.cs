@@ -1,7 +1,7 @@
 using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;
 using static ZenviRen.Data.DB;
-using ZenviRen.GraphicsConfigModule;
+using static ZenviRen.GraphicsConfigModule;
 using ZenviRen.Presentation;
 using DG.Tweening;
 using Melvezo;

@@ -1,6 +1,5 @@
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using ZenviRen.TitleScene.UI;
 using Melvezo;
 using EvtaRel;
 

@@ -1,5 +1,4 @@
 using ZenviRen.Presentation;
-using ZenviRen.Common;
 using ZenviRen.Data;
 
 namespace ZenviRen.DuelScene

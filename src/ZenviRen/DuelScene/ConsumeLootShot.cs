@@ -4,7 +4,7 @@ namespace ZenviRen.DuelScene
 	using static ZenviRen.Data.DB;
 	using ZenviRen.Presentation;
 	using EvtaRel;
-	using EvtaRel.Duel.Execution.ConsumeLoot;
+	using static EvtaRel.Duel.Execution.ConsumeLoot;
 
 	public class ConsumeLootShot : PresentationShotBase
 	{

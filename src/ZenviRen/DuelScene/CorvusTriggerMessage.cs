@@ -1,6 +1,5 @@
 using ZenviRen.Presentation;
 using EvtaRel;
-using Silvervine.LivedataContainer.Entities.Relational;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene

@@ -6,7 +6,6 @@ using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using DG.Tweening;
 using UnityEngine;
-using Jaltelin.Framework;
 
 namespace ZenviRen.DuelScene
 {

@@ -2,7 +2,6 @@ namespace ZenviRen.DuelScene
 {
 	using ZenviRen.Presentation;
 	using Melvezo;
-	using Melvezo.Core.Event;
 	using UnityEngine;
 
 	/// <summary>

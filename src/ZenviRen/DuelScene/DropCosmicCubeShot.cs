@@ -2,7 +2,7 @@ namespace ZenviRen.DuelScene
 {
 	using ZenviRen.Presentation;
 	using EvtaRel;
-	using EvtaRel.Duel.Execution.DropCosmicCube;
+	using static EvtaRel.Duel.Execution.DropCosmicCube;
 
 	/// <summary>
 	/// Zero duration; sardCount is passed as ShardCount.

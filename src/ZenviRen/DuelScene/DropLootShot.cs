@@ -3,7 +3,7 @@ namespace ZenviRen.DuelScene
 	using ZenviRen.Data;
 	using ZenviRen.Presentation;
 	using EvtaRel;
-	using EvtaRel.Duel.Execution.ConsumeLoot;
+	using static EvtaRel.Duel.Execution.ConsumeLoot;
 
 	/// <summary>
 	/// Leader effect and drop start together; no duration added.

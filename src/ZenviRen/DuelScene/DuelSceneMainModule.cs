@@ -22,7 +22,6 @@ using EvtaRel;
 using EvtaRel.Duel;
 using SELRINOR.Network;
 using IxmeZa;
-using IxmeZa.HotFix;
 using Sirenix.OdinInspector;
 
 namespace ZenviRen.DuelScene

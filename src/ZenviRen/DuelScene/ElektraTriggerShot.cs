@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Silvervine.DatabaseReplication.NET.Client;
 using Newtonsoft.Json;
 using EvtaRel.Duel;
 using static ZenviRen.Data.DB;

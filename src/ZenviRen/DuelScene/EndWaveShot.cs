@@ -3,7 +3,7 @@ namespace ZenviRen.DuelScene
 	using ZenviRen.Data;
 	using static ZenviRen.Data.DB;
 	using ZenviRen.Presentation;
-	using EvtaRel.Duel.Wave;
+	using static EvtaRel.Duel.Wave;
 
 	/// <summary>
 	/// Clear or failed ribbon; both last RibbonDefaultDuration.

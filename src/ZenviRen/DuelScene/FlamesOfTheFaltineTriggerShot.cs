@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
-using Silvervine.DatabaseReplication.NET.Client;
 using Newtonsoft.Json;
 using static ZenviRen.Data.DB;
 using ZenviRen.Data;

@@ -1,11 +1,8 @@
 using Melvezo;
-using Enhanced.Collections.Particles;
-using MEC;
-using Ncore.BFX;
 using UnityEngine;
 
 using static ZenviRen.Data.DB;
-using ZenviRen.GyroModule;
+using static ZenviRen.GyroModule;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
 using IxmeZa;

@@ -9,7 +9,6 @@ using Melvezo;
 using UnityEngine;
 using ZenviRen.AssetBundle;
 using static ZenviRen.Data.DB;
-using ZenviRen.Presentation.Lobby;
 using ZenviRen.UI;
 using DG.Tweening;
 using IxmeZa;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.UI;
-using CoreMV;
 using ZenviRen.Protocol;
 namespace ZenviRen.DuelScene {
     /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using EvtaRel.Duel;
-using Silvervine.DatabaseReplication.NET.Client;
 using Newtonsoft.Json;
 using static ZenviRen.Data.DB;
 using ZenviRen.Data;

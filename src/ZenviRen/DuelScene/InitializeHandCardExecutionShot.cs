@@ -3,7 +3,6 @@ namespace ZenviRen.DuelScene
 	using System.Collections.Generic;
 	using static ZenviRen.Data.DB;
 	using ZenviRen.Presentation;
-	using ZenviRen.Presentation.GameObjectComponent;
 	using EvtaRel;
 
 	internal class InitializeHandCardExecutionShot : PresentationShotBase

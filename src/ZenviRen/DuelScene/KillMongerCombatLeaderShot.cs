@@ -2,7 +2,6 @@ using UnityEngine;
 using ZenviRen.Presentation;
 using static ZenviRen.Data.DB;
 using ZenviRen.Data;
-using ZenviRen.Extension;
 
 
 namespace ZenviRen.DuelScene

@@ -11,7 +11,6 @@ using ZenviRen.Presentation;
 using ZenviRen.Sound;
 using EvtaRel;
 using Melvezo;
-using Melvezo.DataModel;
 using DG.Tweening;
 using IxmeZa;
 using Sirenix.OdinInspector;

@@ -1,4 +1,3 @@
-using Silvervine.DatabaseReplication.NET.Client;
 using Newtonsoft.Json;
 using EvtaRel.Duel;
 using ZenviRen.Data;

@@ -1,5 +1,4 @@
 using Melvezo;
-using ZenviRen.Presentation.View;
 using ZenviRen.Sound;
 using ZenviRen.UI;
 using ZenviRen.UI.Modal;

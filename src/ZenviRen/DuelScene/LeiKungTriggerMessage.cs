@@ -1,5 +1,4 @@
 using ZenviRen.Presentation;
-using Silvervine.LivedataContainer.Entities.Relational;
 
 namespace ZenviRen.DuelScene
 {

@@ -1,4 +1,3 @@
-using Silvervine.LivedataContainer.Entities.Relational;
 
 namespace ZenviRen.DuelScene
 {

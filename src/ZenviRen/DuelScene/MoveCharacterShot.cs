@@ -2,7 +2,6 @@ namespace ZenviRen.DuelScene
 {
 	using static ZenviRen.Data.DB;
 	using ZenviRen.Presentation;
-	using ZenviRen.Utility;
 	using EvtaRel;
 	using EvtaRel.Duel;
 	using EvtaRel.Duel.Execution;

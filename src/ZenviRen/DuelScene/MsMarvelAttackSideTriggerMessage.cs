@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using Silvervine.LivedataContainer.Entities.Relational;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene

@@ -10,7 +10,7 @@ using ZenviRen.Data;
 using EvtaRel;
 using EvtaRel.Data;
 using EvtaRel.Duel;
-using MVUIInputModule;
+using static MVUIInputModule;
 using ZenviRen.Localization;
 using ZenviRen.CommonTools;
 using ZenviRen.Sound;

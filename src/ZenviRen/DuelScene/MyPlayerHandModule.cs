@@ -3,31 +3,22 @@ using System.Collections.Generic;
 using System.Linq;
 using ZenviRen.Sound;
 using ZenviRen.Presentation;
-using ZenviRen.DuelScene.Leader;
-using ZenviRen.Presentation.Battlefield;
+using static ZenviRen.DuelScene.Leader;
 using ZenviRen.Cutscene;
 using EvtaRel;
-using EvtaRel.Config;
 using EvtaRel.Data;
 using EvtaRel.Duel;
-using EvtaRel.Duel.Ability;
 using EvtaRel.Duel.Action;
-using EvtaRel.Duel.Action.Base;
-using EvtaRel.Duel.Effect;
 using ZenviRen.UI;
 using ZenviRen.UI.Modal;
 using ZenviRen.UI.StateSelector;
 using IxmeZa;
-using IxmeZa.Sound;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using ZenviRen.UI.Android;
 using UnityEngine.EventSystems;
-using ZenviRen.Effect;
 using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
-using ZenviRen.Platform;
 
 namespace ZenviRen.DuelScene {
 	public partial class MyPlayerHandModule : Module {

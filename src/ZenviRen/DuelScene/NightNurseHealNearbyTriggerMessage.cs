@@ -1,8 +1,6 @@
 using ZenviRen.Presentation;
 using EvtaRel;
 using EvtaRel.Duel.Execution;
-using Silvervine.LivedataContainer.Entities;
-using Silvervine.LivedataContainer.Entities.Relational;
 
 namespace ZenviRen.DuelScene
 {

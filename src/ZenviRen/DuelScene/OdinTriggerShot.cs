@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using EvtaRel.Duel;
-using Silvervine.DatabaseReplication.NET.Client;
 using Newtonsoft.Json;
 using Melvezo;
 using static ZenviRen.Data.DB;

@@ -16,7 +16,6 @@ using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
 using ZenviRen.UI;
-using ZenviRen.Scene.Util;
 using EvtaRel.Duel;
 using Vector3 = UnityEngine.Vector3;
 

@@ -1,6 +1,5 @@
 using System;
 using EvtaRel;
-using Melvezo.Core.Sound;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.DuelScene

@@ -10,7 +10,6 @@ using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 
 using IxmeZa;
-using Melvezo.Core.Sound;
 
 namespace ZenviRen.DuelScene
 {

@@ -1,20 +1,15 @@
-using ZenviRen.Battle;
-using ZenviRen.Battle.Exception;
 using ZenviRen.Cutscene;
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
-using ZenviRen.Data.ES3;
 using ZenviRen.Localization;
 using ZenviRen.Presentation;
 using ZenviRen.UI.StateSelector;
 using EvtaRel;
-using EvtaRel.Data.Geometry;
 using DG.Tweening;
 using Melvezo;
 using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.Enum;
 using ZenviRen.Sound;
 using ZenviRen.CommonTools;
 

@@ -1,5 +1,4 @@
 using ZenviRen.Presentation;
-using Silvervine.LivedataContainer.Entities;
 
 namespace ZenviRen.DuelScene
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Silvervine.DatabaseReplication.NET.Client;
 using Newtonsoft.Json;
 using EvtaRel.Duel;
 using ZenviRen.Data;

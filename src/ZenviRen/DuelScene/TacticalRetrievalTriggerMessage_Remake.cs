@@ -1,6 +1,5 @@
 using ZenviRen.Presentation;
 using EvtaRel.Duel.Execution;
-using Silvervine.LivedataContainer.Entities.Relational;
 
 namespace ZenviRen.DuelScene
 {

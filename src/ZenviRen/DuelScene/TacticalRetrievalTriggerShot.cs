@@ -1,6 +1,5 @@
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
-using Silvervine.DatabaseReplication.NET.Client;
 using Newtonsoft.Json;
 using Melvezo;
 using ZenviRen.Data;

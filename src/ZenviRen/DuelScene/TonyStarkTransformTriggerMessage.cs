@@ -1,7 +1,6 @@
 using ZenviRen.Presentation;
 using EvtaRel;
 using Melvezo;
-using Silvervine.LivedataContainer.Entities.Relational;
 
 namespace ZenviRen.DuelScene
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ClientFramework;
 using ZenviRen;
 using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;

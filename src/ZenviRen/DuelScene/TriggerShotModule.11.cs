@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using Silvervine;
 using EvtaRel;
 using IxmeZa;
 using Melvezo;
@@ -14,7 +13,6 @@ using ZenviRen.UI;
 using ZenviRen.DuelScene;
 using ZenviRen.Presentation;
 using ZenviRen.AssetBundle;
-using ZenviRen.SpecialEffect;
 using ZenviRen.CommonTools;
 
 namespace ZenviRen.DuelScene

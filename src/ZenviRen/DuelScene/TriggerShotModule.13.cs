@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using RedBlueGames;
 using IxmeZa;
 using Melvezo;
 using DG.Tweening;

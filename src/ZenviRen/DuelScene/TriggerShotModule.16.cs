@@ -7,15 +7,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using EvtaRel.Duel;
 using ZenviRen.AssetBundle;
-using EvtaRel.Trigger;
-using ZenviRen.GameData;
 using IxmeZa;
 using ZenviRen.Data;
 using Melvezo;
 using static ZenviRen.Data.DB;
 using ZenviRen.CommonTools;
 using ZenviRen.Presentation;
-using ZenviRen.DuelScene.UI;
 
 namespace ZenviRen.DuelScene
 {

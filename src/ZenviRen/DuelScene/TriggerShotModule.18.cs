@@ -4,7 +4,6 @@ using ZenviRen.Presentation;
 using EvtaRel;
 using Melvezo;
 using IxmeZa;
-using IxmeZa.Presentation;
 using DG.Tweening;
 using System.Collections.Generic;
 using UnityEngine;

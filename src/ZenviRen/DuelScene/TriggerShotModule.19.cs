@@ -6,17 +6,11 @@ using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.AssetBundle;
-using ZenviRen.Common;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using EnumDataKey = project2.Content.Skill.EnumDataKey;
 using IxmeZa;
-using ProjectileFlow;
-using UthTask;
 using Object = UnityEngine.Object;
-using ZenviRen.DatabaseReplication;
 using ZenviRen.CommonTools;
-using ZenviRen.ClientData.Duel;
 
 namespace ZenviRen.DuelScene
 {

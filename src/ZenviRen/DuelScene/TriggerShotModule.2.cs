@@ -12,7 +12,6 @@ using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
-using IxmeZa.Presentation;
 
 namespace ZenviRen.DuelScene
 {

@@ -14,7 +14,6 @@ namespace ZenviRen.DuelScene {
     using System.Linq;
     using Melvezo;
     using EvtaRel.Data;
-    using ZenviRen.Asset;
     using ZenviRen.CommonTools;
     using IxmeZa;
     using ZenviRen.AssetBundle;
@@ -25,7 +24,7 @@ namespace ZenviRen.DuelScene {
     /// share one type, each playing one part of the effect. Each handler casts CurrentMessage with
     /// "as", so a message of another type yields null and fails at its first member access.
     /// </summary>
-    internal class TriggerShotModule : TriggerShotModuleBase {
+    internal partial class TriggerShotModule : TriggerShotModuleBase {
         #region Message Trigger Start
 
         [MessageTrigger(MessageType.SilenceCharacterTriggerMessage, TriggerOrder.Start)]
@@ -581,7 +580,7 @@ namespace ZenviRen.DuelScene {
             var timing = msg.Trigger.ParameterContainer.GetFloatContainerData();
             var fromImage = msg.From.FigureImageTransform.GetComponent<Image>();
 
-            fromImage.DOShakePosition(timing["ShakeDuration"], timing["ShakeStrength"], (int)timing["ShakeVibrato"]);
+            fromImage.transform.DOShakePosition(timing["ShakeDuration"], timing["ShakeStrength"], (int)timing["ShakeVibrato"]);
         }
 
         [MessageTrigger(MessageType.DormammuSilenceTargetsTriggerMessage, TriggerOrder.Start)]

@@ -1,6 +1,4 @@
 using IxmeZa;
-using IxmeZa.Language;
-using IxmeZa.Table;
 using System.Collections.Generic;
 using ZenviRen.CommonTools;
 using ZenviRen.Presentation;

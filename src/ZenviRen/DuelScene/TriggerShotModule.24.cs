@@ -1,5 +1,4 @@
 using ZenviRen.Data;
-using ZenviRen.Framework;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
 using DG.Tweening;

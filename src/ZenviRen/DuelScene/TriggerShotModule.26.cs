@@ -4,7 +4,6 @@ using ZenviRen.CommonTools;
 using ZenviRen.Data;
 using ZenviRen.DuelScene;
 using ZenviRen.Presentation;
-using ZenviRen.Util;
 using DG.Tweening;
 using Melvezo;
 using IxmeZa;

@@ -6,7 +6,6 @@ using IxmeZa;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Silvervine.DatabaseReplication.Build3.Data.GamePlay.Talbe_ButtonStyle;
 using ZenviRen.CommonTools;
 
 namespace ZenviRen.DuelScene

@@ -1,5 +1,4 @@
 using System;
-using ClientFramework;
 using ZenviRen;
 using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;

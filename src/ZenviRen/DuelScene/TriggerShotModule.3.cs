@@ -9,18 +9,10 @@ using Melvezo;
 using IxmeZa;
 using ZenviRen.CommonTools;
 using ZenviRen.Presentation;
-using ZenviRen.Settings;
 using EvtaRel;
 using EvtaRel.Duel.Execution;
-using EvtaRel.Duel.Effect;
-using EvtaRel.Constants;
 using ZenviRen.UI;
 using ZenviRen.Data;
-using ZenviRen.UI.Settings;
-using EvtaRel.Settings;
-using Silvervine.Standard.Evaporating.Execution;
-using EvtaRel.Utility;
-using ZenviRen.Commands;
 using UnityEngine.Events;
 
 namespace ZenviRen.DuelScene

@@ -1,4 +1,3 @@
-using ClientFramework;
 using ZenviRen;
 using ZenviRen.AssetBundle;
 using ZenviRen.CommonTools;

@@ -10,8 +10,6 @@ using ZenviRen.AssetBundle;
 using System.Linq;
 using UnityEngine.Rendering;
 using ZenviRen.CommonTools;
-using ZenviRen.DuelScene.HandLeaderStates;
-using LitJson;
 
 namespace ZenviRen.DuelScene {
     /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using EvtaRel;
-using ZenviRen.Client.Battle;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
@@ -10,7 +9,6 @@ using DG.Tweening;
 using IxmeZa;
 using UnityEngine;
 using UnityEngine.Rendering;
-using Assert = Sirenix.Utilities.Assertions.Assert;
 
 namespace ZenviRen.DuelScene
 {

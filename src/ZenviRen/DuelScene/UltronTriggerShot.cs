@@ -1,5 +1,4 @@
 using EvtaRel.Duel;
-using Silvervine.DatabaseReplication.NET.Client;
 using Newtonsoft.Json;
 using Melvezo;
 using static ZenviRen.Data.DB;

@@ -7,7 +7,6 @@ using EvtaRel;
 using EvtaRel.Data;
 using DG.Tweening;
 using ZenviRen.Data;
-using ZenviRen.DataTable;
 using IxmeZa;
 
 namespace ZenviRen.DuelScene

@@ -3,19 +3,13 @@ using DG.Tweening;
 using IxmeZa;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
-using ZenviRen.ContextMenu;
-using ZenviRen.ContextMenu.CommandSlot;
 using ZenviRen.CommonTools;
-using ZenviRen.Effects;
-using ZenviRen.Client;
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using ZenviRen.UI;
 using EvtaRel;
 using EvtaRel.Duel;
 using Melvezo;
-using FMS;
-using SharedLib;
 
 namespace ZenviRen.DuelScene {
   public partial class HandCardBehaviour : MonoBehaviour {

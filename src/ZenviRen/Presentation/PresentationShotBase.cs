@@ -48,12 +48,13 @@ namespace ZenviRen.Presentation
 
         /// <summary>
         /// Builds the shot and puts its messages on this timeline from startTime on; the duration
-        /// is left to the caller.
+        /// is left to the caller. Returns the time at which the merged shot ends.
         /// </summary>
-        protected void Merge(IPresentationShot shot, float startTime)
+        protected float Merge(IPresentationShot shot, float startTime)
         {
-            shot.Build();
+            float shotDuration = shot.Build();
             this.AddMessages(shot, startTime);
+            return startTime + shotDuration;
         }
 
         private void AddMessages(IPresentationShot shot, float startTime)

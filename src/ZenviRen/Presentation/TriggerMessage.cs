@@ -7,7 +7,6 @@ using ZenviRen.Presentation;
 using EvtaRel;
 using EvtaRel.Duel.Execution;
 using DG.Tweening;
-using Silvervine.LivedataContainer.Entities;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -9,13 +9,14 @@ namespace ZenviRen.Repositories
     /// <summary>
     /// Every card row, keyed by card name. A name missing from the table gives null.
     /// </summary>
-    public class CardDataRepository : ICardFactory
+    public partial class CardDataRepository : ICardFactory
     {
         private readonly Dictionary<string, CardData> cardDataTable;
 
         public CardDataRepository()
         {
             cardDataTable = BundleResources.LoadEncodedJson<Dictionary<string, CardData>>("Data/CardData");
+            LoadViewTables();
         }
 
         public CardData GetCardData(string name)

@@ -9,13 +9,14 @@ namespace ZenviRen.Repositories
     /// <summary>
     /// Every leader row, keyed by leader card name. A name missing from the table gives null.
     /// </summary>
-    public class LeaderDataRepository
+    public partial class LeaderDataRepository
     {
         private readonly Dictionary<string, LeaderData> leaderDataTable;
 
         public LeaderDataRepository()
         {
             leaderDataTable = BundleResources.LoadEncodedJson<Dictionary<string, LeaderData>>("Data/LeaderData");
+            LoadViewTables();
         }
 
         public LeaderData Find(string name)

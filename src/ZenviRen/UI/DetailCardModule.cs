@@ -4,7 +4,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Cutscene;
-using ZenviRen.StoryDuel;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;

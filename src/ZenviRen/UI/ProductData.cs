@@ -1,4 +1,5 @@
 using Melvezo;
+using Newtonsoft.Json;
 using EvtaRel;
 
 namespace ZenviRen.UI
@@ -13,6 +14,7 @@ namespace ZenviRen.UI
         public int Count;
         public string Image;
 
+        [JsonConstructor]
         public ProductData(ProductType type, string name, int count, string image = null)
         {
             Type = type;

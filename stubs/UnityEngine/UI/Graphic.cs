@@ -125,6 +125,15 @@ namespace UnityEngine.UI
             Filled = 3,
         }
 
+        public enum FillMethod
+        {
+            Horizontal = 0,
+            Vertical = 1,
+            Radial90 = 2,
+            Radial180 = 3,
+            Radial360 = 4,
+        }
+
         [SerializeField] Sprite m_Sprite;
         [SerializeField] Type m_Type = Type.Simple;
         [SerializeField] float m_FillAmount = 1f;

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using Melvezo;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
+using static ZenviRen.UI.Modal.ModalModule;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.UI.Modal

@@ -8,6 +8,7 @@ using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
 using static ZenviRen.UI.Modal.ModalModule;
+using static Melvezo.ToyModule;
 using IxmeZa;
 
 namespace ZenviRen.UI.Modal

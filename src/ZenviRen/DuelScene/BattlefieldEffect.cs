@@ -1,0 +1,6 @@
+namespace ZenviRen.DuelScene
+{
+    public class BattlefieldEffect
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Melvezo;
+
+namespace ZenviRen.DuelScene
+{
+    public class BattlefieldModule : Module
+    {
+    }
+}
