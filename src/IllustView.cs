@@ -5,7 +5,6 @@ using ZenviRen.Data;
 using EvtaRel.Data;
 using Melvezo;
 using IxmeZa;
-using UIEffectInternal;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -27,6 +27,14 @@ namespace Melvezo
             }
         }
 
+        /// <summary>
+        /// The index of the item (arrays and lists), -1 when it isn't there.
+        /// </summary>
+        public static int FindIndex<T>(this IList<T> list, T item)
+        {
+            return list.IndexOf(item);
+        }
+
         public static bool IsEmpty<T>(this List<T> list)
         {
             return list.Count == 0;

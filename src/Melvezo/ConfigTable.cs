@@ -43,6 +43,18 @@ namespace Melvezo
                    string.Equals(value, "yes", StringComparison.OrdinalIgnoreCase);
         }
 
+        /// <summary>
+        /// The key's number; a missing key or one that isn't a number reads as defaultValue.
+        /// </summary>
+        public int GetInt(string key, int defaultValue = 0)
+        {
+            string value;
+            int number;
+            if (!values.TryGetValue(key, out value) || value == null || !int.TryParse(value.Trim(), out number))
+                return defaultValue;
+            return number;
+        }
+
         public void SetBool(string key, bool value)
         {
             values[key] = value ? "true" : "false";

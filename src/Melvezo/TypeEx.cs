@@ -21,7 +21,7 @@ namespace Melvezo
             return type != interfaceType && interfaceType.IsAssignableFrom(type);
         }
 
-        public static T GetAttribute<T>(this MemberInfo member, bool inherit) where T : Attribute
+        public static T GetAttribute<T>(this MemberInfo member, bool inherit = true) where T : Attribute
         {
             return (T)Attribute.GetCustomAttribute(member, typeof(T), inherit);
         }

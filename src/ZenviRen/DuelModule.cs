@@ -8,6 +8,8 @@ using ZenviRen.DuelScene;
 using ZenviRen.Data;
 using ZenviRen.Protocol;
 using System;
+using Slot = EvtaRel.Duel.Slot;
+using Character = EvtaRel.Duel.Character;
 
 namespace ZenviRen
 {

@@ -7,8 +7,6 @@ using ZenviRen.Protocol;
 using ZenviRen.UI.Friend;
 using ZenviRen.ReddotIndicator;
 using static ZenviRen.Protocol.Friend_InviteFriend;
-using SELRINOR.User;
-using MVWebSocketModule;
 
 namespace ZenviRen
 {

@@ -13,6 +13,8 @@ namespace ZenviRen
             Quality,
             HandGlowing,
             CardViewDetailReflection,
+            UseHQTexture,
+            Gyro,
         }
 
         public enum QualityOption
@@ -28,6 +30,7 @@ namespace ZenviRen
         public class GraphicsConfigChangedBroadcast : MessageBase
         {
             public ConfigType ConfigType;
+            public string ConfigValue;
         }
     }
 
@@ -47,7 +50,7 @@ namespace ZenviRen
         public static void SetConfigValue(GraphicsConfigModule.ConfigType configType, string value)
         {
             UnityEngine.PlayerPrefs.SetString(KEY_PREFIX + configType, value);
-            new GraphicsConfigModule.GraphicsConfigChangedBroadcast { ConfigType = configType }.Dispatch();
+            new GraphicsConfigModule.GraphicsConfigChangedBroadcast { ConfigType = configType, ConfigValue = value }.Dispatch();
         }
 
         static string DefaultValue(GraphicsConfigModule.ConfigType configType)

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.Serialization;
 using EvtaRel;
 using Melvezo;
-using Newtonsoft.Json;
 using ZenviRen.UI;
 
 namespace ZenviRen
@@ -17,14 +15,6 @@ namespace ZenviRen
     /// </summary>
     public class ShopItemData
     {
-        public class Product
-        {
-            public ProductType Type;
-            public string Name;
-            public int Count;
-            public string Image;
-        }
-
         public string Name;
         public string ShopName;
         public int DisplayOrder;
@@ -46,16 +36,7 @@ namespace ZenviRen
         /// The page of the box's odds for Japan, when it has one of its own.
         /// </summary>
         public string JapanProbability;
-        public List<Product> Products = new List<Product>();
-
-        [JsonIgnore]
-        public List<ProductData> ProductDatas { get; private set; } = new List<ProductData>();
-
-        [OnDeserialized]
-        private void OnDeserialized(StreamingContext context)
-        {
-            ProductDatas = Products.Select(x => new ProductData(x.Type, x.Name, x.Count, x.Image)).ToList();
-        }
+        public List<ProductData> ProductDatas = new List<ProductData>();
 
         public ProductData GetFirst()
         {

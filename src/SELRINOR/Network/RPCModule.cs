@@ -21,6 +21,9 @@ namespace SELRINOR.Network
         public CardBoxCategory CardBox { get; private set; }
         public ChallengeCategory Challenge { get; private set; }
         public DailyMissionCategory DailyMission { get; private set; }
+        public FriendCategory Friend { get; private set; }
+        public MailCategory Mail { get; private set; }
+        public ShopCategory Shop { get; private set; }
         public StoryCategory Story { get; private set; }
 
         public Connection.State State { get { return connection.State; } }
@@ -46,6 +49,9 @@ namespace SELRINOR.Network
             CardBox = new CardBoxCategory(connection);
             Challenge = new ChallengeCategory(connection);
             DailyMission = new DailyMissionCategory(connection);
+            Friend = new FriendCategory(connection);
+            Mail = new MailCategory(connection);
+            Shop = new ShopCategory(connection);
             Story = new StoryCategory(connection);
         }
 

@@ -29,8 +29,10 @@ namespace SELRINOR.Network
         public DocumentTable<string, SeasonRecordRow> SeasonRecord { get; private set; }
         public DocumentSingleton<LastPlayTimeRow> LastPlayTime { get; private set; }
         public DocumentTable<string, ShopItemRow> ShopItem { get; private set; }
+        public DocumentTable<string, ShopRow> Shop { get; private set; }
         public DocumentTable<int, DeckRow> Deck { get; private set; }
         public DocumentTable<AttendanceRewardType, AttendanceRewardRow> AttendanceReward { get; private set; }
+        public DocumentTable<long, MailRow> Mail { get; private set; }
 
         public UserDocument()
         {
@@ -52,8 +54,10 @@ namespace SELRINOR.Network
             SeasonRecord = Add(new DocumentTable<string, SeasonRecordRow>("seasonRecord"));
             LastPlayTime = Add(new DocumentSingleton<LastPlayTimeRow>("lastPlayTime"));
             ShopItem = Add(new DocumentTable<string, ShopItemRow>("shopItem"));
+            Shop = Add(new DocumentTable<string, ShopRow>("shop"));
             Deck = Add(new DocumentTable<int, DeckRow>("deck"));
             AttendanceReward = Add(new DocumentTable<AttendanceRewardType, AttendanceRewardRow>("attendanceReward"));
+            Mail = Add(new DocumentTable<long, MailRow>("mail"));
         }
 
         /// <summary>

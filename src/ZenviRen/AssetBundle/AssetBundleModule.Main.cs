@@ -175,6 +175,7 @@ namespace ZenviRen.AssetBundle
         public override void OnRegistered()
         {
             AssetBundleManager.Module = this;
+            CardDataImageInfo.Initialize(this);
         }
 
         public override void OnUnregistering()
@@ -188,6 +189,7 @@ namespace ZenviRen.AssetBundle
 
             if (AssetBundleManager.Module == this)
                 AssetBundleManager.Module = null;
+            CardDataImageInfo.Destroy();
         }
 
         /// <summary>

@@ -10,7 +10,6 @@ using ZenviRen.Presentation;
 using ZenviRen.UI;
 using DG.Tweening;
 using Melvezo;
-using DOTweenExt;
 using IxmeZa;
 using Tween = DG.Tweening.Tween;
 using UnityEngine;

@@ -107,14 +107,14 @@ namespace ZenviRen.CommonTools
             }
         }
 
-        public static PlayableDirectorHelper PlayOnce(string prefabPath, Transform parent = null, Action<GameObject> initAction = null, Action onComplete = null, bool autoDestroy = true, bool isLocal = false, bool overrideColor = false)
+        public static PlayableDirectorHelper PlayOnce(this string prefabPath, Transform parent = null, Action<GameObject> initAction = null, Action onComplete = null, bool autoDestroy = true, bool isLocal = false, bool overrideColor = false)
         {
             Func<GameObject> spawnFunc = () => EffectPrefabPool.Spawn(prefabPath, parent);
 
             return PlayInternal(prefabPath, spawnFunc, autoDestroy, initAction, onComplete, isLocal, overrideColor);
         }
 
-        public static PlayableDirectorHelper PlayOnce(string prefabPath, Vector3 position, Quaternion rotation, Action<GameObject> initAction = null, Action onComplete = null, bool autoDestroy = true)
+        public static PlayableDirectorHelper PlayOnce(this string prefabPath, Vector3 position, Quaternion rotation, Action<GameObject> initAction = null, Action onComplete = null, bool autoDestroy = true)
         {
             Func<GameObject> spawnFunc = () => EffectPrefabPool.Spawn(prefabPath, position: position, rotation: rotation);
 

@@ -59,6 +59,7 @@ namespace ZenviRen.Data
             SubObjectiveDataRepository = new SubObjectiveDataRepository();
             ShopItemDataRepository = new ShopItemDataRepository();
             RandomBoxDataRepository = new RandomBoxDataRepository();
+            ShopDataRepository = new ShopDataRepository();
             CardRarityDataRepository = new CardRarityDataRepository();
             CardRenewalDataRepository = new CardRenewalDataRepository();
             SynergyIconDataRepository = new SynergyIconDataRepository();

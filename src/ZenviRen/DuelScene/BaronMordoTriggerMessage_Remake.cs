@@ -6,6 +6,8 @@ namespace ZenviRen.DuelScene
 {
     public class BaronMordoTriggerMessage_Remake : PresentationMessageBase
     {
+        public Slot From;
+        public List<Leader> LeaderTargets;
         public Dictionary<string, float> Timing;
         public Dictionary<string, TriggerPrefab> Prefab;
         /// <summary>

@@ -11,6 +11,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class BlackMambaCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Leader Leader;
         public CombatPresentationData Data;
         public Vector3 TargetPosition;
     }

@@ -7,6 +7,8 @@ namespace ZenviRen.DuelScene
 	public class NightmareSetLeaderHpHalfTriggerMessage : PresentationMessageBase
 	{
 		public TriggerPresentationData Trigger;
+		public Leader From;
+		public Leader Target;
 	}
 
 	/// <summary>

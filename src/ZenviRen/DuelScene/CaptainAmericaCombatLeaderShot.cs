@@ -35,6 +35,8 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class CaptainAmericaCombatLeaderMessage : PresentationMessageBase
 	{
+		public Slot From;
+		public Leader TargetLeader;
 		public CombatPresentationData Data;
 	}
 

@@ -10,6 +10,7 @@ namespace ZenviRen.DuelScene
     ///</summary>
     public class CaptainMarvelCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
         /// <summary>
         /// These fields are filled by CreateProjectileMessage in the leader shots, including the
         /// Nova shot, which reuses this type.
@@ -67,6 +68,7 @@ namespace ZenviRen.DuelScene
     ///</summary>
     public class CaptainMarvelSHIELDCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
         public CombatPresentationData Data;
         public Vector3 TargetPosition;
         /// <summary>

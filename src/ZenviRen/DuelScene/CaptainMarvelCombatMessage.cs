@@ -12,6 +12,7 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class CaptainMarvelCombatMessage : PresentationMessageBase
     {
+        public Slot From;
         public CombatPresentationData Data;
         public Vector3 TargetPosition;
     }

@@ -5,6 +5,7 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class CarnageCombatMessage : Presentation.PresentationMessageBase
     {
+        public Slot From;
         public Data.CombatPresentationData Data;
     }
 }

@@ -7,6 +7,17 @@ namespace ZenviRen.DuelScene
 {
     public partial class CharacterGradient
     {
+        [SerializeField] Gradient attackableGradient = new Gradient();
+        [SerializeField] Gradient unreachableGradient = new Gradient();
+        [SerializeField] Gradient exhaustedGradient = new Gradient();
+        [SerializeField] Character.GradientType TestType;
+
+        Image figureImage;
+        bool isInitialized;
+        Tween gradientTween;
+        readonly Dictionary<Character.GradientType, GradientContainer> gradient = new Dictionary<Character.GradientType, GradientContainer>();
+        readonly List<GradientContainer> gradientList = new List<GradientContainer>();
+
         /// <summary>
         /// One shade: its type, how strongly it is drawn and its colour-ramp texture.
         /// </summary>

@@ -8,6 +8,7 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class ClawCombatMessage : PresentationMessageBase
     {
+        public Slot From;
         public CombatPresentationData Data;
         public CombatTargetData Defender;
     }

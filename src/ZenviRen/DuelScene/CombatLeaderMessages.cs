@@ -5,6 +5,8 @@ namespace ZenviRen.DuelScene
 {
     public abstract class CombatLeaderMessageBase : PresentationMessageBase
     {
+        public Slot From;
+        public Leader Leader;
         public CombatPresentationData Data;
     }
 
@@ -13,6 +15,7 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class PlayPrefabCombatMessage : PresentationMessageBase
     {
+        public Action<GameObject> InitAction;
         public CombatTargetData Target;
         public TriggerPrefab Prefab;
         public TriggerPrefab Pivot;

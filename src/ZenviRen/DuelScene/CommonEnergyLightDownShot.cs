@@ -6,11 +6,13 @@ namespace ZenviRen.DuelScene
 
 	public class CommonEnergyLightUpMessage : PresentationMessageBase
 	{
+		public Leader Leader;
 		public bool IsMyLeader;
 	}
 	
 	public class CommonEnergyLightDownMessage : PresentationMessageBase
 	{
+		public List<Slot> Targets;
 		public bool IsMyLeader;
 	}
 	

@@ -16,6 +16,7 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class CorvusCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
         public CombatPresentationData Data;
     }
     /// <summary>

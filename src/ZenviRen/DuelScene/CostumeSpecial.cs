@@ -83,6 +83,7 @@ namespace ZenviRen.DuelScene
     
     public class DeathRemoveCharacterTriggerMessage : PresentationMessageBase
     {
+        public Slot Target;
         public TriggerPresentationData Trigger;
     }
     
@@ -134,6 +135,7 @@ namespace ZenviRen.DuelScene
     
     public class TransformCharacterTriggerMessage : PresentationMessageBase
     {
+        public Slot From;
         public CardDesc CardDesc;
         public int      Attack;
         public int      Hp;

@@ -177,10 +177,10 @@ namespace ZenviRen.DuelScene {
 
             var userHp = 0;
             DeckInfo myDeckInfo;
-            Leader myLeader;
+            EvtaRel.Duel.Leader myLeader;
             
             DeckInfo oppDeckInfo;
-            Leader oppLeader;
+            EvtaRel.Duel.Leader oppLeader;
             
             string oppName;
             string myName;    
@@ -339,7 +339,7 @@ namespace ZenviRen.DuelScene {
 
             
             PlayerNo playerNo;
-            Leader[] leaders;
+            EvtaRel.Duel.Leader[] leaders;
             int[] hp;
             DeckInfo[] decks;
             AIMode[] aiModes;
@@ -452,7 +452,7 @@ namespace ZenviRen.DuelScene {
             var oppAIModeValue = AIMode.Default;
 
             PlayerNo playerNo;
-            Leader[] leaders;
+            EvtaRel.Duel.Leader[] leaders;
             int[] hp;
             int[]maxHp;
             DeckInfo[] decks;
@@ -836,7 +836,7 @@ namespace ZenviRen.DuelScene {
             var playerALeader = LeaderDataRepository.CreateLogicLeader(deckInfoA.LeaderCard, playerALeaderData.DefaultHp, playerALeaderData.LeaderSkillUsable, null);
             var playerAHp = DuelParameterFactory.GetPlayerHp(userLeaderHp, userLevel.Level, playerALeader.DefaultLeaderHp);
 
-            Leader playerBLeader = null;
+            EvtaRel.Duel.Leader playerBLeader = null;
             DeckInfo deckInfoB = null;
             
             int playerBHp = 0;
@@ -1023,7 +1023,7 @@ namespace ZenviRen.DuelScene {
         /// player's zones and resource count. They are applied before scenario setup and before
         /// StartDuel.
         /// </summary>
-        public static void InitDuel(DuelParameter duelParameter, DuelSceneParameter duelSceneParameter, Hand userHand = null, Library userLibrary = null, Deck userDeck = null, UsedZone userUsedZone = null, int? userResourceCount = null) {
+        public static void InitDuel(DuelParameter duelParameter, DuelSceneParameter duelSceneParameter, EvtaRel.Duel.Hand userHand = null, EvtaRel.Duel.Library userLibrary = null, Deck userDeck = null, EvtaRel.Duel.UsedZone userUsedZone = null, int? userResourceCount = null) {
             Debug.Log("P1 : " + duelParameter.AIModes[0] + ", P2 : " + duelParameter.AIModes[1]);
             
             var duelModule = GameSystem.FindModule<DuelModule>();

@@ -16,6 +16,7 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class FireResourceToBoardTriggerMessage : PresentationMessageBase
 	{
+		public Slot From;
 		public int ResultResourceCount;
 		public int ChangeResourceCount;
 		public bool IsMuteGetResourceVoice;
@@ -35,6 +36,7 @@ namespace ZenviRen.DuelScene
 	
 	public class PlayPrefabUITriggerMessage : PresentationMessageBase
 	{
+		public Action<GameObject> InitAction;
 		public EffectUIPosition Position;
 		public TriggerPrefab Prefab;
 		public PlayerNo? TargetPlayerNo;
@@ -64,12 +66,14 @@ namespace ZenviRen.DuelScene
 
 	public class PlayTimelineWaitForSecondTriggerMessage : PresentationMessageBase
 	{
+		public List<Slot> Targets;
 		public TriggerPrefab TimelinePrefab;
 		public float ExpireTime;
 	}
 	
 	public class PlayDamagedLeaderTriggerMessage : PresentationMessageBase
 	{
+		public Leader Target;
 		public TriggerPrefab Prefab;
 		
 		public PlayDamagedLeaderTriggerMessage(Leader target, TriggerPrefab prefab)
@@ -81,6 +85,8 @@ namespace ZenviRen.DuelScene
 	
 	public class PlayPrefabTriggerMessage : PresentationMessageBase
 	{
+		public Slot Target;
+		public Action<GameObject> InitAction;
 		public TriggerPrefab Prefab;
 		public TriggerPrefab Pivot;
 		
@@ -95,6 +101,7 @@ namespace ZenviRen.DuelScene
 	
 	public class PlayDamagedTriggerMessage : PresentationMessageBase
 	{
+		public Slot Target;
 		public CharacterHitData HitData;
 		public TriggerPrefab Prefab;
 		
@@ -108,6 +115,7 @@ namespace ZenviRen.DuelScene
 
 	public class ShakeCharacterTriggerMessage : PresentationMessageBase
 	{
+		public Slot Target;
 		public float Strength;
 		public float Duration;
 		public int Vibrato;
@@ -134,6 +142,9 @@ namespace ZenviRen.DuelScene
 	
 	public class TriggerStartLeaderEffect : PresentationMessageBase
 	{
+		public List<Leader> WhiteBlinkList;
+		public List<Leader> EffectBlinkList;
+		public List<Leader> HitBlinkList;
 		public TriggerPresentationData Trigger;
 		
 		public TriggerStartLeaderEffect()
@@ -160,6 +171,10 @@ namespace ZenviRen.DuelScene
 	
 	public class BaseStartEffect : PresentationMessageBase
 	{
+		public Slot From;
+		public List<Slot> WhiteBlinkList;
+		public List<Slot> EffectBlinkList;
+		public List<Slot> HitBlinkList;
 		public Dictionary<string, float> Timing;
 
 		/// <summary>
@@ -220,6 +235,7 @@ namespace ZenviRen.DuelScene
 
 	public class TriggerGroggyEffect : PresentationMessageBase
 	{
+		public Slot From;
 		public TriggerPresentationData Trigger;
 		public bool SelfDestroy = true;
 
@@ -241,6 +257,10 @@ namespace ZenviRen.DuelScene
 
 	public class TriggerPresentationMessageBase : PresentationMessageBase
 	{
+		public Slot From;
+		public Slot Target;
+		public List<Slot> Targets;
+		public List<Leader> LeaderTargets;
 		public TriggerPresentationData Trigger;
 		
 		public TriggerPresentationMessageBase()

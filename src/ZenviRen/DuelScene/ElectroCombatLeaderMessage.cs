@@ -11,6 +11,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class ElectroCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Leader Leader;
         public CombatPresentationData Data;
     }
 }

@@ -11,6 +11,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class EricBrooksCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Leader TargetLeader;
         public CombatPresentationData Data;
     }
 }

@@ -7,5 +7,6 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class FearOfDeathMessage : TriggerPresentationMessageBase
     {
+        public Slot Area;
     }
 }

@@ -9,6 +9,7 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class FireSingleBeamCombatMessage : PresentationMessageBase
     {
+        public Slot From;
         public CombatPresentationData Data;
         public Vector3 TargetPosition;
 

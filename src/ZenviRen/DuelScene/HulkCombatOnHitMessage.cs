@@ -5,17 +5,20 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class HulkCombatStartShakeMessage : Presentation.PresentationMessageBase
     {
+        public Slot From;
         public Data.CombatPresentationData Data;
     }
 
     public class HulkCombatSpeedlineMessage : Presentation.PresentationMessageBase
     {
+        public Slot From;
         public UnityEngine.Vector3 TargetPosition;
         public Data.CombatPresentationData Data;
     }
 
     public class HulkCombatOnHitMessage : Presentation.PresentationMessageBase
     {
+        public Slot From;
         public UnityEngine.Vector3 TargetPosition;
         public Data.CombatPresentationData Data;
     }

@@ -8,6 +8,7 @@ namespace ZenviRen.DuelScene
 {
     public class KillMongerCombatMessage : PresentationMessageBase
     {
+        public Slot From;
         public CombatPresentationData Data;
         public Vector3 TargetPosition;
     }

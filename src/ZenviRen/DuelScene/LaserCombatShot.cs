@@ -14,6 +14,7 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class LaserCombatMessage : PresentationMessageBase
     {
+        public Slot From;
         public CombatPresentationData Data;
         public Vector3 TargetPosition;
         public float LaserStartTime;

@@ -11,6 +11,7 @@ using ZenviRen.Presentation;
 using ZenviRen.Sound;
 using EvtaRel;
 using Melvezo;
+using Duel = EvtaRel.Duel;
 using DG.Tweening;
 using IxmeZa;
 using Sirenix.OdinInspector;
@@ -36,7 +37,7 @@ namespace ZenviRen.DuelScene
             }
         }
 
-        public class LeaderCutsceneSpeech : PresentationMessageBase
+        public partial class LeaderCutsceneSpeech : PresentationMessageBase
         {
             public LeaderCutsceneSpeech()
             {
@@ -44,7 +45,7 @@ namespace ZenviRen.DuelScene
             }
         }
 
-        public class HideLeaderCutsceneSpeech : PresentationMessageBase
+        public partial class HideLeaderCutsceneSpeech : PresentationMessageBase
         {
             public HideLeaderCutsceneSpeech()
             {

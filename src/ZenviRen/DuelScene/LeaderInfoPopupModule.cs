@@ -20,6 +20,9 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	internal class LeaderInfoPopupModule : Module, IPopup
 	{
+		[SceneObject("LeaderInfoPopup")]
+		private GameObject contentRoot;
+
 		[SceneObject("LeaderInfoPopup/LeaderInfo")]
 		private StateSelector_V3 contentStatus;
 

@@ -7,6 +7,7 @@ namespace ZenviRen.DuelScene
 {
     public class MoonGirlCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
         public CombatPresentationData Data;
         public Vector3 TargetPosition;
     }

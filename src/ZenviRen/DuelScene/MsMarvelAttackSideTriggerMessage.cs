@@ -7,6 +7,7 @@ namespace ZenviRen.DuelScene
 {
     public class MsMarvelAttackSideTriggerMessage : PresentationMessageBase
     {
+        public Slot From;
         /// <summary>
         /// Prefab and Timing are looked up by string key and stay null until assigned.
         /// TargetPosition defaults to zero.

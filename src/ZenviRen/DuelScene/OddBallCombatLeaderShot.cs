@@ -7,6 +7,7 @@ namespace ZenviRen.DuelScene
 {
     public class OddBallCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
         public CombatPresentationData Data;
         public CombatTargetData Defender;
     }

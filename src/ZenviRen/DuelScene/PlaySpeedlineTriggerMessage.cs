@@ -10,6 +10,7 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class PlaySpeedlineTriggerMessage : PresentationMessageBase
 	{
+		public Slot From;
 		public Vector3 EndPos;
 		public TriggerPrefab Speedline;
 

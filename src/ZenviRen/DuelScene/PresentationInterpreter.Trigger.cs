@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Execution;
 using Melvezo;
+using ZenviRen.Presentation;
 
 namespace ZenviRen.DuelScene
 {

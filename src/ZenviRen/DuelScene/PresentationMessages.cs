@@ -242,6 +242,7 @@ namespace  ZenviRen.DuelScene
 
     public class TacticalRetrievalTriggerMessage : TriggerPresentationMessageBase
     {
+        public BattlefieldBoard BattlefieldBoard;
         public int  ShardCount;       // Opponent player's Energy Manual Count
         public int  ChangeShardCount;
         public bool IsBattleLineAttack;       // Whether an attack on the battle line should occur
@@ -249,6 +250,7 @@ namespace  ZenviRen.DuelScene
 
     public class HeimdallTriggerMessage : TriggerPresentationMessageBase
     {
+        public BattlefieldBoard BattlefieldBoard;
         public bool IsMyPlayer;       // Whether the hand belongs to me.
         public int  ShardCount;       // Opponent player's Energy Manual Count
         public int  ChangeShardCount;
@@ -262,6 +264,7 @@ namespace  ZenviRen.DuelScene
     /// IsSuccess is the only field that sets this apart from the shard-carrying messages above.
     /// </summary>
     public class TheCollectorTriggerMessage : TriggerPresentationMessageBase {
+        public BattlefieldBoard BattlefieldBoard;
         public bool IsSuccess;
         public bool IsMyPlayer;       // Whether the hand belongs to me.
         public int  ShardCount;       // Opponent player's Energy Manual Count
@@ -282,8 +285,12 @@ namespace  ZenviRen.DuelScene
 
     public class HelaTriggerMessage : TriggerPresentationMessageBase { }
     public class OdinTriggerMessage : TriggerPresentationMessageBase { }
-    public class DoctorStrangeTriggerMessage : TriggerPresentationMessageBase { }
+    public class DoctorStrangeTriggerMessage : TriggerPresentationMessageBase {
+        public HashSet<Slot> InTargets;
+        public Dictionary<Slot, int> OutTargets;
+    }
     public class GhostRiderTriggerMessage : TriggerPresentationMessageBase {
+        public Slot OriginSlot;
         public bool Reverse;
     }
 
@@ -325,6 +332,8 @@ namespace  ZenviRen.DuelScene
 
     public class LeaderDamageWhenCharacterLeaveMessage_OnDamage : PresentationMessageBase
     {
+        public Slot From;
+        public Leader Leader;
         public TriggerPresentationData Trigger;
     }
 }

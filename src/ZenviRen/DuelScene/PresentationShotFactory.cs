@@ -890,7 +890,7 @@ namespace ZenviRen.DuelScene
             if (targetSlot == null)
                 return null;
 
-            return new TransformCharacterShot(execution.TargetCharacterId, duel.FindCardDesc(execution.TransformCardId), execution.Attack, execution.ModifeidAttack, execution.Hp, execution.ModifeidHp, targetSlot.SlotEnum);
+            return new TransformCharacterTriggerShot(targetSlot, duel.FindCardDesc(execution.TransformCardId), execution.Attack, execution.ModifeidAttack, execution.Hp, execution.ModifeidHp);
         }
         [ShotAttribute]
         PresentationShotBase OnHandle(RemoveLibraryCard execution, Duel duel)

@@ -12,6 +12,8 @@ namespace ZenviRen.DuelScene
     #region QuakeCombatLeader
     public class QuakeCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Leader Leader;
         public CombatPresentationData Data;
     }
     public class QuakeCombatLeaderShot : SkillCombatShotBase

@@ -10,6 +10,7 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class RhinoTriggerMessage_Remake : PresentationMessageBase
     {
+        public Slot From;
         public Vector3 MoveTargetPosition;
         public Dictionary<string, float> Timing;
         public Dictionary<string, TriggerPrefab> Prefab;

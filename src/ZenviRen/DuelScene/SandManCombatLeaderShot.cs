@@ -7,6 +7,7 @@ namespace ZenviRen.DuelScene
 {
     public class SandManCombatMessage : PresentationMessageBase
     {
+        public Slot From;
         public Vector3 TargetPosition;
         public CombatPresentationData Data;
     }

@@ -10,6 +10,7 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class SlashCombatMessage : PresentationMessageBase
 	{
+		public Slot From;
 		/// <summary>
 		/// Slash data and the defender point the slash travels toward.
 		/// </summary>

@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Sound;
 using ZenviRen.CommonTools;
+using Duel = EvtaRel.Duel;
 
 namespace ZenviRen.DuelScene
 {

@@ -10,6 +10,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class SpotCombatCharacterMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Slot Target;
         public CombatPresentationData Data;
     }
     public class SpotCombatCharacterShot : MeleeCombatShotBase
@@ -47,6 +49,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class SpotCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Leader Leader;
         public CombatPresentationData Data;
     }
     public class SpotCombatLeaderShot : SkillCombatShotBase

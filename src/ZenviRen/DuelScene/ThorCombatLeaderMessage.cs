@@ -12,6 +12,7 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class ThorCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
         public CombatPresentationData Data;
         public CombatTargetData Defender;
     }

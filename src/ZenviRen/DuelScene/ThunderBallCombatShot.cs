@@ -15,6 +15,7 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class ThunderBallCombatMessage : PresentationMessageBase
     {
+        public Slot From;
         /// <summary>
         /// The whole defender data is carried rather than a position, so the handler can query the
         /// defender while it runs.

@@ -25,7 +25,7 @@ namespace ZenviRen.DuelScene
     {
     }
 
-    public partial class TriggerShotFactoryBase : Module
+    public partial class TriggerShotFactoryBase : Melvezo.Module
     {
         [Injection]
         protected BattlefieldModule BattlefieldModule;

@@ -12,6 +12,7 @@ namespace ZenviRen.DuelScene
     #region Ultron
     public class UltronCombatMessage : PresentationMessageBase
     {
+        public Slot From;
         public CombatPresentationData Data;
         public Vector3 TargetPosition;
     }

@@ -12,6 +12,7 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class VenomCombatMessage : PresentationMessageBase
     {
+        public Slot From;
         public CombatPresentationData Data;        
     }
     public class VenomCombatShot : MeleeCombatShotBase

@@ -10,6 +10,7 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class VenomTentacleCombatLeaderMessage : PresentationMessageBase
     {
+        public Slot From;
         public CombatPresentationData Data;
         public Vector3 TargetPosition;
     }

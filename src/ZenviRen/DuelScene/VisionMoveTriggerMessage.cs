@@ -5,5 +5,7 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class VisionMoveTriggerMessage : TriggerPresentationMessageBase
     {
+        public Slot InterSlot;
+        public Slot TargetSlot;
     }
 }

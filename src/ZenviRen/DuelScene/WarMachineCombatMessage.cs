@@ -11,6 +11,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class WarMachineCombatMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Leader Target;
         public CombatPresentationData Data;
     }
 }

@@ -5,8 +5,6 @@ namespace ZenviRen.PVPEntranceScene
     using EvtaRel.Duel;
     using UnityEngine;
     using UnityEngine.UI;
-    using TMPro;
-    using ZenviRen.UI.CardUi;
     using ZenviRen.AssetBundle;
     using static ZenviRen.Data.DB;
     using ZenviRen.Localization;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Melvezo;
-using Melvezo.Core.Runtime;
 using IxmeZa;
 using DG.Tweening;
 using UnityEngine;

@@ -39,6 +39,7 @@ namespace ZenviRen.Presentation
     
     public class SetCharacterGradientMessage : CardIdMessageBase
     {
+        public EvtaRel.Duel.Character.GradientType GradientType;
         public bool IsTurnOn;
     }
 

@@ -16,6 +16,7 @@ namespace ZenviRen.Presentation
 
     public class MoveCharacterMessage : CardIdMessageBase
     {
+        public Func<Character, Vector3, Tween> MoveAction;
         public SlotEnum StartSlotEnum;
         public SlotEnum TargetSlotEnum;
     }

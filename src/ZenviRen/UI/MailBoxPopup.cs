@@ -32,6 +32,12 @@ namespace ZenviRen.UI
         [SceneObject("./CloseButton")]
         private Button closeButton;
 
+        /// <summary>
+        /// Shown while the box holds no mail.
+        /// </summary>
+        [SerializeField]
+        private GameObject noMail;
+
         #endregion
 
         private MailModule mailModule;

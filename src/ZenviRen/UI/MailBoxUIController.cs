@@ -51,7 +51,7 @@ namespace ZenviRen.UI
                     // The notification dot clears only when no mail is left after the claim.
                     if (this.mailDataList.Any() == false)
                     {
-                        var reddotMsg = new UI.ReddotMessage.UpdateIndicatorMessage();
+                        var reddotMsg = new ReddotMessage.UpdateIndicatorMessage();
                         reddotMsg.Type = ZenviRen.Data.IndicatorData.Mail;
                         reddotMsg.IsIndicate = false;
                         reddotMsg.Dispatch();
@@ -83,7 +83,7 @@ namespace ZenviRen.UI
                     notification.MailDataList = this.mailDataList;
                     notification.Dispatch();
 
-                    var reddotMsg = new UI.ReddotMessage.UpdateIndicatorMessage();
+                    var reddotMsg = new ReddotMessage.UpdateIndicatorMessage();
                     reddotMsg.Type = ZenviRen.Data.IndicatorData.Mail;
                     reddotMsg.IsIndicate = false;
                     reddotMsg.Dispatch();

@@ -1,4 +1,5 @@
 using Melvezo;
+using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Sound;

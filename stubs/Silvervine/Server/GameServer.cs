@@ -67,6 +67,7 @@ namespace SilvervineServerEngine.InProcess
             AIDuelCalls.Register(this);
             ChallengeCalls.Register(this);
             AccountCalls.Register(this);
+            ShopCalls.Register(this);
         }
 
         public void Handle(string category, string method, CallHandler handler)
@@ -109,6 +110,7 @@ namespace SilvervineServerEngine.InProcess
         {
             var user = new ServerUser(++lastUserId, name, Guid.NewGuid().ToString("N"));
             NewUserContent.Give(user);
+            ShopCalls.Stock(user);
             user.Document.TakePatch();
             users.Add(user.Id, user);
             return user;

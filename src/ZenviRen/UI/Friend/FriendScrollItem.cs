@@ -4,7 +4,7 @@ using ZenviRen.Protocol;
 using ZenviRen.Sound;
 using ZenviRen.UI.StateSelector;
 using Melvezo;
-using Melvezo.GameSystem;
+using static Melvezo.GameSystem;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -101,7 +101,7 @@ namespace ZenviRen.UI.Friend
             // For example, level 12 is shown as "LV.12".
             levelText.CheckDefaultFont().text = string.Format("LV.{0}",data.UserCache.level);
 
-            if (data.FriendTab == FriendListType.Friends)
+            if (data.FriendTab == FriendListType.Friend)
             {
                 // A player counts as online when an OnlineFriend entry exists, and as in battle
                 // when that entry has a status value. Play is enabled only when the player is

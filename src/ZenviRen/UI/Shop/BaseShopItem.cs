@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.UI;
 using ZenviRen.UI.StateSelector;
-using ZenviRen.UI.Shop.ShopMessage;
+using static ZenviRen.UI.Shop.ShopMessage;
 using Melvezo;
 using ZenviRen.Protocol;
 using EvtaRel;

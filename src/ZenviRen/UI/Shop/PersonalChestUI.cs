@@ -5,22 +5,19 @@ using System.Linq;
 using ZenviRen.Localization;
 using static ZenviRen.Data.DB;
 using ZenviRen.Data;
-using ZenviRen.MoneyModule;
+using static ZenviRen.MoneyModule;
 using ZenviRen.Protocol;
-using ZenviRen.UI.MLGGDescription;
 using Melvezo;
 using DG.Tweening;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using ZenviRen.UI.Modal;
 using UnityEngine;
 using UnityEngine.UI;
 using EvtaRel;
 using EvtaRel.Data;
-using ZenviRen.UI.MLGGDescription.Listener;
 using ZenviRen.UI.MVLayoutGroup;
 using ZenviRen.UI.StateSelector;
-using ZenviRen.UI.UIHistoryModule;
-using ZenviRen.Data.Extension;
+using static ZenviRen.UI.UIHistoryModule;
 using ZenviRen.Sound;
 
 namespace ZenviRen.UI.Shop

@@ -6,7 +6,7 @@ using ZenviRen.Presentation;
 using ZenviRen.Protocol;
 using ZenviRen.Sound;
 using ZenviRen.UI.Modal;
-using ZenviRen.UI.Shop.ShopMessage;
+using static ZenviRen.UI.Shop.ShopMessage;
 using ZenviRen.UI.StateSelector;
 using DG.Tweening;
 using IxmeZa;

@@ -3,13 +3,11 @@
 using System;
 using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
-using ZenviRen.Log;
 using ZenviRen.Protocol;
 using ZenviRen.UI.StateSelector;
 using Melvezo;
 using DG.Tweening;
 using SELRINOR.Network;
-using Silvervine.StoreKit;
 using SilvervineServerEngine;
 using UnityEngine;
 using UnityEngine.UI;

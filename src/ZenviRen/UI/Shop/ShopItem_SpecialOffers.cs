@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
-using ZenviRen.Log;
 using ZenviRen.Protocol;
 using Melvezo;
 using IxmeZa;

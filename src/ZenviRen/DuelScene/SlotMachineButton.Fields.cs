@@ -1,0 +1,9 @@
+using UnityEngine.UI;
+
+namespace ZenviRen.DuelScene
+{
+    public partial class SlotMachineButton
+    {
+        Button button;
+    }
+}

@@ -1,0 +1,27 @@
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
+using System.Collections.Generic;
+using SilvervineServerEngine;
+using EvtaRel;
+
+namespace ZenviRen.Protocol
+{
+	public class Shop_RestoreInAppPurchaseData
+	{
+		public class Arg : IJsonMessage
+		{
+			public Arg()
+			{
+			}
+		}
+		public class Ret : IJsonMessage
+		{
+			public DocumentPatch userPatch;
+			public Ret(DocumentPatch userPatch)
+			{
+				this.userPatch = userPatch;
+				Assert.IsNotNull(userPatch, "must not be null: userPatch DocumentPatch");
+			}
+		}
+	}
+}
