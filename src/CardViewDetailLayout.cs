@@ -19,6 +19,7 @@ using static ZenviRen.Data.DB;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using ZenviRen.Localization;
+using ZenviRen.CommonTools;
 
 /// <summary>
 /// Detail card view. It turns to its back side when rotated away from the canvas camera, and Set

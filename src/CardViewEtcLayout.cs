@@ -1,5 +1,6 @@
 using ZenviRen.AssetBundle;
 using ZenviRen.Data;
+using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;
 using EvtaRel.Data;
 using EvtaRel.Duel;

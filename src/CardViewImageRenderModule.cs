@@ -115,6 +115,8 @@ public partial class CardViewImageRenderModule : Melvezo.Module
 
 		public readonly CardDataImageResolution RenderResolution;
 
+		public Texture2D Texture;
+
 		public RenderRequest(CardViewImage viewImage, CardViewType viewType, CardData data, CardViewData viewData, int level, int dataHash, int dataTranslateHash, int viewHash, CardDataImageResolution renderResolution)
 		{
 			ViewImage = viewImage;
@@ -140,7 +142,7 @@ public partial class CardViewImageRenderModule : Melvezo.Module
 
 		// Drops any earlier queued request for the same ViewImage, so only the newest one stays
 		// queued for it. Requests without a ViewImage are never removed here.
-		Melvezo.ListExtMethod.Remove(requestQueue, request => (req.ViewImage != null) ? request.ViewImage == req.ViewImage : false);
+		Melvezo.CollectionExtMethod.Remove(requestQueue, request => (req.ViewImage != null) ? request.ViewImage == req.ViewImage : false);
 
 		var name = req.Data.name;
 		var level = req.Level.ToString();

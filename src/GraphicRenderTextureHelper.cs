@@ -117,7 +117,7 @@ public static class GraphicRenderTextureHelper
 				var uiEffect = graphic.transform.GetComponent<UIEffect>();
 
 				//Display Sprite Add Blend Mode (스프라이트)
-				if(uiEffect != null && uiEffect.BlendMode != AdvancedBlendMode.Default)
+				if(uiEffect != null && uiEffect.BlendMode != EvtaRel.Data.BlendMode.Default)
 				{
 					mat.SetFloat("_RTMode", 1);
 				}

@@ -369,7 +369,8 @@ public class IllustPopup : MVUIPartBehaviour
             throw new ArgumentException();
         }
 
-        illustView.Set(cardData, CardViewState.INITIALIZED, CardViewState.MAX);
+        illustView.Set(cardData);
+        illustView.SetViewData(viewData);
 
         var rectTransform = (RectTransform) transform;
         var charRectTransform = (RectTransform) illustView.transform;

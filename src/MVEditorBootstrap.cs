@@ -74,8 +74,13 @@ public class MVEditorBootstrap : IBootstrap
         GameSystem.RegisterModule(new MoneyModule());
         GameSystem.RegisterModule(new DeckModule());
         GameSystem.RegisterModule(new ChallengeModule());
+        GameSystem.RegisterModule(new CardModule());
         GameSystem.RegisterModule(new TutorialModule());
+        GameSystem.RegisterModule(new TestingModule());
         GameSystem.RegisterModule(new ZenviRen.Sound.SoundSceneController());
         GameSystem.RegisterModule(new ZenviRen.Sound.SoundModule());
+        GameSystem.RegisterModule(new MailModule());
+        GameSystem.RegisterModule(new EventModeModule());
+        GameSystem.RegisterModule(new BoosterModule());
     }
 }

@@ -95,6 +95,9 @@ public partial class MVStateModule
         switch (state)
         {
             case State.Start:
+                modules.Add(new ZenviRen.AssetBundleWaitingModule());
+                modules.Add(new ZenviRen.StartSceneModule());
+                break;
             case State.Reconnect:
                 modules.Add(new ZenviRen.StartSceneModule());
                 break;

@@ -14,6 +14,9 @@ public class MaskedImage : ResizableImage, IMaterialModifier
   [SerializeField] private Image image;
   [SerializeField] private Vector2 imageScale = Vector2.one;
   [SerializeField] private Vector2 maskOffset;
+  [SerializeField] private Texture2D maskTexture;
+  [SerializeField] private Texture2D additiveMaskTexture;
+  private Texture2D transparentTexture;
 
   private RectTransform rectTransform;
   private Vector4 maskArea;

@@ -1,3 +1,4 @@
+using ZenviRen;
 using ZenviRen.CommonTools;
 using static ZenviRen.Data.DB;
 using ZenviRen.Presentation;

@@ -88,7 +88,7 @@ public class StageDifficultyPopup : BasePopup
         // The state name is built from the unlock mode, e.g. Hard gives "UnlockHardMode".
         DifficultySelect.Set($"Unlock{msg.UnlockMode}Mode");
         // When the very hard mode is not open, both its toggles are hidden.
-        if (FeatureMatrix.Get("SpecialMissionVeryHard") != FeatureOption.Open)
+        if (FeatureMatrix.Get("SpecialMissionVeryHard") != FeatureOption.Enable)
         {
             VeryHardButton.SetActive(false);
             VeryHardButton_Disabled.SetActive(false);

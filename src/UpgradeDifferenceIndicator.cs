@@ -3,7 +3,6 @@ using ZenviRen.Localization;
 using ZenviRen.Presentation;
 using Melvezo;
 using DG.Tweening;
-using DG.Tweening.AnimationExtensions;
 using DG.Tweening.Plugins.Options;
 using IxmeZa;
 using UnityEngine;

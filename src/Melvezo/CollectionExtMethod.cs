@@ -40,6 +40,14 @@ namespace Melvezo
             return list.Count == 0;
         }
 
+        /// <summary>
+        /// True for null as for an empty list.
+        /// </summary>
+        public static bool IsNullOrEmpty<T>(this List<T> list)
+        {
+            return list == null || list.Count == 0;
+        }
+
         public static T LastElement<T>(this List<T> list)
         {
             return list[list.Count - 1];
@@ -89,6 +97,50 @@ namespace Melvezo
                 }
             }
             return popped;
+        }
+
+        /// <summary>
+        /// Removes the first item that matches; false when none does.
+        /// </summary>
+        public static bool Remove<T>(this List<T> list, Predicate<T> match)
+        {
+            var index = list.FindIndex(match);
+            if (index < 0)
+            {
+                return false;
+            }
+            list.RemoveAt(index);
+            return true;
+        }
+
+        /// <summary>
+        /// Whether an item is a T.
+        /// </summary>
+        public static bool Contains<T>(this System.Collections.IList list)
+        {
+            foreach (var item in list)
+            {
+                if (item is T)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The first item that is a T, or null.
+        /// </summary>
+        public static T Find<T>(this System.Collections.IList list) where T : class
+        {
+            foreach (var item in list)
+            {
+                if (item is T found)
+                {
+                    return found;
+                }
+            }
+            return null;
         }
 
         /// <summary>

@@ -21,6 +21,10 @@ namespace Melvezo
         /// </summary>
         Hide,
         /// <summary>
+        /// Use the feature's former version.
+        /// </summary>
+        Legacy,
+        /// <summary>
         /// No setup option.
         /// </summary>
         None

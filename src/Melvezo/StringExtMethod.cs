@@ -14,6 +14,11 @@ namespace Melvezo
             return string.IsNullOrEmpty(str);
         }
 
+        public static string Format(this string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+
         /// <summary>
         /// The string without prefix at its start; unchanged when it does not start with it.
         /// </summary>

@@ -23,6 +23,11 @@ namespace Melvezo
             Debug.LogError(message);
         }
 
+        public static void Error(string format, params object[] args)
+        {
+            Debug.LogError(string.Format(format, args));
+        }
+
         public static void Exception(Exception e)
         {
             Debug.LogException(e);

@@ -2,6 +2,7 @@ using IxmeZa;
 using ZenviRen.Cutscene;
 using ZenviRen.Presentation;
 using UnityEngine;
+using static ZenviRen.DuelScene.Leader;
 
 namespace ZenviRen
 {

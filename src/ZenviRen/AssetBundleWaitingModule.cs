@@ -87,10 +87,10 @@ namespace ZenviRen
             GameSystem.UnregisterModule(downloadController);
             downloadController = null;
 
+            root.DestroySelf();
             injection.Clear(this);
             
             UnityEngine.Debug.Log($"AssetBundleWaiting Destroyed");
-            root.DestroySelf();
         }
 
         /// <summary>

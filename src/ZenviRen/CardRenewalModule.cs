@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using SilvervineServerEngine;
 
 using Melvezo;
-using Protocol;
+using ZenviRen.Protocol;
 using EvtaRel;
 using SELRINOR.Network;
 

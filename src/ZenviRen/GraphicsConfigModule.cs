@@ -15,6 +15,13 @@ namespace ZenviRen
             CardViewDetailReflection,
             UseHQTexture,
             Gyro,
+            BattlefieldBackgroundMotion,
+            CharacterScaling,
+            LeaderScaling,
+            EffectPolishing,
+            UseParticleMinimum,
+            EmissionRate,
+            BurstRate,
         }
 
         public enum QualityOption
@@ -53,10 +60,22 @@ namespace ZenviRen
             new GraphicsConfigModule.GraphicsConfigChangedBroadcast { ConfigType = configType, ConfigValue = value }.Dispatch();
         }
 
+        /// <summary>
+        /// True when the chosen quality is the low one.
+        /// </summary>
+        public static bool BelowNormalQuality
+        {
+            get { return GetConfigValue(GraphicsConfigModule.ConfigType.Quality).GetValueQualityOption() < GraphicsConfigModule.QualityOption.NormalQuality; }
+        }
+
         static string DefaultValue(GraphicsConfigModule.ConfigType configType)
         {
             if (configType == GraphicsConfigModule.ConfigType.Quality)
                 return GraphicsConfigModule.QualityOption.NormalQuality.ToString();
+
+            // The particle rates are multipliers, whole by default.
+            if (configType == GraphicsConfigModule.ConfigType.EmissionRate || configType == GraphicsConfigModule.ConfigType.BurstRate)
+                return "1";
 
             return bool.TrueString;
         }
@@ -68,6 +87,12 @@ namespace ZenviRen
         {
             bool result;
             return bool.TryParse(value, out result) && result;
+        }
+
+        public static float GetValueFloat(this string value)
+        {
+            float result;
+            return float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result) ? result : 0f;
         }
 
         /// <summary>

@@ -9,7 +9,6 @@ using EvtaRel.Duel.Action;
 using EvtaRel.Duel.AI;
 using EvtaRel.Duel.Scenario;
 using EvtaRel.Duel.Scenario.Condition;
-using Melvezo.RandomEx;
 
 namespace ZenviRen
 {

@@ -178,6 +178,22 @@ namespace ZenviRen
             return rewards;
         }
 
+        /// <summary>
+        /// The mail box's red dot: on while a mail waits in it.
+        /// </summary>
+        [Handler]
+        private void OnHandle(ReddotMessage.MailBoxReddotCall msg)
+        {
+            Sync(() =>
+            {
+                new ReddotMessage.UpdateIndicatorMessage
+                {
+                    Type = Data.IndicatorData.Mail,
+                    IsIndicate = GetMails().Any(x => x.parcelOutput == null && Timestamp.FromDateTime(DateTime.UtcNow, Timezone.UTC) < x.expireTime),
+                }.Dispatch();
+            });
+        }
+
         private void OnError(LogicError error)
         {
             Trace.Error("Mail is Failed:" + error.msg);

@@ -53,6 +53,12 @@ namespace ZenviRen
             return value == null ? defaultValue : value == bool.TrueString;
         }
 
+        public int GetInt(string key, int defaultValue = 0)
+        {
+            int value;
+            return int.TryParse(GetString(key), out value) ? value : defaultValue;
+        }
+
         /// <summary>
         /// A red dot's state, under its content key.
         /// </summary>
@@ -79,6 +85,11 @@ namespace ZenviRen
         {
             if (SetWithoutSave(key, value))
                 Save();
+        }
+
+        public void SaveIntIfChanged(string key, int value)
+        {
+            SaveStringIfChanged(key, value.ToString());
         }
 
         public void Save()

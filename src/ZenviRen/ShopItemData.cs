@@ -36,6 +36,14 @@ namespace ZenviRen
         /// The page of the box's odds for Japan, when it has one of its own.
         /// </summary>
         public string JapanProbability;
+        /// <summary>
+        /// The item that must leave the shop before this one is shown, when it has one.
+        /// </summary>
+        public string Prerequisite;
+        /// <summary>
+        /// How many of the products are a bonus on top of the usual ones.
+        /// </summary>
+        public int BonusItemCount;
         public List<ProductData> ProductDatas = new List<ProductData>();
 
         public ProductData GetFirst()

@@ -7,7 +7,6 @@ using ZenviRen.UI.Shop;
 using ZenviRen.UI.Modal;
 using EvtaRel;
 using ZenviRen.UI.DeckEditor;
-using Melvezo.Rpc;
 
 namespace ZenviRen
 {

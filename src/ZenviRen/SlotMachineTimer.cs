@@ -1,7 +1,5 @@
 using Melvezo;
-using ZenviRen.Helper;
 using ZenviRen.Presentation;
-using ZenviRen.UI.Core;
 using ZenviRen.UI.Modal;
 using EvtaRel;
 using System;

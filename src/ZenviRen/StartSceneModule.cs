@@ -54,8 +54,13 @@ namespace ZenviRen
             var bundles = GameSystem.FindModule<AssetBundleModule>();
             if (bundles != null)
             {
+                var waiting = GameSystem.FindModule<AssetBundleWaitingModule>();
+                if (waiting != null)
+                    yield return waiting.Show(true);
                 yield return bundles.Initialize();
                 yield return bundles.WaitDoneInitialize();
+                if (waiting != null)
+                    yield return waiting.Hide(null);
             }
 
             var address = loginModule.ServerAddress;

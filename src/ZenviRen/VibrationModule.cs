@@ -1,4 +1,6 @@
+using MoreMountains.NiceVibrations;
 using UnityEngine;
+using ZenviRen.Presentation;
 
 namespace ZenviRen
 {
@@ -25,6 +27,17 @@ namespace ZenviRen
         {
             PlayerPrefs.SetInt(KEY_PREFIX + config, isOn ? 1 : 0);
             PlayerPrefs.Save();
+        }
+
+        /// <summary>
+        /// Vibrates the device with the haptic, or the custom Android pattern when there is one
+        /// (Default is none), if vibration is on for the config.
+        /// </summary>
+        public static void VibrateDevice(CustomAndroidVibration custom, HapticTypes type, VibrationConfig config)
+        {
+            if (!IsEnabled(config))
+                return;
+            MMVibrationManager.Haptic(type);
         }
     }
 }

@@ -63,6 +63,7 @@ namespace UnityEngine
         public void SetColor(int nameID, Color value) { m_Properties[nameID] = value; }
         public void SetVector(string name, Vector4 value) { m_Properties[Shader.PropertyToID(name)] = value; }
         public void SetVector(int nameID, Vector4 value) { m_Properties[nameID] = value; }
+        public void SetMatrix(string name, Matrix4x4 value) { m_Properties[Shader.PropertyToID(name)] = value; }
         public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
 
         public void SetTexture(int nameID, Texture value)

@@ -39,6 +39,11 @@ namespace EvtaRel.Data
         {
             return new PointF { x = vector.x, y = vector.y };
         }
+
+        public static Vector2 operator /(SerializableVector2 vector, float divisor)
+        {
+            return vector.ToVector2() / divisor;
+        }
     }
 
     /// <summary>

@@ -18,13 +18,19 @@ namespace SELRINOR.Network
         public AccountCategory Account { get; private set; }
         public AIDuelCategory AIDuel { get; private set; }
         public BoosterCategory Booster { get; private set; }
+        public CardCategory Card { get; private set; }
         public CardBoxCategory CardBox { get; private set; }
         public ChallengeCategory Challenge { get; private set; }
         public DailyMissionCategory DailyMission { get; private set; }
+        public EventStageCategory EventStage { get; private set; }
         public FriendCategory Friend { get; private set; }
+        public GuildCategory Guild { get; private set; }
+        public GuildChatCategory GuildChat { get; private set; }
         public MailCategory Mail { get; private set; }
         public ShopCategory Shop { get; private set; }
         public StoryCategory Story { get; private set; }
+        public TestingCategory Testing { get; private set; }
+        public TestingCardCategory TestingCard { get; private set; }
 
         public Connection.State State { get { return connection.State; } }
 
@@ -46,13 +52,19 @@ namespace SELRINOR.Network
             Account = new AccountCategory(connection);
             AIDuel = new AIDuelCategory(connection);
             Booster = new BoosterCategory(connection);
+            Card = new CardCategory(connection);
             CardBox = new CardBoxCategory(connection);
             Challenge = new ChallengeCategory(connection);
             DailyMission = new DailyMissionCategory(connection);
+            EventStage = new EventStageCategory(connection);
             Friend = new FriendCategory(connection);
+            Guild = new GuildCategory(connection);
+            GuildChat = new GuildChatCategory(connection);
             Mail = new MailCategory(connection);
             Shop = new ShopCategory(connection);
             Story = new StoryCategory(connection);
+            Testing = new TestingCategory(connection);
+            TestingCard = new TestingCardCategory(connection);
         }
 
         public override void OnUnregistering()

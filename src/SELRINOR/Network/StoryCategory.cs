@@ -45,5 +45,15 @@ namespace SELRINOR.Network
         {
             Call("ResetInfinity", new Story_ResetInfinity.Arg(isUseTicket), callback, errorCallback);
         }
+
+        public void ReadInfinityRankingAsync(Action<Story_ReadInfinityRanking.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("ReadInfinityRanking", new Story_ReadInfinityRanking.Arg(), callback, errorCallback);
+        }
+
+        public void ReadTopInfinityRankingAsync(int from, Action<Story_ReadTopInfinityRanking.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("ReadTopInfinityRanking", new Story_ReadTopInfinityRanking.Arg(from), callback, errorCallback);
+        }
     }
 }

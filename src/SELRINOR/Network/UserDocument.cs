@@ -20,6 +20,7 @@ namespace SELRINOR.Network
         public DocumentTable<CardName, CardReworkRow> CardRework { get; private set; }
         public DocumentTable<string, StoryRow> Story { get; private set; }
         public DocumentTable<string, StoryHistoryRow> StoryHistory { get; private set; }
+        public DocumentTable<string, EventStageRow> EventStage { get; private set; }
         public DocumentTable<string, ProgressRewardRow> ProgressRewardRow { get; private set; }
         public DocumentTable<string, DailyMissionRow> DailyMission { get; private set; }
         public DocumentTable<long, BoosterTicketRow> BoosterTicket { get; private set; }
@@ -33,6 +34,9 @@ namespace SELRINOR.Network
         public DocumentTable<int, DeckRow> Deck { get; private set; }
         public DocumentTable<AttendanceRewardType, AttendanceRewardRow> AttendanceReward { get; private set; }
         public DocumentTable<long, MailRow> Mail { get; private set; }
+        public DocumentSingleton<CardRequestRow> CardRequest { get; private set; }
+        public DocumentSingleton<TrialRow> Trial { get; private set; }
+        public DocumentSingleton<InfinityRow> Infinity { get; private set; }
 
         public UserDocument()
         {
@@ -45,6 +49,7 @@ namespace SELRINOR.Network
             CardRework = Add(new DocumentTable<CardName, CardReworkRow>("cardRework"));
             Story = Add(new DocumentTable<string, StoryRow>("story"));
             StoryHistory = Add(new DocumentTable<string, StoryHistoryRow>("storyHistory"));
+            EventStage = Add(new DocumentTable<string, EventStageRow>("eventStage"));
             ProgressRewardRow = Add(new DocumentTable<string, ProgressRewardRow>("progressReward"));
             DailyMission = Add(new DocumentTable<string, DailyMissionRow>("dailyMission"));
             BoosterTicket = Add(new DocumentTable<long, BoosterTicketRow>("boosterTicket"));
@@ -58,6 +63,9 @@ namespace SELRINOR.Network
             Deck = Add(new DocumentTable<int, DeckRow>("deck"));
             AttendanceReward = Add(new DocumentTable<AttendanceRewardType, AttendanceRewardRow>("attendanceReward"));
             Mail = Add(new DocumentTable<long, MailRow>("mail"));
+            CardRequest = Add(new DocumentSingleton<CardRequestRow>("cardRequest"));
+            Trial = Add(new DocumentSingleton<TrialRow>("trial"));
+            Infinity = Add(new DocumentSingleton<InfinityRow>("infinity"));
         }
 
         /// <summary>

@@ -10,6 +10,7 @@ namespace ZenviRen.AssetBundle
         /// needs no renumbering.
         /// </summary>
         Low = 0, // 低解像度
+        Mid = 5,
         High = 10,   // 高解像度
     }
 }

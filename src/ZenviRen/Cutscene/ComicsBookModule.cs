@@ -279,7 +279,7 @@ namespace ZenviRen.Cutscene
             ComicsWebImageHelper[] WebImages = comicsBookGameObject.GetComponentsInChildren<ComicsWebImageHelper>(true);
             foreach (ComicsWebImageHelper WebImage in WebImages)
             {
-                WebImage.StartLoadingImage(issueStartBattleComicsCallback:false);
+                WebImage.StartLoadingImage(reload: false);
             }
 
             while (true)

@@ -8,13 +8,9 @@ using DG.Tweening;
 using IxmeZa;
 
 using System.Linq;
-using IA;
 using ZenviRen;
-using ZenviRen.Character;
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
-using ZenviRen.Scenario;
-using ZenviRen.UI.Quest;
 
 namespace ZenviRen.Cutscene
 {

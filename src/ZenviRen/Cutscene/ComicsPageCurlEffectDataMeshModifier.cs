@@ -1,6 +1,5 @@
 using System.Linq;
 using Melvezo;
-using Melvezo.Core;
 using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,11 +3,11 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Melvezo;
-using Melvezo.Core;
 using ZenviRen.Presentation;
 using ZenviRen.CommonTools;
 
 using Transition = ZenviRen.Presentation.Transition;
+using TransitionType = ZenviRen.Presentation.Transition.EffectType;
 
 namespace ZenviRen.Cutscene
 {
@@ -17,6 +17,8 @@ namespace ZenviRen.Cutscene
     /// </summary>
     public class ComicsTransitionModule : Module
     {
+        [SceneObject("ComicsCanvas/ComicsBook/Transition")]
+        GameObject gameObject;
         [SceneObject("ComicsCanvas/ComicsBook/Transition/CaptureCamera")]
         Camera captureCamera;
         [SceneObject("ComicsCanvas/ComicsBook/Transition/PrevRT")]

@@ -10,7 +10,7 @@ using Melvezo;
 using IxmeZa;
 using ZenviRen.CommonTools;
 using ZenviRen.Cutscene.Take;
-using ZenviRen.Cutscene.Take.Show;
+using static ZenviRen.Cutscene.Take.Show;
 
 namespace ZenviRen.Cutscene
 {

@@ -4,7 +4,6 @@ using EvtaRel;
 using Melvezo;
 using IxmeZa;
 using Newtonsoft.Json;
-using Silvervine;
 using System;
 using System.Collections.Generic;
 using System.Linq;

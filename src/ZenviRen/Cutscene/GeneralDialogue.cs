@@ -1,4 +1,3 @@
-using ZenviRen.Core;
 using ZenviRen.Cutscene;
 using IxmeZa;
 using UnityEngine;

@@ -8,7 +8,7 @@ namespace ZenviRen.Data
     /// ChapterNum at a place of the world. Stages is filled by CampaignStageDataManager in ID
     /// order.
     /// </summary>
-    public class CampaignStageGroupData
+    public partial class CampaignStageGroupData
     {
         public int Page;
         public int ChapterNum;

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
 namespace ZenviRen.Data
 {
     /// <summary>
@@ -12,6 +15,13 @@ namespace ZenviRen.Data
         public string NameKey;
         public int MissionIDFrom;
         public int MissionIDTo;
+
+        /// <summary>
+        /// The missions MissionIDFrom to MissionIDTo in order, null for an ID with no row; filled
+        /// by SpecialMissionDataManager.
+        /// </summary>
+        [JsonIgnore]
+        public List<SpecialMissionData> Missions = new List<SpecialMissionData>();
 
         public bool Contains(int missionID)
         {

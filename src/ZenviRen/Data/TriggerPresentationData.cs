@@ -31,6 +31,15 @@ namespace ZenviRen.Data
         public CharacterHitData HitData = new CharacterHitData();
         public ProjectileData ProjectileData;
 
+        public TriggerPresentationData()
+        {
+        }
+
+        public TriggerPresentationData(string functionName)
+        {
+            FunctionName = functionName;
+        }
+
         /// <summary>
         /// The named timing, or defaultValue when the data has none.
         /// </summary>

@@ -3,6 +3,7 @@ namespace ZenviRen.DuelScene
 	using System;
 	using System.Collections.Generic;
 	using ZenviRen.Data;
+	using static ZenviRen.Data.DB;
 	using ZenviRen.Presentation;
 	using EvtaRel;
 

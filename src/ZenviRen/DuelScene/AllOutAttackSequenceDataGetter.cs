@@ -45,12 +45,12 @@ namespace ZenviRen.DuelScene
             }
 
             /// <summary>
-            /// 0 for a value that is missing or no number.
+            /// defaultValue for a value that is missing or no number.
             /// </summary>
-            public float GetFloat()
+            public float GetFloat(float defaultValue = 0f)
             {
                 float result;
-                return float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : 0f;
+                return float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
             }
         }
 

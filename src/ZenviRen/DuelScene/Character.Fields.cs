@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using UnityEngine;
+using ZenviRen.UI;
 
 namespace ZenviRen.DuelScene
 {
@@ -16,5 +18,30 @@ namespace ZenviRen.DuelScene
             Exhausted,
             None,
         }
+
+        [SerializeField] CharacterFigure figure;
+        [SerializeField] CharacterGradient gradient;
+        [SerializeField] CharacterTextPopup textPopup;
+        [SerializeField] Canvas canvas;
+        [SerializeField] RectTransform billboardTransform;
+        [SerializeField] Transform characterGaugePivot;
+
+        CharacterGaugeV4 gauge;
+        bool useMaskForCampaign;
+
+        bool dangeEffectActivate;
+        GameObject dangerParticle;
+        GameObject dangerParticleFront;
+
+        bool isAttackReadyFireActive;
+        GameObject attackReadyFire;
+        GameObject attackReadyFireFront;
+
+        /// <summary>
+        /// Effects attached to the character: pooled ones go back to the pool, the others are
+        /// destroyed, when it leaves the board.
+        /// </summary>
+        readonly List<GameObject> ToDespawnObjects = new List<GameObject>();
+        readonly List<GameObject> ToDestroyObjects = new List<GameObject>();
     }
 }

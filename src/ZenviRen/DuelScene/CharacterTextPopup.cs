@@ -7,10 +7,8 @@ using UI = UnityEngine.UI;
 
 using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
-using ZenviRen.Log;
 using ZenviRen.Presentation;
 using ZenviRen.UI;
-using Logger = Melvezo.Logger;
 
 namespace ZenviRen.DuelScene
 {

@@ -1,3 +1,5 @@
+using System;
+using UnityEngine;
 using ZenviRen.Presentation;
 using ZenviRen.Data;
 

@@ -21,6 +21,9 @@ namespace ZenviRen.DuelScene
 
         public Transform LeaderTargetTransform;
 
+        private readonly Slot slot;
+        private readonly Leader leader;
+
         /// <summary>
         /// A result wins over live state; an empty slot gets CardID -1, an empty name and Hp 0.
         /// </summary>

@@ -62,7 +62,8 @@ namespace ZenviRen.DuelScene
     }
 
     public partial class DeathTriggerTargetInfo
-    {   
+    {
+        public Slot Slot;   
         public List<IExecution> Executions;
 
         /// <summary>

@@ -4,10 +4,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static ZenviRen.Data.DB;
-using ZenviRen.LimitedCard;
-using ZenviRen.Network;
 using ZenviRen.Presentation;
-using X10Data;
 using ZenviRen.UI;
 
 namespace ZenviRen.DuelScene

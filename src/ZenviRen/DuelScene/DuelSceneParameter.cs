@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using Melvezo;
 using ZenviRen.Data;
+using ZenviRen.Presentation;
 using ZenviRen.Protocol;
 
 namespace ZenviRen.DuelScene
@@ -19,6 +22,17 @@ namespace ZenviRen.DuelScene
         /// </summary>
         public string BattlefieldImage;
 
+        /// <summary>
+        /// The last hiding of a leader's HP, kept to be shown again on a resumed duel.
+        /// </summary>
+        public SetLeaderHideHpMessage SetLeaderHideHpMessage;
+
+        /// <summary>
+        /// The objective board's messages, in the order shown, kept to be shown again on a
+        /// resumed duel.
+        /// </summary>
+        readonly List<SetObjectiveControllerMessage> objectiveControllerMessages = new List<SetObjectiveControllerMessage>();
+
         public DuelSceneParameter()
         {
         }
@@ -35,12 +49,25 @@ namespace ZenviRen.DuelScene
             StageId = stageId;
         }
 
+        public void AddObjectiveControllerMessage(SetObjectiveControllerMessage msg)
+        {
+            objectiveControllerMessages.Add(msg);
+        }
+
         /// <summary>
-        /// Shows again, on a resumed duel, what the scene showed of this parameter when the duel
-        /// began; the plain parameter shows nothing of its own.
+        /// Shows again, on a resumed duel, the messages kept: the objective board's, then the
+        /// hiding of a leader's HP.
         /// </summary>
         public virtual void RecoverMessage()
         {
+            // Dispatching them adds them to the list again, so the kept ones are taken first.
+            var messages = new List<SetObjectiveControllerMessage>(objectiveControllerMessages);
+            objectiveControllerMessages.Clear();
+            foreach (var msg in messages)
+                msg.Dispatch();
+
+            if (SetLeaderHideHpMessage != null)
+                SetLeaderHideHpMessage.Dispatch();
         }
     }
 
@@ -72,6 +99,13 @@ namespace ZenviRen.DuelScene
     {
         public SubObjectiveBase[] SubObjectives { get; private set; } = new SubObjectiveBase[0];
 
+        /// <summary>
+        /// The mission's last texts on the board, kept to be shown again on a resumed duel.
+        /// </summary>
+        public ShowMissionMessage ShowMissionMessage;
+        public SetWaveProgressMessage SetWaveProgressMessage;
+        public BriefingMissionInfoMessage BriefingMessage;
+
         public SpecialMissionDuelSceneParameter(string myName, string opponentName, int stageId)
             : base(myName, opponentName, stageId)
         {
@@ -85,6 +119,21 @@ namespace ZenviRen.DuelScene
         public void SetSubObjectives(SubObjectiveBase[] subObjectives)
         {
             SubObjectives = subObjectives;
+        }
+
+        /// <summary>
+        /// The mission's texts come back before the rest.
+        /// </summary>
+        public override void RecoverMessage()
+        {
+            if (ShowMissionMessage != null)
+                ShowMissionMessage.Dispatch();
+            if (BriefingMessage != null)
+                BriefingMessage.Dispatch();
+            if (SetWaveProgressMessage != null)
+                SetWaveProgressMessage.Dispatch();
+
+            base.RecoverMessage();
         }
     }
 

@@ -9,6 +9,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class FireTriggerProjectileMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Slot Target;
         public ProjectileData ProjectileData;
         public CharacterHitData HitData;
         public TriggerPrefab FirePivot; 

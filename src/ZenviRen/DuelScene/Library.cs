@@ -49,6 +49,7 @@ namespace ZenviRen.DuelScene
 			return this.libraryCards[0].transform;
 		}
 
+		[Handler]
 		void OnHandlePresentation(AddCardsToLibraryMessage msg)
 		{
 			if (this.player == msg.Player)
@@ -57,6 +58,7 @@ namespace ZenviRen.DuelScene
 			}
 		}
 
+		[Handler]
 		void OnHandlePresentation(UpdateLibraryMessage msg)
 		{
 			if (this.player == msg.Player)

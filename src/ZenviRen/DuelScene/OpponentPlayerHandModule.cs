@@ -196,6 +196,7 @@ namespace ZenviRen.DuelScene
 
             DrawCard(list, msg.LibraryCount);
         }
+        [Handler]
         private void OnHandlePresentation(AddOpponentHandCardMessage msg)
         {
         }

@@ -8,6 +8,8 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class PlayActionTriggerMessage : PresentationMessageBase
     {
+        public Slot Target;
+        public Action<Slot> Action;
         public PlayActionTriggerMessage(Slot target, Action<Slot> action)
         {
             Target = target;

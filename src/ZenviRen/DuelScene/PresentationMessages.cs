@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
+using ZenviRen.UI;
 using EvtaRel;
 using EvtaRel.Duel;
 using DG.Tweening;

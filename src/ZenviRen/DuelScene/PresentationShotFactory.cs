@@ -596,7 +596,7 @@ namespace ZenviRen.DuelScene
         [ShotAttribute]
         PresentationShotBase OnHandle(UpdateWaveProgress execution, Duel duel)
         {
-            return new UpdateWaveShot(execution.TurnProgress, execution.ClearProgress, execution.FailedProgress);
+            return new UpdateWaveShot(execution.TurnProgress.ToString(), execution.ClearProgress.ToString(), execution.FailedProgress.ToString());
         }
 
         [ShotAttribute]

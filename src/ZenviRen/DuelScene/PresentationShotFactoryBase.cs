@@ -14,7 +14,7 @@ namespace ZenviRen.DuelScene
     /// execution and the duel, and returns the shot that presents it, or null when there is
     /// nothing to show. The registered factory answers QueryShot for the execution's own type.
     /// </summary>
-    public class PresentationShotFactoryBase : Melvezo.Module
+    public partial class PresentationShotFactoryBase : Melvezo.Module
     {
         /// <summary>
         /// Asks for the shot of one execution. Query() is true when a shot was made.

@@ -66,8 +66,8 @@ namespace ZenviRen.DuelScene
 				             new ShowDuelResultMessage
 				                 {
 				                     Result = duel.Winner == duel.MyPlayerNo
-				                                  ? PVPResult.PlayerWin
-				                                  : PVPResult.PlayerLose
+				                                  ? PVPResult.Win
+				                                  : PVPResult.Lose
 				                 });
 			}
 
@@ -83,7 +83,7 @@ namespace ZenviRen.DuelScene
 		void AddCosmicCubeConditionMessage(EnumDictionary<SlotEnum, int> slots)
 		{
 			foreach (var slot in slots)
-				Append(new DropCosmicCubeShot(slot.Key, DropCosmicCube.CubeState.Dropped, slot.Value, isImmediate: true));
+				Append(new DropCosmicCubeShot(slot.Key, DropCosmicCube.CubeState.Dropped, slot.Value, createImmediately: true));
 		}
 
 		void AddBattlefieldMessage(Duel duel, BattlefieldSideSnapshotResult sideResult)

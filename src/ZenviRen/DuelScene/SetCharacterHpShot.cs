@@ -85,7 +85,7 @@ namespace ZenviRen.DuelScene
     {
         public SetCharacterGradientShot(TriggerPresentationData data, int cardId, EvtaRel.Duel.Character.GradientType gradientType, bool isTurnOn)
         {
-            messages.Add(duration, new SetCharacterGradientMessage { CardID = cardId, GradientType = gradientType, IsTurnOn = isTurnOn });
+            messages.Add(duration, new SetCharacterGradientMessage { CardID = cardId, GradientType = (Character.GradientType)gradientType, IsTurnOn = isTurnOn });
             if (gradientType == EvtaRel.Duel.Character.GradientType.Exhausted)
             {
                 messages.Add(duration, new PlayExhaustedPresentationMessage { CardID = cardId, IsTurnOn = isTurnOn, Trigger = data });

@@ -20,8 +20,8 @@ namespace ZenviRen.DuelScene
 
 		public override float Build()
 		{
-			// Win takes precedence. A concede that is not a win maps to PVPResult.State.
-			PVPResult result = Win ? PVPResult.Victory : Concede ? PVPResult.State : PVPResult.Defeat;
+			// Win takes precedence. A concede that is not a win maps to PVPResult.Concede.
+			PVPResult result = Win ? PVPResult.Win : Concede ? PVPResult.Concede : PVPResult.Lose;
 			
 			// If this query returns true, nothing is queued and the duration stays zero.
 			if(!new ShowWaitOpponentMessageModule.UpdateOpponentWaitingStatus { Result = result }.Query(null))

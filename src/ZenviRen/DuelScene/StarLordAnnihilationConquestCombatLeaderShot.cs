@@ -8,6 +8,7 @@ namespace ZenviRen.DuelScene
 {
     public class StarLordAnnihilationConquestCombatLeader : PresentationMessageBase
     {
+        public Slot From;
         public CombatTargetData Target;
         public CombatPresentationData Data;
     }

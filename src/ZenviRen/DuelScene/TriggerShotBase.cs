@@ -17,17 +17,6 @@ namespace ZenviRen.DuelScene
         {
             this.Trigger = trigger;
         }
-    }
-
-    /// <summary>
-    /// A trigger shot that shows the trigger's inner executions itself, at the times it chooses;
-    /// the trigger shot factory then adds no shot of its own for them.
-    /// </summary>
-    public class UnrolledShotBase : TriggerShotBase
-    {
-        public UnrolledShotBase(TriggerPresentationData trigger) : base(trigger)
-        {
-        }
 
         /// <summary>
         /// Puts the shot of the execution on this timeline from startTime on and returns the time
@@ -43,5 +32,17 @@ namespace ZenviRen.DuelScene
 
             return this.Merge(query.Shot, startTime);
         }
+    }
+
+    /// <summary>
+    /// A trigger shot that shows the trigger's inner executions itself, at the times it chooses;
+    /// the trigger shot factory then adds no shot of its own for them.
+    /// </summary>
+    public class UnrolledShotBase : TriggerShotBase
+    {
+        public UnrolledShotBase(TriggerPresentationData trigger) : base(trigger)
+        {
+        }
+
     }
 }

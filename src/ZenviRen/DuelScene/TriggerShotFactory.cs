@@ -619,10 +619,10 @@ namespace ZenviRen.DuelScene
         public Slot GetCenterSlotOfLine(Slot slot)
         {
             var line = slot.SlotEnum.GetLine();
-            var slotEnumList = Battlefield.GetLineSlotEnumList(line);
+            var slotEnumList = EvtaRel.Duel.Battlefield.GetLineSlotEnumList(line);
             // The index is the middle column, counting from zero. With Column 5 it is ceil(2.5)-1
             // = 2, and with Column 4 it is 1, the left of the two middle slots.
-            var index = Mathf.CeilToInt(Battlefield.Column / 2f) - 1;
+            var index = Mathf.CeilToInt(EvtaRel.Duel.Battlefield.Column / 2f) - 1;
             
             var centerSlot = this.battlefieldModule.GetSlot(slotEnumList[index]);
             return centerSlot;

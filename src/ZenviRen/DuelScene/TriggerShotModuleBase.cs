@@ -64,7 +64,7 @@ namespace ZenviRen.DuelScene
                 if (!isIgnoreShake)
                 {
                     // トリガーによるもの
-                    character.PlayDamaged(hitData);
+                    character.PlayDamaged(hitData, 0);
                 }
 
                 if (prefab != null)
@@ -631,7 +631,7 @@ namespace ZenviRen.DuelScene
         {
             // The source slot joins the white-blink list, so it blinks together with the listed
             // slots. The message's own list is modified.
-            ListEx.AddIfNotNull(msg.WhiteBlinkList, from);
+            msg.WhiteBlinkList.AddIfNotNull(from);
             DOVirtualEx.DelayedCallFix(msg.TriggerBlinkStartTime, () => ForEachSlot(msg.WhiteBlinkList, EffectFactory.WhiteBlink));
             DOVirtualEx.DelayedCallFix(msg.HitBlinkStartTime, () => ForEachSlot(msg.HitBlinkList, EffectFactory.RedBlink));
             DOVirtualEx.DelayedCallFix(msg.EffectBlinkStartTime, () => ForEachSlot(msg.EffectBlinkList, EffectFactory.WhiteBlink));

@@ -87,7 +87,7 @@ namespace ZenviRen.DuelScene
     {
         public RecruitCharacterScriptShot(Duel duel, SlotEnum slotEnum, CardDesc card, bool isQuickRecruit, WaveOrder waveOrder)
         {
-            var character = duel.Battlefield.GetSlot(slotEnum).Character;
+            var character = duel.Battlefield.GetSlot(slotEnum).GetCharacter();
             var presentationData = CardDataRepository.GetCardPresentationData(card.Name);
 
             messages.Add(duration, new RecruitCharacterMessage

@@ -1,12 +1,10 @@
 using EvtaRel;
 using EvtaRel.Duel.Action;
-using DuelAction = EvtaRel.Duel.Action.DuelAction;
 using Melvezo;
 using IxmeZa;
 using System.Collections.Generic;
 using UnityEngine;
 using ZenviRen.Data;
-using Sprite = IxmeZa.Sprite;
 using System;
 using ZenviRen.UI;
 using AtkPair = System.Collections.Generic.KeyValuePair<EvtaRel.SlotEnum, int>;

@@ -17,4 +17,17 @@ public static class TextTranslatorEx
             translator = text.gameObject.AddComponent<TextTranslator>();
         translator.SetTextTranslator(text, localizeKey, args);
     }
+
+    /// <summary>
+    /// Shows the Text in that font whenever the language is the given one.
+    /// </summary>
+    public static void SetTextData(this Text text, Language language, FontEnum font)
+    {
+        var translator = text.GetComponent<TextTranslator>();
+        if (translator == null)
+            translator = text.gameObject.AddComponent<TextTranslator>();
+        var textData = new TextData(text);
+        textData.font = FontManager.FindFont(font, language);
+        translator.SetTextData(language, textData);
+    }
 }

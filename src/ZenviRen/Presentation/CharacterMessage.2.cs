@@ -39,7 +39,7 @@ namespace ZenviRen.Presentation
     
     public class SetCharacterGradientMessage : CardIdMessageBase
     {
-        public EvtaRel.Duel.Character.GradientType GradientType;
+        public ZenviRen.DuelScene.Character.GradientType GradientType;
         public bool IsTurnOn;
     }
 

@@ -16,7 +16,7 @@ namespace ZenviRen.Presentation
 
     public class MoveCharacterMessage : CardIdMessageBase
     {
-        public Func<Character, Vector3, Tween> MoveAction;
+        public System.Func<ZenviRen.DuelScene.Character, UnityEngine.Vector3, DG.Tweening.Tween> MoveAction;
         public SlotEnum StartSlotEnum;
         public SlotEnum TargetSlotEnum;
     }

@@ -1,5 +1,4 @@
 using ZenviRen.CommonTools;
-using ZenviRen.Timer;
 using Melvezo;
 using IxmeZa;
 using Sirenix.OdinInspector;

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Melvezo;
 using ZenviRen;
-using ZenviRen.GyroModule;
+using static ZenviRen.GyroModule;
 using static ZenviRen.Data.DB;
 using DamperFunction = System.Func<float, UnityEngine.Quaternion, UnityEngine.Quaternion>;
 

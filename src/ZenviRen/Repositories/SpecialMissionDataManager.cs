@@ -25,6 +25,13 @@ namespace ZenviRen.Repositories
             {
                 pair.Value.ClearData.StageID = pair.Key;
             }
+            foreach (var chapter in chapterDataList)
+            {
+                for (int id = chapter.MissionIDFrom; id <= chapter.MissionIDTo; id++)
+                {
+                    chapter.Missions.Add(GetMissionDataByID(id));
+                }
+            }
         }
 
         /// <summary>
@@ -84,6 +91,17 @@ namespace ZenviRen.Repositories
                                      .SelectMany(x => Enumerable.Range(x.MissionIDFrom, x.MissionIDTo - x.MissionIDFrom + 1))
                                      .Where(x => x > maxFinished);
             return StageProgress.GetState(missionID, maxFinished, ids.Any() ? ids.Min() : 0);
+        }
+
+        /// <summary>
+        /// Sets every mission's clear state from the user document.
+        /// </summary>
+        public void LoadProgress()
+        {
+            foreach (var missionData in MissionDataTable.Values)
+            {
+                missionData.ClearData.State = GetStageClearStateFromUserDocument(missionData.ID);
+            }
         }
 
         private SpecialMissionChapterData GetChapterData(int missionID)

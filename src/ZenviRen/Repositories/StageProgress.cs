@@ -21,6 +21,17 @@ namespace ZenviRen.Repositories
         }
 
         /// <summary>
+        /// How many times the event stage was cleared; 0 when no user is logged in or the stage
+        /// has no row.
+        /// </summary>
+        public static int GetEventStageClearCount(int stageID)
+        {
+            var serverData = GameSystem.FindModule<ServerDataModule>();
+            var row = serverData == null || serverData.User == null ? null : serverData.User.EventStage.ReadByKey(stageID.ToString());
+            return row == null ? 0 : row.clearCount;
+        }
+
+        /// <summary>
         /// Stages up to the last finished one are cleared, the succeeding one is to clear, later
         /// ones are not cleared.
         /// </summary>

@@ -1203,7 +1203,7 @@ namespace ZenviRen.Sound
             }
         }
 
-        public static void ReturnToMenuPlaylist(bool playFromLastPoint)
+        public static void ReturnToMenuPlaylist(bool playFromLastPoint = true)
         {
             var soundModule = GameSystem.FindModule<SoundModule>();
             if (soundModule == null) return;

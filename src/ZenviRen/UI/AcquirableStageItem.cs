@@ -89,8 +89,8 @@ namespace ZenviRen.UI
                         var chapterNum   = SpecialMissionDataManager.GetChapterNumberByID(id);
                         var stageOrder   = SpecialMissionDataManager.GetStageOrderByID(id);
 
-                        // Every difficulty other than NORMAL uses the Hard text.
-                        if (difficulty == StageDifficulty.NORMAL)
+                        // Every difficulty other than Normal uses the Hard text.
+                        if (difficulty == StageDifficulty.Normal)
                             FontManager.CheckDefaultFont(descriptionText).text = string.Format(LocalizationDataRepository.TranslateText("Text/CollectionHint/SpecialMission/Normal"), chapterNum, stageOrder);
                         else
                             FontManager.CheckDefaultFont(descriptionText).text = string.Format(LocalizationDataRepository.TranslateText("Text/CollectionHint/SpecialMission/Hard"), chapterNum, stageOrder);

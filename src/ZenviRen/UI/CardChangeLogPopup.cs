@@ -65,6 +65,9 @@ namespace ZenviRen.UI
         [SceneObject("./Button_Decompose")]
         Button decomposeButton;
 
+        [SerializeField] TextTranslator decomposableText;
+        [SerializeField] GameObject lineGroup;
+
         string cardName;
 
         protected override void Awake()
@@ -98,7 +101,7 @@ namespace ZenviRen.UI
             var particle = $"{afterCardData.rarity}Particle";
             var querry = new GetMoneyQuery(particle);
             particleGroup.Set(particle);
-            particleCounText.CheckDefaultFont().text = querry.Query() ? querry.Money.GetLocaleValue() : 0.ToString();
+            particleCounText.CheckDefaultFont().text = querry.Query() ? ValueTextUpdater.GetLocaleValue(querry.Money) : 0.ToString();
 
             decomposableText.SetStringFormatArgs(count);
             decomposableText.ApplyTranslate();

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SilvervineLogger.Logging;
 using Melvezo;
 using ZenviRen.Sound;
 using EvtaRel;

@@ -3,7 +3,6 @@ namespace ZenviRen.UI
     using ZenviRen.AssetBundle;
     using ZenviRen.Data;
     using static ZenviRen.Data.DB;
-    using ZenviRen.EventModeSceneModule;
     using ZenviRen.Localization;
     using ZenviRen.Protocol;
     using ZenviRen.ReddotIndicator;
@@ -12,7 +11,7 @@ namespace ZenviRen.UI
     using DG.Tweening;
     using Melvezo;
     using IxmeZa;
-    using MVStateModule;
+    using static MVStateModule;
     using SilvervineServerEngine;
     using System;
     using System.Collections;
@@ -26,7 +25,7 @@ namespace ZenviRen.UI
     /// One card in the event list. It shows either an event-mode stage group or an event-news item,
     /// depending on which scroll data SetData receives.
     /// </summary>
-    public class EventModeScrollItem : ScrollItem
+    public partial class EventModeScrollItem : ScrollItem
     {
         [SceneObject("./")]
         private StateSelector_V3 selector;

@@ -6,7 +6,6 @@ using Melvezo;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using MBigNumber = BigNumber.BigNumber;
 using ZenviRen.Localization;
 
 namespace ZenviRen.UI

@@ -3,7 +3,6 @@ using DB = ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using Melvezo;
 using DG.Tweening;
-using Game.Puzzle.Log;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;

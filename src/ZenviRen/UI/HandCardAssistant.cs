@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Melvezo;
-using BG;
 using DG.Tweening;
 using Sirenix.OdinInspector;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Melvezo;
-using BG;
 
 namespace ZenviRen.UI
 {

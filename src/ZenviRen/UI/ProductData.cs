@@ -33,6 +33,16 @@ namespace ZenviRen.UI
         }
 
         /// <summary>
+        /// The product's name as the player reads it: a card's (or a leader's) own name, else the
+        /// product's name.
+        /// </summary>
+        public string GetDisplayName()
+        {
+            var card = Type == ProductType.Card || Type == ProductType.Leader ? ZenviRen.Data.DB.CardDataRepository.GetCardData(Name) : null;
+            return card != null ? ZenviRen.Data.DB.LocalizationDataRepository.TranslateText(card.currentAliasKey) : Name;
+        }
+
+        /// <summary>
         /// Products sort by type, in ProductType order.
         /// </summary>
         public int GetSortOrder()

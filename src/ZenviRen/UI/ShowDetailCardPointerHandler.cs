@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using EvtaRel;
 using DG.Tweening;
 using Sirenix.OdinInspector;

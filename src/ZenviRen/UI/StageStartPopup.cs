@@ -18,6 +18,7 @@ namespace ZenviRen.UI
     using Data; 
     using static ZenviRen.Data.DB;
     using Protocol;
+    using RewardData = ZenviRen.Data.RewardData;
     using ZenviRen.AssetBundle;
     using ZenviRen.Cutscene;
     using ZenviRen.Presentation;
@@ -708,16 +709,16 @@ namespace ZenviRen.UI
 
             duelType = DuelType.Trial;
 
-            OperationData mission = OperationDataManager.OperationDataTable[stageID];
+            OperationData mission = DB.OperationDataManager.OperationDataTable[stageID];
 
             stageData = mission;
 
             var textureData = battlefieldBackground.Data.Find(tData => tData.name == mission.BattlefieldImage);
             int hpDefault = CommonConstants.GetOrDefault("LeaderHpDefault",1000);
 
-            int opponentLevel = OperationDataManager.GetOpponentLevel(mission.UserName);
+            int opponentLevel = DB.OperationDataManager.GetOpponentLevel(mission.UserName);
 
-            DeckInfo deckInfo = OperationDataManager.GetDeckInfo(mission.UserName);
+            DeckInfo deckInfo = DB.OperationDataManager.GetDeckInfo(mission.UserName);
 
             {
                 characterNameText.CheckDefaultFont().text = mission.UserName;
@@ -829,7 +830,7 @@ namespace ZenviRen.UI
 
         private void InitializeDeck()
         {
-            deckModule.InitCurrentDeck(DeckEditor.DeckType.Default);
+            deckModule.InitCurrentDeck(ZenviRen.DeckEditor.DeckType.Default);
             // The first display of a deck stays silent. Only a later change through the
             // UpdateCurrentDeck handler plays the leader voice. The flag must be reset afterwards,
             // or later deck picks would stay mute.

@@ -2,7 +2,7 @@ namespace ZenviRen.Unlock
 {
     using Melvezo;
     using IxmeZa;
-    using ReddotMessage;
+    using static ZenviRen.ReddotMessage;
     using System.Collections.Generic;
     using System.Linq;
     using System.Text;

@@ -17,6 +17,8 @@ namespace ZenviRen.Worldmap
 	{
 		public class ChangeChapter : MessageBase
 		{
+			public int PageNo;
+
 			public ChangeChapter()
 			{
 			}

@@ -1,17 +1,13 @@
-using BansheeGz.BGSpline.Components;
 using ZenviRen.CommonTools;
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
-using ZenviRen.GUI;
-using ZenviRen.Log;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
 using ZenviRen.UI;
 using DG.Tweening;
 using Melvezo;
 using IxmeZa;
-using Silvervine.Client;
 using System;
 using System.Collections;
 using System.Collections.Generic;

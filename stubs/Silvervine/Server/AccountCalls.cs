@@ -129,7 +129,7 @@ namespace SilvervineServerEngine.InProcess
         /// Gives one product ([type, name, count]): money, a card, or exp. The parcel entry says
         /// what was given, as strings.
         /// </summary>
-        private static JArray Give(ServerUser user, JArray product)
+        internal static JArray Give(ServerUser user, JArray product)
         {
             var productType = (string)product[0];
             var name = (string)product[1];

@@ -64,9 +64,16 @@ namespace SilvervineServerEngine.InProcess
             StartedAt = ServerClock.Now;
             AnonymousCalls.Register(this);
             StoryCalls.Register(this);
+            InstantTicketCalls.Register(this);
+            EventStageCalls.Register(this);
             AIDuelCalls.Register(this);
             ChallengeCalls.Register(this);
             AccountCalls.Register(this);
+            CardCalls.Register(this);
+            TestingCalls.Register(this);
+            FriendCalls.Register(this);
+            MailCalls.Register(this);
+            GuildCalls.Register(this);
             ShopCalls.Register(this);
         }
 
@@ -116,6 +123,33 @@ namespace SilvervineServerEngine.InProcess
             return user;
         }
 
+        public ServerUser FindUserByName(string name)
+        {
+            foreach (var user in users.Values)
+            {
+                if ((string)user.Document.Read("account", "")["name"] == name)
+                {
+                    return user;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Whether a session of the user has its client connected.
+        /// </summary>
+        public bool IsOnline(ServerUser user)
+        {
+            foreach (var session in sessions.Values)
+            {
+                if (session.User == user && session.Connection != null)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public ServerUser FindUserByToken(string token)
         {
             foreach (var user in users.Values)
@@ -141,6 +175,20 @@ namespace SilvervineServerEngine.InProcess
                 }
             }
             session.User = user;
+        }
+
+        /// <summary>
+        /// Makes a call as the user, as that user's own client would (another player's move);
+        /// a refused call throws its LogicException.
+        /// </summary>
+        public JObject Call(ServerUser user, string category, string method, JObject arg)
+        {
+            CallHandler handler;
+            if (!handlers.TryGetValue(category + "." + method, out handler))
+            {
+                throw new LogicException("UNKNOWN_METHOD");
+            }
+            return handler(new ServerSession(this, 0, null) { User = user }, arg);
         }
 
         internal ServerSession OpenSession(Connection connection)

@@ -18,6 +18,11 @@ namespace SilvervineServerEngine.InProcess
         public int DuelDeckIndex { get; set; }
         public string DuelStage { get; set; }
 
+        /// <summary>
+        /// The id the user's last mail got; mail ids are never given twice.
+        /// </summary>
+        public long LastMailId { get; set; }
+
         internal ServerUser(long id, string name, string token)
         {
             Id = id;

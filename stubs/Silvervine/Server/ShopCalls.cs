@@ -23,7 +23,7 @@ namespace SilvervineServerEngine.InProcess
                 ""CardPack"": { ""catalog"": [ ""G1_Free"", ""G1_Single"", ""G1_Ten"" ] },
                 ""GoldRecharge"": { ""catalog"": [ ""Gold1000"" ] },
                 ""GemRecharge"": { ""catalog"": [ ""Gem100"" ] },
-                ""DailyOffer"": { ""catalog"": [ ""CardByGoldCommon"", ""CardByGoldUncommon"" ], ""refreshPrice"": [ 0, 50 ], ""refreshMoneyType"": ""Gem"" }
+                ""CardByGold"": { ""catalog"": [ ""CardByGoldCommon"", ""CardByGoldUncommon"" ] }
             },
             ""items"": {
                 ""G1_Free"": { ""priceType"": ""None"", ""price"": 0, ""sellingType"": ""TimeBonus"", ""count"": 1, ""bonusHours"": 24, ""products"": [ [ ""RandomBox"", ""G1"", 1 ] ] },
@@ -343,69 +343,39 @@ namespace SilvervineServerEngine.InProcess
         }
 
         /// <summary>
-        /// Gives the products and keeps what they gave as a delivered mail of the purchase.
+        /// Gives the products and keeps what they gave as a delivered mail of the purchase; a
+        /// card drawn from a box names the item it came from.
         /// </summary>
         private static void GiveAsMail(ServerUser user, JObject data, string itemName, JArray products)
         {
             var output = new JArray();
             foreach (JArray product in products)
             {
-                var type = (string)product[0];
-                var name = (string)product[1];
-                var count = (int)product[2];
-                switch (type)
+                if ((string)product[0] != "RandomBox")
                 {
-                    case "Money":
-                        var money = user.Document.Read("money", name) ?? new JObject { ["moneyType"] = name, ["cash"] = 0, ["free"] = 0 };
-                        money["free"] = (int)money["free"] + count;
-                        user.Document.Write("money", name, money);
-                        output.Add(new JArray { type, name, count.ToString() });
-                        break;
-                    case "Card":
-                        GiveCard(user, name, count);
-                        output.Add(new JArray { type, name, count.ToString() });
-                        break;
-                    case "RandomBox":
-                        var box = (JObject)data["boxes"][name];
-                        for (var i = 0; i < count * (int)box["count"]; i++)
-                        {
-                            var card = Draw((JObject)box["cards"]);
-                            GiveCard(user, card, 1);
-                            output.Add(new JArray { "Card", card, "1", itemName });
-                        }
-                        break;
-                    default:
-                        throw new LogicException("UNKNOWN_PRODUCT");
+                    output.Add(AccountCalls.Give(user, product));
+                    continue;
+                }
+                var box = (JObject)data["boxes"][(string)product[1]];
+                for (var i = 0; i < (int)product[2] * (int)box["count"]; i++)
+                {
+                    var given = AccountCalls.Give(user, new JArray { "Card", Draw((JObject)box["cards"]), 1 });
+                    given.Add(itemName);
+                    output.Add(given);
                 }
             }
 
             var now = ServerClock.Now;
-            var id = NextMailId(user);
-            user.Document.Write("mail", id.ToString(), new JObject
+            var input = new JArray(products.Select(product => new JArray(((JArray)product).Select(value => value.ToString()))));
+            user.Document.Write("mail", (++user.LastMailId).ToString(), new JObject
             {
                 ["template"] = SHOP_ITEM_PURCHASED,
                 ["args"] = new JArray { itemName },
-                ["parcelInput"] = new JObject { ["Data"] = products.DeepClone() },
+                ["parcelInput"] = new JObject { ["Data"] = input },
                 ["parcelOutput"] = new JObject { ["Data"] = output },
                 ["createdAt"] = now.RawValue,
-                ["expireTime"] = (now + TimeSpan.FromDays(30)).RawValue,
+                ["expireTime"] = (now + MailCalls.Lifetime).RawValue,
             });
-        }
-
-        private static void GiveCard(ServerUser user, string name, int count)
-        {
-            var now = ServerClock.Now.RawValue;
-            var card = user.Document.Read("card", name);
-            if (card == null)
-            {
-                card = new JObject { ["cardName"] = name, ["level"] = 1, ["extra"] = count - 1, ["firstCreatedAt"] = now };
-            }
-            else
-            {
-                card["extra"] = (int)card["extra"] + count;
-            }
-            card["lastUpdatedAt"] = now;
-            user.Document.Write("card", name, card);
         }
 
         /// <summary>
@@ -424,18 +394,6 @@ namespace SilvervineServerEngine.InProcess
                 }
             }
             throw new LogicException("EMPTY_BOX");
-        }
-
-        /// <summary>
-        /// Mails are numbered in the order they are made, never reusing a number.
-        /// </summary>
-        private static long NextMailId(ServerUser user)
-        {
-            var account = user.Document.Read("account", "");
-            var id = ((long?)account["lastMailId"] ?? 0) + 1;
-            account["lastMailId"] = id;
-            user.Document.Write("account", "", account);
-            return id;
         }
 
         private static JObject Patch(ServerUser user)

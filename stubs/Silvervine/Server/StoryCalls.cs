@@ -1,4 +1,6 @@
 // Stand-in for the game's server: story and practice duels (category "Story").
+using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace SilvervineServerEngine.InProcess
@@ -11,6 +13,8 @@ namespace SilvervineServerEngine.InProcess
             server.Handle("Story", "Finish", Finish);
             server.Handle("Story", "Cancel", Cancel);
             server.Handle("Story", "StartAIPractice", StartAIPractice);
+            server.Handle("Story", "ReadInfinityRanking", ReadInfinityRanking);
+            server.Handle("Story", "ReadTopInfinityRanking", ReadTopInfinityRanking);
         }
 
         /// <summary>
@@ -74,6 +78,11 @@ namespace SilvervineServerEngine.InProcess
                     history[key] = (bool?)history[key] == true || (i < stars.Count && (bool)stars[i]);
                 }
                 user.Document.Write("storyHistory", stageId, history);
+
+                if (stageType == InfinityStageType)
+                {
+                    RecordInfinity(user, stageId, record);
+                }
             }
             return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
         }
@@ -102,6 +111,107 @@ namespace SilvervineServerEngine.InProcess
                 return b;
             }
             return int.TryParse(b, out y) && y > x ? b : a;
+        }
+
+        private const string InfinityStageType = "infinity";
+        private const int RankingPageSize = 20;
+        private const int NearbyRange = 2;
+
+        /// <summary>
+        /// The infinity ranking's entry of the user (table "infinityRecord", which the client
+        /// keeps no copy of): the furthest stage won, the turns of all the wins and the deck of
+        /// the last win.
+        /// </summary>
+        private static void RecordInfinity(ServerUser user, string stageId, JObject finishRecord)
+        {
+            var entry = user.Document.Read("infinityRecord", "") ?? new JObject { ["floor"] = 0, ["totalTurn"] = 0 };
+            entry["floor"] = System.Math.Max((int)entry["floor"], int.Parse(stageId));
+            entry["totalTurn"] = (int)entry["totalTurn"] + ((int?)finishRecord["turn"] ?? 0);
+            var deck = user.Document.Read("deck", user.DuelDeckIndex.ToString());
+            entry["deck"] = new JObject
+            {
+                ["DeckName"] = (string)deck["name"] ?? string.Empty,
+                ["LeaderCard"] = deck["leaderName"],
+                ["Cards"] = new JArray(((JArray)deck["cardNames"]).Select(name => new JObject { ["CardName"] = name, ["Level"] = 1 })),
+            };
+            user.Document.Write("infinityRecord", "", entry);
+        }
+
+        /// <summary>
+        /// The users with an infinity entry, best first: further floor, then fewer turns, then
+        /// the earlier user. Ranks count from 1.
+        /// </summary>
+        private static List<JObject> InfinityRanking(GameServer server)
+        {
+            var ranking = server.Users
+                .Select(user => new { user, entry = user.Document.Read("infinityRecord", "") })
+                .Where(x => x.entry != null)
+                .OrderByDescending(x => (int)x.entry["floor"])
+                .ThenBy(x => (int)x.entry["totalTurn"])
+                .ThenBy(x => x.user.Id)
+                .Select((x, i) => new JObject
+                {
+                    ["userId"] = x.user.Id,
+                    ["userName"] = FriendCalls.Name(x.user),
+                    ["rank"] = i + 1,
+                    ["floor"] = x.entry["floor"],
+                    ["totalTurn"] = x.entry["totalTurn"],
+                    ["deck"] = x.entry["deck"],
+                })
+                .ToList();
+            return ranking;
+        }
+
+        private static JObject UserCaches(GameServer server, IEnumerable<JObject> rankers)
+        {
+            var caches = new JObject();
+            foreach (var ranker in rankers)
+            {
+                var userId = (long)ranker["userId"];
+                caches[userId.ToString()] = FriendCalls.UserCache(server, server.Users.First(user => user.Id == userId));
+            }
+            return caches;
+        }
+
+        /// <summary>
+        /// {} -> {myInfo, topRankers, nearbyRankers, userCaches}: the first page of the ranking,
+        /// the user's entry (null when the user has none) with the ranks around it.
+        /// </summary>
+        private static JObject ReadInfinityRanking(ServerSession session, JObject arg)
+        {
+            var user = session.RequireUser();
+            var ranking = InfinityRanking(session.Server);
+            var top = ranking.Take(RankingPageSize).ToList();
+            var mine = ranking.FirstOrDefault(ranker => (long)ranker["userId"] == user.Id);
+            var nearby = new List<JObject>();
+            if (mine != null)
+            {
+                var index = (int)mine["rank"] - 1;
+                var start = System.Math.Max(0, index - NearbyRange);
+                nearby = ranking.Skip(start).Take(index + NearbyRange + 1 - start).ToList();
+            }
+            return new JObject
+            {
+                ["myInfo"] = mine,
+                ["topRankers"] = new JArray(top),
+                ["nearbyRankers"] = new JArray(nearby),
+                ["userCaches"] = UserCaches(session.Server, top.Concat(nearby)),
+            };
+        }
+
+        /// <summary>
+        /// {from} -> {result, userCaches}: a page of the ranking from that rank on.
+        /// </summary>
+        private static JObject ReadTopInfinityRanking(ServerSession session, JObject arg)
+        {
+            session.RequireUser();
+            var from = (int)arg["from"];
+            var page = InfinityRanking(session.Server).Skip(System.Math.Max(0, from - 1)).Take(RankingPageSize).ToList();
+            return new JObject
+            {
+                ["result"] = new JArray(page),
+                ["userCaches"] = UserCaches(session.Server, page),
+            };
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using Newtonsoft.Json;
 using UnityEngine.Events;
 

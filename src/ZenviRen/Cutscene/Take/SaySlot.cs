@@ -1,4 +1,3 @@
-using ZenviRen.BattleField.Comp.Avatar;
 using EvtaRel;
 
 namespace ZenviRen.Cutscene.Take

@@ -1,4 +1,3 @@
-using ZenviRen.DeckModule;
 using ZenviRen.Sound;
 using static ZenviRen.Data.DB;
 using ZenviRen.Localization;

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Melvezo;
 using ZenviRen.Protocol;
 using ZenviRen.Sound;
-using ZenviRen.UI.Guild.GuildMessage;
+using static ZenviRen.UI.Guild.GuildMessage;
 using EvtaRel.Data;
 using static ZenviRen.Data.DB;
 

@@ -1,9 +1,7 @@
 using ZenviRen.AssetBundle;
 using static ZenviRen.Data.DB;
-using ZenviRen.Scene;
 using ZenviRen.Sound;
 using Melvezo;
-using Silvervine.Core.NET;
 using SilvervineServerEngine;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,15 +1,10 @@
 using ZenviRen.AssetBundle;
-using ZenviRen.Character;
 using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Protocol;
-using ZenviRen.Scene;
 using ZenviRen.Sound;
-using ZenviRen.UI.Overlay;
-using ZenviRen.UI.Toast;
 using Melvezo;
 using DG.Tweening;
-using Silvervine.Core.NET;
 using SilvervineServerEngine;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,3 @@
-using ZenviRen.Manager;
-using Silvervine.Core.NET.Common;
 using UnityEngine;
 
 namespace ZenviRen.UI.Guild {

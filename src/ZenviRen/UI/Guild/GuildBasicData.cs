@@ -1,5 +1,4 @@
 using static ZenviRen.Data.DB;
-using Silvervine.Client;
 using SilvervineServerEngine;
 
 namespace ZenviRen.UI.Guild

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using Melvezo;
 using IxmeZa;
 using static ZenviRen.Data.DB;
-using Silvervine.ExcelProtocol;
 
 namespace ZenviRen.UI.Guild
 {
@@ -217,11 +216,11 @@ namespace ZenviRen.UI.Guild
                         dataList.RemoveAll(chatData => { return (chatData.ChatIndex == data.ChatIndex); });
                         dataList.Add(data);
                         dataList.Sort((x, y) => { return x.ChatIndex.CompareTo(y.ChatIndex); });
-                        item.Index = chatIndex;
+                        item.Index = (int)chatIndex;
                         item.SetData(data);
                         // Size is read by CreateSlot only after SetData and activation.
                         item.SetActive(true); // call awake
-                        Transform slot = CreateSlot(chatIndex, item.Size);
+                        Transform slot = CreateSlot(chatIndex, ((IHeight)item).Height);
                         AddChatScrollItem(item, chatIndex, true);
                         childList.Add(slot);
                         // Yields after each message so a large batch is spread across frames.

@@ -8,12 +8,11 @@ using ZenviRen.UI;
 using ZenviRen.Data;
 using ZenviRen.Protocol;
 using static ZenviRen.Data.DB;
-using Silvervine.ExcelProtocol;
 using SilvervineServerEngine;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using ZenviRen.ReddotIndicator;
-using ZenviRen.ResolutionModule;
+using static ZenviRen.ResolutionModule;
 
 namespace ZenviRen.UI.Guild
 {

@@ -1,4 +1,5 @@
 using Melvezo;
+using ZenviRen.Localization;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -21,6 +21,12 @@ namespace ZenviRen.UI.Guild
         /// This is replaced on every Show, so confirming always applies to the guild from the most
         /// recent Show.
         /// </summary>
+        /// <summary>
+        /// The title, naming the guild.
+        /// </summary>
+        [SerializeField]
+        private ZenviRen.Localization.TextTranslator titleText;
+
         private GuildBasicData guildBasicData;
 
         protected override void Awake()

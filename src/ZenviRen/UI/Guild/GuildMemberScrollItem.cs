@@ -6,6 +6,7 @@ using ZenviRen.UI.StateSelector;
 using EvtaRel.Data;
 using Melvezo;
 using System;
+using SilvervineServerEngine;
 using UnityEngine;
 using UnityEngine.UI;
 

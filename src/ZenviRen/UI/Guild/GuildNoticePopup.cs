@@ -2,7 +2,6 @@ using ZenviRen.Data;
 using ZenviRen.Sound;
 using ZenviRen.UI.Guild;
 using Melvezo;
-using Silvervine.Protocol;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.Localization;

@@ -2,8 +2,6 @@ using ZenviRen.Data;
 using ZenviRen.Sound;
 using ZenviRen.UI.Guild;
 using Melvezo;
-using Ricimi;
-using Silvervine.Protocol;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

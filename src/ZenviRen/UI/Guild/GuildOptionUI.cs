@@ -2,13 +2,10 @@ using ZenviRen.Data;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using Melvezo;
-using Ricimi;
-using Silvervine.Protocol;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 namespace ZenviRen.UI.Guild
 {

@@ -1,6 +1,3 @@
-using ZenviRen.DataManager;
-using EvtaRel.Data.GuildTable;
-using Silvervine.Core.NET.Common;
 
 namespace ZenviRen.UI.Guild {
     /// <summary>

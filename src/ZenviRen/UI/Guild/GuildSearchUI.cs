@@ -8,8 +8,7 @@ using Melvezo;
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
-using ZenviRen.Sound.STTable;
-using ZenviRen.UI.Guild.GuildMessage;
+using static ZenviRen.UI.Guild.GuildMessage;
 using ZenviRen.Localization;
 
 namespace ZenviRen.UI.Guild

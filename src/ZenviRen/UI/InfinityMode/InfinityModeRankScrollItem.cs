@@ -4,7 +4,7 @@ using ZenviRen.UI.StateSelector;
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using ZenviRen.UI.Modal;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,13 +5,9 @@ using System.Collections;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using SELRINOR.Ui;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using SELRINOR.Network;
-using SELRINOR.Message;
-using SELRINOR.Table;
-using SELRINOR.Common.Skill;
 
 namespace ZenviRen.UI.InfinityMode
 {

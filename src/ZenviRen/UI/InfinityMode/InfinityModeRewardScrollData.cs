@@ -1,5 +1,4 @@
 using ZenviRen.Data;
-using ZenviRen.Table;
 using ZenviRen.UI.InfinityMode;
 using Melvezo;
 using UnityEngine;

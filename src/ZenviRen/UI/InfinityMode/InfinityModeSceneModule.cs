@@ -9,10 +9,8 @@ using DB = ZenviRen.Data.DB;
 using ZenviRen.UI;
 using ZenviRen.UI.Modal;
 using ZenviRen.DuelScene;
-using Dovetail;
 using SELRINOR.Network;
 using DateTime = System.DateTime;
-using ZenviRen.Protocol.SilvervineRPC;
 
 namespace ZenviRen.UI.InfinityMode
 {
@@ -121,7 +119,7 @@ namespace ZenviRen.UI.InfinityMode
         }
 
         Data.InfinityStageData GetFirstStageData(){
-            return DB.InfinityModeDataRepository.GetFirstStageData(Data.InfinityModeDataRepository.NORMAL_CHAPTER);
+            return DB.InfinityModeDataRepository.GetFirstStageData(Repositories.InfinityModeDataRepository.NORMAL_CHAPTER);
         }
 
         void StartInfinityDuel(){

@@ -1,7 +1,8 @@
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
-using ZenviRen.DeckModule;
+using static ZenviRen.DeckModule;
 using ZenviRen.Protocol;
+using ZenviRen.Localization;
 using ZenviRen.Sound;
 using EvtaRel;
 using Melvezo;

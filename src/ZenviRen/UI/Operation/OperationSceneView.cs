@@ -16,7 +16,7 @@ namespace ZenviRen.UI.Operation
     /// Daily stage screen. It builds icons from stage data and shows the next reset time with a
     /// per-second countdown.
     /// </summary>
-    class OperationSceneView : MVUIPartBehaviour
+    partial class OperationSceneView : MVUIPartBehaviour
     {
         [SceneObject("./Text_RemainTime")] private Text remainTimeText;
         [SceneObject("./Text_ResetTime")] private Text resetTimeText;

@@ -42,7 +42,7 @@ namespace ZenviRen.UI.Operation
             // deckinfo must not be null, since its leader card fills "CARD_Leader".
             CardData card = Data.DB.CardDataRepository.GetCardData(deckinfo.LeaderCard);
             var leaderViewLayout = gameObject.FindChildByName<CardViewLayout>("CARD_Leader");
-            leaderViewLayout.Set(card, classIconEnabled: true);
+            leaderViewLayout.Set(card);
 
             FontManager.CheckDefaultFont(characterNameText).text = userName;
             FontManager.CheckDefaultFont(levelText).text = $"LV. {level}";

@@ -8,25 +8,15 @@ using UnityEngine;
 using UnityEngine.UI;
 using Sirenix.OdinInspector;
 
-using BudgetDeck = EvtaRel.BudgetDeck;
 using CardInfo = EvtaRel.CardInfo;
 using DeckInfo = EvtaRel.DeckInfo;
 using ZenviRen;
 using static ZenviRen.Data.DB;
 using ZenviRen.UI;
-using EvtaRel.Message.UI;
-using EvtaRel.Slot;
-using EvtaRel.State;
-using EvtaRel.UI;
-using TapSonic;
 
 using System.Linq;
 using ZenviRen.AssetBundle;
-using Common.Data.DB;
-using Overlays;
-using Common.Data;
 using UnityEngine.SceneManagement;
-using Common.Message;
 
 namespace ZenviRen.UI.Operation
 {

@@ -18,6 +18,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using SilvervineServerEngine;
 using EvtaRel;
+using EvtaRel.Data;
 using Melvezo;
 using static Melvezo.ToyModule;
 using UnityEngine.EventSystems;
@@ -159,7 +160,7 @@ namespace ZenviRen.UI.Shop
 			// Delegate.Combine adds to any existing OnClose handlers instead of replacing them.
 			OnClose = (Action)Delegate.Combine(OnClose, (Action)delegate
 			{
-				SoundModule.ReturnToMenuPlaylist(fadeOut: true);
+				SoundModule.ReturnToMenuPlaylist(true);
 			});
 			// GetComponentsInChildren skips inactive objects, so the card views must be active
 			// before the popup is turned off below.

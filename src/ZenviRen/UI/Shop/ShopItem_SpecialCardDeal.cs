@@ -144,7 +144,7 @@ namespace ZenviRen.UI.Shop
             }
 
             myShopType = data.ShopItemData.ShopName;
-            selector.Set(myShopType == EvtaRel.ShopType.PremiumCardDeal ? "ProductType2" : "ProductType1");
+            selector.Set(myShopType == ShopType.PremiumCardDeal ? "ProductType2" : "ProductType1");
 
             // refresh 시간과 비용 계산
             var _userDataModule = GameSystem.FindModule<ServerDataModule>();

@@ -12,7 +12,7 @@ using static ZenviRen.Presentation.SceneTransition;
 
 namespace ZenviRen.UI.Shop
 {
-    public class ShopUI : MVUIPartBehaviour
+    public partial class ShopUI : MVUIPartBehaviour
     {
         [SceneObject("./ScrollRect")]
         MVScrollRect_V2 scrollRect;
@@ -73,6 +73,7 @@ namespace ZenviRen.UI.Shop
         {
             public string Name;
             [QueryReply] public string Path;
+            [QueryReply] public GameObject Item;
         }
 
         public class AskShopItemExist : SuccessRequestBase

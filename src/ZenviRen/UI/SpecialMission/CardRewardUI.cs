@@ -1,16 +1,10 @@
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
+using RewardData = ZenviRen.Data.RewardData;
 using ZenviRen.UI.Modal;
 using Melvezo;
-using Melvezo.ArbitraryData;
-using Melvezo.GameComponent;
-using Melvezo.Network;
-using Melvezo.Scene;
-using Melvezo.Security;
-using App.Modal;
 using NPA;
-using MiniJSON;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,14 +12,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using EvtaRel;
 using EvtaRel.Data;
-using EvtaRel.Protocol;
-using EvtaRel.Security;
 using ZenviRen;
-using ZenviRen.Client;
 using ZenviRen.UI;
 using ZenviRen.Sound;
 using ZenviRen.Localization;
-using ZenviRen.LobbyModule;
 
 namespace ZenviRen.UI.SpecialMission
 {

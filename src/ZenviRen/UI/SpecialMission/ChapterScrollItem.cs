@@ -1,4 +1,3 @@
-using ZenviRen.UI.Shop;
 using EvtaRel;
 using EvtaRel.Data;
 using Melvezo;
@@ -10,22 +9,10 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.Protocol;
-using ZenviRen.UI.Modal;
 using ZenviRen;
 using ZenviRen.UI;
-using ZenviRen.Client;
-using ZenviRen.Scene;
-using ZenviRen.LobbyModule;
-using ZenviRen.ItemModule;
-using ZenviRen.MoneyModule;
 using ZenviRen.Localization;
-using ZenviRen.UI.Tutorial;
-using ZenviRen.PlayerModule;
-using ZenviRen.ChapterModule;
 using DG.Tweening;
-using ZenviRen.ShopModule;
-using ZenviRen.QuestModule;
 
 namespace ZenviRen.UI.SpecialMission
 {

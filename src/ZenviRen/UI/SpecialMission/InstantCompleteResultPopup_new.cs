@@ -22,7 +22,7 @@ namespace ZenviRen.UI.SpecialMission
 	/// Result popup for instant-clear tickets. It lists one row per run, reveals the rows one by
 	/// one, then offers buttons to spend more tickets.
 	/// </summary>
-	public class InstantCompleteResultPopup_new : BasePopup
+	public partial class InstantCompleteResultPopup_new : BasePopup
 	{
 		[SerializeField] private float moveDelay = 0.3f;
 		[SerializeField] private float playDelay = 0.3f;

@@ -16,7 +16,7 @@ namespace ZenviRen.UI.SpecialMission
 	/// One row of rewards for a single ticket run. Reward slots are kept and reused whenever the
 	/// item receives new data.
 	/// </summary>
-	public class InstantCompleteScrollItem : ScrollItem
+	public partial class InstantCompleteScrollItem : ScrollItem
 	{
 		[SceneObject("./")] private StateSelector.StateSelector_V3 selector = null;
 		[SceneObject("./ScrollItemTitle")] private Text countText = null;

@@ -1,6 +1,8 @@
 using System;
 using ZenviRen.Data;
 using ZenviRen.Protocol;
+using RewardData = ZenviRen.Data.RewardData;
+using ZenviRen.Localization;
 using ZenviRen.Sound;
 using Melvezo;
 using UnityEngine;

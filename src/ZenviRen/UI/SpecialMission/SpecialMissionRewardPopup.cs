@@ -2,7 +2,6 @@ using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
-using ZenviRen.UI.Pooling;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;

@@ -86,7 +86,7 @@ namespace ZenviRen.UI.SpecialMission
                     break;
             }
 
-            opponentLeader.Set(CardDataRepository.GetCardData(data.OpponentLeader), Define.CardType.Leader);
+            opponentLeader.Set(CardDataRepository.GetCardData(data.OpponentLeader));
             // Shows the stage's order within the mode, looked up by ID, not data.Number.
             stageNumberText.CheckDefaultFont().text = SpecialMissionDataManager.GetStageOrderByID(data.ID).ToString();
 

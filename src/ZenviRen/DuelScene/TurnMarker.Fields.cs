@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.UI;
+using ZenviRen.UI.StateSelector;
+
+namespace ZenviRen.DuelScene
+{
+    public partial class TurnMarker
+    {
+        [SerializeField] GameObject markerName;
+        [SerializeField] GameObject timerBg;
+        [SerializeField] StateSelector_V3 turnGroup;
+        [SerializeField] GameObject timerEffectGo;
+        [SerializeField] Text turnTimerText;
+        [SerializeField] Text secTimerText;
+        [SerializeField] Text mSecTimerText;
+
+        TurnMarkerController controller;
+    }
+}
