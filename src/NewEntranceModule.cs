@@ -162,7 +162,7 @@ public partial class NewEntranceModule : Module
 			PVPUserInfo pVPUserInfo2;
 			// Picks records by MyPlayerNo so the "my" side always shows the local player, whether
 			// they are A or B.
-			if (duelSceneMainModule.MyPlayerNo == PlayerNo.PlayerA)
+			if (duelSceneMainModule.MyPlayerNo == PlayerNo.Player1)
 			{
 				pVPUserInfo = pVPDuelSceneParameter.RoomInfo.playerA;
 				pVPUserInfo2 = pVPDuelSceneParameter.RoomInfo.playerB;

@@ -20,6 +20,10 @@ namespace EvtaRel {
         Player2,
         Neutral,
         Unoccupied,
+        /// <summary>
+        /// No side at all, as before any turn.
+        /// </summary>
+        None,
     }
 
     /// <summary>

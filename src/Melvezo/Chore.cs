@@ -230,7 +230,27 @@ namespace Melvezo
                 OnFinished(this);
         }
 
+        /// <summary>
+        /// True while the chore's routine runs, between two waits.
+        /// </summary>
+        public bool IsStepping { get; private set; }
+
         void Step()
+        {
+            bool outer = !IsStepping;
+            IsStepping = true;
+            try
+            {
+                StepRoutine();
+            }
+            finally
+            {
+                if (outer)
+                    IsStepping = false;
+            }
+        }
+
+        void StepRoutine()
         {
             while (state == State.Executing)
             {
@@ -388,6 +408,16 @@ namespace Melvezo
         public static void SafeCancel(this Chore chore)
         {
             if (chore != null)
+                chore.Cancel();
+        }
+
+        /// <summary>
+        /// SafeCancel, except for a chore whose routine is running now: a chore that asks for
+        /// its own cancel that way goes on.
+        /// </summary>
+        public static void CancelIfNotOnStack(this Chore chore)
+        {
+            if (chore != null && !chore.IsStepping)
                 chore.Cancel();
         }
     }

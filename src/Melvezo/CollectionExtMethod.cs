@@ -48,6 +48,11 @@ namespace Melvezo
             return list == null || list.Count == 0;
         }
 
+        public static bool IsNullOrEmpty<T>(this T[] array)
+        {
+            return array == null || array.Length == 0;
+        }
+
         public static T LastElement<T>(this List<T> list)
         {
             return list[list.Count - 1];

@@ -14,9 +14,9 @@ using ZenviRen.UI.Modal;
 namespace ZenviRen
 {
     /// <summary>
-    /// The event screen (state EventMode): the events open now, daily ones or the others, as
-    /// cards; an event's stages, the start popup of a stage and its duel. An event given on
-    /// entering is shown at once.
+    /// The event screen (state EventMode): as cards, the daily events open now, or the events the
+    /// server announces; an event's stages, the start popup of a stage and its duel, or its
+    /// quests. An event given on entering is shown at once.
     /// </summary>
     public class EventModeSceneModule : Module
     {
@@ -44,6 +44,12 @@ namespace ZenviRen
         [SceneObject("Root/EventModeCanvas/NotchSupport/EventStageUI")]
         EventStageUI eventStageUI;
 
+        [SceneObject("Root/EventModeCanvas/NotchSupport/EventQuestUI")]
+        EventQuestUI eventQuestUI;
+
+        [Injection]
+        EventNewsModule eventNewsModule;
+
         readonly string stageGroupId;
         readonly bool isDailyEvent;
 
@@ -57,21 +63,35 @@ namespace ZenviRen
         {
             EventModeDataRepository.LoadProgress();
 
-            var now = DateTime.UtcNow;
-            var scrollDataList = EventModeDataRepository.GetStageGroupDatas()
-                .Where(x => x.IsDaily == isDailyEvent && x.IsAvailable(now))
-                .Select(x => (IScrollItemData)CreateScrollData(x))
-                .ToList();
-            new EventModeUI.Initialize
-            {
-                IsDailyEvent = isDailyEvent,
-                EventModeScrollDataList = scrollDataList,
-            }.Dispatch();
-
             new UIHistoryModule.PushHistory
             {
                 Name = "EventMode",
                 NameKey = "Text/UIHistory/UIHistoryData/Name/EventMode",
+            }.Dispatch();
+
+            if (isDailyEvent)
+            {
+                var now = DateTime.UtcNow;
+                Initialize(EventModeDataRepository.GetStageGroupDatas()
+                    .Where(x => x.IsDaily && x.IsAvailable(now))
+                    .Select(x => (IScrollItemData)CreateScrollData(x, CreateEventNewsItem(x)))
+                    .ToList());
+            }
+            else
+            {
+                eventNewsModule.Sync(() => Initialize(eventNewsModule.GetEventNewsItems()
+                    .Select(CreateScrollData)
+                    .Where(x => x != null)
+                    .ToList()));
+            }
+        }
+
+        void Initialize(List<IScrollItemData> scrollDataList)
+        {
+            new EventModeUI.Initialize
+            {
+                IsDailyEvent = isDailyEvent,
+                EventModeScrollDataList = scrollDataList,
             }.Dispatch();
 
             var stageGroupData = EventModeDataRepository.GetStageGroupData(stageGroupId);
@@ -82,24 +102,55 @@ namespace ZenviRen
             }
         }
 
-        static EventModeScrollData CreateScrollData(EventModeStageGroupData stageGroupData)
+        /// <summary>
+        /// A daily event is not announced: its card shows the event's own texts.
+        /// </summary>
+        static EventNewsItem CreateEventNewsItem(EventModeStageGroupData stageGroupData)
+        {
+            return new EventNewsItem
+            {
+                Title = LocalizationDataRepository.TranslateText(stageGroupData.TitleKey),
+                Content = LocalizationDataRepository.TranslateText(stageGroupData.CommentKey),
+                LinkTarget = stageGroupData.Id,
+                StartTime = stageGroupData.StartTime == null ? Timestamp.MinValue : Timestamp.FromDateTime(stageGroupData.StartTime.Value, Timezone.UTC),
+                EndTime = stageGroupData.EndTime == null ? (Timestamp?)null : Timestamp.FromDateTime(stageGroupData.EndTime.Value, Timezone.UTC),
+            };
+        }
+
+        static EventModeScrollData CreateScrollData(EventModeStageGroupData stageGroupData, EventNewsItem eventNewsItem)
         {
             return new EventModeScrollData
             {
                 StageGroupData = stageGroupData,
-                EventNewsItem = new EventNewsItem
-                {
-                    Title = LocalizationDataRepository.TranslateText(stageGroupData.TitleKey),
-                    Content = LocalizationDataRepository.TranslateText(stageGroupData.CommentKey),
-                    LinkTarget = stageGroupData.Id,
-                    StartTime = stageGroupData.StartTime == null ? Timestamp.MinValue : Timestamp.FromDateTime(stageGroupData.StartTime.Value, Timezone.UTC),
-                    EndTime = stageGroupData.EndTime == null ? (Timestamp?)null : Timestamp.FromDateTime(stageGroupData.EndTime.Value, Timezone.UTC),
-                },
+                EventNewsItem = eventNewsItem,
                 DefaultCoverImagePath = stageGroupData.CoverImagePath,
                 IsDailyStage = stageGroupData.IsDaily,
                 // New while a stage open to the user has plays left.
                 IsNewMark = EventModeDataRepository.GetStageDatas(stageGroupData.Id)
                     .Any(x => x.ClearData.State != StageState.NotCleared && x.IsAvailable(x.ClearData.ClearCount)),
+            };
+        }
+
+        /// <summary>
+        /// The card of an announced event: its stages when it links to an event open now, its
+        /// quests when it links to a quest group; null for any other.
+        /// </summary>
+        IScrollItemData CreateScrollData(EventNewsItem eventNewsItem)
+        {
+            var stageGroupData = EventModeDataRepository.GetStageGroupData(eventNewsItem.LinkTarget);
+            if (stageGroupData != null)
+                return stageGroupData.IsAvailable(DateTime.UtcNow) ? CreateScrollData(stageGroupData, eventNewsItem) : null;
+
+            if (!EventQuestDataRepository.EventQuestGroupDatas.ContainsKey(eventNewsItem.LinkTarget))
+                return null;
+
+            var quests = eventNewsModule.GetQuestScrollDataList(eventNewsItem);
+            return new EventNewsScrollData
+            {
+                EventNewsItem = eventNewsItem,
+                ClearCount = quests.Count(x => x.IsReceive),
+                MaxCount = quests.Count,
+                IsNewMark = new EventNewsModule.ReddotQuery { EventName = eventNewsItem.LinkTarget }.Query(),
             };
         }
 
@@ -143,6 +194,20 @@ namespace ZenviRen
         }
 
         [Handler]
+        void OnHandle(EventModeScrollItem.SelectEventNews msg)
+        {
+            var group = msg.EventNewsItem.LinkTarget;
+            new EventQuestUI.Initialize
+            {
+                EventNewsData = msg.EventNewsItem,
+                RewardData = eventNewsModule.GetGroupRewardList(group),
+                ScrollDataList = eventNewsModule.GetQuestScrollDataList(msg.EventNewsItem),
+                IsReceive = eventNewsModule.IsGroupRewarded(group),
+                CoverImage = msg.CoverImageTexture,
+            }.Dispatch();
+        }
+
+        [Handler]
         void OnHandle(EventStageScrollItem.SelectEventStage msg)
         {
             OpenStartPopup(msg.StageDataID, msg.UseEntranceTicket);
@@ -171,7 +236,7 @@ namespace ZenviRen
         {
             var eventModeScrollData = query.EventScrollData as EventModeScrollData;
             if (eventModeScrollData == null)
-                return false;
+                return eventNewsModule.IsGroupRewarded(query.EventScrollData.EventNewsItem.LinkTarget);
 
             return EventModeDataRepository.GetStageDatas(eventModeScrollData.StageGroupData.Id)
                 .All(x => !x.IsAvailable(x.ClearData.ClearCount));

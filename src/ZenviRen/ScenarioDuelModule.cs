@@ -9,7 +9,7 @@ using EvtaRel.Duel.Action;
 using EvtaRel.Duel.Scenario;
 using EvtaRel.Duel.Scenario.Condition;
 using Melvezo;
-using Melvezo.GameSystem;
+using static Melvezo.GameSystem;
 
 namespace ZenviRen
 {

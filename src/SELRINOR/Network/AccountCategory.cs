@@ -23,5 +23,10 @@ namespace SELRINOR.Network
         {
             Call("ReceiveExtraExpReward", new Account_ReceiveExtraExpReward.Arg(), callback, errorCallback);
         }
+
+        public void ReadEventNewsAsync(Action<Account_ReadEventNews.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("ReadEventNews", new Account_ReadEventNews.Arg(), callback, errorCallback);
+        }
     }
 }

@@ -27,6 +27,7 @@ namespace SELRINOR.Network
         public GuildCategory Guild { get; private set; }
         public GuildChatCategory GuildChat { get; private set; }
         public MailCategory Mail { get; private set; }
+        public QuestCategory Quest { get; private set; }
         public ShopCategory Shop { get; private set; }
         public StoryCategory Story { get; private set; }
         public TestingCategory Testing { get; private set; }
@@ -61,6 +62,7 @@ namespace SELRINOR.Network
             Guild = new GuildCategory(connection);
             GuildChat = new GuildChatCategory(connection);
             Mail = new MailCategory(connection);
+            Quest = new QuestCategory(connection);
             Shop = new ShopCategory(connection);
             Story = new StoryCategory(connection);
             Testing = new TestingCategory(connection);

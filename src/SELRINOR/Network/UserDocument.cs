@@ -21,6 +21,8 @@ namespace SELRINOR.Network
         public DocumentTable<string, StoryRow> Story { get; private set; }
         public DocumentTable<string, StoryHistoryRow> StoryHistory { get; private set; }
         public DocumentTable<string, EventStageRow> EventStage { get; private set; }
+        public DocumentTable<string, QuestRow> Quest { get; private set; }
+        public DocumentTable<string, QuestEventRow> QuestEvent { get; private set; }
         public DocumentTable<string, ProgressRewardRow> ProgressRewardRow { get; private set; }
         public DocumentTable<string, DailyMissionRow> DailyMission { get; private set; }
         public DocumentTable<long, BoosterTicketRow> BoosterTicket { get; private set; }
@@ -50,6 +52,8 @@ namespace SELRINOR.Network
             Story = Add(new DocumentTable<string, StoryRow>("story"));
             StoryHistory = Add(new DocumentTable<string, StoryHistoryRow>("storyHistory"));
             EventStage = Add(new DocumentTable<string, EventStageRow>("eventStage"));
+            Quest = Add(new DocumentTable<string, QuestRow>("quest"));
+            QuestEvent = Add(new DocumentTable<string, QuestEventRow>("questEvent"));
             ProgressRewardRow = Add(new DocumentTable<string, ProgressRewardRow>("progressReward"));
             DailyMission = Add(new DocumentTable<string, DailyMissionRow>("dailyMission"));
             BoosterTicket = Add(new DocumentTable<long, BoosterTicketRow>("boosterTicket"));

@@ -15,7 +15,7 @@ namespace ZenviRen.Cutscene
 		public void Initialize(string imagePath, float scale)
 		{
 			// With the feature off, imagePath may be rewritten before loading.
-			if (FeatureMatrix.Get("EnergyImageByAvatar") == FeatureMatrix.Value.OFF)
+			if (FeatureMatrix.Get("EnergyImageByAvatar") == FeatureOption.Disable)
 			{
 				AssetBundleManager.FindCosmicCubeEnergyImagePath(ref imagePath);
 			}

@@ -312,7 +312,7 @@ namespace ZenviRen.Cutscene
 
             if (dialogue != null)
             {
-                Destroy(dialogue.gameObject);
+                UnityEngine.Object.Destroy(dialogue.gameObject);
             }
             dialogue = null;
 
@@ -487,16 +487,16 @@ namespace ZenviRen.Cutscene
                     {
                         var result = WaitFor.Message<PlayCutsceneMessage>();
                         yield return result;
-                        if (result.Message.Type == CutsceneType.Continue)
+                        if (result.Msg.Type == CutsceneType.Continue)
                         {
                             Yielded = false;
 
                             // The Continue message's OnComplete becomes the end callback for the
                             // rest of this cutscene. For Continue(), that callback calls
                             // Scheduler.EndInterrupt.
-                            if(result.Message.OnComplete != null)
+                            if(result.Msg.OnComplete != null)
                             {
-                                onEndCutscene = result.Message.OnComplete;
+                                onEndCutscene = result.Msg.OnComplete;
                             }
                             SetInputBlock(true);
                             break;
@@ -533,7 +533,7 @@ namespace ZenviRen.Cutscene
             
             if (dialogue != null)
             {
-                Destroy(dialogue.gameObject);
+                UnityEngine.Object.Destroy(dialogue.gameObject);
             }
 
             PlayNextCutsceneMessage();
@@ -717,11 +717,11 @@ namespace ZenviRen.Cutscene
             var storyModule = GameSystem.FindModule<StoryModule>();
             storyModule.Finish(
                         type             : duel.DuelType,
-                        stageDifficulty  : stageDifficulty,
+                        difficulty       : stageDifficulty,
                         stageId          : duel.StageID,
-                        finishRecord     : duel.CreateFinishRecord(),
-                        isPerfect        : new List<bool>() { false, false, false },
-                        onFinished       : delegate ()
+                        duelFinishRecord : duel.CreateFinishRecord(),
+                        star             : new List<bool>() { false, false, false },
+                        success          : delegate ()
                         {
                             MVStateModule.SwitchToWorldmap switchMsg = new MVStateModule.SwitchToWorldmap
                             {
@@ -729,7 +729,7 @@ namespace ZenviRen.Cutscene
                             };
                             switchMsg.Dispatch();
                         },
-                        errorHandler     : delegate ()
+                        fail             : delegate ()
                         {
                             Trace.Error("StoryModule.FinishStory() is Failed");
                         }

@@ -19,7 +19,7 @@ namespace ZenviRen.Cutscene
         public bool FadeOutWhenSkipped { get; protected set; }
 
         // instances
-        GameObject dimmedBackgroundImage;
+        protected GameObject dimmedBackgroundImage;
         Image fadeImage;
         GameObject timelineWithCameraRoot;
 

@@ -48,6 +48,7 @@ namespace ZenviRen.Data
             SpecialMissionDataManager = new SpecialMissionDataManager();
             InfinityModeDataRepository = new InfinityModeDataRepository();
             EventModeDataRepository = new EventModeDataRepository();
+            EventQuestDataRepository = new EventQuestDataRepository();
             CompetitiveArenaDataRepository = new CompetitiveArenaDataRepository();
             PVPMainRuleLaboratoryDataRepository = new PVPMainRuleLaboratoryDataRepository();
             PVPTierDataRepository = new PVPTierDataRepository();

@@ -771,7 +771,7 @@ namespace ZenviRen.DuelScene
         /// <returns>The overlay.</returns>
         /// <param name="endAlpha">0:淡出 or 1:淡入.</param>
         /// <param name="duration">Duration.</param>
-        public Tween ControlOverlay(float endAlpha, float duration, bool isCustomStart, float startAlpha, Action onComplete)
+        public Tween ControlOverlay(float endAlpha, float duration, bool isCustomStart = false, float startAlpha = 0f, Action onComplete = null)
         {
             GameObject screenEffectObject = this.transform.root
                 .FindChildByName("ScreenEffect").gameObject;

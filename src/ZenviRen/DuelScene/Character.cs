@@ -307,14 +307,14 @@ namespace ZenviRen.DuelScene
             Holder.Add(PlayDamageColorBlink(hitData));
 
         }
-        public void SetDangerEffect(bool isMine)
+        public void SetDangerEffect(bool isMyCharacter)
         {
             // This flag stops repeated calls from spawning a second pair of particles.
             // StopDangerEffect clears it.
             if(dangeEffectActivate == false)
             {
-                string effectPath = isMine == false ? "Prefabs/FX/Fx_Duel_Concentration_Simple" : "Prefabs/FX/Fx_Duel_Concentration_Simple_blue";
-                string effectPathFront = isMine == false ? "Prefabs/FX/Fx_Duel_Concentration_Simple_Front" : "Prefabs/FX/Fx_Duel_Concentration_Simple_blue_Front";
+                string effectPath = isMyCharacter == false ? "Prefabs/FX/Fx_Duel_Concentration_Simple" : "Prefabs/FX/Fx_Duel_Concentration_Simple_blue";
+                string effectPathFront = isMyCharacter == false ? "Prefabs/FX/Fx_Duel_Concentration_Simple_Front" : "Prefabs/FX/Fx_Duel_Concentration_Simple_blue_Front";
 
                 dangerParticle = EffectPrefabPool.Spawn(effectPath, billboardTransform);
                 dangerParticleFront = EffectPrefabPool.Spawn(effectPathFront, billboardTransform);

@@ -1,4 +1,5 @@
 using DG.Tweening;
+using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -72,7 +72,7 @@ namespace ZenviRen.DuelScene
 		// about DuelPresentation
 		//
 		private int			turn	= 0;
-		private Phase		phase	= Phase.None;
+		private Phase		phase	= Phase.Invalid;
 		private PlayerNo	side	= PlayerNo.None;
 
 		//
@@ -869,7 +869,7 @@ namespace ZenviRen.DuelScene
 			{
 				var isMine = playerNo == this.MyPlayerNo;
 				var resourceName = isMine ? "Prefabs/FX/fx_my_turn" : "Prefabs/FX/fx_enemy_turn";
-				EffectTool.PlayOnce(resourceName, this.backLayersTransform, isLocal: true, action: gobj =>
+				EffectTool.PlayOnce(resourceName, this.backLayersTransform, true, initAction: gobj =>
 				{
 					gobj.transform.SetSiblingIndex(this.Background.transform.GetSiblingIndex() + 1);
 				});
@@ -1162,7 +1162,7 @@ namespace ZenviRen.DuelScene
 					List<Slot> validSlots;
 					List<Slot> invalidSlots;
 					this.GetValidatedSlotList(cardId, out validSlots, out invalidSlots);
-					bool isRecruitSlot = this.detailCardModule.GetCardType() == EvtaRel.Data.CardType.Character ||
+					bool isRecruitSlot = this.detailCardModule.GetCardType() == EvtaRel.Data.CardType.MeleeCharacterCard ||
 											this.detailCardModule.GetCardType() == EvtaRel.Data.CardType.RangeCharacterCard;
 
 					foreach (var validSlot in validSlots)
@@ -2174,7 +2174,7 @@ namespace ZenviRen.DuelScene
 			List<Slot> validSlotList;
 			List<Slot> invalidList;
 			this.GetValidatedSlotList(card.CardId, out validSlotList, out invalidList);
-			bool isRecruitSlot = (card.CardType == EvtaRel.Data.CardType.Character ||
+			bool isRecruitSlot = (card.CardType == EvtaRel.Data.CardType.MeleeCharacterCard ||
 									card.CardType == EvtaRel.Data.CardType.RangeCharacterCard);
 
 			// When hovering a slot the card can really target, its effect range is shown as
@@ -3320,12 +3320,16 @@ namespace ZenviRen.DuelScene
 		{
 			public SlotEnum MainTarget;
 			public CardDesc CardDesc;
+			public List<Slot> EffectRange;
+			public List<Slot> NoEffectRange;
 
 		}
 
 		public class GetValidSlotQuery : QueryBase
 		{
 			public int CardID;
+			public List<Slot> ValidSlots;
+			public List<Slot> InvalidSlots;
 		}
 
 		public class SweepDoneMessage : Presentation.PresentationMessageBase

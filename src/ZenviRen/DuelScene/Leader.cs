@@ -537,8 +537,8 @@ namespace ZenviRen.DuelScene
             CurrentHp = msg.Hp;
             string effectPath = "Prefabs/FX002/Fx_Story_Heal";
             
-            EffectTool.PlayOnce(effectPath, figureTransform, playSound: true
-                ,contorlEffect: effect => { 
+            EffectTool.PlayOnce(effectPath, figureTransform, true
+                ,initAction: effect => { 
                     ColorSelector.Set(effect.gameObject, "Red");
                     // Cancels the figure's rotation so the heal effect stays upright. The effect
                     // is set to the "Red" colour variant.
@@ -886,8 +886,8 @@ namespace ZenviRen.DuelScene
                     EffectTool.Destroy(lootEffect);
                 }
 
-                lootEffect = EffectTool.PlayOnce("Prefabs/FX/Fx_DuelLeader_BuffCry_A", figureImage.transform, true, playEnd: null,
-                    contorlEffect: null, muteSound: false);
+                lootEffect = EffectTool.PlayOnce("Prefabs/FX/Fx_DuelLeader_BuffCry_A", figureImage.transform, true, onComplete: null,
+                    initAction: null, muteSound: false);
 
                 string[] effects = { "Fx_BuffImage_01", "Fx_BuffImage_02", "Fx_BuffImage_White" };
                 foreach (string s in effects)
@@ -1014,7 +1014,7 @@ namespace ZenviRen.DuelScene
             if (!hitEffectName.IsNullOrEmpty())
             {
                 EffectTool.PlayOnce(hitEffectName, billboardTransform,
-                    playSound: true, contorlEffect: effect =>
+                    true, initAction: effect =>
                     {
                         var controller = effect.GetOrAddComponent<EffectController>();
 
@@ -1288,7 +1288,7 @@ namespace ZenviRen.DuelScene
             seq.AppendCallbackFix(() =>
             {
                 EffectTool.PlayOnce("Prefabs/FX/Fx_DuelLeader_OpponentLeader_Spawn_Back", figureTransform,
-                    playSound: true, contorlEffect: (effect) =>
+                    true, initAction: (effect) =>
                     {
                         var sortingGroup = effect.GetOrAddComponent<SortingGroup>();
                         // The back effect sorts at -11 and the front at -9 inside their own
@@ -1296,7 +1296,7 @@ namespace ZenviRen.DuelScene
                         sortingGroup.sortingOrder = -11;
                     });
                 EffectTool.PlayOnce("Prefabs/FX/Fx_DuelLeader_OpponentLeader_Spawn_Front", figureTransform,
-                    playSound: true, contorlEffect: (effect) =>
+                    true, initAction: (effect) =>
                     {
                         var sortingGroup = effect.GetOrAddComponent<SortingGroup>();
                         sortingGroup.sortingOrder = -9;

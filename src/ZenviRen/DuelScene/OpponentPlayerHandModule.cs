@@ -832,7 +832,7 @@ namespace ZenviRen.DuelScene
             cardDetail.transform.localScale = Vector3.one * Data.PresentationTimingConstants.FitDetailToHandScale;
             cardDetail.gameObject.SetActive(true);
 
-            var effect = ZenviRen.CommonTools.EffectTool.PlayLoop("Prefabs/FX/Fx_Handcard", holder.transform, onStop: null);
+            var effect = ZenviRen.CommonTools.EffectTool.PlayLoop("Prefabs/FX/Fx_Handcard", holder.transform, null);
             effect.transform.localPosition = Vector3.zero;
             effect.transform.localRotation = Quaternion.identity;
             effect.transform.localScale = Vector3.one;

@@ -335,7 +335,7 @@ namespace ZenviRen.Localization
 
 //		행 첫 글자이거나 공백, 따옴표, 괄호류 뒤에 오는 단독 i를 I로 바꾸고
 //		어포스트로피도 통일한다.
-        public static string Fix(string text, FontPurpose fontPurpose, Language? lang = null)
+        public static string Fix(this string text, FontPurpose fontPurpose, Language? lang = null)
         {
             // A null lang counts as English. Text changes only for English with the Comics
             // purpose.

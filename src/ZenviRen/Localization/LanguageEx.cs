@@ -30,5 +30,22 @@ namespace ZenviRen.Localization
                 default: return "en-US";
             }
         }
+
+        /// <summary>
+        /// Whether the language puts spaces between words; Chinese, Japanese and Thai don't.
+        /// </summary>
+        public static bool IsWordSpacingLanguage(this Language language)
+        {
+            switch (language)
+            {
+                case Language.Traditional_Chinese:
+                case Language.Simplified_Chinese:
+                case Language.Japanese:
+                case Language.Thai:
+                    return false;
+                default:
+                    return true;
+            }
+        }
     }
 }

@@ -30,4 +30,23 @@ public static class TextTranslatorEx
         textData.font = FontManager.FindFont(font, language);
         translator.SetTextData(language, textData);
     }
+
+    /// <summary>
+    /// Gives the Text that font, style, size and line spacing, now and whenever the language is
+    /// the given one.
+    /// </summary>
+    public static void SetText(this Text text, Language language, FontEnum font, UnityEngine.FontStyle fontStyle, float fontSize, float lineSpacing)
+    {
+        var translator = text.GetComponent<TextTranslator>();
+        if (translator == null)
+            translator = text.gameObject.AddComponent<TextTranslator>();
+        var textData = new TextData(text);
+        textData.font = FontManager.FindFont(font, language);
+        textData.fontStyle = fontStyle;
+        textData.fontSize = (int)fontSize;
+        textData.lineSpacing = lineSpacing;
+        translator.SetTextData(language, textData);
+        if (textData.font != null)
+            textData.SetText(text, language);
+    }
 }

@@ -62,7 +62,7 @@ namespace ZenviRen.UI
         }
 
 
-        public void Init(PlayerNo playerNo, string playerName, CardData leaderCard, int life, int maxResourceCount, int resourceCount, bool firstShard, bool isOpponent)
+        public void Init(PlayerNo playerNo, string playerName, CardData leaderCard, int life, int maxResourceCount, int resourceCount, bool enableEffect = false, bool isOpponent = false)
         {
             this.playerNo = playerNo;
             this.isOpponent = isOpponent;
@@ -128,7 +128,7 @@ namespace ZenviRen.UI
             // compare against them.
             currentResources = resourceCount;
             currentMaxResource = maxResourceCount;
-            isFirstShard = firstShard;
+            isFirstShard = enableEffect;
         }
 
         /// <summary>
@@ -612,7 +612,7 @@ namespace ZenviRen.UI
                 seq.AppendCallbackFix(() =>
                 {
                     string prefabPath = !isIncrease ? resourcesDecreaseEffectPath : resourcesIncreaseEffectPath;
-                    EffectTool.PlayOnce(prefabPath, resourcesIcon, enableLocalPosition: true, null);
+                    EffectTool.PlayOnce(prefabPath, resourcesIcon, true, null);
                 });
                 seq.AppendIntervalFix(0.1f);
             }

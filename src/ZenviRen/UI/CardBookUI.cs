@@ -84,6 +84,14 @@ namespace ZenviRen.UI
         [SceneObject("./CardPointUI")]
         private CardPointUI cardPointUI;
 
+        /// <summary>
+        /// The team tab's description, the season tab's sort controls and the minion tab's reward
+        /// gauge.
+        /// </summary>
+        [SerializeField] private GameObject description;
+        [SerializeField] private GameObject sortingGroup;
+        [SerializeField] private GameObject gaugeGroup;
+
         [Injection]
         private ServerDataModule serverData;
 

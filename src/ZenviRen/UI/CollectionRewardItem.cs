@@ -7,15 +7,11 @@ namespace ZenviRen.UI
 
     using Melvezo;
     using ZenviRen.Data;
-    using ZenviRen.Protocol;
+    using RewardData = ZenviRen.Data.RewardData;
     using EvtaRel.Data;
-    using I2.Loc;
-    using ZenviRen.MV;
     using static ZenviRen.Data.DB;
     using DG.Tweening;
     using ZenviRen.Sound;
-    using CS;
-    using EvtaRel.Card.Slot;
     using ZenviRen.Localization;
 
     public class CollectionRewardItem : MVUIPartBehaviour

@@ -195,7 +195,7 @@ namespace ZenviRen.UI
             gameObject.SetActive(value);
         }
 
-        public void Open(CardDesc cardDesc, bool useBtn, bool moveBtn, bool isFromMyHand, bool discardBtn, Vector3 startPosition = new Vector3())
+        public void Open(CardDesc cardDesc, bool useBtn, bool isMovable, bool isFromMyHand = false, bool discardBtn = false, Vector3 startPosition = new Vector3())
         {
             // Ignored while already open, so PushPopup is never dispatched twice for one open.
             if (gameObject.activeSelf)
@@ -229,7 +229,7 @@ namespace ZenviRen.UI
             // Actions appear only during the local player's main turn. The discard button shows
             // for hand cards but is interactable only when discardBtn is true.
             useButton.SetActive(useBtn && IsMyPlayerMyMainTurn);
-            moveButton.SetActive(moveBtn && IsMyPlayerMyMainTurn);
+            moveButton.SetActive(isMovable && IsMyPlayerMyMainTurn);
             markDiscardButton.SetActive(IsMyPlayerMyMainTurn && isFromMyHand);
             markDiscardButton.interactable = discardBtn;
 

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvtaRel;
@@ -6,7 +5,6 @@ using Melvezo;
 using Newtonsoft.Json.Linq;
 using SELRINOR.Network;
 using SilvervineServerEngine.InProcess;
-using UnityEngine;
 using Xunit;
 using ZenviRen;
 using ZenviRen.Protocol;
@@ -19,47 +17,13 @@ namespace Program.Tests.Social
     /// module syncs the box, and delivering the mail puts its reward into the user's data. The
     /// rewards the server gives at once come as delivered mails that the screens pop.
     /// </summary>
-    public class MailTests : IDisposable
+    public class MailTests : SocialTestBase
     {
-        MailModule mail;
-        ServerDataModule serverData;
-        ServerUser user;
+        readonly MailModule mail;
 
         public MailTests()
         {
-            EngineHost.Reset();
-            GameSystem.Cleanup();
-            bool atMainMenu = false;
-            bool listening = false;
-            Type.GetType("Program, Example", true).GetMethod("LoadStartScene").Invoke(null, null);
-            for (int i = 0; i < 600 && !atMainMenu; ++i)
-            {
-                EngineHost.Frame();
-                if (GameSystem.IsInitialized && !listening)
-                {
-                    GameSystem.Dispatcher.RegisterHandler<MVStateModule.StateSwitchComplete>(m => atMainMenu |= m.State == MVStateModule.State.MainMenu);
-                    listening = true;
-                }
-            }
-            Assert.True(atMainMenu);
-
             mail = GameSystem.FindModule<MailModule>();
-            serverData = GameSystem.FindModule<ServerDataModule>();
-            var login = GameSystem.FindModule<LoginModule>();
-            user = GameServer.Find(login.ServerAddress).Users.Single(u => u.Id == serverData.UserId);
-        }
-
-        public void Dispose()
-        {
-            GameSystem.Cleanup();
-            EngineHost.Reset();
-        }
-
-        void Wait(Func<bool> until)
-        {
-            for (int i = 0; i < 20 && !until(); ++i)
-                EngineHost.Frame();
-            Assert.True(until());
         }
 
         static JArray Products(params object[][] products)

@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+using ZenviRen.Protocol;
+
+namespace ZenviRen.Data
+{
+    /// <summary>
+    /// A collection of the card book: its kind, its name and its cards ("A/B/C" in the table).
+    /// </summary>
+    public class CollectionData
+    {
+        [JsonProperty] public CollectionType Type;
+        [JsonProperty] public string Name;
+        [JsonProperty("CardNameList")] public string CardNames;
+
+        [JsonIgnore]
+        public List<string> CardNameList
+        {
+            get { return string.IsNullOrEmpty(CardNames) ? new List<string>() : CardNames.Split('/').ToList(); }
+        }
+    }
+}
