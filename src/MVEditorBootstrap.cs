@@ -60,6 +60,7 @@ public class MVEditorBootstrap : IBootstrap
     public void InitializeModule()
     {
         GameSystem.RegisterModule(new ResolutionModule());
+        GameSystem.RegisterModule(new GraphicsConfigModule());
         GameSystem.RegisterModule(new SeasonalControlModule());
         GameSystem.RegisterModule(new MVSceneLoadModule());
         GameSystem.RegisterModule(new MVStateModule());
@@ -82,5 +83,6 @@ public class MVEditorBootstrap : IBootstrap
         GameSystem.RegisterModule(new MailModule());
         GameSystem.RegisterModule(new EventModeModule());
         GameSystem.RegisterModule(new BoosterModule());
+        GameSystem.RegisterModule(new HttpModule());
     }
 }

@@ -63,7 +63,7 @@ namespace Melvezo
         /// <summary>
         /// Destroys the object; outside play mode in the editor, at once.
         /// </summary>
-        public static void Destroy(GameObject gameObject)
+        public static void Destroy(this GameObject gameObject)
         {
             if (Application.isEditor && !Application.isPlaying)
                 Object.DestroyImmediate(gameObject);

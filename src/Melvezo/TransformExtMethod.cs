@@ -88,17 +88,22 @@ namespace Melvezo
         }
 
         /// <summary>
-        /// The first descendant with the name, depth first, inactive ones included; null when
-        /// there is none.
+        /// The first descendant with the name, depth first, inactive ones included; else what
+        /// Transform.Find gives for the name (null when there is none).
         /// </summary>
         public static Transform FindChildByName(this Transform tr, string name)
+        {
+            return FindDescendant(tr, name) ?? tr.Find(name);
+        }
+
+        static Transform FindDescendant(Transform tr, string name)
         {
             for (int i = 0; i < tr.childCount; ++i)
             {
                 var child = tr.GetChild(i);
                 if (child.name == name)
                     return child;
-                var found = child.FindChildByName(name);
+                var found = FindDescendant(child, name);
                 if (found != null)
                     return found;
             }
@@ -115,6 +120,15 @@ namespace Melvezo
 
         public static Component FindChildByName(this Transform tr, Type type, string name)
         {
+            var found = FindDescendant(tr, type, name);
+            if (found != null)
+                return found;
+            var direct = tr.Find(name);
+            return direct != null ? direct.GetComponent(type) : null;
+        }
+
+        static Component FindDescendant(Transform tr, Type type, string name)
+        {
             for (int i = 0; i < tr.childCount; ++i)
             {
                 var child = tr.GetChild(i);
@@ -124,7 +138,7 @@ namespace Melvezo
                     if (component != null)
                         return component;
                 }
-                var found = child.FindChildByName(type, name);
+                var found = FindDescendant(child, type, name);
                 if (found != null)
                     return found;
             }

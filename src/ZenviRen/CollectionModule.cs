@@ -21,9 +21,6 @@ namespace ZenviRen
         [Injection]
         CardModule cardModule;
 
-        [SceneObject("Root/CardBookCanvas/NotchSupport/CardBookUI")]
-        CardBookUI cardBookUI;
-
         CollectionType currentType = CollectionType.TeamCard;
         SortType sortType = SortType.Rarity;
 
@@ -61,6 +58,24 @@ namespace ZenviRen
         {
             sortType = msg.SortType;
             UpdateCollections();
+        }
+
+        /// <summary>
+        /// Takes the collection's reward from the server, then shows the collections again.
+        /// </summary>
+        [Handler]
+        void OnHandle(CollectionRewardItem.RequestReward msg)
+        {
+            GameSystem.FindModule<RPCModule>().Collection.ReceiveCardRewardAsync(msg.Name,
+                result =>
+                {
+                    new CollectionsScrollItem.UpdateScrollItem { Name = msg.Name }.Dispatch();
+                    UpdateCollections();
+                },
+                error =>
+                {
+                    Trace.Error("ReceiveCardRewardAsync is Failed:" + error.msg);
+                });
         }
 
         void UpdateCollections()

@@ -1,7 +1,7 @@
 using ZenviRen.DeckEditor;
 using EvtaRel;
 using EvtaRel.Data;
-using Melvezo.RandomEx;
+using Melvezo;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -10,7 +10,7 @@ namespace ZenviRen
     /// Wraps the event stage RPCs. Callbacks run when the server replies; a failure calls fail and
     /// is logged.
     /// </summary>
-    internal class EventModeModule : Module
+    public class EventModeModule : Module
     {
         [Injection]
         RPCModule rpc;

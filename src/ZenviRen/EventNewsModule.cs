@@ -74,7 +74,7 @@ namespace ZenviRen
                     ObjectiveDataList = quest.ObjectiveDatas.Select((objective, i) => new EventQuestObjectiveUIData
                     {
                         ID = i,
-                        DescriptionKey = MissionObjectiveDataRepository.GetObjectiveDescKey(objective.Type),
+                        DescriptionKey = DB.MissionObjectiveDataRepository.GetObjectiveDescKey(objective.Type),
                         ProgressCount = progress[i],
                         MaxCount = objective.Count,
                     }).ToList(),

@@ -52,7 +52,7 @@ namespace ZenviRen
 		}
 
 		[Handler]
-		void OnChangeConfig(GraphicsConfigModule.GraphicsConfigSetMessage msg)
+		void OnChangeConfig(GraphicsConfigModule.GraphicsConfigChangedBroadcast msg)
 		{
 			this.Refresh();
 		}

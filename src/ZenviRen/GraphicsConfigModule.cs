@@ -3,8 +3,8 @@ using Melvezo;
 namespace ZenviRen
 {
     /// <summary>
-    /// The graphics options and the message that tells of a change. GraphicsConfig reads and
-    /// writes them.
+    /// The graphics options, the message that tells of a change and the query that asks an
+    /// option's value. GraphicsConfig reads and writes them.
     /// </summary>
     public partial class GraphicsConfigModule : Module
     {
@@ -22,6 +22,7 @@ namespace ZenviRen
             UseParticleMinimum,
             EmissionRate,
             BurstRate,
+            NoFX,
         }
 
         public enum QualityOption
@@ -38,6 +39,27 @@ namespace ZenviRen
         {
             public ConfigType ConfigType;
             public string ConfigValue;
+        }
+
+        /// <summary>
+        /// Asks an option's value; the reply is in ConfigValue.
+        /// </summary>
+        public class GraphicsConfigQuery : QueryBase
+        {
+            public ConfigType ConfigType;
+            public ConfigValueReply ConfigValue;
+        }
+
+        public class ConfigValueReply
+        {
+            public string Value;
+        }
+
+        [Handler]
+        bool OnQuery(GraphicsConfigQuery query)
+        {
+            query.ConfigValue = new ConfigValueReply { Value = GraphicsConfig.GetConfigValue(query.ConfigType) };
+            return true;
         }
     }
 
@@ -60,6 +82,21 @@ namespace ZenviRen
             new GraphicsConfigModule.GraphicsConfigChangedBroadcast { ConfigType = configType, ConfigValue = value }.Dispatch();
         }
 
+        public static bool IsLowQuality
+        {
+            get { return GetConfigValue(GraphicsConfigModule.ConfigType.Quality).GetValueQualityOption() == GraphicsConfigModule.QualityOption.LowQuality; }
+        }
+
+        public static bool IsNormalQuality
+        {
+            get { return GetConfigValue(GraphicsConfigModule.ConfigType.Quality).GetValueQualityOption() == GraphicsConfigModule.QualityOption.NormalQuality; }
+        }
+
+        public static bool IsHighQuality
+        {
+            get { return GetConfigValue(GraphicsConfigModule.ConfigType.Quality).GetValueQualityOption() == GraphicsConfigModule.QualityOption.HighQuality; }
+        }
+
         /// <summary>
         /// True when the chosen quality is the low one.
         /// </summary>
@@ -76,6 +113,10 @@ namespace ZenviRen
             // The particle rates are multipliers, whole by default.
             if (configType == GraphicsConfigModule.ConfigType.EmissionRate || configType == GraphicsConfigModule.ConfigType.BurstRate)
                 return "1";
+
+            // Effects are shown unless turned off.
+            if (configType == GraphicsConfigModule.ConfigType.NoFX)
+                return bool.FalseString;
 
             return bool.TrueString;
         }

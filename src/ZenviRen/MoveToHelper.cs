@@ -3,10 +3,8 @@ using ZenviRen.Data;
 using ZenviRen.Localization;
 using ZenviRen.UI.Modal;
 using ZenviRen.DailyMission;
-using ZenviRen.Challenge;
 using Melvezo;
 using IxmeZa;
-using Tapjoy;
 
 namespace ZenviRen
 {

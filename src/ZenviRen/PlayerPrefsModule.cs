@@ -17,6 +17,7 @@ namespace ZenviRen
     {
         const string STORE_KEY_PREFIX = "UserPrefs_";
         const string REDDOT_KEY_PREFIX = "Reddot_";
+        const string SPECIAL_MISSION_UNLOCKED_KEY_PREFIX = "SpecialMissionUnlocked_";
 
         [Injection]
         ServerDataModule serverData;
@@ -79,6 +80,14 @@ namespace ZenviRen
         public bool SetBoolWithoutSave(string key, bool value)
         {
             return SetWithoutSave(key, value ? bool.TrueString : bool.FalseString);
+        }
+
+        /// <summary>
+        /// The special mission chapter unlocked, of the normal or hard missions; Save writes it.
+        /// </summary>
+        public bool SetSpecialMissionUnlocked(bool isHard, int chapterNumber)
+        {
+            return SetWithoutSave(SPECIAL_MISSION_UNLOCKED_KEY_PREFIX + (isHard ? "Hard_" : "Normal_") + chapterNumber, bool.TrueString);
         }
 
         public void SaveStringIfChanged(string key, string value)

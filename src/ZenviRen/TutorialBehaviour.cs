@@ -1,7 +1,7 @@
 using ZenviRen;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
-using ZenviRen.TutorialModule;
+using static ZenviRen.TutorialModule;
 using ZenviRen.UI;
 using ZenviRen.UI.Modal;
 using DG.Tweening;
@@ -13,6 +13,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using StateSelector = ZenviRen.UI.StateSelector;
 
 namespace ZenviRen
 {

@@ -39,5 +39,10 @@ namespace ZenviRen
                 return;
             MMVibrationManager.Haptic(type);
         }
+
+        public static void VibrateDevice(HapticTypes type, VibrationConfig config)
+        {
+            VibrateDevice(CustomAndroidVibration.Default, type, config);
+        }
     }
 }

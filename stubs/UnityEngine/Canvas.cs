@@ -18,6 +18,7 @@ namespace UnityEngine
         int m_SortingOrder;
         bool m_OverrideSorting;
         float m_PlaneDistance = 100f;
+        float m_ReferencePixelsPerUnit = 100f;
         Camera m_WorldCamera;
 
         public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
@@ -25,6 +26,7 @@ namespace UnityEngine
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
         public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
         public float planeDistance { get { return m_PlaneDistance; } set { m_PlaneDistance = value; } }
+        public float referencePixelsPerUnit { get { return m_ReferencePixelsPerUnit; } set { m_ReferencePixelsPerUnit = value; } }
         public Camera worldCamera { get { return m_WorldCamera; } set { m_WorldCamera = value; } }
 
         public Canvas rootCanvas

@@ -134,6 +134,7 @@ namespace UnityEngine
             return hits.ToArray();
         }
 
+        public static bool Raycast(Ray ray, float maxDistance) { RaycastHit hitInfo; return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
 

@@ -252,6 +252,11 @@ namespace EvtaRel.Duel
         /// </summary>
         [JsonProperty] public string checkDetailPopupCardName;
 
+        /// <summary>
+        /// The card whose detail popup is open, for a scenario to wait on; null when none is.
+        /// </summary>
+        [JsonIgnore] public CardDesc currentDetailCard;
+
         #endregion
 
         #region Players

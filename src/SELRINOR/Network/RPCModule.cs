@@ -21,7 +21,9 @@ namespace SELRINOR.Network
         public CardCategory Card { get; private set; }
         public CardBoxCategory CardBox { get; private set; }
         public ChallengeCategory Challenge { get; private set; }
+        public CollectionCategory Collection { get; private set; }
         public DailyMissionCategory DailyMission { get; private set; }
+        public DeckCategory Deck { get; private set; }
         public EventStageCategory EventStage { get; private set; }
         public FriendCategory Friend { get; private set; }
         public GuildCategory Guild { get; private set; }
@@ -56,7 +58,9 @@ namespace SELRINOR.Network
             Card = new CardCategory(connection);
             CardBox = new CardBoxCategory(connection);
             Challenge = new ChallengeCategory(connection);
+            Collection = new CollectionCategory(connection);
             DailyMission = new DailyMissionCategory(connection);
+            Deck = new DeckCategory(connection);
             EventStage = new EventStageCategory(connection);
             Friend = new FriendCategory(connection);
             Guild = new GuildCategory(connection);

@@ -16,7 +16,7 @@ using EvtaRel;
 namespace ZenviRen.Cutscene
 {
     /// <summary>컷씬에서 사용하는 배틀필드 UI 구현 클래스입니다.</summary>
-    public class BattlefieldDialogue : DialogueBase
+    public partial class BattlefieldDialogue : DialogueBase
     {
         #region 초기화
 

@@ -108,7 +108,7 @@ namespace ZenviRen.Cutscene
             CharacterBoxBackgroundType bgType = template.BackgroundType;
             // The battlefield sprite is tried only for a Battlefield template, and a color
             // background is the fallback when none loads.
-            if (bgType != CharacterBoxBackgroundType.Battlefield || !TrySetBGAsBattlefieldBackground())
+            if (bgType != CharacterBoxBackgroundType.BattlefieldBackground || !TrySetBGAsBattlefieldBackground())
             {
                 ChangeToColorBackground(cboData.BackgroundColor);
             }

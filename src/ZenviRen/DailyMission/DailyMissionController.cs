@@ -4,8 +4,7 @@ using ZenviRen.Sound;
 using ZenviRen.UI.Modal;
 using Melvezo;
 using IxmeZa;
-using MVUIInputModule;
-using ReddotMessage;
+using static MVUIInputModule;
 using SilvervineServerEngine;
 using UnityEngine;
 

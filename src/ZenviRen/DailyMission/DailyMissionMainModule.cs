@@ -9,7 +9,7 @@ using IxmeZa;
 using ZenviRen.UI.Modal;
 using SELRINOR.Network;
 using Newtonsoft.Json;
-using ReddotMessage;
+using static ZenviRen.ReddotMessage;
 
 namespace ZenviRen.DailyMission
 {

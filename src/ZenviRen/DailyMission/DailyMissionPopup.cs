@@ -6,7 +6,6 @@ using Melvezo;
 using SELRINOR.Network;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
-using UIEffectInternal;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,7 +14,7 @@ namespace ZenviRen.DailyMission
     /// <summary>
     /// Lists reached goals first, then in-progress, then not started, and claimed missions last.
     /// </summary>
-    public class DailyMissionPopup : BasePopup
+    public partial class DailyMissionPopup : BasePopup
     {
         public class Show : MessageBase
         {

@@ -6,7 +6,6 @@ using ZenviRen.UI;
 using ZenviRen.UI.StateSelector;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
-using TextTranslator;
 using UnityEngine;
 using UnityEngine.UI;
 using Melvezo;
@@ -16,7 +15,7 @@ using ZenviRen.Localization;
 
 namespace ZenviRen.DailyMission
 {
-    public class DailyMissionScrollItem : ScrollItem
+    public partial class DailyMissionScrollItem : ScrollItem
     {
         [SceneObject("./")]
         StatusSelector statusSelector;
@@ -104,7 +103,7 @@ namespace ZenviRen.DailyMission
             }
         }
 
-        void SetRewards(RewardData data, bool enable)
+        void SetRewards(Data.RewardData data, bool enable)
         {
             rewardsGroup.ClearChildren();
 

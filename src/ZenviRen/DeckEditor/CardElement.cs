@@ -17,6 +17,10 @@ namespace ZenviRen.DeckEditor
         public bool IsInDeck { get; set; }
         public bool IsNewCard { get; private set; }
         public bool HasIndicator { get; private set; }
+        /// <summary>
+        /// Set by DeckAutoCompleteHelper for the cards it picks.
+        /// </summary>
+        public bool IsRecommend { get; set; }
 
         public int NextLevelUpCount
         {

@@ -122,7 +122,7 @@ namespace ZenviRen.DuelScene
             {
                 // sometime effect path is not a prefab path
                 var effectName = appearData.Effect.Split('.')[0];
-                EffectTool.PlayOnce(effectName, this.transform.position);
+                EffectTool.PlayOnce(effectName, this.transform.position, Quaternion.identity);
             }
 
             if (appearData.HasMaterial())

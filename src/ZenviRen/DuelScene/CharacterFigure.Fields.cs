@@ -26,6 +26,14 @@ namespace ZenviRen.DuelScene
             get { return GameObjectEx.Find<Camera>("GameCamera"); }
         }
 
+        /// <summary>
+        /// The character this figure is the picture of.
+        /// </summary>
+        Character Character
+        {
+            get { return GetComponentInParent<Character>(); }
+        }
+
         Vector3 initialScale;
         Tween idleTween;
         Tween glowTween;

@@ -23,7 +23,7 @@ namespace ZenviRen.DuelScene
         public static DuelParameter Create(
             DuelType type,
             PlayerNo myPlayerNo,
-            Leader[] leaders,
+            EvtaRel.Duel.Leader[] leaders,
             int[] hps,
             DeckInfo[] deckInfos,
             AIMode[] aiModes,
@@ -39,7 +39,7 @@ namespace ZenviRen.DuelScene
         public static DuelParameter Create(
             DuelType type,
             PlayerNo myPlayerNo,
-            Leader[] leaders,
+            EvtaRel.Duel.Leader[] leaders,
             int[] hps,
             int[] maxHps,
             DeckInfo[] deckInfos,
@@ -55,7 +55,7 @@ namespace ZenviRen.DuelScene
         private static DuelParameter Create_Internal(
             DuelType type,
             PlayerNo myPlayerNo,
-            Leader[] leaders,
+            EvtaRel.Duel.Leader[] leaders,
             int[] hps,
             int[] maxHps,
             DeckInfo[] deckInfos,
@@ -79,7 +79,7 @@ namespace ZenviRen.DuelScene
             bool debugUsable = type.IsDebugUsable();
             // The feature flag can only turn debug actions on; it never turns them off for a duel
             // type that allows them.
-            if (Melvezo.FeatureMatrix.Get("EnableDebugDuelAction") == Melvezo.FeatureOption.@true)
+            if (Melvezo.FeatureMatrix.Get("EnableDebugDuelAction") == Melvezo.FeatureOption.Enable)
             {
                 debugUsable = true;
             }

@@ -505,7 +505,7 @@ namespace ZenviRen.DuelScene
 			} );
 		}
 
-		public void ShowHUD(bool isOpponent, bool isEffect, bool isDirect)
+		public void ShowHUD(bool isOpponent, bool isEffect, bool isDirect = false)
 		{
 			BattlefieldBoard hud = isOpponent ? this.OpponentPlayerHUD : this.MyPlayerHUD;
 			// Direct showing takes precedence over the effect flag.
@@ -531,7 +531,7 @@ namespace ZenviRen.DuelScene
 			{
 				GameObject showLeaderInfoButton = isOpponent ? this.ShowOppoLeaderInfoButton : this.ShowMyLeaderInfoButton;
 				showLeaderInfoButton.SetActive(value: true);
-				showLeaderInfoButton.GetComponent<StateSelector.StateSelector_V3>().Set("Show");
+				showLeaderInfoButton.GetComponent<UI.StateSelector.StateSelector_V3>().Set("Show");
 			}
 		}
 
@@ -2355,7 +2355,6 @@ namespace ZenviRen.DuelScene
 				if (isYieldContinue)
 				{
 					GameSystem.FindModule<CutsceneController>().Continue(
-						cutsceneType:
 						YieldType.Action);
 				}
 

@@ -6,6 +6,12 @@ namespace ZenviRen.DuelScene
 {
     public partial class TurnMarker
     {
+        /// <summary>
+        /// What the marker shows while it is not counting down.
+        /// </summary>
+        [SerializeField] GameObject passive;
+        public GameObject Passive { get { return passive; } }
+
         [SerializeField] GameObject markerName;
         [SerializeField] GameObject timerBg;
         [SerializeField] StateSelector_V3 turnGroup;

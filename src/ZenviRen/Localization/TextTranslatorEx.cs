@@ -49,4 +49,12 @@ public static class TextTranslatorEx
         if (textData.font != null)
             textData.SetText(text, language);
     }
+
+    /// <summary>
+    /// The key's text in the current language; null for an unknown key.
+    /// </summary>
+    public static string TranslateText(this string localizeKey)
+    {
+        return ZenviRen.Data.DB.LocalizationDataRepository.TranslateText(localizeKey);
+    }
 }

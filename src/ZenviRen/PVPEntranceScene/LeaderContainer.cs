@@ -16,9 +16,9 @@ namespace ZenviRen.PVPEntranceScene
     {
         public string LeaderName { get; private set; }
 
-        public void Initialize(string userName, string leaderName, bool isMine)
+        public void Initialize(string userName, string leaderName, bool isMyLeader)
         {
-            this.isMine = isMine;
+            this.isMine = isMyLeader;
             this.LeaderName = leaderName;
             Card card = CardDataRepository.CreateCard(leaderName);
             // For a player character with a user name, the user name takes the leader-name slot

@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using IxmeZa;
 using ZenviRen.Localization;
+using ZenviRen.Protocol;
 
 namespace ZenviRen.UI
 {
@@ -17,7 +18,7 @@ namespace ZenviRen.UI
     /// Attendance popup with a monthly and a weekly tab. Each tab has its daily reward slots, a
     /// completion reward and a red dot on its toggle.
     /// </summary>
-    public class AttendanceCheckPopup_new : BasePopup
+    public partial class AttendanceCheckPopup_new : BasePopup
     {
         #region Widget
 

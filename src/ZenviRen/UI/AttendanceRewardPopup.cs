@@ -18,7 +18,7 @@ namespace ZenviRen.UI
     /// Lists the rewards received for one attendance day. Slots are laid out in rows of three, and
     /// the frame is sized by the reward count.
     /// </summary>
-    public class AttendanceRewardPopup : BasePopup
+    public partial class AttendanceRewardPopup : BasePopup
     {
         #region widget
 

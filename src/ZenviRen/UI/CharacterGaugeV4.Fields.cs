@@ -13,9 +13,9 @@ namespace ZenviRen.UI
 
         [SerializeField] StateSelector_V3 combatInfoStatusSelector;
         [SerializeField] GameObject killIconP1;
-        [SerializeField] GameObject damageTextP1;
+        [SerializeField] Text damageTextP1;
         [SerializeField] GameObject killIconP2;
-        [SerializeField] GameObject damageTextP2;
+        [SerializeField] Text damageTextP2;
         [SerializeField] GameObject lineAttackText;
 
         [SerializeField] StateSelector_V3 standbyStatusSelector;

@@ -69,7 +69,7 @@ namespace ZenviRen.UI
 
         // 덱이 이름을 변경 했을 때 갱신
         [Handler]
-        private void Handler(DeckEditor.DeckEditorSceneModule.ChangeDeckName msg)
+        private void Handler(ZenviRen.DeckEditor.DeckEditorSceneModule.ChangeDeckName msg)
         {
             // Rows are matched on Index, the position in the list given to SetData. When no row
             // matches, nothing changes.

@@ -7,7 +7,6 @@ namespace ZenviRen.UI
     using ZenviRen.UI.StateSelector;
     using EvtaRel;
     using Melvezo;
-    using Melvezo.UI;
     using UnityEngine.UI;
 
     /// <summary>

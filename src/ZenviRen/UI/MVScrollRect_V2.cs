@@ -13,10 +13,12 @@ namespace ZenviRen.UI
         protected override void Awake()
         {
             base.Awake();
-            if (viewport == null)
-                viewport = transform.Find("Viewport") as RectTransform;
-            if (content == null && viewport != null)
-                content = viewport.Find("Content") as RectTransform;
+            var viewportChild = viewport == null ? transform.Find("Viewport") : null;
+            if (viewportChild != null)
+                viewport = viewportChild.GetComponent<RectTransform>();
+            var contentChild = content == null && viewport != null ? viewport.Find("Content") : null;
+            if (contentChild != null)
+                content = contentChild.GetComponent<RectTransform>();
         }
     }
 }

@@ -5,7 +5,6 @@ using Melvezo;
 using IxmeZa;
 using UnityEngine;
 using UnityEngine.UI;
-using Ext = IxmeZa.Ext;
 
 namespace ZenviRen.UI
 {
@@ -38,6 +37,7 @@ namespace ZenviRen.UI
 
     Transform root;
     Canvas canvas;
+    GameObject commonLayer;
 
     ToastMessagePopup currentToastMessagePopup;
     Queue<ShowToastMessagePopup> toastMessageQueue = new Queue<ShowToastMessagePopup>();

@@ -43,6 +43,14 @@ namespace ZenviRen.UI
         }
 
         /// <summary>
+        /// The display name with the count, "name x count".
+        /// </summary>
+        public string GetDisplayNameWithCount()
+        {
+            return GetDisplayName() + " x" + Count;
+        }
+
+        /// <summary>
         /// Products sort by type, in ProductType order.
         /// </summary>
         public int GetSortOrder()

@@ -352,8 +352,8 @@ namespace ZenviRen.Unlock
             if (data.SubQuestChapter != null)
             {
                 var difficulty = StageDifficulty.Normal;
-                Dictionary<int, SpecialMissionChapterData> chapterDataTable = SpecialMissionDataManager.GetChapterDataTable(difficulty);
-                foreach (SpecialMissionChapterData data2 in chapterDataTable.Values)
+                Dictionary<int, Data.SpecialMissionChapterData> chapterDataTable = SpecialMissionDataManager.GetChapterDataTable(difficulty);
+                foreach (Data.SpecialMissionChapterData data2 in chapterDataTable.Values)
                 {
                     if (data2.ChapterNumber == data.SubQuestChapter && data.SubQuestChapter != null)
                     {

@@ -199,7 +199,7 @@ namespace SilvervineServerEngine.InProcess
         /// <summary>
         /// Days since 1970-01-01 in the user's timezone: the game's attendance day.
         /// </summary>
-        private static int Today(ServerUser user)
+        internal static int Today(ServerUser user)
         {
             var account = user.Document.Read("account", "");
             var offset = TimeSpan.FromMinutes((int?)account["timezoneOffset"] ?? 0);

@@ -5,7 +5,15 @@ namespace SilvervineServerEngine.InProcess
 {
     public static class Decks
     {
-        public const int SlotCount = 4;
+        /// <summary>
+        /// The decks a user may keep, as the client's deck list shows them ("n/10").
+        /// </summary>
+        public const int SlotCount = 10;
+
+        /// <summary>
+        /// The card slots of a deck.
+        /// </summary>
+        public const int CardCount = 12;
 
         /// <summary>
         /// The deck in the slot, if its leader and every card are the user's.

@@ -43,18 +43,7 @@ namespace SilvervineServerEngine.InProcess
                 {
                     throw new LogicException("NOT_PURCHASABLE");
                 }
-                var price = (int)stage["entranceTicketPrice"];
-                var money = user.Document.Read("money", "Gold");
-                var free = money == null ? 0 : (int)money["free"];
-                var cash = money == null ? 0 : (int)money["cash"];
-                if (free + cash < price)
-                {
-                    throw new LogicException("NOT_ENOUGH_MONEY");
-                }
-                var fromFree = System.Math.Min(free, price);
-                money["free"] = free - fromFree;
-                money["cash"] = cash - (price - fromFree);
-                user.Document.Write("money", "Gold", money);
+                ShopCalls.Pay(user, "Gold", (int)stage["entranceTicketPrice"]);
             }
             else if (ClearCount(user, stageId) >= (int)stage["maxClearCount"])
             {
@@ -88,6 +77,7 @@ namespace SilvervineServerEngine.InProcess
                 var clearCount = ClearCount(user, stageId) + 1;
                 user.Document.Write("eventStage", stageId, new JObject { ["eventStageId"] = stageId, ["clearCount"] = clearCount });
                 StageRewards.GiveWin(user, "event", stageId, clearCount == 1);
+                QuestCalls.Progress(user, "ClearStage", stageId);
             }
             return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
         }

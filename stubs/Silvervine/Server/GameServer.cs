@@ -66,10 +66,15 @@ namespace SilvervineServerEngine.InProcess
             StoryCalls.Register(this);
             InstantTicketCalls.Register(this);
             EventStageCalls.Register(this);
+            QuestCalls.Register(this);
+            TrialCalls.Register(this);
+            InfinityCalls.Register(this);
             AIDuelCalls.Register(this);
             ChallengeCalls.Register(this);
             AccountCalls.Register(this);
             CardCalls.Register(this);
+            DeckCalls.Register(this);
+            CollectionCalls.Register(this);
             TestingCalls.Register(this);
             FriendCalls.Register(this);
             MailCalls.Register(this);

@@ -32,17 +32,7 @@ namespace SilvervineServerEngine.InProcess
             {
                 throw new LogicException("NOT_CLEARED");
             }
-            var money = user.Document.Read("money", TicketMoneyType);
-            var free = money == null ? 0 : (int)money["free"];
-            var cash = money == null ? 0 : (int)money["cash"];
-            if (free + cash < count)
-            {
-                throw new LogicException("NOT_ENOUGH_MONEY");
-            }
-            var fromFree = System.Math.Min(free, count);
-            money["free"] = free - fromFree;
-            money["cash"] = cash - (count - fromFree);
-            user.Document.Write("money", TicketMoneyType, money);
+            ShopCalls.Pay(user, TicketMoneyType, count);
 
             for (var i = 0; i < count; i++)
             {

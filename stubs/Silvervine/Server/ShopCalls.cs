@@ -323,7 +323,7 @@ namespace SilvervineServerEngine.InProcess
         /// <summary>
         /// Takes the price from the money: the given (free) amount first, then the bought one.
         /// </summary>
-        private static void Pay(ServerUser user, string moneyType, int price)
+        internal static void Pay(ServerUser user, string moneyType, int price)
         {
             if (price <= 0)
             {

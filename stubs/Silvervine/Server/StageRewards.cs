@@ -15,7 +15,15 @@ namespace SilvervineServerEngine.InProcess
             ""200003"": { ""first"": [ [ ""Money"", ""Gold"", 200 ], [ ""Exp"", ""Exp"", 100 ], [ ""Money"", ""InstantCompleteTicket"", 1 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 100 ], [ ""Exp"", ""Exp"", 50 ] ] },
             ""400001"": { ""first"": [ [ ""Money"", ""Gold"", 300 ], [ ""Exp"", ""Exp"", 100 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 300 ], [ ""Exp"", ""Exp"", 100 ] ] },
             ""400002"": { ""first"": [ [ ""Money"", ""Gold"", 300 ], [ ""Exp"", ""Exp"", 100 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 300 ], [ ""Exp"", ""Exp"", 100 ] ] },
-            ""400101"": { ""first"": [ [ ""Money"", ""Gold"", 300 ], [ ""Exp"", ""Exp"", 100 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 300 ], [ ""Exp"", ""Exp"", 100 ] ] }
+            ""400101"": { ""first"": [ [ ""Money"", ""Gold"", 300 ], [ ""Exp"", ""Exp"", 100 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 300 ], [ ""Exp"", ""Exp"", 100 ] ] },
+            ""300001"": { ""first"": [ [ ""Money"", ""Gold"", 100 ], [ ""Exp"", ""Exp"", 50 ], [ ""Money"", ""Trial"", 10 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 100 ], [ ""Exp"", ""Exp"", 50 ], [ ""Money"", ""Trial"", 10 ] ] },
+            ""300002"": { ""first"": [ [ ""Money"", ""Gold"", 200 ], [ ""Exp"", ""Exp"", 50 ], [ ""Money"", ""Trial"", 10 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 200 ], [ ""Exp"", ""Exp"", 50 ], [ ""Money"", ""Trial"", 10 ] ] },
+            ""300003"": { ""first"": [ [ ""Money"", ""Gold"", 300 ], [ ""Exp"", ""Exp"", 50 ], [ ""Money"", ""Trial"", 10 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 300 ], [ ""Exp"", ""Exp"", 50 ], [ ""Money"", ""Trial"", 10 ] ] },
+            ""300004"": { ""first"": [ [ ""Money"", ""Gold"", 400 ], [ ""Exp"", ""Exp"", 50 ], [ ""Money"", ""Trial"", 10 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 400 ], [ ""Exp"", ""Exp"", 50 ], [ ""Money"", ""Trial"", 10 ] ] },
+            ""300005"": { ""first"": [ [ ""Money"", ""Gold"", 500 ], [ ""Exp"", ""Exp"", 50 ], [ ""Money"", ""Trial"", 10 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 500 ], [ ""Exp"", ""Exp"", 50 ], [ ""Money"", ""Trial"", 10 ] ] },
+            ""600001"": { ""first"": [ [ ""Money"", ""Gold"", 50 ], [ ""Exp"", ""Exp"", 20 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 50 ], [ ""Exp"", ""Exp"", 20 ] ] },
+            ""600002"": { ""first"": [ [ ""Money"", ""Gold"", 100 ], [ ""Exp"", ""Exp"", 20 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 100 ], [ ""Exp"", ""Exp"", 20 ] ] },
+            ""600003"": { ""first"": [ [ ""Money"", ""Gold"", 150 ], [ ""Exp"", ""Exp"", 20 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 150 ], [ ""Exp"", ""Exp"", 20 ] ] }
         }";
 
         /// <summary>

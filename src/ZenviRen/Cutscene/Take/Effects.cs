@@ -41,6 +41,8 @@ namespace ZenviRen.Cutscene.Take
         [JsonProperty]
         public string EffectPath;
         [JsonProperty]
+        public CharacterBox.EffectParent EffectParent;
+        [JsonProperty]
         public PointF EffectPosition;
         [JsonProperty]
         public float WaitingTime;

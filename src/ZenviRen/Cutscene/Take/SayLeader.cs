@@ -11,6 +11,9 @@ namespace ZenviRen.Cutscene.Take
 		public float Duration;
 
 		[JsonProperty]
+		public DuelScene.Leader.SpeechTarget SpeechTarget;
+
+		[JsonProperty]
 		public LocalizableText Text = new LocalizableText(CutsceneValues.LocalizeKeyPrefix, CutsceneValues.DefaultLanguage);
 
 		public override void CreateShots(CutsceneController controller, DialogueBase dialogue)
@@ -30,11 +33,13 @@ namespace ZenviRen.Cutscene.Take
 	}
 	public class HideLeaderSpeechBubble : TakeBase
 	{
+		[JsonProperty]
+		public DuelScene.Leader.SpeechTarget SpeechTarget;
+
 		public override void CreateShots(CutsceneController controller, DialogueBase dialogue)
 		{
 			controller.AddShot(delegate
 			{
-				// Uses the inherited SpeechTarget, as SayLeader does.
 				dialogue.HideLeaderSpeechBubble(SpeechTarget);
 			});
 		}

@@ -1,6 +1,5 @@
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
-using ZenviRen.Data.Prototype;
 using ZenviRen.Localization;
 using Melvezo;
 using DG.Tweening;

@@ -1,4 +1,3 @@
-using ZenviRen.MoneyModule;
 using Melvezo;
 using System;
 using System.Collections.Generic;

@@ -7,13 +7,12 @@ using EvtaRel.Data;
 
 using ZenviRen.ReddotIndicator;
 using ZenviRen.DeckEditor;
-using ZenviRen.UI.Common;
 using ZenviRen.UI.StateSelector;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using static ZenviRen.Data.DB;
 using ZenviRen.UI.Modal;
-using ZenviRen.ReddotMessage;
+using static ZenviRen.ReddotMessage;
 
 using Melvezo;
 using IxmeZa;

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using DG.Tweening;
 using Melvezo;
 using ZenviRen.DeckEditor;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using static ZenviRen.Data.DB;
 using EvtaRel;
 using EvtaRel.Data;

@@ -1,6 +1,6 @@
 namespace ZenviRen.UI.DeckEditor
 {
-    using ZenviRen.DeckEditor.DeckEditorSceneModule;
+    using static ZenviRen.DeckEditor.DeckEditorSceneModule;
     using ZenviRen.Localization;
     using ZenviRen.Sound;
     using EvtaRel.Data;

@@ -20,6 +20,9 @@ namespace ZenviRen.UI.InfinityMode
         [Injection] DeckModule deckModule;
         [Injection] StoryModule storyModule;
         [Injection] MailModule mailModule;
+        // The screen's parts.
+        [SceneObject("InfinityModeCanvas/InfinityModeSceneUI")] InfinityModeSceneUI infinityModeSceneUI;
+        [SceneObject("InfinityModeCanvas/InfinityModeRankingUI")] InfinityModeRankingUI infinityModeRankingUI;
         public InfinityModeSceneModule()
         {
         }

@@ -1,4 +1,5 @@
 using ZenviRen.AssetBundle;
+using ZenviRen.DebugMenu;
 using static ZenviRen.Data.DB;
 using ZenviRen.DuelScene;
 using ZenviRen.Localization;

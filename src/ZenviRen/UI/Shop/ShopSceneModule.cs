@@ -231,6 +231,19 @@ namespace ZenviRen.UI.Shop
             });
         }
 
+        /// <summary>
+        /// The odds of the box's cards, in a dialogue.
+        /// </summary>
+        [Handler]
+        void OnHandle(ShopMessage.ShowShopRandomBoxProbability msg)
+        {
+            new Modal.ModalModule.OpenDialogueMessage
+            {
+                Title = LocalizationDataRepository.TranslateText(msg.Data.DisplayNameKey),
+                Description = LocalizationDataRepository.TranslateText(msg.RandomBoxData.ProbabilityTextKey),
+            }.Dispatch();
+        }
+
         [Handler]
         void OnHandle(ShopMessage.ResetShopItem msg)
         {
