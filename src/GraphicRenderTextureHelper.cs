@@ -41,7 +41,7 @@ public static class GraphicRenderTextureHelper
 		defaultMaterialForRT.hideFlags = HideFlags.HideAndDontSave;
 	}
 
-	public static void RenderGraphicNow(RenderTexture rt, RectTransform target)
+	public static void RenderGraphicNow(this RenderTexture rt, RectTransform target)
 	{
 		RenderGraphicNow(rt, target, Color.clear, true);
 	}

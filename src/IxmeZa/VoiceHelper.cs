@@ -19,6 +19,16 @@ namespace IxmeZa
 	/// </summary>
 	public static class VoiceHelper
 	{
+		/// <summary>
+		/// The matching scene's line by the leader's feeling for the opponent: the line for its
+		/// counterpart is the second.
+		/// </summary>
+		public static class EnterSpeechParam
+		{
+			public const int Love = 0;
+			public const int HighLove = 1;
+		}
+
 		public enum VoiceType
 		{
 			AttackMove,

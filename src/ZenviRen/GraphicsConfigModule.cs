@@ -124,6 +124,11 @@ namespace ZenviRen
 
     public static class GraphicsConfigValueExtMethod
     {
+        public static string GetConfigValue(this GraphicsConfigModule.ConfigType configType)
+        {
+            return GraphicsConfig.GetConfigValue(configType);
+        }
+
         public static bool GetValueBool(this string value)
         {
             bool result;

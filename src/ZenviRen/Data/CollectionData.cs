@@ -14,6 +14,15 @@ namespace ZenviRen.Data
         [JsonProperty] public string Name;
         [JsonProperty("CardNameList")] public string CardNames;
 
+        /// <summary>
+        /// The collection's name in the card book.
+        /// </summary>
+        [JsonIgnore]
+        public string DisplayNameKey
+        {
+            get { return "Text/CardBook/Collection/" + Name; }
+        }
+
         [JsonIgnore]
         public List<string> CardNameList
         {

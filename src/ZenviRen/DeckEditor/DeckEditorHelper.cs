@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ZenviRen.Data;
+using static ZenviRen.Data.DB;
 using ZenviRen.ReddotIndicator;
 using ZenviRen.UI;
 using EvtaRel.Data;
@@ -123,9 +124,9 @@ namespace ZenviRen.DeckEditor
         public SortType LoadSortData()
         {
             var key = DeckType.ToString() + "_SortType";
-            // Falls back to Pair when nothing is saved. The enum is stored as its int, so
-            // reordering SortType changes the meaning of saved values.
-            return (SortType)PlayerPrefs.GetInt(key, (int)SortType.Pair);
+            // Falls back to Rarity, the binder's own default, when nothing is saved. The enum is
+            // stored as its int, so reordering SortType changes the meaning of saved values.
+            return (SortType)PlayerPrefs.GetInt(key, (int)SortType.Rarity);
         }
     }
 }

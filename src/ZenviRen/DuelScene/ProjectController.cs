@@ -72,8 +72,8 @@ namespace ZenviRen.DuelScene
             this.transform.position = startPos;
             this.Head.localPosition = Vector3.zero; this.Tail.localPosition = Vector3.zero;
 
-            // The sound lane follows the start slot's column, or Bottom when there is no slot.
-            this.musicLane = startSlot != null ? (MusicLane)startSlot.Column : MusicLane.Bottom;
+            // The sound lane follows the start slot's column, or the centre when there is no slot.
+            this.musicLane = startSlot != null ? (MusicLane)startSlot.Column : MusicLane.Center;
 
             this.SetActiveEffects(false);
         }

@@ -9,5 +9,10 @@ namespace ZenviRen.Sound {
         Single,
         Multiple,
         None,
+        /// <summary>
+        /// The first card of a long draw, then the others.
+        /// </summary>
+        Start,
+        Random,
     }
 }

@@ -324,8 +324,13 @@ namespace ZenviRen.Sound
         public static PlaySoundResult PlaySoundGroup(string groupName, float volumePercentage = 1f,
             float? pitch = null, float delaySoundTime = 0f,
             string variationName = null,
-            double? timeToSchedulePlay = null, bool isChaining = false, bool isSingleSubscribedPlay = false)
+            double? timeToSchedulePlay = null, bool isChaining = false, bool isSingleSubscribedPlay = false,
+            float pitchRandomRange = 0f)
         {
+            // The pitch varies by up to half the range either way.
+            if (pitchRandomRange > 0f)
+                pitch = (pitch ?? 1f) + Random.Range(-pitchRandomRange, pitchRandomRange) * 0.5f;
+
             // A missing group is loaded on the spot, synchronously, under FOR_URGENT, and stays
             // until that keyword is next unloaded (see OnStateSwitch). Returns null when the group
             // still cannot be created.

@@ -167,7 +167,7 @@ namespace ZenviRen.UI
         /// set, then staggered flips to front. With 4 cards, flips start at 0, 0.015, 0.03 and
         /// 0.045s, so phase one ends at 0.265s. An empty list leaves only the 0.01s wait.
         /// </summary>
-        public static Sequence GetOrderedSequence(List<CardViewData> list)
+        public static Sequence GetOrderedSequence(this List<CardViewData> list)
         {
             var sequence1 = DOTween.Sequence();
             for (int i = 0; i < list.Count; i++)

@@ -34,6 +34,9 @@ namespace ZenviRen.UI
         [SceneObject("./Button_Config")]
         private Button configButton;
 
+        [SceneObject("./Contents/ButtonGroup")]
+        private GameObject buttonGruop;
+
         [SerializeField]
         private int margin = 30;
 

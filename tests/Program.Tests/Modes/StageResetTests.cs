@@ -4,7 +4,8 @@ using System.Linq;
 using EvtaRel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SilvervineServerEngine;
+using Timestamp = SilvervineServerEngine.Timestamp;
+using Timezone = SilvervineServerEngine.Timezone;
 using Xunit;
 using ZenviRen.Protocol;
 

@@ -58,6 +58,8 @@ namespace ZenviRen.UI.DeckEditor
 		Button resetButton;
 		[SceneObject("./ScrollRect")]
 		MVScrollRect scrollRect;
+		[SceneObject("./NoResult")]
+		GameObject noResult;
 
 		SortType sortType = SortType.Rarity;
 		FilterData filterData;

@@ -29,6 +29,8 @@ namespace ZenviRen.UI.DeckEditor
         Button InitializetButton;
         [SceneObject("./ApplyButton")]
         Button applyButton;
+        [SceneObject("./ContentGroup")]
+        Transform contentGroup;
 
         private List<CardFilterGroup> filterGroupList;
         private FilterData filterData;

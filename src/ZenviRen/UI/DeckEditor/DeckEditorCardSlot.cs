@@ -130,7 +130,7 @@ namespace ZenviRen.UI.DeckEditor
             return cardView.GetCardAnimation().GetFlipEmptySequence(isImmediatley);
         }
 
-        public void PlayCardScaleUp(float delay)
+        public void PlayCardScaleUp(float delay = 0f)
         {
             var sequence = DOTween.Sequence();
             // The scale-up is inserted at the delay offset, so it starts that many seconds later.

@@ -77,11 +77,11 @@ namespace ZenviRen.UI.DeckEditor
 			this.leader.Set(cardData, 1);
 			if (this.scrollData.LeaderData.Name == currentLeaderName)
 			{
-				this.statusSelector.Set("Current", false);
+				this.statusSelector.Set("Current");
 			}
 			else
 			{
-				this.statusSelector.Set("Default", false);
+				this.statusSelector.Set("Default");
 			}
 		}
 
