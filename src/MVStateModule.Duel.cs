@@ -8,6 +8,7 @@ using ZenviRen.DuelScene;
 using ZenviRen.UI;
 using ZenviRen.UI.DeulResult;
 using ZenviRen.UI.PVP;
+using ZenviRen.Cutscene;
 
 /// <summary>
 /// The duel's states: the duel itself and the result screens after it.
@@ -61,6 +62,68 @@ public partial class MVStateModule
         public PlayerNo MyPlayerNo;
         public PVPDuelSceneParameter DsParam;
         public List<IEnumerable<MailRewardData>> Rewards;
+    }
+
+    /// <summary>
+    /// The duel scene: the board and hands, the duel's own modules (DuelFactory.CreateDuelModules
+    /// for its type), the presentation, then the main and end modules, which take the others in.
+    /// Once they are in, the duel is made (or the one that came whole is set) and the entrance
+    /// starts it.
+    /// </summary>
+    static partial void CreateDuelStateModules(MessageBase msg, List<IModule> modules, ref Action onEntered)
+    {
+        DuelParameter duelParameter;
+        DuelSceneParameter duelSceneParameter;
+        Duel duel = null;
+
+        var toPvp = msg as SwitchToPvP;
+        if (toPvp != null)
+        {
+            duelParameter = toPvp.DuelParameter;
+            duelSceneParameter = toPvp.DuelSceneParameter;
+            duel = toPvp.Duel;
+        }
+        else
+        {
+            var toDuel = (SwitchToDuel)msg;
+            duelParameter = toDuel.DuelParameter;
+            duelSceneParameter = toDuel.DuelSceneParameter;
+        }
+
+        modules.Add(new ZenviRen.HistoryModule());
+        modules.Add(new BattlefieldModule());
+        modules.Add(new MatchingLineModule());
+        modules.Add(new ZenviRen.UI.DetailCardModule());
+        modules.Add(new LeaderInfoPopupModule());
+        modules.Add(new MyPlayerHandModule());
+        modules.Add(new OpponentPlayerHandModule());
+        modules.Add(new StartPVEModule());
+        modules.AddRange(DuelFactory.CreateDuelModules(duelParameter.Type));
+        modules.Add(new CutsceneController());
+        modules.Add(new PresentationInterpreter());
+        AddShotFactories(modules);
+        modules.Add(new DuelSceneMainModule());
+        modules.Add(new DuelSceneEndModule());
+
+        onEntered = () =>
+        {
+            if (duel != null)
+                DuelFactory.InitDuel(duelParameter, duelSceneParameter, duel);
+            else
+                DuelFactory.InitDuel(duelParameter, duelSceneParameter);
+
+            GameSystem.FindModule<DuelSceneMainModule>().ShowDuelStartPresentation(DuelFactory.StartDuel);
+        };
+    }
+
+    /// <summary>
+    /// The presentation's shot factories, which turn the duel's executions into shots.
+    /// </summary>
+    static void AddShotFactories(List<IModule> modules)
+    {
+        modules.Add(new PresentationShotFactory());
+        modules.Add(new TriggerShotFactory());
+        modules.Add(new CombatShotFactory());
     }
 
     [Handler]

@@ -101,7 +101,15 @@ public partial class MVStateModule
             case State.Reconnect:
                 modules.Add(new ZenviRen.StartSceneModule());
                 break;
+            case State.Duel:
+                CreateDuelStateModules(msg, modules, ref onEntered);
+                break;
         }
         return modules;
     }
+
+    /// <summary>
+    /// The duel scene's modules, made from SwitchToDuel or SwitchToPvP (MVStateModule.Duel.cs).
+    /// </summary>
+    static partial void CreateDuelStateModules(MessageBase msg, List<IModule> modules, ref Action onEntered);
 }

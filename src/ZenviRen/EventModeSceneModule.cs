@@ -43,7 +43,6 @@ namespace ZenviRen
         EventModeUI eventModeUI;
         [SceneObject("Root/EventModeCanvas/NotchSupport/EventStageUI")]
         EventStageUI eventStageUI;
-
         [SceneObject("Root/EventModeCanvas/NotchSupport/EventQuestUI")]
         EventQuestUI eventQuestUI;
 

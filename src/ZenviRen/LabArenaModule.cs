@@ -3,13 +3,10 @@ using System.Linq;
 using System.Text;
 using Melvezo;
 using ZenviRen.Protocol;
-using EvtaRel.Pvp;
 using EvtaRel;
 using SELRINOR.Network;
 using DB = ZenviRen.Data.DB;
-using ZenviRen.UI.UILobbySceneModule;
 using ZenviRen.UI.Modal;
-using System.DoveUtil;
 
 namespace ZenviRen
 {

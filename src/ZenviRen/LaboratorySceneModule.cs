@@ -1,4 +1,4 @@
-using ZenviRen.Presentation.SceneTransition;
+using static ZenviRen.Presentation.SceneTransition;
 using EvtaRel.Duel;
 using Melvezo;
 using SELRINOR.Network;
@@ -6,13 +6,8 @@ using UnityEngine;
 using System.Collections.Generic;
 using ZenviRen.UI;
 using ZenviRen.UI.Modal;
-using MathExtension;
 using SilvervineServerEngine;
-using ZenviRen.Common;
-using SELRINOR.BattleSystem;
-using ZenviRen.FeatureMatrix;
 using ZenviRen.DeckEditor;
-using ZenviRen.Utility.Extension;
 using static ZenviRen.Data.DB;
 
 namespace ZenviRen

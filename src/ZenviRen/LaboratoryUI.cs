@@ -48,7 +48,7 @@ namespace ZenviRen
 
 			// 번개 PvP 메뉴를 표시할 지 여부를 FeatureMatrix로 결정함
 			Melvezo.FeatureOption showBlitzPvpMenu = Melvezo.FeatureMatrix.Get("ShowBlitzMenu");
-			if (showBlitzPvpMenu == Melvezo.FeatureOption.On)
+			if (showBlitzPvpMenu == Melvezo.FeatureOption.Enable)
 			{
 				blitzPVP.SetActive(true);
 			}

@@ -76,6 +76,7 @@ namespace ZenviRen
                 serverData.Login(ret.userId, ret.resyncList);
                 IsLoggedIn = true;
                 new LoginSuccessMessage().Dispatch();
+                new UnlockMessage.InitCall().Dispatch();
             }, onFailed);
         }
     }

@@ -2,15 +2,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using Melvezo;
-using TMPro;
 using EvtaRel.Duel;
 using ZenviRen.Data;
 using ZenviRen.Sound;
 using ZenviRen.UI;
-using MVBase.Json;
-using MVBase.Message;
-using MVBase.Rpc;
-using MVBase.System;
 using SELRINOR.Network;
 
 namespace ZenviRen

@@ -8,7 +8,6 @@ namespace ZenviRen
 
 	using System;
 
-	using ZenviRen.LocalNotification;
 	using ZenviRen.Protocol;
 	using static ZenviRen.Data.DB;
 	using ZenviRen.UI;

@@ -109,9 +109,25 @@ namespace UnityEngine
         // GetComponent on a placeholder: the component is added, and wakes as on any object.
         internal static Component Materialize(GameObject go, Type type)
         {
+            type = EngineKind(type);
             if (go.m_Destroyed || !CanAdd(type))
                 return null;
             return EngineCore.AddComponent(go, type, 0);
+        }
+
+        // An abstract engine component (a layout group, a selectable...) is made as the first of the
+        // engine's own kinds of it, by name; any other type stays as asked.
+        static Type EngineKind(Type type)
+        {
+            if (!type.IsAbstract || type.Assembly != s_EngineAssembly || !typeof(Component).IsAssignableFrom(type))
+                return type;
+            Type kind = null;
+            foreach (Type t in s_EngineAssembly.GetTypes())
+            {
+                if (type.IsAssignableFrom(t) && CanAdd(t) && t.IsPublic && (kind == null || string.CompareOrdinal(t.FullName, kind.FullName) < 0))
+                    kind = t;
+            }
+            return kind ?? type;
         }
 
         // A placeholder child; under a RectTransform it gets one too, as UI objects have.
@@ -195,8 +211,8 @@ namespace UnityEngine
         // A component made for a placeholder: each reference field of the game's own that is empty gets a
         // placeholder. A GameObject or Transform field gets a child named after the field; a component
         // field gets such a child holding that component (made in turn, to MaxFillDepth); an art field gets
-        // the blank art. Arrays and lists stay empty; references the engine's own components keep stay
-        // as they are.
+        // the blank art. Arrays and lists stay empty; of the references the engine's own components keep,
+        // only their rects are made.
         internal static void FillReferences(Component component, int depth)
         {
             FillReferences(component, component, depth, 0);
@@ -206,7 +222,9 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in SerializedDefaults.SerializedFields(target.GetType()))
             {
-                if (f.DeclaringType.Assembly == s_EngineAssembly)
+                // Of the engine's own references only the rects it lays out in (a scroll view's
+                // content and viewport, a slider's fill and handle) are made.
+                if (f.DeclaringType.Assembly == s_EngineAssembly && f.FieldType != typeof(RectTransform))
                     continue;
                 Type t = f.FieldType;
                 object current = f.GetValue(target);
@@ -241,6 +259,7 @@ namespace UnityEngine
                 return CreateChild(parent, name, true);
             if (typeof(Component).IsAssignableFrom(type))
             {
+                type = EngineKind(type);
                 if (depth >= MaxFillDepth || !CanAdd(type))
                     return null;
                 Transform child = CreateChild(parent, name);

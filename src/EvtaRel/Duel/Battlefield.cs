@@ -146,6 +146,17 @@ namespace EvtaRel.Duel
         }
 
         /// <summary>
+        /// Each character with the slot it stands on.
+        /// </summary>
+        public void ForEachCharacter(Action<Slot, Character> action)
+        {
+            foreach (var slot in GetCharacterSlots())
+            {
+                action(slot, slot.GetCharacter());
+            }
+        }
+
+        /// <summary>
         /// The slots around a slot, diagonals included.
         /// </summary>
         public List<Slot> GetNearSlots(SlotEnum slotEnum)

@@ -430,7 +430,7 @@ namespace EvtaRel.Duel
             }
         }
 
-        public IDuelAction CreateEndPhaseAction(bool byTimeout)
+        public IDuelAction CreateEndPhaseAction(bool byTimeout = false)
         {
             return CreateEndPhaseAction(TurnSide, Phase, byTimeout);
         }

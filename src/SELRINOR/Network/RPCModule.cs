@@ -1,6 +1,7 @@
 using Melvezo;
 using SilvervineServerEngine;
 using ZenviRen.Connect;
+using ZenviRen.Protocol;
 
 namespace SELRINOR.Network
 {
@@ -28,8 +29,12 @@ namespace SELRINOR.Network
         public FriendCategory Friend { get; private set; }
         public GuildCategory Guild { get; private set; }
         public GuildChatCategory GuildChat { get; private set; }
+        public InstantPVPCategory InstantPVP { get; private set; }
+        public LabArenaCategory LabArena { get; private set; }
         public MailCategory Mail { get; private set; }
         public QuestCategory Quest { get; private set; }
+        public RankingArenaCategory RankingArena { get; private set; }
+        public RankingPVPCategory RankingPVP { get; private set; }
         public ShopCategory Shop { get; private set; }
         public StoryCategory Story { get; private set; }
         public TestingCategory Testing { get; private set; }
@@ -50,6 +55,7 @@ namespace SELRINOR.Network
         {
             connection = new SilvervineConnection();
             connection.ErrorOccurred += OnConnectionError;
+            connection.InboxReceived += msg => new InboxMessageReceived { Message = msg }.Dispatch();
 
             Anonymous = new AnonymousCategory(connection);
             Account = new AccountCategory(connection);
@@ -65,8 +71,12 @@ namespace SELRINOR.Network
             Friend = new FriendCategory(connection);
             Guild = new GuildCategory(connection);
             GuildChat = new GuildChatCategory(connection);
+            InstantPVP = new InstantPVPCategory(connection);
+            LabArena = new LabArenaCategory(connection);
             Mail = new MailCategory(connection);
             Quest = new QuestCategory(connection);
+            RankingArena = new RankingArenaCategory(connection);
+            RankingPVP = new RankingPVPCategory(connection);
             Shop = new ShopCategory(connection);
             Story = new StoryCategory(connection);
             Testing = new TestingCategory(connection);
@@ -106,6 +116,14 @@ namespace SELRINOR.Network
         {
             new ConnectionErrorOccur { ErrorCode = error, Code = code }.Dispatch();
         }
+    }
+
+    /// <summary>
+    /// The server sent an inbox message (a match found, a duel invitation...).
+    /// </summary>
+    public class InboxMessageReceived : MessageBase
+    {
+        public InboxMsg Message;
     }
 
     /// <summary>

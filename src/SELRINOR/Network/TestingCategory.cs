@@ -21,5 +21,20 @@ namespace SELRINOR.Network
         {
             Call("ForceResetTrial", new Testing_ForceResetTrial.Arg(), callback, errorCallback);
         }
+
+        public void IncreaseRankingPVPWinAsync(Action<Testing_IncreaseRankingPVPWin.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("IncreaseRankingPVPWin", new Testing_IncreaseRankingPVPWin.Arg(), callback, errorCallback);
+        }
+
+        public void IncreaseRankingPVPLoseAsync(Action<Testing_IncreaseRankingPVPLose.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("IncreaseRankingPVPLose", new Testing_IncreaseRankingPVPLose.Arg(), callback, errorCallback);
+        }
+
+        public void ClearRankingPVPRecordAsync(Action<Testing_ClearRankingPVPRecord.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("ClearRankingPVPRecord", new Testing_ClearRankingPVPRecord.Arg(), callback, errorCallback);
+        }
     }
 }

@@ -36,6 +36,11 @@ namespace ZenviRen.Connect
         /// </summary>
         public event Action<object> Replied;
 
+        /// <summary>
+        /// A message the server sent on its own: {"inbox": {"type", "message"}}.
+        /// </summary>
+        public event InboxMessageCallback InboxReceived;
+
         public Connection.State State { get { return connection.CurrentState; } }
 
         public SilvervineConnection()
@@ -153,6 +158,12 @@ namespace ZenviRen.Connect
         {
             var message = JObject.Parse(Encoding.UTF8.GetString(data.Array, data.Offset, data.Count));
             var id = message["id"];
+            var inbox = message["inbox"] as JObject;
+            if (id == null && inbox != null && InboxReceived != null)
+            {
+                InboxReceived(inbox.ToObject<InboxMsg>(serializer));
+                return;
+            }
             Action<JObject> handler;
             if (id == null || !pending.TryGetValue((long)id, out handler))
             {

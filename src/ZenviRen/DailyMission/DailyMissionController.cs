@@ -30,6 +30,13 @@ namespace ZenviRen.DailyMission
         [Injection]
         private DailyMissionMainModule model;
 
+        /// <summary>
+        /// The mission popup of the main menu's scene; bound with the screen so it is there to
+        /// show the missions.
+        /// </summary>
+        [SceneObject("DailyMissionPopup")]
+        private DailyMissionPopup popup;
+
         [Handler("DailyMission/Show")]
         void OnTouchDailyMissionButton(MVUIClick msg)
         {

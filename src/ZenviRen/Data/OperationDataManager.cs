@@ -70,7 +70,7 @@ namespace ZenviRen.Data
 
             int lastClearID = 0;
 
-            var query = new StoryHistoryModule.GetMaxFinishedQuery(Duel.DuelType.Trial, StageDifficulty.Normal);
+            var query = new StoryHistoryModule.GetMaxFinishedQuery(EvtaRel.Duel.DuelType.Trial, StageDifficulty.Normal);
             if (query.Query(null))
             {
                 lastClearID = query.LastID;

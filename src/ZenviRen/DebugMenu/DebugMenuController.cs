@@ -746,11 +746,11 @@ namespace ZenviRen.DebugMenu {
             AIMode opponentAiMode = GameSystem.Config.Get("OpponentAIMode").ConvertConfigModeString();
             int hp = 1000;
             DB.CommonConstants.TryGetValue("LeaderHpDefault", out hp);
-            Leader myLeaderPet = DB.LeaderDataRepository.CreateLogicLeader(
+            EvtaRel.Duel.Leader myLeaderPet = DB.LeaderDataRepository.CreateLogicLeader(
                 "SpiderManPeterParker",
                 DB.LeaderDataRepository.Find("SpiderManPeterParker").DefaultHp,
                 true, null);
-            Leader oppLeaderPet = DB.LeaderDataRepository.CreateLogicLeader(
+            EvtaRel.Duel.Leader oppLeaderPet = DB.LeaderDataRepository.CreateLogicLeader(
                 "BlackPantherTChalla",
                 DB.LeaderDataRepository.Find("BlackPantherTChalla").DefaultHp,
                 true, null);

@@ -18,7 +18,8 @@ namespace ZenviRen.DeckEditor
     /// The deck editor, state DeckEditor: the user's cards in the binder and the current deck's
     /// twelve slots and leader. Every change to the deck is saved to the server at once; the other
     /// decks are picked, made, copied, renamed and deleted through the server too, and DeckModule
-    /// reads them back from the user's data.
+    /// reads them back from the user's data. The scene's UI (DeckEditorUI, DeckContainer,
+    /// BinderContainer and the popups) talks with it by messages only.
     /// </summary>
     public class DeckEditorSceneModule : Module
     {
@@ -82,13 +83,6 @@ namespace ZenviRen.DeckEditor
             [QueryReply]
             public List<string> SeasonList;
         }
-
-        [SceneObject("Root/DeckEditorCanvas/NotchSupport/DeckEditorUI")]
-        DeckEditorUI deckEditorUI;
-        [SceneObject("Root/DeckEditorCanvas/NotchSupport/DeckEditorUI/DeckContainer")]
-        DeckContainer deckContainer;
-        [SceneObject("Root/DeckEditorCanvas/NotchSupport/DeckEditorUI/BinderContainer")]
-        BinderContainer binderContainer;
 
         [Injection]
         DeckModule deckModule;
@@ -168,7 +162,7 @@ namespace ZenviRen.DeckEditor
         void DispatchBinder()
         {
             var list = new List<CardElement>(binderList);
-            if (filterData != null)
+            if (filterData != null && filterData.UseFilter)
                 CardListHelper.FilterCardList(ref list, filterData, element => element.CardData);
             CardListHelper.SortCardList(list, sortType, element => element.CardData, true);
             new ChangeBinder { CardElementList = list, TotalCardCount = binderList.Count }.Dispatch();

@@ -4,7 +4,7 @@ namespace ZenviRen.DuelScene
 {
     public static class AIModeExtMethod
     {
-        public static AIMode ConvertConfigModeString(string aiMode)
+        public static AIMode ConvertConfigModeString(this string aiMode)
         {
             // Null or empty config strings fall back to Default.
             if (string.IsNullOrEmpty(aiMode))

@@ -61,7 +61,7 @@ namespace ZenviRen.DuelScene
 		//--------------------------------------------------------------------------------------------------------------
 		//  Set Data
 
-		public void Initialize(CardDesc card, bool isMine, bool useMask, bool disableUI)
+		public void Initialize(CardDesc card, bool isMine, bool useMask = false, bool disableUI = false)
         {
             useMaskForCampaign = useMask;
 

@@ -104,10 +104,10 @@ namespace ZenviRen.DuelScene {
             // afterwards.
             var duel = ResumeDuel.DeserializeServerDuel(serializedDuel, 
                 CardDataRepository, 
-                TriggerDataRepository, 
+                DB.TriggerDataRepository, 
                 SynergyDataRepository, 
-                new CardLevelEnhanceTable(CardLevelEnhanceDataRepository.EnhanceTable), 
-                new TurnByCosmicFragmentTable(CosmicFragmentDropRatioDataRepository.Table));
+                new EvtaRel.Data.CardLevelEnhanceTable(CardLevelEnhanceDataRepository.EnhanceTable), 
+                new EvtaRel.Data.TurnByCosmicFragmentTable(CosmicFragmentDropRatioDataRepository.Table));
             duel.MyPlayerNo = playerNo;
 
             // The duel type passed here comes from the deserialized server duel, not from the
@@ -716,10 +716,10 @@ namespace ZenviRen.DuelScene {
 
             var duel = ResumeDuel.DeserializeServerDuel(serializedDuel, 
                             CardDataRepository, 
-                            TriggerDataRepository, 
+                            DB.TriggerDataRepository, 
                             SynergyDataRepository, 
-                            new CardLevelEnhanceTable(CardLevelEnhanceDataRepository.EnhanceTable), 
-                            new TurnByCosmicFragmentTable(CosmicFragmentDropRatioDataRepository.Table));
+                            new EvtaRel.Data.CardLevelEnhanceTable(CardLevelEnhanceDataRepository.EnhanceTable), 
+                            new EvtaRel.Data.TurnByCosmicFragmentTable(CosmicFragmentDropRatioDataRepository.Table));
             
             new MVStateModule.SwitchToPvP()
             {

@@ -16,6 +16,7 @@ using Melvezo;
 using ZenviRen.Presentation;
 using static Melvezo.ToyModule;
 using UnityEngine;
+using ProductData = ZenviRen.UI.ProductData;
 
 namespace ZenviRen.DuelScene
 {

@@ -8,6 +8,7 @@ namespace ZenviRen.Protocol
 	public class ScheduleRow
 	{
 		public Timestamp startTime;
+		public Timestamp endTime;
 		public ScheduleRow(Timestamp startTime)
 		{
 			this.startTime = startTime;

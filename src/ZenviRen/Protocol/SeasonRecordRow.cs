@@ -8,5 +8,6 @@ namespace ZenviRen.Protocol
 		public string rankingName;
 		public string tier;
 		public int tierScore;
+		public bool lastWin;
 	}
 }

@@ -54,7 +54,7 @@ namespace ZenviRen.Repositories
         }
     }
 
-    public class PVPTierDataRepository : TierDataRepository<Data.PVPTierData>
+    public partial class PVPTierDataRepository : TierDataRepository<Data.PVPTierData>
     {
         public PVPTierDataRepository()
             : base("Data/PVPTierData", x => x.Name, x => x.Index)

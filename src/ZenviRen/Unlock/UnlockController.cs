@@ -382,7 +382,7 @@ namespace ZenviRen.Unlock
         }
     }
 
-    [JsonObject(MemberSerialization.OptIn)]
+    [JsonObject(MemberSerialization.Fields)]
     public class UnlockData
     {
         public readonly string Name;

@@ -15,6 +15,16 @@ namespace SilvervineServerEngine.InProcess
         public static string AttendanceJson = @"{""Weekly"":{""Weekly01"":{""startDate"":""2020-01-01"",""endDate"":""2099-12-31"",""repeat"":true,""dailyRewards"":[[""Money"",""Gold"",100],[""Money"",""Gold"",200],[""Money"",""Gold"",300],[""Money"",""Gold"",400],[""Money"",""Gold"",500],[""Money"",""Gold"",600],[""Money"",""Gem"",10]]}},""Monthly"":{""Monthly01"":{""startDate"":""2020-01-01"",""endDate"":""2099-12-31"",""repeat"":true,""dailyRewards"":[[""Money"",""Gold"",50],[""Money"",""Gold"",100],[""Money"",""Gold"",150],[""Money"",""Gold"",200],[""Money"",""Gold"",250],[""Money"",""Gold"",300],[""Money"",""Gem"",10],[""Money"",""Gold"",50],[""Money"",""Gold"",100],[""Money"",""Gold"",150],[""Money"",""Gold"",200],[""Money"",""Gold"",250],[""Money"",""Gold"",300],[""Money"",""Gem"",10],[""Money"",""Gold"",50],[""Money"",""Gold"",100],[""Money"",""Gold"",150],[""Money"",""Gold"",200],[""Money"",""Gold"",250],[""Money"",""Gold"",300],[""Money"",""Gem"",10],[""Money"",""Gold"",50],[""Money"",""Gold"",100],[""Money"",""Gold"",150],[""Money"",""Gold"",200],[""Money"",""Gold"",250],[""Money"",""Gold"",300],[""Money"",""Gem"",10]]}}}";
 
         /// <summary>
+        /// The rewards of the attendance count reached, by count, as [product type, name, count].
+        /// </summary>
+        public static string CumulativeJson = @"{""5"":[[""Money"",""Gold"",500]],""10"":[[""Money"",""Gem"",20]],""20"":[[""Money"",""Gem"",30]],""30"":[[""Money"",""Gem"",50]]}";
+
+        /// <summary>
+        /// The exp that ends each level, from level 1; the last level has none.
+        /// </summary>
+        public static string LevelExpJson = "[100,150,200,250,300,350,400,450,500,550,600,650,700,750,800,850,900,950,1000,1050,1100,1150,1200,1250,1300,1350,1400,1450,1500]";
+
+        /// <summary>
         /// The attendance kinds in the order the client numbers them.
         /// </summary>
         private static readonly string[] AttendanceTypes = { "Weekly", "Monthly" };
@@ -33,7 +43,9 @@ namespace SilvervineServerEngine.InProcess
         }
 
         /// <summary>
-        /// {} -> {userPatch}: the user is here today; the day is kept as the last attendance.
+        /// {} -> {userPatch}: the user is here today; the day is kept as the last attendance. The
+        /// day's first attendance counts for the daily missions, and the attendance count that
+        /// reaches a cumulative reward gives it, as a delivered CUMULATIVE_REWARD mail.
         /// </summary>
         private static JObject Attend(ServerSession session, JObject arg)
         {
@@ -42,9 +54,17 @@ namespace SilvervineServerEngine.InProcess
             var account = user.Document.Read("account", "");
             if ((int?)account["lastAttendDate"] != today)
             {
+                var attendCount = ((int?)account["attendCount"] ?? 0) + 1;
                 account["lastAttendDate"] = today;
-                account["attendCount"] = ((int?)account["attendCount"] ?? 0) + 1;
+                account["attendCount"] = attendCount;
                 user.Document.Write("account", "", account);
+
+                DailyMissionCalls.Progress(user, "CheckAttendance", "");
+                var cumulative = JObject.Parse(CumulativeJson)[attendCount.ToString()] as JArray;
+                if (cumulative != null)
+                {
+                    MailCalls.Send(user, "CUMULATIVE_REWARD", new[] { attendCount.ToString() }, cumulative, true);
+                }
             }
             return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
         }
@@ -156,14 +176,32 @@ namespace SilvervineServerEngine.InProcess
                     user.Document.Write("card", name, card);
                     break;
                 case "Exp":
-                    var level = user.Document.Read("levelAndExp", "");
-                    level["exp"] = (int)level["exp"] + count;
-                    user.Document.Write("levelAndExp", "", level);
+                    AddExp(user, count);
                     break;
                 default:
                     throw new LogicException("UNKNOWN_PRODUCT");
             }
             return new JArray { productType, name, count.ToString() };
+        }
+
+        /// <summary>
+        /// Exp counts within the level: the exp that ends a level raises the user to the next one
+        /// and the rest counts there; at the last level exp only adds up.
+        /// </summary>
+        internal static void AddExp(ServerUser user, int count)
+        {
+            var levelExp = JArray.Parse(LevelExpJson);
+            var row = user.Document.Read("levelAndExp", "");
+            var level = (int)row["level"];
+            var exp = (int)row["exp"] + count;
+            while (level <= levelExp.Count && exp >= (int)levelExp[level - 1])
+            {
+                exp -= (int)levelExp[level - 1];
+                level++;
+            }
+            row["level"] = level;
+            row["exp"] = exp;
+            user.Document.Write("levelAndExp", "", row);
         }
 
         /// <summary>

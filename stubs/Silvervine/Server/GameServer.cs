@@ -72,6 +72,7 @@ namespace SilvervineServerEngine.InProcess
             AIDuelCalls.Register(this);
             ChallengeCalls.Register(this);
             AccountCalls.Register(this);
+            DailyMissionCalls.Register(this);
             CardCalls.Register(this);
             DeckCalls.Register(this);
             CollectionCalls.Register(this);
@@ -80,6 +81,10 @@ namespace SilvervineServerEngine.InProcess
             MailCalls.Register(this);
             GuildCalls.Register(this);
             ShopCalls.Register(this);
+            InstantPVPCalls.Register(this);
+            RankingPVPCalls.Register(this);
+            RankingArenaCalls.Register(this);
+            LabArenaCalls.Register(this);
         }
 
         public void Handle(string category, string method, CallHandler handler)
@@ -153,6 +158,21 @@ namespace SilvervineServerEngine.InProcess
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// A message the server sends on its own to the user's connected clients (an inbox
+        /// message); lost when none is connected.
+        /// </summary>
+        public void Push(ServerUser user, JObject message)
+        {
+            foreach (var session in sessions.Values)
+            {
+                if (session.User == user)
+                {
+                    session.Send(message);
+                }
+            }
         }
 
         public ServerUser FindUserByToken(string token)

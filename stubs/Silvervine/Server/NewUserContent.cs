@@ -6,23 +6,26 @@ namespace SilvervineServerEngine.InProcess
     public static class NewUserContent
     {
         /// <summary>
-        /// Money by type (free amounts), leaders, cards, and the decks by slot.
+        /// Money by type (free amounts), leaders, cards, and the decks by slot: the client's
+        /// initial deck (InitialDeckData "StarterDeck") with its leader and cards.
         /// </summary>
         public static string Json = @"{
             ""level"": 1,
             ""money"": { ""Gold"": 1000, ""Gem"": 100 },
-            ""leaders"": [ ""WaspJanetVanDyne"" ],
+            ""leaders"": [ ""SpiderManPeterParker"" ],
             ""cards"": [
-                ""SpiderManPeterParker"", ""ThorThorOdinson"", ""SquirrelGirlDoreenAlleneGreen"",
-                ""DoctorStrangeStephenVincentStrange"", ""SpiderManSpiderPunkPeterParker"", ""IronManBlackAndGoldArmorTonyStark""
+                ""WaspJanetVanDyne"", ""WarMachineJamesRhodes"", ""SquirrelGirlDoreenAlleneGreen"", ""RhinoAlekseiMikhailovichSytsevich"",
+                ""StarLordPeterQuill"", ""VenomEdwardBrock"", ""LokiLaufeyson"", ""GhostRiderJohnathonBlaze"",
+                ""ThorThorOdinson"", ""DoctorStrangeStephenVincentStrange"", ""MassiveEarthquake"", ""AsgardianHerbalMedicine""
             ],
             ""decks"": [
                 {
-                    ""name"": ""Deck 1"",
-                    ""leaderName"": ""WaspJanetVanDyne"",
+                    ""name"": ""StarterDeck"",
+                    ""leaderName"": ""SpiderManPeterParker"",
                     ""cardNames"": [
-                        ""SpiderManPeterParker"", ""ThorThorOdinson"", ""SquirrelGirlDoreenAlleneGreen"",
-                        ""DoctorStrangeStephenVincentStrange"", ""SpiderManSpiderPunkPeterParker"", ""IronManBlackAndGoldArmorTonyStark""
+                        ""WaspJanetVanDyne"", ""WarMachineJamesRhodes"", ""SquirrelGirlDoreenAlleneGreen"", ""RhinoAlekseiMikhailovichSytsevich"",
+                        ""StarLordPeterQuill"", ""VenomEdwardBrock"", ""LokiLaufeyson"", ""GhostRiderJohnathonBlaze"",
+                        ""ThorThorOdinson"", ""DoctorStrangeStephenVincentStrange"", ""MassiveEarthquake"", ""AsgardianHerbalMedicine""
                     ]
                 }
             ]

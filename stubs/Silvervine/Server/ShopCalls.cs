@@ -13,10 +13,10 @@ namespace SilvervineServerEngine.InProcess
         /// its catalog, restocked every day; a shop with "refreshPrice" may be restocked by the
         /// user that many times a day, each for its price. An item costs "price" of the money
         /// "priceType", or is sold by the store as "toyProductId"; its "sellingType" says how
-        /// often: Once, Fixed (always), Periodic ("count" a day), TimeBonus ("count" free ones, one
-        /// every "bonusHours", besides the paid ones). It gives its products [type, name, count];
-        /// a RandomBox product opens that many of the box, each drawing "count" cards of the
-        /// box's cards by their weights. A card-by-gold item sells the cards it lists.
+        /// often: Once, Fixed (always), Periodic ("count" a day), TimeBonus ("count" free ones a
+        /// day, "bonusHours" apart, besides the paid ones). It gives its products [type, name,
+        /// count]; a RandomBox product opens that many of the box, each drawing "count" cards of
+        /// the box's cards by their weights. A card-by-gold item sells the cards it lists.
         /// </summary>
         public static string Json = @"{
             ""shops"": {

@@ -78,6 +78,7 @@ namespace SilvervineServerEngine.InProcess
                     history[key] = (bool?)history[key] == true || (i < stars.Count && (bool)stars[i]);
                 }
                 user.Document.Write("storyHistory", stageId, history);
+                DailyMissionCalls.Progress(user, "WinStage", stageId);
 
                 if (stageType == InfinityStageType)
                 {

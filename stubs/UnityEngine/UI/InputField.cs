@@ -260,6 +260,7 @@ namespace UnityEngine.UI
 
     // The content moves under the viewport as the game sets positions or velocity; the normalized
     // positions follow from the content's and the viewport's rects, as in the engine.
+    [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, IDragHandler, IScrollHandler
     {
         public enum MovementType

@@ -4,7 +4,7 @@ using Melvezo;
 using ZenviRen.Localization;
 using ZenviRen.UI.Modal;
 using ZenviRen.Sound;
-using ZenviRen.ChallengeModule;
+using static ZenviRen.ChallengeModule;
 
 namespace ZenviRen.UI.ArenaPreparation
 {

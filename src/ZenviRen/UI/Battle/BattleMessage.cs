@@ -1,11 +1,8 @@
 using EvtaRel;
-using Data;
 using Melvezo;
 using System.Xml.Serialization;
 using ZenviRen.Protocol;
 using ZenviRen.UI.Battle;
-using ZenviRen.UI.Lobby.Shop;
-using ZenviRen.UI.Store;
 
 namespace ZenviRen.UI.Battle
 {

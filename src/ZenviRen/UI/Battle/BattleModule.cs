@@ -10,7 +10,7 @@ namespace ZenviRen.UI.Battle
 	/// Battle menu module. It finds the mode buttons, shows new-content badges, applies unlock
 	/// states, and routes each mode button message to its scene, popup or state.
 	/// </summary>
-	public class BattleModule : Module
+	public partial class BattleModule : Module
 	{
 		[Injection]
 		private ZenviRen.ReddotIndicator.ReddotIndicatorModule indicatorModule;

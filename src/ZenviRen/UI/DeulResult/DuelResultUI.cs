@@ -8,7 +8,7 @@ using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using ZenviRen.Protocol;
 using ZenviRen.DuelScene;
-using ZenviRen.Presentation.SceneTransition;
+using static ZenviRen.Presentation.SceneTransition;
 using ZenviRen.Cutscene;
 using ZenviRen.UI.DuelResult;
 

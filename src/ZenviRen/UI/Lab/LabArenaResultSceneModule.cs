@@ -8,12 +8,12 @@ using ZenviRen.DuelScene;
 using ZenviRen.Protocol;
 using ZenviRen.UI.DuelResult;
 using ZenviRen.UI.Modal;
-using ZenviRen.UI.PVP.ResultView;
+using static ZenviRen.UI.PVP.ResultView;
 using ZenviRen.UI.Rank;
 using EvtaRel.Duel;
 using Melvezo;
 using IxmeZa;
-using MVStateModule;
+using static MVStateModule;
 using SELRINOR.Network;
 using SilvervineServerEngine;
 

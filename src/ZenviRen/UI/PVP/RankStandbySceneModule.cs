@@ -42,7 +42,7 @@ namespace ZenviRen.UI.PVP
 			ivrgsr.Dispatch();
 
 			// 배경
-			deckModule.InitCurrentDeck(DeckEditor.DeckType.Default);
+			deckModule.InitCurrentDeck(DeckType.Default);
 			RankStandByUI.InitializeDeck iums = new RankStandByUI.InitializeDeck();
 			iums.UseSelectButton = true;
 			iums.DeckInfo = deckModule.CurrentDeckInfo;

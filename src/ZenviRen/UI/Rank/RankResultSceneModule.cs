@@ -8,7 +8,7 @@ namespace ZenviRen.UI.Rank
 	using ZenviRen.DuelScene;
 	using ZenviRen.Protocol;
 	using static ZenviRen.Data.DB;
-	using ZenviRen.UI.PVP.ResultView;
+	using static ZenviRen.UI.PVP.ResultView;
 	using ZenviRen.UI.Modal;
 	using EvtaRel.Duel;
 	using ZenviRen.UI.DuelResult;

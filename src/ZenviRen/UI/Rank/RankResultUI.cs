@@ -1,8 +1,8 @@
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
-using ZenviRen.Presentation.SceneTransition;
+using static ZenviRen.Presentation.SceneTransition;
 using ZenviRen.Sound;
-using ZenviRen.UI.PlayRewardModule;
+using static ZenviRen.UI.PlayRewardModule;
 using ZenviRen.UI.StateSelector;
 using Melvezo;
 using IxmeZa;

@@ -1,11 +1,11 @@
-using ZenviRen.UI.DeckLeader;
+using static ZenviRen.UI.DeckLeader;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.UI.Modal;
-using ZenviRen.UI.ArenaPreparation.DeckCardList;
+using static ZenviRen.UI.ArenaPreparation.DeckCardList;
 using EvtaRel;
-using ZenviRen.DeckModule;
+using static ZenviRen.DeckModule;
 using EvtaRel.Data;
 using static ZenviRen.Data.DB;
 using ZenviRen.Sound;

@@ -15,7 +15,7 @@ namespace ZenviRen.UI.RankingArena
     /// Arena ranking screen: the season timer, the top-100 list (which grows as the player scrolls)
     /// and the reward tiers. It stays hidden until a Show message arrives.
     /// </summary>
-    public class RankingArenaInfoUI : MVUIPartBehaviour
+    public partial class RankingArenaInfoUI : MVUIPartBehaviour
     {
         public enum Tab
         {

@@ -9,7 +9,7 @@ namespace ZenviRen.UI.RankingArena
 	/// <summary>
 	/// One row of the top-100 list. Tapping it opens that player's deck details.
 	/// </summary>
-	public class RankingArenaRankScrollItem : ScrollItem
+	public partial class RankingArenaRankScrollItem : ScrollItem
     {
         [SceneObject("./")]
         Button button;

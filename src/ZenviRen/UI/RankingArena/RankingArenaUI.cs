@@ -15,7 +15,7 @@ using ZenviRen.UI.Tab;
 
 namespace ZenviRen.UI.RankingArena
 {
-    public class RankingArenaUI: MVUIPartBehaviour
+    public partial class RankingArenaUI: MVUIPartBehaviour
     {
         public enum Tab
         {

@@ -1,0 +1,11 @@
+using Melvezo;
+using ZenviRen.Localization;
+
+namespace ZenviRen.UI.RankingArena
+{
+    public partial class RankingArenaRankScrollItem
+    {
+        [SceneObject("./Text_Score")]
+        TextTranslator scoreText;
+    }
+}

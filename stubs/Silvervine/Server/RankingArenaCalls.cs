@@ -1,0 +1,49 @@
+// Stand-in for the game's server: the ranking arena, ranked PVP's last tier (category "RankingArena").
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace SilvervineServerEngine.InProcess
+{
+    public static class RankingArenaCalls
+    {
+        private const string Ranking = "rankingArena";
+        private const string Queue = "RankingArena";
+
+        public static void Register(GameServer server)
+        {
+            server.Handle("RankingArena", "ReadSeasonInfo", (session, arg) => { session.RequireUser(); return PVPSeasons.SeasonInfo(session.Server, Ranking); });
+            server.Handle("RankingArena", "ReadSeasonRecord", ReadSeasonRecord);
+            server.Handle("RankingArena", "ReadRanking", (session, arg) => PVPSeasons.ReadRanking(session, Ranking));
+            server.Handle("RankingArena", "ReadTopRanking", (session, arg) => PVPSeasons.ReadTopRanking(session, arg, Ranking));
+            server.Handle("RankingArena", "Wait", Wait);
+            server.Handle("RankingArena", "Cancel", (session, arg) => { PVPQueues.Cancel(session.Server, session.RequireUser(), Queue); return new JObject(); });
+            server.Handle("RankingArena", "Confirm", (session, arg) => { PVPQueues.Confirm(session.Server, session.RequireUser(), Queue); return new JObject(); });
+        }
+
+        /// <summary>
+        /// {} -> {record}: the user's record of the running season.
+        /// </summary>
+        private static JObject ReadSeasonRecord(ServerSession session, JObject arg)
+        {
+            var user = session.RequireUser();
+            return new JObject { ["record"] = PVPSeasons.RunningRecord(session.Server, user, Ranking) };
+        }
+
+        /// <summary>
+        /// {deckIndex} -> {}: in line with the deck of the slot; only for a user at ranked PVP's
+        /// last tier (NOT_QUALIFIED).
+        /// </summary>
+        private static JObject Wait(ServerSession session, JObject arg)
+        {
+            var user = session.RequireUser();
+            var ranked = user.Document.Read("seasonRecord", PVPSeasons.RankingPVP);
+            if (ranked == null || (string)ranked["tier"] != PVPSeasons.PVPTiers.Last())
+            {
+                throw new LogicException("NOT_QUALIFIED");
+            }
+            var deck = Decks.RequireUsable(user, (int)arg["deckIndex"]);
+            PVPQueues.Wait(session.Server, user, Queue, PVPSeasons.DeckInfo(user, deck), PVPSeasons.RunningRecord(session.Server, user, Ranking));
+            return new JObject();
+        }
+    }
+}

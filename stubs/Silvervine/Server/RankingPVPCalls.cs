@@ -1,0 +1,100 @@
+// Stand-in for the game's server: ranked PVP matchmaking and its record (category "RankingPVP", and its "Testing" calls).
+using System;
+using Newtonsoft.Json.Linq;
+
+namespace SilvervineServerEngine.InProcess
+{
+    public static class RankingPVPCalls
+    {
+        private const string Queue = "RankingPVP";
+
+        public static void Register(GameServer server)
+        {
+            server.Handle("RankingPVP", "Wait", Wait);
+            server.Handle("RankingPVP", "Cancel", Cancel);
+            server.Handle("RankingPVP", "Confirm", Confirm);
+            server.Handle("Testing", "IncreaseRankingPVPWin", IncreaseWin);
+            server.Handle("Testing", "IncreaseRankingPVPLose", IncreaseLose);
+            server.Handle("Testing", "ClearRankingPVPRecord", ClearRecord);
+        }
+
+        /// <summary>
+        /// {deckIndex} -> {}: in line with the deck of the slot and the user's record.
+        /// </summary>
+        private static JObject Wait(ServerSession session, JObject arg)
+        {
+            var user = session.RequireUser();
+            var deck = Decks.RequireUsable(user, (int)arg["deckIndex"]);
+            PVPQueues.Wait(session.Server, user, Queue, PVPSeasons.DeckInfo(user, deck), user.Document.Read("seasonRecord", PVPSeasons.RankingPVP));
+            return new JObject();
+        }
+
+        private static JObject Cancel(ServerSession session, JObject arg)
+        {
+            PVPQueues.Cancel(session.Server, session.RequireUser(), Queue);
+            return new JObject();
+        }
+
+        private static JObject Confirm(ServerSession session, JObject arg)
+        {
+            PVPQueues.Confirm(session.Server, session.RequireUser(), Queue);
+            return new JObject();
+        }
+
+        /// <summary>
+        /// {} -> {userPatch}: a win: a trophy more, and at the tier's trophy count the next tier
+        /// with none. The last tier keeps its trophies.
+        /// </summary>
+        private static JObject IncreaseWin(ServerSession session, JObject arg)
+        {
+            var user = session.RequireUser();
+            var record = Record(user);
+            var index = Array.IndexOf(PVPSeasons.PVPTiers, (string)record["tier"]);
+            record["win"] = (int)record["win"] + 1;
+            record["lastWin"] = true;
+            if (index < PVPSeasons.PVPTiers.Length - 1)
+            {
+                record["tierScore"] = (int)record["tierScore"] + 1;
+                if ((int)record["tierScore"] >= PVPSeasons.PVPTierTrophies[index])
+                {
+                    record["tier"] = PVPSeasons.PVPTiers[index + 1];
+                    record["tierScore"] = 0;
+                }
+            }
+            user.Document.Write("seasonRecord", PVPSeasons.RankingPVP, record);
+            return Patch(user);
+        }
+
+        /// <summary>
+        /// {} -> {userPatch}: a loss: a trophy less, never below none.
+        /// </summary>
+        private static JObject IncreaseLose(ServerSession session, JObject arg)
+        {
+            var user = session.RequireUser();
+            var record = Record(user);
+            record["lose"] = (int)record["lose"] + 1;
+            record["lastWin"] = false;
+            record["tierScore"] = Math.Max(0, (int)record["tierScore"] - 1);
+            user.Document.Write("seasonRecord", PVPSeasons.RankingPVP, record);
+            return Patch(user);
+        }
+
+        private static JObject ClearRecord(ServerSession session, JObject arg)
+        {
+            var user = session.RequireUser();
+            user.Document.Remove("seasonRecord", PVPSeasons.RankingPVP);
+            return Patch(user);
+        }
+
+        private static JObject Record(ServerUser user)
+        {
+            return user.Document.Read("seasonRecord", PVPSeasons.RankingPVP)
+                ?? PVPSeasons.NewRecord(PVPSeasons.RankingPVP, PVPSeasons.PVPTiers[0]);
+        }
+
+        private static JObject Patch(ServerUser user)
+        {
+            return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
+        }
+    }
+}
