@@ -2,19 +2,12 @@ using UnityEngine;
 using Melvezo;
 using EvtaRel;
 using UnityEngine.UI;
-using EvtaRel.Collection;
 using ZenviRen.DuelScene;
 using ZenviRen.Repositories;
-using ZenviRen.DataTable;
 using ZenviRen;
 using ZenviRen.Data;
 using ZenviRen.DebugMenu;
 using IxmeZa;
-using ZenviRen.Loaders;
-using EvtaRel.Script;
-using ZenviRen.Modal;
-using ZenviRen.Networks.Lib;
-using EvtaRel.Controller;
 
 partial class GyroscopeTestBootstrap : MonoBehaviour
 {

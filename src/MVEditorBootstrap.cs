@@ -78,11 +78,13 @@ public class MVEditorBootstrap : IBootstrap
         GameSystem.RegisterModule(new CardModule());
         GameSystem.RegisterModule(new TutorialModule());
         GameSystem.RegisterModule(new TestingModule());
+        GameSystem.RegisterModule(new DebugInfoCanvasController());
         GameSystem.RegisterModule(new ZenviRen.Sound.SoundSceneController());
         GameSystem.RegisterModule(new ZenviRen.Sound.SoundModule());
         GameSystem.RegisterModule(new MailModule());
         GameSystem.RegisterModule(new EventModeModule());
         GameSystem.RegisterModule(new BoosterModule());
         GameSystem.RegisterModule(new HttpModule());
+        GameSystem.RegisterModule(new RankingManagerModule());
     }
 }

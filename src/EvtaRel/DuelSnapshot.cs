@@ -7,7 +7,7 @@ namespace EvtaRel
     /// The duel saved on the device so that it can be taken up again: one file under the
     /// application's persistent data folder.
     /// </summary>
-    public static class DuelSnapshot
+    public static partial class DuelSnapshot
     {
         const string FILE_NAME = "DuelSnapshot.json";
 

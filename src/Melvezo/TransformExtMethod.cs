@@ -223,6 +223,14 @@ namespace Melvezo
         }
 
         /// <summary>
+        /// Puts the child under this object; worldPositionStays as Transform.SetParent.
+        /// </summary>
+        public static void AttachChild(this GameObject gameObj, GameObject child, bool worldPositionStays)
+        {
+            child.transform.SetParent(gameObj.transform, worldPositionStays);
+        }
+
+        /// <summary>
         /// A copy of the object under that name, at the root until it is given a parent.
         /// </summary>
         public static GameObject Clone(this GameObject gameObj, string name)

@@ -32,7 +32,7 @@ namespace ZenviRen
 
             string env = Melvezo.GameSystem.Config.Get("FeatureMatrix");
             // Dev-only instructions run only when FeatureMatrix is "Dev" or "Master".
-            isDev = env.Equals("Dev") || env.Equals("Master");
+            isDev = env == "Dev" || env == "Master";
         }
 
         public override void StartDuel()

@@ -46,8 +46,8 @@ namespace ZenviRen
             public bool IsOpen;
         }
 
-        const string CLEARED_KEY_PREFIX = "Tutorial_";
-        const string SKIP_ALL_KEY = "TutorialSkipAll";
+        internal const string CLEARED_KEY_PREFIX = "Tutorial_";
+        internal const string SKIP_ALL_KEY = "TutorialSkipAll";
         const string TUTORIAL_CANVAS_NAME = "UITutorialCanvas";
 
         GameObject tutorialCanvas;

@@ -26,6 +26,18 @@ namespace UnityEngine
     {
         const string CompanyName = "DefaultCompany";
 
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        // Raised by every Debug log line, after it is written.
+        public static event LogCallback logMessageReceived;
+
+        internal static void RaiseLogMessage(string condition, string stackTrace, LogType type)
+        {
+            var handler = logMessageReceived;
+            if (handler != null)
+                handler(condition, stackTrace, type);
+        }
+
         static string s_PersistentDataPath;
         static int s_TargetFrameRate = -1;
 

@@ -32,6 +32,7 @@ namespace UnityEngine
         public static void LogException(Exception exception, Object context)
         {
             Console.Out.WriteLine("[" + LogType.Exception + "] " + exception);
+            Application.RaiseLogMessage(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
         }
 
         // As in a player built without assertions, the call is compiled away.
@@ -45,6 +46,7 @@ namespace UnityEngine
         static void Write(LogType type, object message)
         {
             Console.Out.WriteLine("[" + type + "] " + (message == null ? "Null" : message.ToString()));
+            Application.RaiseLogMessage(message == null ? "Null" : message.ToString(), "", type);
         }
     }
 }

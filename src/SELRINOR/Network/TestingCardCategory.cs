@@ -18,5 +18,10 @@ namespace SELRINOR.Network
         {
             Call("AddMany", new TestingCard_AddMany.Arg(cardNames, count), callback, errorCallback);
         }
+
+        public void SetLevelAsync(CardName cardName, int level, Action<TestingCard_SetLevel.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("SetLevel", new TestingCard_SetLevel.Arg(cardName, level), callback, errorCallback);
+        }
     }
 }

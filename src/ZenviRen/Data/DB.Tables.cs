@@ -37,6 +37,7 @@ namespace ZenviRen.Data
             CutsceneDataRepository = new CutsceneDataRepository();
             TipSentenceDataRepository = new TipSentenceDataRepository();
             LeaderSpeechDataRepository = new LeaderSpeechDataRepository();
+            TutorialDataRepository = new TutorialDataRepository();
         }
 
         /// <summary>

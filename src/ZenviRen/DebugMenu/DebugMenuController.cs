@@ -760,7 +760,7 @@ namespace ZenviRen.DebugMenu {
             AIMode myAiMode = myPlayerNo != PlayerNo.Player1 ? opponentAiMode : AIMode.Smart;
             AIMode oppPet = myPlayerNo != PlayerNo.Player1 ? AIMode.Disable : opponentAiMode;
             DuelSceneParameter parameter = new DuelSceneParameter();
-            DuelParameter duelParameter = DuelParameterFactory.Create(DuelType.PVE, myPlayerNo, new Leader[] {
+            DuelParameter duelParameter = DuelParameterFactory.Create(DuelType.PVE, myPlayerNo, new EvtaRel.Duel.Leader[] {
                     myLeaderPet,
                     oppLeaderPet,
                 },

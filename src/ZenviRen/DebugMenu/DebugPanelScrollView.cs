@@ -13,7 +13,7 @@ namespace ZenviRen.DebugMenu
         /// Creates one button under the scroll content. Its GameObject name equals the label, which
         /// GetButton matches on.
         /// </summary>
-        public void RegisterButton(string buttonName, UnityAction onClickFunction, Color color)
+        public void RegisterButton(string buttonName, UnityAction onClickFunction, Color buttonColor)
         {
             UnityEngine.GameObject newObject = Instantiate(debugButtonPrefap, new Vector3(0, 0, 0), debugButtonPrefap.transform.rotation);
             newObject.name = buttonName;
@@ -31,7 +31,7 @@ namespace ZenviRen.DebugMenu
             text.CheckDefaultFont().text = buttonName;
 
             var image = newObject.FindChildByName<Image>("BG");
-            image.color = color;
+            image.color = buttonColor;
         }
 
         /// <summary>

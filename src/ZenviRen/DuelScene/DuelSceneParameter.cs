@@ -84,9 +84,16 @@ namespace ZenviRen.DuelScene
 
     public class CampaignDuelSceneParameter : DuelSceneParameter
     {
+        /// <summary>
+        /// The stage had never been cleared when the duel was made.
+        /// </summary>
+        public bool NeverClearedBefore { get; private set; }
+
         public CampaignDuelSceneParameter(string myName, string opponentName, int stageId)
             : base(myName, opponentName, stageId)
         {
+            var query = new StoryHistoryModule.GetMaxFinishedQuery(EvtaRel.Duel.DuelType.CampaignStage);
+            NeverClearedBefore = !query.Query() || query.LastID < stageId;
         }
 
         public CampaignStageData StageData

@@ -9,10 +9,9 @@ namespace ZenviRen.PVPEntranceScene
     using Melvezo;
     using IxmeZa;
     using static ZenviRen.Data.DB;
-    using ZenviRen.UI.CardUi;
     using EvtaRel.Duel;
     using ZenviRen.Localization;
-    using ZenviRen.PVPEntranceScene.EntranceMessage;
+    using static ZenviRen.PVPEntranceScene.EntranceMessage;
 
     public class EntranceEditor : MonoBehaviour
     {

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using ZenviRen;
 using Melvezo;
-using MVStateModule;
+using static MVStateModule;
 using ZenviRen.Localization;
 
 namespace ZenviRen.UI

@@ -1,6 +1,5 @@
 using Melvezo;
 using ZenviRen.UI.StateSelector;
-using ZenviRen.UI.DeulResult;
 using ZenviRen.UI.UIPointerHandler;
 using static ZenviRen.Data.DB;
 using ZenviRen.Data;

@@ -106,7 +106,7 @@ namespace SilvervineServerEngine.InProcess
             return null;
         }
 
-        private static int SeasonNumber(GameServer server, Timestamp now)
+        internal static int SeasonNumber(GameServer server, Timestamp now)
         {
             return (int)((now - SeasonStart(server, 1)).Ticks / SeasonLength.Ticks) + 1;
         }

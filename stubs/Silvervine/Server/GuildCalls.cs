@@ -93,6 +93,10 @@ namespace SilvervineServerEngine.InProcess
             server.Handle("GuildChat", "Post", Post);
             server.Handle("GuildChat", "RequestCard", RequestCard);
             server.Handle("GuildChat", "SupportCard", SupportCard);
+            server.Handle("Testing", "EnforceSetGuildLevelAndExp", EnforceSetLevelAndExp);
+            server.Handle("Testing", "AddGuildExp", AddExp);
+            server.Handle("Testing", "ForceDummyUserJoinGuild", DummyUserJoin);
+            server.Handle("Testing", "ForceRemoveCardRequest", RemoveCardRequest);
         }
 
         /// <summary>
@@ -462,6 +466,70 @@ namespace SilvervineServerEngine.InProcess
                 ["userPatch"] = JObject.FromObject(user.Document.TakePatch()),
                 ["chat"] = chat.DeepClone(),
             };
+        }
+
+        /// <summary>
+        /// {level, exp} -> {userPatch}: the user's guild is at the level with the exp in it
+        /// (INVALID_LEVEL).
+        /// </summary>
+        private static JObject EnforceSetLevelAndExp(ServerSession session, JObject arg)
+        {
+            var guild = RequireGuild(session);
+            var level = (int)arg["level"];
+            if (!JArray.Parse(LevelJson).Any(data => (int)data["level"] == level) || (int)arg["exp"] < 0)
+            {
+                throw new LogicException("INVALID_LEVEL");
+            }
+            guild.Level = level;
+            guild.Exp = (int)arg["exp"];
+            return new JObject { ["userPatch"] = JObject.FromObject(session.User.Document.TakePatch()) };
+        }
+
+        /// <summary>
+        /// {exp} -> {userPatch}: the user's guild gains the exp, rising in level with it.
+        /// </summary>
+        private static JObject AddExp(ServerSession session, JObject arg)
+        {
+            GainExp(RequireGuild(session), (int)arg["exp"]);
+            return new JObject { ["userPatch"] = JObject.FromObject(session.User.Document.TakePatch()) };
+        }
+
+        /// <summary>
+        /// {count} -> {userPatch}: that many new users join the user's guild, as long as it has
+        /// room (GUILD_FULL).
+        /// </summary>
+        private static JObject DummyUserJoin(ServerSession session, JObject arg)
+        {
+            var guild = RequireGuild(session);
+            for (var i = 0; i < (int)arg["count"]; i++)
+            {
+                if (guild.Members.Count >= MemberCount(guild))
+                {
+                    throw new LogicException("GUILD_FULL");
+                }
+                Join(guild, session.Server.CreateUser("Dummy" + (session.Server.Users.Count() + 1)));
+            }
+            return new JObject { ["userPatch"] = JObject.FromObject(session.User.Document.TakePatch()) };
+        }
+
+        /// <summary>
+        /// {} -> {userPatch}: the user's card request ends now; the user may ask again.
+        /// </summary>
+        private static JObject RemoveCardRequest(ServerSession session, JObject arg)
+        {
+            var user = session.RequireUser();
+            var request = user.Document.Read("cardRequest", "");
+            var guild = FindGuildOf(session.Server, user);
+            if (request != null && guild != null)
+            {
+                var chat = guild.Chat.FirstOrDefault(c => (long)c["chatIndex"] == (long)request["chatIndex"]);
+                if (chat != null)
+                {
+                    chat["expire"] = ServerClock.Now.RawValue;
+                }
+            }
+            user.Document.Remove("cardRequest", "");
+            return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
         }
 
         private static void Join(Guild guild, ServerUser user)

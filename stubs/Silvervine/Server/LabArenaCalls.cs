@@ -15,7 +15,7 @@ namespace SilvervineServerEngine.InProcess
 
         public static void Register(GameServer server)
         {
-            server.Handle("LabArena", "ReadSeasonInfo", (session, arg) => { session.RequireUser(); return PVPSeasons.SeasonInfo(session.Server, Ranking); });
+            server.Handle("LabArena", "ReadSeasonInfo", (session, arg) => { session.RequireUser(); return PVPSeasons.SeasonInfo(Ranking); });
             server.Handle("LabArena", "ReadSeasonRecord", ReadSeasonRecord);
             server.Handle("LabArena", "ReadRanking", (session, arg) => PVPSeasons.ReadRanking(session, Ranking));
             server.Handle("LabArena", "ReadTopRanking", (session, arg) => PVPSeasons.ReadTopRanking(session, arg, Ranking));
@@ -32,7 +32,7 @@ namespace SilvervineServerEngine.InProcess
         private static JObject ReadSeasonRecord(ServerSession session, JObject arg)
         {
             var user = session.RequireUser();
-            return new JObject { ["record"] = PVPSeasons.RunningRecord(session.Server, user, Ranking) };
+            return new JObject { ["record"] = PVPSeasons.RunningRecord(user, Ranking) };
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace SilvervineServerEngine.InProcess
         private static JObject ReadRewardInfo(ServerSession session, JObject arg)
         {
             var user = session.RequireUser();
-            var record = PVPSeasons.FindUnrewardedRecord(session.Server, user, Ranking);
+            var record = PVPSeasons.FindUnrewardedRecord(user, Ranking);
             return new JObject
             {
                 ["available"] = record != null,
@@ -57,7 +57,7 @@ namespace SilvervineServerEngine.InProcess
         private static JObject ReceiveReward(ServerSession session, JObject arg)
         {
             var user = session.RequireUser();
-            var record = PVPSeasons.FindUnrewardedRecord(session.Server, user, Ranking);
+            var record = PVPSeasons.FindUnrewardedRecord(user, Ranking);
             if (record == null)
             {
                 throw new LogicException("NO_REWARD");
@@ -84,7 +84,7 @@ namespace SilvervineServerEngine.InProcess
             {
                 throw new LogicException("INVALID_DECK");
             }
-            PVPQueues.Wait(session.Server, user, Queue, PVPSeasons.DeckInfo(user, deck), PVPSeasons.RunningRecord(session.Server, user, Ranking));
+            PVPQueues.Wait(session.Server, user, Queue, PVPSeasons.DeckInfo(user, deck), PVPSeasons.RunningRecord(user, Ranking));
             return new JObject();
         }
     }

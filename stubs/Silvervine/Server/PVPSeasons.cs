@@ -9,9 +9,10 @@ namespace SilvervineServerEngine.InProcess
     public static class PVPSeasons
     {
         /// <summary>
-        /// A season lasts a week from Monday 00:00 UTC; the week the server started is season 1.
+        /// A season lasts a week from Monday 00:00 UTC, numbered from the week of 2000-01-03.
         /// </summary>
         public static readonly TimeSpan SeasonLength = TimeSpan.FromDays(7);
+        private static readonly Timestamp FirstSeasonStart = Timestamp.FromDateTime(new DateTime(2000, 1, 3, 0, 0, 0, DateTimeKind.Utc), Timezone.UTC);
 
         public const int RankingPageSize = 20;
         public const int NearbyRange = 5;
@@ -43,33 +44,31 @@ namespace SilvervineServerEngine.InProcess
             return new KeyValuePair<string, int>(name, minScore);
         }
 
-        public static int SeasonNumber(GameServer server, Timestamp now)
+        public static int SeasonNumber(Timestamp now)
         {
-            return (int)((now - SeasonStart(server, 1)).Ticks / SeasonLength.Ticks) + 1;
+            return (int)((now - FirstSeasonStart).Ticks / SeasonLength.Ticks) + 1;
         }
 
-        public static Timestamp SeasonStart(GameServer server, int number)
+        public static Timestamp SeasonStart(int number)
         {
-            var started = server.StartedAt.ToDateTime(Timezone.UTC).Date;
-            var monday = started.AddDays(-(((int)started.DayOfWeek + 6) % 7));
-            return Timestamp.FromDateTime(DateTime.SpecifyKind(monday, DateTimeKind.Utc), Timezone.UTC) + TimeSpan.FromTicks(SeasonLength.Ticks * (number - 1));
+            return FirstSeasonStart + TimeSpan.FromTicks(SeasonLength.Ticks * (number - 1));
         }
 
         /// <summary>
         /// "ranking:number" of the running season.
         /// </summary>
-        public static string RunningSeasonKey(GameServer server, string ranking)
+        public static string RunningSeasonKey(string ranking)
         {
-            return ranking + ":" + SeasonNumber(server, ServerClock.Now);
+            return ranking + ":" + SeasonNumber(ServerClock.Now);
         }
 
         /// <summary>
         /// {lastSeason, schedule} of the running season.
         /// </summary>
-        public static JObject SeasonInfo(GameServer server, string ranking)
+        public static JObject SeasonInfo(string ranking)
         {
-            var number = SeasonNumber(server, ServerClock.Now);
-            var start = SeasonStart(server, number);
+            var number = SeasonNumber(ServerClock.Now);
+            var start = SeasonStart(number);
             var end = start + SeasonLength;
             return new JObject
             {
@@ -97,9 +96,9 @@ namespace SilvervineServerEngine.InProcess
         /// The record of the running season; a user without one starts at the lowest tier with no
         /// score (not written until it changes).
         /// </summary>
-        public static JObject RunningRecord(GameServer server, ServerUser user, string ranking)
+        public static JObject RunningRecord(ServerUser user, string ranking)
         {
-            var key = RunningSeasonKey(server, ranking);
+            var key = RunningSeasonKey(ranking);
             return ReadRecord(user, key) ?? NewRecord(key, TierOf(ranking, 0));
         }
 
@@ -173,7 +172,7 @@ namespace SilvervineServerEngine.InProcess
         public static JObject ReadRanking(ServerSession session, string ranking)
         {
             var user = session.RequireUser();
-            var rankers = Ranking(session.Server, RunningSeasonKey(session.Server, ranking));
+            var rankers = Ranking(session.Server, RunningSeasonKey(ranking));
             var top = rankers.Take(RankingPageSize).ToList();
             var mine = rankers.FirstOrDefault(ranker => (long)ranker["userId"] == user.Id);
             var nearby = new List<JObject>();
@@ -199,7 +198,7 @@ namespace SilvervineServerEngine.InProcess
         {
             session.RequireUser();
             var from = (int)arg["from"];
-            var page = Ranking(session.Server, RunningSeasonKey(session.Server, ranking)).Skip(Math.Max(0, from - 1)).Take(RankingPageSize).ToList();
+            var page = Ranking(session.Server, RunningSeasonKey(ranking)).Skip(Math.Max(0, from - 1)).Take(RankingPageSize).ToList();
             return new JObject
             {
                 ["result"] = new JArray(page),
@@ -219,9 +218,9 @@ namespace SilvervineServerEngine.InProcess
         /// <summary>
         /// The user's record of an ended season whose reward is still there, the latest first.
         /// </summary>
-        public static JObject FindUnrewardedRecord(GameServer server, ServerUser user, string ranking)
+        public static JObject FindUnrewardedRecord(ServerUser user, string ranking)
         {
-            var running = SeasonNumber(server, ServerClock.Now);
+            var running = SeasonNumber(ServerClock.Now);
             return user.Document.ReadAll("seasonRecord")
                 .Where(record => ((string)record["rankingName"] ?? "").StartsWith(ranking + ":") && (bool?)record["rewarded"] != true)
                 .Select(record => new { record, number = SeasonOf((string)record["rankingName"]) })

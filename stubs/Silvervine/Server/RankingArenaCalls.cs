@@ -11,7 +11,7 @@ namespace SilvervineServerEngine.InProcess
 
         public static void Register(GameServer server)
         {
-            server.Handle("RankingArena", "ReadSeasonInfo", (session, arg) => { session.RequireUser(); return PVPSeasons.SeasonInfo(session.Server, Ranking); });
+            server.Handle("RankingArena", "ReadSeasonInfo", (session, arg) => { session.RequireUser(); return PVPSeasons.SeasonInfo(Ranking); });
             server.Handle("RankingArena", "ReadSeasonRecord", ReadSeasonRecord);
             server.Handle("RankingArena", "ReadRanking", (session, arg) => PVPSeasons.ReadRanking(session, Ranking));
             server.Handle("RankingArena", "ReadTopRanking", (session, arg) => PVPSeasons.ReadTopRanking(session, arg, Ranking));
@@ -26,7 +26,7 @@ namespace SilvervineServerEngine.InProcess
         private static JObject ReadSeasonRecord(ServerSession session, JObject arg)
         {
             var user = session.RequireUser();
-            return new JObject { ["record"] = PVPSeasons.RunningRecord(session.Server, user, Ranking) };
+            return new JObject { ["record"] = PVPSeasons.RunningRecord(user, Ranking) };
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace SilvervineServerEngine.InProcess
                 throw new LogicException("NOT_QUALIFIED");
             }
             var deck = Decks.RequireUsable(user, (int)arg["deckIndex"]);
-            PVPQueues.Wait(session.Server, user, Queue, PVPSeasons.DeckInfo(user, deck), PVPSeasons.RunningRecord(session.Server, user, Ranking));
+            PVPQueues.Wait(session.Server, user, Queue, PVPSeasons.DeckInfo(user, deck), PVPSeasons.RunningRecord(user, Ranking));
             return new JObject();
         }
     }

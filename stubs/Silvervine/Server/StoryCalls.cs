@@ -47,7 +47,8 @@ namespace SilvervineServerEngine.InProcess
 
         /// <summary>
         /// {stageType, stageId, finishRecord, star} -> {userPatch}: ends the stage's duel. A win
-        /// raises the stage type's furthest cleared stage, and the stars won are kept per stage.
+        /// raises the stage type's furthest cleared stage, the stars won are kept per stage, and the
+        /// stage's win rewards come as a mail.
         /// </summary>
         private static JObject Finish(ServerSession session, JObject arg)
         {
@@ -71,7 +72,9 @@ namespace SilvervineServerEngine.InProcess
                 user.Document.Write("story", stageType, story);
 
                 var stars = arg["star"] as JArray ?? new JArray();
-                var history = user.Document.Read("storyHistory", stageId) ?? new JObject { ["stageId"] = stageId };
+                var history = user.Document.Read("storyHistory", stageId);
+                var firstWin = history == null;
+                history = history ?? new JObject { ["stageId"] = stageId };
                 for (var i = 0; i < 3; i++)
                 {
                     var key = "star" + (i + 1);
@@ -79,6 +82,7 @@ namespace SilvervineServerEngine.InProcess
                 }
                 user.Document.Write("storyHistory", stageId, history);
                 DailyMissionCalls.Progress(user, "WinStage", stageId);
+                StageRewards.GiveWin(user, stageType, stageId, firstWin);
 
                 if (stageType == InfinityStageType)
                 {

@@ -211,7 +211,7 @@ namespace ZenviRen.UI.ArenaPreparation
         {
             // Invokes the change event, so OnTabValueChanged sends a RefreshCall for the initial
             // tab as a user tap would.
-            tabUI.SetIndex(msg.Index, isInvokeEvent: true);
+            tabUI.SetIndex(msg.Index, useEvent: true);
             inputBlock.SetActive(false);
         }
 

@@ -27,7 +27,7 @@ namespace ZenviRen.UI.ArenaPreparation
             // an item.
             yield return WaitFor.FixedUpdate();
             // The first rank snaps to the top. Any other rank is centred in view.
-            scrollRect.MoveToItem(msg.startIndex, msg.startIndex == 0 ? MVScrollRect.SnapPosition.Start : MVScrollRect.SnapPosition.Center);
+            scrollRect.MoveToItem(msg.startIndex, msg.startIndex == 0 ? MVScrollRect.SnapPosition.Front : MVScrollRect.SnapPosition.Center);
         }
     }
 }

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using EvtaRel;
 using UnityEngine;
 using ZenviRen.UI.StateSelector;
+using ZenviRen.Localization;
 using ZenviRen.UI.Modal;
 using ZenviRen.Sound;
 
@@ -26,7 +27,7 @@ namespace ZenviRen.UI.ArenaPreparation
             public int Win;
             public int Lose;
             public int Score;
-            public DeckInfo DeckInfo;
+            public EvtaRel.DeckInfo DeckInfo;
             public bool IsMyData;
         }
         [SceneObject("./")] private Button button;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenviRen.UI.StateSelector;
+using ZenviRen.Localization;
 
 namespace ZenviRen.UI.ArenaPreparation
 {

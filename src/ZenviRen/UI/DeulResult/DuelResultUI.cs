@@ -224,13 +224,13 @@ namespace ZenviRen.UI.DeulResult
 			else if (msg.InfinityResultData != null)
 			{
 				infinityRewardUI.Initialize(
-					stageID: msg.StageDataBase.ID,
+					stageId: msg.StageDataBase.ID,
 					rank: msg.InfinityResultData.Rank,
 					turn: msg.InfinityResultData.Turn,
-					rankNewRecord: msg.InfinityResultData.RankNewRecord,
-					waveNewRecord: msg.InfinityResultData.WaveNewRecord,
-					turnNewRecord: msg.InfinityResultData.TurnNewRecord,
-					totalRewadList: msg.InfinityResultData.TotalRewardList);
+					rankRecord: msg.InfinityResultData.RankNewRecord,
+					waveRecord: msg.InfinityResultData.WaveNewRecord,
+					turnRecord: msg.InfinityResultData.TurnNewRecord,
+					totalRewardList: msg.InfinityResultData.TotalRewardList);
 
 				InitializeBackground(msg.StageDataBase);
 				InitializeTitle(msg.IsWin, msg.DuelType, msg.StageDataBase);

@@ -3,7 +3,6 @@ using Melvezo;
 using EvtaRel;
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
-using ZenviRen.LocalNotificationModule;
 using ZenviRen.Sound;
 using ZenviRen.Localization;
 using IxmeZa;

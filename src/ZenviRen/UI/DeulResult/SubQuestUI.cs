@@ -4,7 +4,6 @@ using EvtaRel;
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using IxmeZa;
-using ZenviRen.LocalNotificationModule;
 using ZenviRen.Sound;
 using ZenviRen.Localization;
 using UnityEngine;

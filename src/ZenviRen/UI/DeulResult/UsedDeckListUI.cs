@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using Melvezo;
 using static ZenviRen.Data.DB;
+using EvtaRel;
 using EvtaRel.Data;
-using ZenviRen.LocalNotificationModule;
 using ZenviRen.Localization;
 using ZenviRen.Sound;
 using UnityEngine;

@@ -11,7 +11,7 @@ namespace ZenviRen.UI.DuelResult
     /// <summary>
     /// Hidden on Awake and shown only when Init receives data.
     /// </summary>
-    public class ChallengeRewardsUI : MVUIPartBehaviour
+    public partial class ChallengeRewardsUI : MVUIPartBehaviour
     {
         [SceneObject("./RankNumberText")]
         Text rankNumberText;

@@ -8,7 +8,7 @@ using static ZenviRen.Sound.SoundModule;
 
 namespace ZenviRen.UI.DuelResult
 {
-    public class InfinityRewardUI : MVUIPartBehaviour
+    public partial class InfinityRewardUI : MVUIPartBehaviour
     {
         [SceneObject("./RankNumberText")]
         private Text rankText = null;

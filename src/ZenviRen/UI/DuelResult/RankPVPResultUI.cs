@@ -4,6 +4,7 @@ using Melvezo;
 using ZenviRen;
 using ZenviRen.UI.StateSelector;
 using ZenviRen.UI.DeulResult;
+using EvtaRel;
 using ZenviRen.Data;
 using UnityEngine;
 using UnityEngine.UI;

@@ -53,7 +53,7 @@ namespace ZenviRen.UI.Lab
         private void InitializeLabArenaResultUI()
         {
             // Any player number other than A reads playerB's info.
-            var myInfo = myPlayerNo == EvtaRel.PlayerNo.A ? dsParam.RoomInfo.playerA : dsParam.RoomInfo.playerB;
+            var myInfo = myPlayerNo == EvtaRel.PlayerNo.Player1 ? dsParam.RoomInfo.playerA : dsParam.RoomInfo.playerB;
 
             var deckInfo = myInfo.deckInfo;
             var leaderCard = deckInfo.LeaderCard;
@@ -150,8 +150,8 @@ namespace ZenviRen.UI.Lab
 
             playReward.PlayPresentation();
             VoiceHelper.PlayVoice(leaderCard
-                                , isWin ? VoiceHelper.VoiceType.Battlewinning
-                                        : VoiceHelper.VoiceType.Battlelose
+                                , isWin ? VoiceHelper.VoiceType.MatchWin
+                                        : VoiceHelper.VoiceType.MatchLoss
                                 , -1
                                 , 0f);
         }
@@ -240,7 +240,7 @@ namespace ZenviRen.UI.Lab
         private void Handler(RankResultUI.GoToMenu msg)
         {
             // Does nothing once the season is over.
-            if (labArenaModule.IsRunningSeason())
+            if (labArenaModule.IsRunningSeason(true))
             {
                 var changeSceneMsg = new SwitchToContentsDeckEditor();
                 changeSceneMsg.DeckType = DeckType.Laboratory_Arena;
@@ -253,7 +253,7 @@ namespace ZenviRen.UI.Lab
         {
             // isStartRanking is never reset here, so a result screen sends at most one matching
             // request, however often the button is pressed.
-            if (isStartRanking == false && labArenaModule.IsRunningSeason())
+            if (isStartRanking == false && labArenaModule.IsRunningSeason(true))
             {
                 var duelType = DuelType.LabArena;
                 var dmsg = new SwitchToMatching(duelType);

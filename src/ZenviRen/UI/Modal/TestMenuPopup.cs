@@ -31,7 +31,7 @@ namespace ZenviRen.UI.Modal
     /// Developer test menu. The main list opens submenus whose buttons call the testing module,
     /// module messages or local prefs, then show brief result text.
     /// </summary>
-    public class TestMenuPopup : MVUIPartBehaviour
+    public partial class TestMenuPopup : MVUIPartBehaviour
     {
         /// <summary>
         /// Injected testing module used by most of the buttons.
@@ -1733,7 +1733,7 @@ namespace ZenviRen.UI.Modal
                 yield return waitMsg;
 
                 // The first failed start or finish stops the run. Later stages are not attempted.
-                if (waitMsg.Message.Success == false)
+                if (waitMsg.Msg.Success == false)
                 {
                     // Stops the loop on the first failure.
                     break;

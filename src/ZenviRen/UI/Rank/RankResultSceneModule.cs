@@ -206,7 +206,7 @@ namespace ZenviRen.UI.Rank
 			this.playReward.Initialize(this.rewards);
 			this.playReward.PlayPresentation();
 
-			VoiceHelper.PlayVoice(myLeaderCard, this.isWin ? VoiceHelper.VoiceType.Win : VoiceHelper.VoiceType.Lose);
+			VoiceHelper.PlayVoice(myLeaderCard, this.isWin ? VoiceHelper.VoiceType.MatchWin : VoiceHelper.VoiceType.MatchLoss);
 		}
 
 		// 티어 변경

@@ -18,7 +18,7 @@ namespace ZenviRen.UI.Rank
     /// Result screen shown after a ranked match. Its buttons stay disabled from Initialize until an
     /// ExitPlayReward message arrives.
     /// </summary>
-    internal class RankResultUI : MVUIPartBehaviour
+    internal partial class RankResultUI : MVUIPartBehaviour
     {
         public class Initialize : MessageBase
         {

@@ -1,7 +1,7 @@
 using EvtaRel;
 using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -1,10 +1,9 @@
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using ZenviRen.Sound;
-using ZenviRen.UI.Modal.ModalModule;
+using static ZenviRen.UI.Modal.ModalModule;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using WebCommon;
 
 
 namespace ZenviRen.UI.UIPointerHandler

@@ -4,6 +4,10 @@ namespace ZenviRen.UI.Modal.TestMenu
 {
     public abstract class TestMenuItemBase
     {
+        /// <summary>
+        /// The item's row, put under the menu's list by the popup.
+        /// </summary>
+        public GameObject GameObject { get; protected set; }
     }
 
 

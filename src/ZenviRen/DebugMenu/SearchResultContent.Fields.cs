@@ -1,0 +1,9 @@
+using UnityEngine.UI;
+
+namespace ZenviRen.DebugMenu
+{
+    partial class SearchResultContent
+    {
+        Text characterName;
+    }
+}
