@@ -79,6 +79,7 @@ public class MVEditorBootstrap : IBootstrap
         GameSystem.RegisterModule(new TutorialModule());
         GameSystem.RegisterModule(new TestingModule());
         GameSystem.RegisterModule(new DebugInfoCanvasController());
+        GameSystem.RegisterModule(new ZenviRen.DebugMenu.GameDevAssistsModule());
         GameSystem.RegisterModule(new ZenviRen.Sound.SoundSceneController());
         GameSystem.RegisterModule(new ZenviRen.Sound.SoundModule());
         GameSystem.RegisterModule(new MailModule());

@@ -20,6 +20,7 @@ namespace ZenviRen
         RankingManagerModule rankingManager;
 
         PVPSeason lastSeason;
+        SeasonRecordRow myRecord;
 
         /// <summary>
         /// The user's ranked PVP record is at the last tier: ranked play is the ranking arena.
@@ -78,18 +79,16 @@ namespace ZenviRen
 
         /// <summary>
         /// After a match: info gets the user's record and the ranking while the season runs,
-        /// notSeason gets the last record read (null when none) otherwise.
+        /// notSeason gets the record read last (null when none) otherwise.
         /// </summary>
         public void InitRankingArenaResult(Action<SeasonRecordRow, RankingArena_ReadRanking.Ret> info, Action<SeasonRecordRow> notSeason)
         {
-            SeasonRecordRow myRecord = null;
             ReadSeasonInfo(seasonResult =>
             {
                 if (IsAvailableTime())
                 {
                     ReadSeasonRecord(record =>
                     {
-                        myRecord = record;
                         ReadRanking(rankingResult => info(record, rankingResult));
                     }, () => notSeason(myRecord));
                 }
@@ -116,7 +115,11 @@ namespace ZenviRen
 
         void ReadSeasonRecord(Action<SeasonRecordRow> success, Action notInSeason = null)
         {
-            rpc.RankingArena.ReadSeasonRecordAsync(result => success(result.record), error =>
+            rpc.RankingArena.ReadSeasonRecordAsync(result =>
+            {
+                myRecord = result.record;
+                success(result.record);
+            }, error =>
             {
                 if (error.msg == "NOT_IN_SEASON")
                     notInSeason?.Invoke();

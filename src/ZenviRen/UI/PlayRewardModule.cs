@@ -16,7 +16,7 @@ using ZenviRen.CommonTools;
 
 namespace ZenviRen.UI
 {
-	public class PlayRewardModule : Module
+	public partial class PlayRewardModule : Module
 	{
 		[SceneObject("MainUILayoutCanvas/UserProfile")]
 		private UserProfile userProfile;

@@ -348,15 +348,15 @@ namespace SilvervineServerEngine.InProcess
             var user = session.RequireUser();
             var today = AccountCalls.Today(user);
             var account = user.Document.Read("account", "");
-            account.Remove("lastAttendDate");
             if ((bool)arg["isAll"])
             {
                 account.Remove("attendCount");
             }
-            else if ((int?)account["attendCount"] > 0)
+            else if ((int?)account["lastAttendDate"] == today)
             {
                 account["attendCount"] = (int)account["attendCount"] - 1;
             }
+            account.Remove("lastAttendDate");
             user.Document.Write("account", "", account);
             foreach (var type in new[] { "Weekly", "Monthly" })
             {
@@ -397,8 +397,12 @@ namespace SilvervineServerEngine.InProcess
                 {
                     continue;
                 }
-                var rewards = (JArray)JObject.Parse(AccountCalls.AttendanceJson)[type][(string)row["sheet"]]["dailyRewards"];
-                row["index"] = Math.Min((int)row["index"] + count, rewards.Count - 1);
+                var sheet = JObject.Parse(AccountCalls.AttendanceJson)[type][(string)row["sheet"]];
+                if (sheet == null)
+                {
+                    continue;
+                }
+                row["index"] = Math.Min((int)row["index"] + count, ((JArray)sheet["dailyRewards"]).Count - 1);
                 user.Document.Write("attendanceReward", type, row);
             }
             return Patch(user);

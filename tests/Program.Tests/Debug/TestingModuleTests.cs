@@ -1,13 +1,16 @@
+using System.Linq;
 using Melvezo;
 using Xunit;
 using ZenviRen;
+using ZenviRen.Data;
 
 namespace Program.Tests.Debug
 {
     /// <summary>
     /// Job 30: the test menu's money buttons, with the debug features on (FeatureMatrix=Dev),
     /// change the user's money through TestingModule and the server's test calls; the user's
-    /// gold follows what the server keeps.
+    /// gold follows what the server keeps. The level is set as the menu sets it: the exp of the
+    /// levels between, by the client's level table, or the level itself when lower.
     /// </summary>
     public class TestingModuleTests
     {
@@ -30,6 +33,26 @@ namespace Program.Tests.Debug
                 testing.ConsumeMoney("Gold", 300);
                 host.Wait(() => testing.Gold == gold + 9700);
                 Assert.Equal(gold + 9700, (int)host.User.Document.Read("money", "Gold")["free"]);
+            }
+        }
+
+        [Fact]
+        public void TheLevelFollowsTheClientsLevelTable()
+        {
+            using (var host = new Modes.ModesTestHost())
+            {
+                var testing = GameSystem.FindModule<TestingModule>();
+                var table = LevelTableData.GetLevelTableData().levelTable;
+                Assert.Equal(1, host.ServerData.User.LevelAndExp.TryRead().level);
+
+                // From level 1 with no exp to level 4, as the menu's "Set Level" asks it.
+                testing.AddUserExp(Enumerable.Range(1, 3).Sum(level => table[level].requiredExp));
+                host.Wait(() => host.ServerData.User.LevelAndExp.TryRead().level != 1);
+                Assert.Equal(4, host.ServerData.User.LevelAndExp.TryRead().level);
+                Assert.Equal(0, host.ServerData.User.LevelAndExp.TryRead().exp);
+
+                testing.SetUserLevel(2);
+                host.Wait(() => host.ServerData.User.LevelAndExp.TryRead().level == 2);
             }
         }
     }
