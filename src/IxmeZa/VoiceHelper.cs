@@ -47,7 +47,9 @@ namespace IxmeZa
 			UsingActionCard,
 			CatchPhrase,
 			General,
-			Wild
+			Wild,
+			ALL_OUT_ATTACK_ANNOUNCE,
+			ALL_OUT_ATTACK_FINISH
 		}
 
 		public class SelectedVoice

@@ -15,6 +15,10 @@ namespace ZenviRen.Data
         public CharacterCommon Common = new CharacterCommon();
         public Dictionary<CombatDataType, CombatPresentationData> Combat = new Dictionary<CombatDataType, CombatPresentationData>();
         public Dictionary<TriggerType, Trigger> Triggers = new Dictionary<TriggerType, Trigger>();
+        /// <summary>
+        /// A leader card's own looks; null for other cards.
+        /// </summary>
+        public LeaderPresentationData LeaderPresentationData;
 
         /// <summary>
         /// Null for a trigger type that the card doesn't present.
@@ -51,6 +55,33 @@ namespace ZenviRen.Data
         public string GetPresentationName()
         {
             return PresentationName;
+        }
+    }
+
+    /// <summary>
+    /// A leader's looks: the effects that loop in front of and behind its figure, and its named
+    /// effects and their timings (scales, delays) in the leader's presentations.
+    /// </summary>
+    public class LeaderPresentationData
+    {
+        public string FrontEffect = string.Empty;
+        public string RearEffect = string.Empty;
+        public Dictionary<string, TriggerPrefab> EffectPrefab = new Dictionary<string, TriggerPrefab>();
+        public Dictionary<string, float> EffectTiming = new Dictionary<string, float>();
+
+        public string GetFrontEffectPath()
+        {
+            return FrontEffect;
+        }
+
+        public string GetRearEffectPath()
+        {
+            return RearEffect;
+        }
+
+        public float TryGetEffectTiming(string key, float defaultValue = 0f)
+        {
+            return EffectTiming.GetOrDefault(key, defaultValue);
         }
     }
 

@@ -12,7 +12,7 @@ namespace ZenviRen.Data
     {
         public CommonPresentationData Common = new CommonPresentationData();
         public PlayerHandPresentationData PlayerHand = new PlayerHandPresentationData();
-        public LeaderPresentationData Leader = new LeaderPresentationData();
+        public LeaderMotionPresentationData Leader = new LeaderMotionPresentationData();
         public CharacterPresentationData Character = new CharacterPresentationData();
         public BattlefieldRadarPresentationData BattlefieldRadar = new BattlefieldRadarPresentationData();
         public ProjectileData ProjectileData = new ProjectileData();
@@ -100,7 +100,11 @@ namespace ZenviRen.Data
         public Ease ToLibraryScaleEase;
     }
 
-    public class LeaderPresentationData
+    /// <summary>
+    /// How every leader idles and takes a hit (a leader card's own looks are its
+    /// CardPresentationData.LeaderPresentationData).
+    /// </summary>
+    public class LeaderMotionPresentationData
     {
         public float LeaderIdleDuration;
         public float LeaderIdleScale;
@@ -144,7 +148,24 @@ namespace ZenviRen.Data
     /// </summary>
     public class ProjectileData
     {
+        /// <summary>
+        /// The kind that an attack or trigger fires (its CurrentProjectileData).
+        /// </summary>
+        public ProjectileType ProjectileType;
         public Dictionary<ProjectileType, ProjectileBaseData> Projectiles = new Dictionary<ProjectileType, ProjectileBaseData>();
+
+        public ProjectileBaseData CurrentProjectileData
+        {
+            get { return GetData(ProjectileType, false); }
+        }
+
+        public ProjectileData Clone()
+        {
+            var clone = new ProjectileData { ProjectileType = ProjectileType };
+            foreach (var pair in Projectiles)
+                clone.Projectiles.Add(pair.Key, pair.Value.Copy());
+            return clone;
+        }
 
         /// <summary>
         /// A copy the caller may change, unless copy is false; null for a kind with no row.
@@ -160,6 +181,11 @@ namespace ZenviRen.Data
 
     public class ProjectileBaseData
     {
+        public string ProjectilePrefab;
+        /// <summary>
+        /// The colour set that tints the projectile (empty: as authored).
+        /// </summary>
+        public string ColorVariation;
         public float Duration;
         public Dictionary<string, float> FloatData = new Dictionary<string, float>();
         public Dictionary<string, Ease> EaseData = new Dictionary<string, Ease>();
@@ -168,6 +194,8 @@ namespace ZenviRen.Data
         {
             return new ProjectileBaseData
             {
+                ProjectilePrefab = ProjectilePrefab,
+                ColorVariation = ColorVariation,
                 Duration = Duration,
                 FloatData = new Dictionary<string, float>(FloatData),
                 EaseData = new Dictionary<string, Ease>(EaseData),

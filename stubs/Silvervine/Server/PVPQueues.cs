@@ -9,7 +9,8 @@ namespace SilvervineServerEngine.InProcess
     /// Per server, one queue per mode: Wait puts the user in line with a deck; two users in line
     /// are matched at once and both told (inbox "MATCH_FOUND"); once both have confirmed, the room
     /// is made and both get its players (inbox "MATCH_COMPLETE" with roomInfo). Cancel leaves the
-    /// line, not a match.
+    /// line, not a match. The room's duel ("duel", the serialized duel the client's DuelFactory
+    /// resumes) is not made here: it belongs with the PVP room's duel (category "PVPRoom").
     /// </summary>
     public static class PVPQueues
     {
