@@ -1,12 +1,9 @@
 using EvtaRel;
-using EvtaRel.Battle;
 using DG.Tweening;
 using Melvezo;
-using GameDataEnum;
 using Sirenix.OdinInspector;
 using System;
 using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 public partial class ColorGroup : MonoBehaviour

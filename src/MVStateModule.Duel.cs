@@ -99,10 +99,14 @@ public partial class MVStateModule
         modules.Add(new OpponentPlayerHandModule());
         modules.Add(new StartPVEModule());
         modules.AddRange(DuelFactory.CreateDuelModules(duelParameter.Type));
+        // With SaveObserveData the duel is recorded, from its start, for the replay.
+        if (GameSystem.Config.GetBool("SaveObserveData", false))
+            modules.Add(new ZenviRen.ObserveDataModule());
         modules.Add(new CutsceneController());
         modules.Add(new PresentationInterpreter());
-        AddShotFactories(modules);
         modules.Add(new DuelSceneMainModule());
+        AddShotFactories(modules);
+        modules.Add(new TriggerShotModule());
         modules.Add(new DuelSceneEndModule());
         modules.Add(new ZenviRen.DebugMenu.DebugMenuController());
 
@@ -122,9 +126,9 @@ public partial class MVStateModule
     /// </summary>
     static void AddShotFactories(List<IModule> modules)
     {
+        modules.Add(new CombatShotFactory());
         modules.Add(new PresentationShotFactory());
         modules.Add(new TriggerShotFactory());
-        modules.Add(new CombatShotFactory());
     }
 
     [Handler]

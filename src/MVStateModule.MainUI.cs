@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using Melvezo;
 using ZenviRen.UI.MainMenu;
 
@@ -11,6 +12,14 @@ using ZenviRen.UI.MainMenu;
 public partial class MVStateModule
 {
     const string MAIN_UI_SCENE = "MainUI";
+
+    /// <summary>
+    /// The home screen: its map's buttons lead to the modes, states and popups.
+    /// </summary>
+    static partial void CreateMainMenuStateModules(List<IModule> modules)
+    {
+        modules.Add(new ZenviRen.MainMenuModule());
+    }
 
     partial void UpdateMainUI(State next, string sceneName, ref IEnumerator wait)
     {

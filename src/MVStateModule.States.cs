@@ -101,8 +101,57 @@ public partial class MVStateModule
             case State.Reconnect:
                 modules.Add(new ZenviRen.StartSceneModule());
                 break;
+            case State.MainMenu:
+                CreateMainMenuStateModules(modules);
+                break;
             case State.Duel:
                 CreateDuelStateModules(msg, modules, ref onEntered);
+                break;
+            case State.DuelResult:
+                CreateDuelResultStateModules(msg, modules);
+                break;
+            case State.Battle:
+                CreateBattleStateModules(modules);
+                break;
+            case State.Worldmap:
+                CreateWorldmapStateModules(msg, modules, ref onEntered);
+                break;
+            case State.CampaignComics:
+            case State.SpecialMissionIntro:
+                CreateComicsStateModules(state, msg, modules, ref onEntered);
+                break;
+            case State.SpecialMission:
+                CreateSpecialMissionStateModules(msg, modules);
+                break;
+            case State.Operation:
+                CreateOperationStateModules(modules);
+                break;
+            case State.Infinity:
+                CreateInfinityStateModules(modules);
+                break;
+            case State.EventMode:
+                CreateEventModeStateModules(msg, modules);
+                break;
+            case State.Shop:
+                CreateShopStateModules(msg, modules);
+                break;
+            case State.Guild:
+                CreateGuildStateModules(modules);
+                break;
+            case State.CardBook:
+                CreateCardBookStateModules(modules);
+                break;
+            case State.Decompose:
+                CreateDecomposeStateModules(modules);
+                break;
+            case State.DeckEditor:
+                CreateDeckEditorStateModules(modules);
+                break;
+            case State.ContentsDeckEditor:
+                CreateContentsDeckEditorStateModules(msg, modules, ref onEntered);
+                break;
+            case State.RankStandby:
+                CreateRankStandbyStateModules(modules);
                 break;
         }
         return modules;
@@ -112,4 +161,32 @@ public partial class MVStateModule
     /// The duel scene's modules, made from SwitchToDuel or SwitchToPvP (MVStateModule.Duel.cs).
     /// </summary>
     static partial void CreateDuelStateModules(MessageBase msg, List<IModule> modules, ref Action onEntered);
+
+    /// <summary>
+    /// The result screen's modules, made from SwitchToDuelResult
+    /// (ZenviRen/UI/DeulResult/MVStateModule.DuelResult.cs).
+    /// </summary>
+    static partial void CreateDuelResultStateModules(MessageBase msg, List<IModule> modules);
+
+    /// <summary>
+    /// The home screen's modules (MVStateModule.MainUI.cs).
+    /// </summary>
+    static partial void CreateMainMenuStateModules(List<IModule> modules);
+
+    // The screens' modules, each in a file beside its screen (MVStateModule.<State>.cs), built
+    // with it.
+    static partial void CreateBattleStateModules(List<IModule> modules);
+    static partial void CreateWorldmapStateModules(MessageBase msg, List<IModule> modules, ref Action onEntered);
+    static partial void CreateComicsStateModules(State state, MessageBase msg, List<IModule> modules, ref Action onEntered);
+    static partial void CreateSpecialMissionStateModules(MessageBase msg, List<IModule> modules);
+    static partial void CreateOperationStateModules(List<IModule> modules);
+    static partial void CreateInfinityStateModules(List<IModule> modules);
+    static partial void CreateEventModeStateModules(MessageBase msg, List<IModule> modules);
+    static partial void CreateShopStateModules(MessageBase msg, List<IModule> modules);
+    static partial void CreateGuildStateModules(List<IModule> modules);
+    static partial void CreateCardBookStateModules(List<IModule> modules);
+    static partial void CreateDecomposeStateModules(List<IModule> modules);
+    static partial void CreateDeckEditorStateModules(List<IModule> modules);
+    static partial void CreateContentsDeckEditorStateModules(MessageBase msg, List<IModule> modules, ref Action onEntered);
+    static partial void CreateRankStandbyStateModules(List<IModule> modules);
 }

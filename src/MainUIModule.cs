@@ -21,7 +21,7 @@ public class MainUIModule : Melvezo.Module
     [SceneObject("UITutorialCanvas")]
     Canvas uiTutorialCanvas = null;
 
-    [SceneObject("BottomMainMenu")]
+    [SceneObject("MainUILayoutCanvas/BottomMainMenu")]
     BottomMainMenu bottomMainMenu;
 
     public bool IsDisconnected { get; private set; }

@@ -14,5 +14,18 @@ namespace EvtaRel
         {
             CardData = cardData;
         }
+
+        /// <summary>
+        /// How the card's art is laid out in the detail view and in the illustration view.
+        /// </summary>
+        public CardViewData CardDetailViewData
+        {
+            get { return ZenviRen.Data.DB.CardDataRepository.FindCardDetailViewData(CardData.name); }
+        }
+
+        public CardViewData CardIllustViewData
+        {
+            get { return ZenviRen.Data.DB.CardDataRepository.FindCardIllustViewData(CardData.name); }
+        }
     }
 }

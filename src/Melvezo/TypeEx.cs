@@ -81,5 +81,13 @@ namespace Melvezo
         {
             return value < min ? min : (value > max ? max : value);
         }
+
+        /// <summary>
+        /// value's place in [min, max] carried over to [outMin, outMax]: (-1, 0, 1, 0, 1) gives 0.5.
+        /// </summary>
+        public static float Proportion(float min, float value, float max, float outMin, float outMax)
+        {
+            return outMin + (value - min) / (max - min) * (outMax - outMin);
+        }
     }
 }

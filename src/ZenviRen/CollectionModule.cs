@@ -13,7 +13,7 @@ namespace ZenviRen
     /// user owns and has seen, sorted as chosen, and tells which collection rewards wait. A
     /// collection's reward comes once all its cards are owned.
     /// </summary>
-    public class CollectionModule : Module
+    public partial class CollectionModule : Module
     {
         [Injection]
         ServerDataModule serverData;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvtaRel;
@@ -57,6 +58,8 @@ namespace ZenviRen
 
         [Injection]
         ServerDataModule serverData;
+        [Injection]
+        RPCModule rpc;
 
         public int CurrentDeckIndex { get; set; }
         public DeckType CurrentDeckType { get; private set; }
@@ -107,6 +110,29 @@ namespace ZenviRen
         public int GetDeckCount()
         {
             return ReadDecks().Count;
+        }
+
+        /// <summary>
+        /// Saves the deck in the slot with these cards and leader; onSuccess or onFailure runs
+        /// when the server answers.
+        /// </summary>
+        public void SubmitDeckList(int deckIndex, List<string> cardNames, LeaderName leaderName, Action onSuccess, Action onFailure)
+        {
+            rpc.Deck.ModifyDeckAsync(
+                deckIndex,
+                leaderName,
+                cardNames.Select(EnumImpl<CardName>.FromRawValue).ToList(),
+                ret =>
+                {
+                    if (onSuccess != null)
+                        onSuccess();
+                },
+                error =>
+                {
+                    UnityEngine.Debug.LogWarning("ModifyDeck failed: " + error.msg);
+                    if (onFailure != null)
+                        onFailure();
+                });
         }
 
         [Handler]

@@ -11,7 +11,7 @@ namespace ZenviRen
     /// requests received and sent, recommended users) from freshly synced data, and runs the
     /// rows' requests, showing the list again once the server took them.
     /// </summary>
-    public class FriendUIModule : Module
+    public partial class FriendUIModule : Module
     {
         const int RECOMMEND_COUNT = 10;
 

@@ -14,6 +14,9 @@ using Newtonsoft.Json;
 using UnityEngine;
 using Newtonsoft.Json.Linq;
 using ZenviRen.Protocol;
+using Hand = EvtaRel.Duel.Hand;
+using Library = EvtaRel.Duel.Library;
+using UsedZone = EvtaRel.Duel.UsedZone;
 
 namespace ZenviRen
 {

@@ -1,6 +1,5 @@
 using System;
 using ZenviRen.Protocol;
-using ZenviRen.UI.PVPScene;
 using EvtaRel.Duel;
 using SELRINOR.Network;
 

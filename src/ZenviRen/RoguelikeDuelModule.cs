@@ -2,7 +2,6 @@ using System;
 using ZenviRen.Protocol;
 using EvtaRel.Duel.Action;
 using Melvezo;
-using Melvezo.GameSystem;
 using Newtonsoft.Json;
 using ZenviRen.Roguelike;
 

@@ -4,10 +4,8 @@ using ZenviRen.Protocol;
 using ZenviRen.Data;
 using EvtaRel;
 using ZenviRen.DuelScene;
-using PlayerInfoShareMV;
-using LogicMV;
+using EvtaRel.Duel.Execution;
 using SELRINOR.Network;
-using PlayerInfoShareMV.Data;
 using IxmeZa;
 
 namespace ZenviRen

@@ -2,16 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using EvtaRel;
 using EvtaRel.Duel;
-using EvtaRel.Duel.Enemy;
 using EvtaRel.Duel.Scenario;
-using EvtaRel.Duel.Wave;
 using ZenviRen.Cutscene.Take;
-using EvtaRel.Duel.Effect;
-using EvtaRel.Duel.Effect.Trigger;
-using EvtaRel.Duel.Effect.Parameter;
 using Melvezo;
-using EvtaRel.Duel.Field;
-using EvtaRel.Duel.Field.Script;
 
 namespace ZenviRen
 {

@@ -2,11 +2,7 @@ using System;
 using Melvezo;
 using EvtaRel;
 using EvtaRel.Duel;
-using EvtaRel.Duel.Enemy;
 using EvtaRel.Duel.Scenario;
-using EvtaRel.Duel.Wave;
-using EvtaRel.Duel.Cutscene;
-using EvtaRel.Duel.QuestScript;
 using ZenviRen.StageFactory;
 using IxmeZa;
 

@@ -43,7 +43,19 @@ namespace UnityEngine
         Custom = 2,
     }
 
-    public sealed class ParticleSystemRenderer : Renderer {}
+    public enum SpriteMaskInteraction
+    {
+        None = 0,
+        VisibleInsideMask = 1,
+        VisibleOutsideMask = 2,
+    }
+
+    public sealed class ParticleSystemRenderer : Renderer
+    {
+        [SerializeField] SpriteMaskInteraction m_MaskInteraction;
+
+        public SpriteMaskInteraction maskInteraction { get { return m_MaskInteraction; } set { m_MaskInteraction = value; } }
+    }
 
     public sealed class ParticleSystem : Component
     {

@@ -212,7 +212,7 @@ namespace UnityEngine
         // placeholder. A GameObject or Transform field gets a child named after the field; a component
         // field gets such a child holding that component (made in turn, to MaxFillDepth); an art field gets
         // the blank art. Arrays and lists stay empty; of the references the engine's own components keep,
-        // only their rects are made.
+        // only their rects, sprites and fonts are made.
         internal static void FillReferences(Component component, int depth)
         {
             FillReferences(component, component, depth, 0);
@@ -223,8 +223,9 @@ namespace UnityEngine
             foreach (FieldInfo f in SerializedDefaults.SerializedFields(target.GetType()))
             {
                 // Of the engine's own references only the rects it lays out in (a scroll view's
-                // content and viewport, a slider's fill and handle) are made.
-                if (f.DeclaringType.Assembly == s_EngineAssembly && f.FieldType != typeof(RectTransform))
+                // content and viewport, a slider's fill and handle), the sprites it shows (an
+                // image's) and the font a text draws with are made.
+                if (f.DeclaringType.Assembly == s_EngineAssembly && f.FieldType != typeof(RectTransform) && f.FieldType != typeof(Sprite) && f.FieldType != typeof(Font))
                     continue;
                 Type t = f.FieldType;
                 object current = f.GetValue(target);

@@ -110,6 +110,14 @@ namespace UnityEngine
 
         public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
 
+        public Color32[] GetPixels32()
+        {
+            var pixels = new Color32[m_Pixels.Length];
+            for (int i = 0; i < pixels.Length; i++)
+                pixels[i] = m_Pixels[i];
+            return pixels;
+        }
+
         public void SetPixels(Color[] colors)
         {
             if (colors.Length != m_Pixels.Length)

@@ -215,6 +215,9 @@ namespace UnityEngine
 
         public Transform GetChild(int index)
         {
+            // A placeholder's missing children are made as placeholders, as Find makes them.
+            while (index >= m_Children.Count && gameObject.m_Placeholder && !m_Destroyed)
+                Placeholders.CreateChild(this, "GameObject");
             if (index < 0 || index >= m_Children.Count)
                 throw new UnityException("Transform child out of bounds");
             return m_Children[index];

@@ -92,7 +92,18 @@ namespace EvtaRel.Data
     /// </summary>
     public class CardViewFaceData
     {
+        public string Name;
         public SerializableVector2 FacePosition;
+
+        public CardViewFaceData()
+        {
+        }
+
+        public CardViewFaceData(string name, Vector2 facePosition)
+        {
+            Name = name;
+            FacePosition = facePosition;
+        }
     }
 
     /// <summary>
@@ -101,10 +112,26 @@ namespace EvtaRel.Data
     /// </summary>
     public class CharacterBoxOffsetData
     {
+        public string Name;
         public SerializableVector3 CharacterSmallScale;
         public SerializableVector3 CharacterLargeScale;
         public SerializableVector2 FigurePositionSmall;
         public SerializableVector2 FigurePositionLarge;
         public Color BackgroundColor;
+
+        public CharacterBoxOffsetData()
+        {
+        }
+
+        public CharacterBoxOffsetData(string name, Vector2 figurePositionLarge, Vector2 figurePositionSmall, Color backgroundColor,
+                                      Vector3 characterLargeScale, Vector3 characterSmallScale)
+        {
+            Name = name;
+            FigurePositionLarge = figurePositionLarge;
+            FigurePositionSmall = figurePositionSmall;
+            BackgroundColor = backgroundColor;
+            CharacterLargeScale = new SerializableVector3 { x = characterLargeScale.x, y = characterLargeScale.y, z = characterLargeScale.z };
+            CharacterSmallScale = new SerializableVector3 { x = characterSmallScale.x, y = characterSmallScale.y, z = characterSmallScale.z };
+        }
     }
 }

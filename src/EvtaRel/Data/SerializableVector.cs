@@ -25,6 +25,14 @@ namespace EvtaRel.Data
             return new Vector2(x, y);
         }
 
+        /// <summary>
+        /// The vector with z 0.
+        /// </summary>
+        public Vector3 ToVector3()
+        {
+            return new Vector3(x, y, 0f);
+        }
+
         public static implicit operator Vector2(SerializableVector2 vector)
         {
             return vector.ToVector2();

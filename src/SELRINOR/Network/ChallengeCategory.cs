@@ -25,6 +25,21 @@ namespace SELRINOR.Network
             Call("ReadRewardInfo", new Challenge_ReadRewardInfo.Arg(), callback, errorCallback);
         }
 
+        public void ReadRankingAsync(string seasonKey, Action<Challenge_ReadRanking.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("ReadRanking", new Challenge_ReadRanking.Arg(seasonKey), callback, errorCallback);
+        }
+
+        public void ReadSeasonRecordAsync(Action<Challenge_ReadSeasonRecord.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("ReadSeasonRecord", new Challenge_ReadSeasonRecord.Arg(), callback, errorCallback);
+        }
+
+        public void StartDuelAsync(ChallengeType challengeType, int deckIndex, Action<Challenge_StartDuel.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("StartDuel", new Challenge_StartDuel.Arg(challengeType, deckIndex), callback, errorCallback);
+        }
+
         public void ReceiveRewardAsync(Action<Challenge_ReceiveReward.Ret> callback, Action<LogicError> errorCallback)
         {
             Call("ReceiveReward", new Challenge_ReceiveReward.Arg(), callback, errorCallback);

@@ -13,5 +13,10 @@ namespace SELRINOR.Network
         {
             Call("ReceiveCardReward", new Collection_ReceiveCardReward.Arg(collectionName), callback, errorCallback);
         }
+
+        public void ReceiveStarRewardAsync(string collectionName, string chapterIndex, Action<Collection_ReceiveStarReward.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("ReceiveStarReward", new Collection_ReceiveStarReward.Arg(collectionName, chapterIndex), callback, errorCallback);
+        }
     }
 }

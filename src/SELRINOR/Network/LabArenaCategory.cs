@@ -1,4 +1,5 @@
 using System;
+using EvtaRel;
 using ZenviRen.Protocol;
 
 namespace SELRINOR.Network
@@ -52,6 +53,11 @@ namespace SELRINOR.Network
         public void ConfirmAsync(Action<LabArena_Confirm.Ret> callback, Action<LogicError> errorCallback)
         {
             Call("Confirm", new LabArena_Confirm.Arg(), callback, errorCallback);
+        }
+
+        public void FinishDuelAsync(DuelFinishRecord finishRecord, Action<LabArena_FinishDuel.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("FinishDuel", new LabArena_FinishDuel.Arg(finishRecord), callback, errorCallback);
         }
     }
 }

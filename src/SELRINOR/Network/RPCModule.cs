@@ -32,6 +32,7 @@ namespace SELRINOR.Network
         public InstantPVPCategory InstantPVP { get; private set; }
         public LabArenaCategory LabArena { get; private set; }
         public MailCategory Mail { get; private set; }
+        public PVPRoomCategory PVPRoom { get; private set; }
         public QuestCategory Quest { get; private set; }
         public RankingArenaCategory RankingArena { get; private set; }
         public RankingPVPCategory RankingPVP { get; private set; }
@@ -74,6 +75,7 @@ namespace SELRINOR.Network
             InstantPVP = new InstantPVPCategory(connection);
             LabArena = new LabArenaCategory(connection);
             Mail = new MailCategory(connection);
+            PVPRoom = new PVPRoomCategory(connection);
             Quest = new QuestCategory(connection);
             RankingArena = new RankingArenaCategory(connection);
             RankingPVP = new RankingPVPCategory(connection);

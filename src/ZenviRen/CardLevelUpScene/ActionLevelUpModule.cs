@@ -222,8 +222,8 @@ namespace ZenviRen.CardLevelUpScene
             // values computed above.
             yield return WaitFor.Update();
 
-            originalLifeText.GetComponent<Text>().FontCheck().text = fromHealth.ToString();
-            originalPowerText.GetComponent<Text>().FontCheck().text = fromAttack.ToString();
+            originalLifeText.GetComponent<Text>().CheckDefaultFont().text = fromHealth.ToString();
+            originalPowerText.GetComponent<Text>().CheckDefaultFont().text = fromAttack.ToString();
 
             var startLight = detailCard.FindChildByName("BorderLight");
             var bottomCover = detailCard.FindChildByName("BottomCover");
@@ -310,8 +310,8 @@ namespace ZenviRen.CardLevelUpScene
             upgradeTop.SetActive(true);
             var originalPowerText = upgradeTop.FindChild("PowerText");
             var originalLifeText = upgradeTop.FindChild("LifeText");
-            originalPowerText.FindChild("Number").GetComponent<Text>().FontCheck().text = "+" + (toAttack - fromAttack).ToString();
-            originalLifeText.FindChild("Number").GetComponent<Text>().FontCheck().text = "+" + (toHealth - fromHealth).ToString();
+            originalPowerText.FindChild("Number").GetComponent<Text>().CheckDefaultFont().text = "+" + (toAttack - fromAttack).ToString();
+            originalLifeText.FindChild("Number").GetComponent<Text>().CheckDefaultFont().text = "+" + (toHealth - fromHealth).ToString();
 
             // Cloned after the numbers are set, so each clone shows the same "+delta".
             var enlargedPower = UnityEngine.Object.Instantiate(originalPowerText, upgradeTop.transform);

@@ -106,6 +106,18 @@ namespace ZenviRen.CommonTools
             }
         }
 
+        /// <summary>
+        /// Lets every particle of the effect draw whatever masks lie over it, inactive parts
+        /// included.
+        /// </summary>
+        public static void DisableMaskEffect(GameObject effectObj)
+        {
+            foreach (var particleRenderer in effectObj.GetComponentsInChildren<ParticleSystemRenderer>(true))
+            {
+                particleRenderer.maskInteraction = SpriteMaskInteraction.None;
+            }
+        }
+
         public static float GetTotalDuration(GameObject gameObject)
         {
             // Adds an EffectController if the object lacks one, so this call can change the

@@ -12,6 +12,10 @@ namespace ZenviRen.Data
         public string Comics = string.Empty;
         public string AfterComics;
         public bool IsBattle = true;
+        /// <summary>
+        /// The battlefield starts covered by a black overlay.
+        /// </summary>
+        public bool UseBlackOverlay;
 
         public bool IsIntroComics()
         {

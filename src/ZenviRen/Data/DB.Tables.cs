@@ -38,6 +38,7 @@ namespace ZenviRen.Data
             TipSentenceDataRepository = new TipSentenceDataRepository();
             LeaderSpeechDataRepository = new LeaderSpeechDataRepository();
             TutorialDataRepository = new TutorialDataRepository();
+            LoadYoutubeTable();
         }
 
         /// <summary>
@@ -73,5 +74,10 @@ namespace ZenviRen.Data
         /// DB.Operation.cs, built once the trial ladder's server side (StoryModule) is.
         /// </summary>
         static partial void LoadOperationTable();
+
+        /// <summary>
+        /// DB.Youtube.cs, built with the video popups.
+        /// </summary>
+        static partial void LoadYoutubeTable();
     }
 }

@@ -36,6 +36,10 @@ namespace ZenviRen.Data
         public int? StartingCardLevel3;
 
         public int SummonMultipleCount;
+        /// <summary>
+        /// The script played as the floor's duel starts; none shows the battlefield at once.
+        /// </summary>
+        public string IntroScript;
         public Dictionary<string, RecruitOptionData> RecruitOptions = new Dictionary<string, RecruitOptionData>();
     }
 }

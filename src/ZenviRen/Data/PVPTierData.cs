@@ -16,5 +16,9 @@ namespace ZenviRen.Data
         public int StreakBonus;
         public string WinRewardName;
         public string PromoteRewardName;
+        /// <summary>
+        /// The battlefield image of the tier's ranked duels; none keeps the scene's own.
+        /// </summary>
+        public string BattlefieldBackground;
     }
 }

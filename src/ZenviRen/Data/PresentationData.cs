@@ -37,7 +37,7 @@ namespace ZenviRen.Data
         /// <summary>
         /// Where a speech bubble sits from the face it belongs to, per axis.
         /// </summary>
-        public Vector3 SpeechBubbleOffset;
+        public Vector2 SpeechBubbleOffset;
         public float BattlefieldWinningPoint;
         public float TrialSpeechDelay;
         public float CampaignOpponentSpeechDelay;

@@ -30,6 +30,10 @@ namespace ZenviRen.Data
         public Dictionary<string, Ease> TriggerEasing = new Dictionary<string, Ease>();
         public CharacterHitData HitData = new CharacterHitData();
         public ProjectileData ProjectileData;
+        /// <summary>
+        /// The chance in percent that a hit lands (empty: always).
+        /// </summary>
+        public string ApplyingRate;
 
         public TriggerPresentationData()
         {

@@ -1,14 +1,9 @@
 using static ZenviRen.Data.DB;
-using Cysharp.Threading.Tasks;
-using Cysharp.Threading.Tasks.Linq;
 using Melvezo;
-using DG.DemiLib;
 using DG.Tweening;
 using IxmeZa;
-using IxmeZa.AnimationSystem;
 using UnityEngine;
 using UnityEngine.UI;
-using UK.Co.Halftheidea.LightBoxes;
 
 namespace ZenviRen.DuelScene
 {

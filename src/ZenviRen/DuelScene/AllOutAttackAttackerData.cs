@@ -24,7 +24,7 @@ namespace ZenviRen.DuelScene
             // Slots are listed in unique-attacker order, one per distinct card.
             SlotEnums = attackers.Select(attacker => attacker.SlotEnum).ToList();
             FormationID = new AllOutAttackFormationID(SlotEnums);
-            AllOutAttackFormationRepository.GetFormation(FormationID);
+            Formation = AllOutAttackFormationRepository.GetFormation(FormationID);
         }
 
         public List<CombatPerSlotLeaderResult> CombatResults { get; private set; }

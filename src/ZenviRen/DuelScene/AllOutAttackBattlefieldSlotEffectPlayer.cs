@@ -1,7 +1,5 @@
 using ZenviRen.CommonTools;
 using EvtaRel;
-using EvtaRel.Data.DB;
-using Cysharp.Threading.Tasks.Triggers;
 using Melvezo;
 using DG.Tweening;
 using IxmeZa;

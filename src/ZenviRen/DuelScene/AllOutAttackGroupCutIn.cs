@@ -103,7 +103,7 @@ namespace ZenviRen.DuelScene
         {
             // Matches by substring, so any returned child whose name contains the prefix anywhere
             // counts as a cut.
-            this.allCuts = cutContainerGameObject.transform.FindChilds().Where((tr) => tr.name.Contains(this.CutInPrefix)).ToList();
+            this.allCuts = cutContainerGameObject.transform.FindChilds<Transform>().Where((tr) => tr.name.Contains(this.CutInPrefix)).ToList();
         }
 
         private string MainTargetCutName() => $"{this.CutInPrefix}_Main";

@@ -6,6 +6,8 @@ using static ZenviRen.Data.DB;
 using ZenviRen.CommonTools;
 using Melvezo;
 using System;
+using DG.Tweening;
+using IxmeZa;
 
 namespace ZenviRen.DuelScene
 {
@@ -135,7 +137,7 @@ namespace ZenviRen.DuelScene
             this.BackgroundBox.transform.localScale = Vector3.one;
             
             this.RearEffectLayer = this.AllOutStartPresentationTimeline.transform.FindChildByName("RearEffectLayer");
-            this.LeaderAnchorRect = this.gameObjectContainer.transform.FindChildByName("LeaderAnchor").GetComponent<RectTransform>();
+            this.LeaderAnchorRect = this.AllOutStartPresentationTimeline.transform.FindChildByName("LeaderAnchor").GetComponent<RectTransform>();
             this.LeaderImagePivot = this.gameObjectContainer.transform.FindChildByName("LeaderImagePivot");
             this.LeaderAnchorPivot = this.gameObjectContainer.transform.FindChildByName("LeaderAnchorPivot");
         }

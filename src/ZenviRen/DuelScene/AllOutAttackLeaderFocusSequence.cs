@@ -4,6 +4,7 @@ using ZenviRen.Data;
 using ZenviRen.Presentation;
 using DG.Tweening;
 using IxmeZa;
+using Melvezo;
 using System.Collections.Generic;
 using UiParticles;
 using UnityEngine;
@@ -313,7 +314,7 @@ namespace ZenviRen.DuelScene
             switch (data.EffectType)
             {
                 case EffectType.ParticleSystem:
-                    go = EffectTool.PlayOnceDelayed(data.Prefab, delayBeforeSpawn, this.EffectSpawnTarget(data), addCounting: false);
+                    go = EffectTool.PlayOnceDelayed(data.Prefab, delayBeforeSpawn, this.EffectSpawnTarget(data));
                     break;
                 case EffectType.Timeline:
                     PlayableDirectorHelper helper = DirectorTool.PlayOnceDelayed(data.Prefab, this.EffectSpawnTarget(data), delayBeforeSpawn);

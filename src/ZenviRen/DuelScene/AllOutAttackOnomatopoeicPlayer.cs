@@ -4,7 +4,6 @@ using ZenviRen.Presentation;
 using Melvezo;
 using DG.Tweening;
 using IxmeZa;
-using IxmeZa.BodyUI;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene

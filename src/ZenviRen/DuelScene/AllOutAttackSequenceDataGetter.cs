@@ -52,6 +52,14 @@ namespace ZenviRen.DuelScene
                 float result;
                 return float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
             }
+
+            /// <summary>
+            /// The value as the data writes it; empty when missing.
+            /// </summary>
+            public string GetString()
+            {
+                return value ?? string.Empty;
+            }
         }
 
         private static SequenceData data;

@@ -2,16 +2,13 @@ using ZenviRen.Cutscene;
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using EvtaRel;
-using Cysharp.Threading.Tasks;
 using Melvezo;
 using IxmeZa;
 using Sirenix.Utilities;
 using System;
 using UnityEngine;
 using EvtaRel.Duel;
-using WebSocket = Melvezo.WebSocket;
 using DG.Tweening;
-using Cysharp.Threading.Tasks.Linq;
 
 namespace ZenviRen.DuelScene
 {

@@ -15,6 +15,10 @@ namespace ZenviRen.DuelScene
 		protected string PrefabPath;
 		protected ProjectileBaseData ProjectileData;
 		public float Duration { get; set; }
+		/// <summary>
+		/// Called once the projectile arrives, after onArrive; may be set after Fire.
+		/// </summary>
+		public Action FireCompleteAction;
 		
 		public GameObject GameObject => GetObject();
 		public Transform Transform => GameObject.transform;
@@ -65,7 +69,7 @@ namespace ZenviRen.DuelScene
 		{
 			var obj = GetObject();
 			SetTrailRendererStartPosition(obj, fromPosition);
-			MakePath(obj, fromPosition, toPosition, onArrive, Duration);
+			MakePath(obj, fromPosition, toPosition, () => { onArrive?.Invoke(); FireCompleteAction?.Invoke(); }, Duration);
 			SoundModule.PlayTagSound(obj);
 		}
 

@@ -32,6 +32,11 @@ namespace ZenviRen.DuelScene
             /// The tint of the opponent's turn.
             /// </summary>
             public Gradient gradient = new Gradient();
+
+            /// <summary>
+            /// The character boxes' background sprite on this battlefield.
+            /// </summary>
+            public string defaultCharacterBoxBackgroundPath;
         }
 
         [SerializeField] List<TextureData> data = new List<TextureData>();

@@ -1,10 +1,6 @@
 using ZenviRen.Protocol;
 using ZenviRen.Data;
-using ZenviRen.DuelScene.AllOut;
-using CoreMV;
 using EvtaRel.Duel;
-using EvtaRel.Duel.Skill;
-using EvtaRel.Character.Side;
 
 namespace ZenviRen.DuelScene
 {

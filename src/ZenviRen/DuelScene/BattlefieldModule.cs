@@ -98,6 +98,11 @@ namespace ZenviRen.DuelScene
         public Library MyLibrary { get { return myLibrary; } }
         public Library OpponentLibrary { get { return opponentLibrary; } }
 
+        /// <summary>
+        /// The spike is broken while the SpikeBreakdown effect is shown.
+        /// </summary>
+        public bool IsSpikeBroken { get; private set; }
+
         public override void OnRegistered()
         {
             Presentation.Handlers.Add(this);
@@ -215,6 +220,25 @@ namespace ZenviRen.DuelScene
             opponentUsedZone.SetActive(false);
         }
 
+        /// <summary>
+        /// The side's leader leaves the board.
+        /// </summary>
+        public void HideLeader(bool isOpponent)
+        {
+            (isOpponent ? opponentLeader : myLeader).PlayDisappearance();
+        }
+
+        /// <summary>
+        /// Seats another leader on the side, with its description, and brings it in.
+        /// </summary>
+        public void ChangeBattlefieldLeader(bool isOpponent, string leaderName, string leaderDesc)
+        {
+            var leader = isOpponent ? opponentLeader : myLeader;
+            leader.Initialize(isOpponent ? OpponentPlayerNo : MyPlayerNo, CardDataRepository.CreateCard(leaderName), leaderDesc);
+            leader.SetActive(true);
+            leader.PlayAppearance();
+        }
+
         public void ShowLeader(bool isMine, bool isDirect)
         {
             var leader = isMine ? myLeader : opponentLeader;
@@ -277,6 +301,16 @@ namespace ZenviRen.DuelScene
             return playerNo == MyPlayerNo ? opponentLeader : myLeader;
         }
 
+        /// <summary>
+        /// The character of that card name on the side's board; null when there is none.
+        /// </summary>
+        public Character FindCharacter(string characterName, bool isOpponent)
+        {
+            var playerNo = isOpponent ? OpponentPlayerNo : MyPlayerNo;
+            var slot = slots.Find(x => x.Character != null && x.Character.Card.Name == characterName && x.Character.Card.Controller == playerNo);
+            return slot == null ? null : slot.Character;
+        }
+
         public void ForEachSlot(Action<Slot> action)
         {
             foreach (var slot in slots)
@@ -312,6 +346,18 @@ namespace ZenviRen.DuelScene
         {
             if (msg.Slot != null && msg.Resource > 0)
                 msg.Slot.SetResources(msg.Resource, false);
+        }
+
+        [Handler]
+        void OnHandle(ShowSpikeBreakdownMessage msg)
+        {
+            IsSpikeBroken = true;
+        }
+
+        [Handler]
+        void OnHandle(HideSpikeBreakdownMessage msg)
+        {
+            IsSpikeBroken = false;
         }
 
         [Handler]

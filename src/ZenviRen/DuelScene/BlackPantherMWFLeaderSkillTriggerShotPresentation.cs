@@ -16,6 +16,9 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class BlackPantherMWFLeaderSkillTriggerMessage : PresentationMessageBase
 	{
+		public Slot From;
+		public Slot FirstTarget;
+		public System.Collections.Generic.List<Slot> Targets;
 		public TriggerPresentationData Trigger;
 	}
 }

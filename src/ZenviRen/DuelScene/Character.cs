@@ -47,6 +47,10 @@ namespace ZenviRen.DuelScene
 
         public Transform FigureTransform { get { return Figure.Transform; } }
         public Transform FigureImageTransform { get { return Figure.Image.transform; } }
+        /// <summary>
+        /// The part of the figure that a weapon effect turns: the figure's image.
+        /// </summary>
+        public Transform WeaponTransform { get { return Figure.Image.transform; } }
 
         public Transform GaugeTransform { get { return gauge.transform; } }
         /// <summary>

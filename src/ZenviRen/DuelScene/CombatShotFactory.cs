@@ -50,11 +50,26 @@ namespace ZenviRen.DuelScene
 
         private CombatShotBase Create(string attackerName, CombatDataType target, CombatTargetData attacker, CombatTargetData defender)
         {
-            // A card whose data leaves the target out attacks as the Default row's cards do.
-            var data = CardDataRepository.GetCardPresentationData(attackerName).GetCombatData(target)
-                       ?? CardDataRepository.GetCardPresentationData(null).GetCombatData(target)
-                       ?? new CombatPresentationData();
+            return this.CreateShot(attacker, defender, this.GetCombatPresData(attackerName, target));
+        }
 
+        /// <summary>
+        /// The attacker's presentation data for its target; a card whose data leaves the target
+        /// out attacks as the Default row's cards do.
+        /// </summary>
+        public CombatPresentationData GetCombatPresData(string attackerName, CombatDataType target)
+        {
+            return CardDataRepository.GetCardPresentationData(attackerName).GetCombatData(target)
+                   ?? CardDataRepository.GetCardPresentationData(null).GetCombatData(target)
+                   ?? new CombatPresentationData();
+        }
+
+        /// <summary>
+        /// The shot that the data names (ShotName), or the default shot of the data's type.
+        /// </summary>
+        public CombatShotBase CreateShot(CombatTargetData attacker, CombatTargetData defender, CombatPresentationData data)
+        {
+            var target = defender.IsLeader ? CombatDataType.Leader : CombatDataType.Character;
             if (!data.ShotName.IsNullOrEmpty())
             {
                 var shotType = Type.GetType(typeof(CombatShotBase).Namespace + "." + data.ShotName);

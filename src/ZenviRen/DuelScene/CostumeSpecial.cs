@@ -31,7 +31,7 @@ namespace ZenviRen.DuelScene
         public ConditionTriggerExecution ConditionTriggerExecution;
     }
 
-    public class LostPowerSourceTriggerMessage_Start : TriggerPresentationMessageBase { }
+    public class LostPowerSourceTriggerMessage_Start : TriggerPresentationMessageBase { public ConditionTriggerExecution ConditionTriggerExecution; }
 
     public class LostPowerSource_ChangeSlotUseCount : PresentationMessageBase
     {
@@ -79,6 +79,9 @@ namespace ZenviRen.DuelScene
     
     public class DeathShootProjectileTriggerMessage : PresentationMessageBase
     {
+        public Slot From;
+        public Slot Target;
+        public List<Slot> Targets;
         public TriggerPresentationData Trigger;
     }
     
@@ -123,6 +126,7 @@ namespace ZenviRen.DuelScene
 
     public class YourFriendlyNeighborTriggerMessage : PresentationMessageBase
     {
+        public Slot Target;
         public TriggerPresentationData Trigger;
     }
 
@@ -180,11 +184,11 @@ namespace ZenviRen.DuelScene
 
     public class BlackPantherModernStartTriggerMessage : TriggerPresentationMessageBase { }
     
-    public class BlackPantherModernTriggerMessage : TriggerPresentationMessageBase { }
+    public class BlackPantherModernTriggerMessage : TriggerPresentationMessageBase { public Slot FirstTarget; }
 
     public class KineticEnergyTriggerMessage : TriggerPresentationMessageBase { }
 
-    public class AdorableDeadlinessTriggerMessage : TriggerPresentationMessageBase { }
+    public class AdorableDeadlinessTriggerMessage : TriggerPresentationMessageBase { public Slot CenterSlot; }
 
     public class KneelSilenceTriggerShot : TriggerShotBase
     {
@@ -206,7 +210,14 @@ namespace ZenviRen.DuelScene
     public class OddBallThrowBallTriggerMessage : TriggerPresentationMessageBase { }
 
 
-    public class GrandMasterTriggerMessage : TriggerPresentationMessageBase { }
+    public class GrandMasterTriggerMessage : TriggerPresentationMessageBase
+    {
+        public Slot To;
+        /// <summary>
+        /// How many of the first missiles land with no damage reaction.
+        /// </summary>
+        public int KillTimes;
+    }
 
     public class BlackWidowsEspionageDiscardTriggerMessage : PresentationMessageBase
     {
@@ -235,19 +246,21 @@ namespace ZenviRen.DuelScene
 
     public class CosmicExplosionLeaderDamageTriggerMessage : PresentationMessageBase
     {
+        public List<Leader> Targets;
         public TriggerPresentationData Trigger;
         public int StackCount;
     }
     
     public class JointAerialStrikeTriggerMessage : PresentationMessageBase
     {
+        public List<Slot> Targets;
         public TriggerPresentationData Trigger;
         public ProjectileType Type;
     }
     
     public class LockjawMoveCharacterTriggerMessage : TriggerPresentationMessageBase { }
 
-    public class RedHulkMoveCharacterTriggerMessage : TriggerPresentationMessageBase { }
+    public class RedHulkMoveCharacterTriggerMessage : TriggerPresentationMessageBase { public Slot MoveTarget; }
     
     public class BlasterSharpshootingEventTriggerMessage : TriggerPresentationMessageBase { }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using ZenviRen.Data;
 using static ZenviRen.Data.DB;
 using ZenviRen.DeckEditor;
-using ZenviRen.Roguelike;
 using ZenviRen.Protocol;
 using EvtaRel;
 using Melvezo;
@@ -17,7 +16,7 @@ using static Melvezo.ToyModule;
 using UnityEngine;
 
 namespace ZenviRen.DuelScene {
-    public static class DuelFactory {
+    public static partial class DuelFactory {
         
         /// <summary>
         /// Select a deck and start the PvP duel.
@@ -288,17 +287,15 @@ namespace ZenviRen.DuelScene {
                     break;
                 }
                 case DuelType.Roguelike: {
-                    var roguelikeModule = GameSystem.FindModule<RoguelikeModule>();
                     
                     // The deck and HP come from the current run's status, not from stage data or
                     // user level.
-                    myDeckInfo = roguelikeModule.UserStatus.DeckInfo;
+                    myDeckInfo = null;
+                    GetRoguelikeStatus(ref myDeckInfo, ref userHp);
                     var myLeaderTable = LeaderDataRepository.Find(myDeckInfo.LeaderCard);
                     myLeader = LeaderDataRepository.CreateLogicLeader(myDeckInfo.LeaderCard, myLeaderTable.DefaultHp, myLeaderTable.LeaderSkillUsable, null);
                     
                     myName = GetUserName();
-
-                    userHp = roguelikeModule.UserStatus.MaxHp;
 
                     // StageData의 LeaderName이 DefaultHp를 결정해서 상대에게 줄수있지만, 기존것을 유지하기위해서 일단 고정.
                     // 게임에서 설정한 LeaderName에 따라 셋팅되도록 수정한다면 StageData.OpponentLeader를 설정. 
@@ -409,7 +406,7 @@ namespace ZenviRen.DuelScene {
                 int? playerMaxHp,
                 int? playerHp,
                 int? playerResource,
-                int? opponentResource) {
+                int? opponentResource = null) {
             
             
 
@@ -563,12 +560,6 @@ namespace ZenviRen.DuelScene {
             CreateStoryDuel(DuelType.Trial, StageDifficulty.Normal, opData.ID, success);
         }
 
-        /// <summary>
-        /// Roguelike stages start immediately, with no StoryModule round trip.
-        /// </summary>
-        public static void CreateDuel(RoguelikeStageData roguelikeStageData) {
-            CreateScriptedDuel(DuelType.Roguelike, roguelikeStageData);
-        }
         
         public static void CreateDuel(InfinityStageData floorData) {
             // isContinue is false, so the built message is dispatched at once.
@@ -924,7 +915,7 @@ namespace ZenviRen.DuelScene {
                     result.Add(new ArenaDuelModule());
                     break;
                 case DuelType.Roguelike:
-                    result.Add(new RoguelikeDuelModule());
+                    AddRoguelikeDuelModule(result);
                     break;
                 case DuelType.Replay:
                     result.Add(new ObserverDuelModule());
@@ -1085,8 +1076,9 @@ namespace ZenviRen.DuelScene {
                     }
                     case DuelType.Roguelike: {
                         var dialoguesJson = DialougeFactory.DialoguesJsonParse(duel.StageID);
-                        var stageData = RoguelikeDataRepository.GetStageData(duel.StageID);
-                        var scenario = StageScenarioFactory.JsonParse(duel.StageID, stageData.Number, duel.MyPlayerNo, true);
+                        var stageNumber = 0;
+                        GetRoguelikeStageNumber(duel.StageID, ref stageNumber);
+                        var scenario = StageScenarioFactory.JsonParse(duel.StageID, stageNumber, duel.MyPlayerNo, true);
 
                         scenarioDuelModule.Scenario = scenario;
                         duel.Dialogues = dialoguesJson;
@@ -1222,5 +1214,13 @@ namespace ZenviRen.DuelScene {
                     break;
             }
         }
+
+        /// <summary>
+        /// The roguelike mode's half (DuelFactory.Roguelike.cs): the current run's deck and max
+        /// HP, a roguelike stage's number, and the roguelike duel's module.
+        /// </summary>
+        static partial void GetRoguelikeStatus(ref DeckInfo deckInfo, ref int maxHp);
+        static partial void GetRoguelikeStageNumber(int stageId, ref int stageNumber);
+        static partial void AddRoguelikeDuelModule(List<IModule> modules);
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using EvtaRel;
 using Melvezo;
 using ZenviRen.Presentation;
+using IxmeZa;
 
 namespace ZenviRen.DuelScene
 {
@@ -25,6 +26,7 @@ namespace ZenviRen.DuelScene
         private static readonly List<Action> unregisters = new List<Action>();
         private static readonly HashSet<KeyValuePair<int, int>> characterConditions = new HashSet<KeyValuePair<int, int>>();
         private static readonly HashSet<int> ignoreDamageShakeCards = new HashSet<int>();
+        private static readonly Dictionary<KeyValuePair<int, int>, Action> uiConditions = new Dictionary<KeyValuePair<int, int>, Action>();
 
         private static void Register<T>(Func<T, bool> handler)
         {
@@ -33,25 +35,60 @@ namespace ZenviRen.DuelScene
         }
 
         /// <summary>
+        /// A one-time handler while it waits: the query handlers registered on it answer only
+        /// until its message comes.
+        /// </summary>
+        public class PendingHandler
+        {
+            internal bool Done;
+
+            /// <summary>
+            /// handler answers the query T while this handler waits.
+            /// </summary>
+            public void RegisterQueryHandler<T>(Func<T, bool> handler)
+            {
+                Register<T>(query => !Done && handler(query));
+            }
+        }
+
+        /// <summary>
         /// action runs for the first message T that filter accepts, then the handler goes.
         /// </summary>
-        public static void SetOneTimeHandler<T>(Func<T, bool> filter, Action<T> action)
+        public static PendingHandler SetOneTimeHandler<T>(Func<T, bool> filter, Action<T> action)
         {
-            bool done = false;
+            var pending = new PendingHandler();
             Func<T, bool> handler = null;
             handler = msg =>
             {
-                if (done || !filter(msg))
+                if (pending.Done || !filter(msg))
                 {
                     return false;
                 }
 
-                done = true;
+                pending.Done = true;
                 GameSystem.Dispatcher.UnregisterChainHandler(handler);
                 action(msg);
                 return false;
             };
             Register(handler);
+            return pending;
+        }
+
+        /// <summary>
+        /// action runs for the first message T that comes within expireTime seconds.
+        /// </summary>
+        public static void SetExpiringMessageHandler<T>(Action<T> action, float expireTime)
+        {
+            var pending = SetOneTimeHandler<T>(msg => true, action);
+            DOVirtualEx.DelayedCallFix(expireTime, () => pending.Done = true);
+        }
+
+        /// <summary>
+        /// action runs when the next massive earthquake damage comes.
+        /// </summary>
+        public static void SetMassiveEarthquakeHandler(Action action)
+        {
+            SetOneTimeHandler<MassiveEarthquakeDamageTriggerMessage>(msg => true, msg => action());
         }
 
         /// <summary>
@@ -83,6 +120,22 @@ namespace ZenviRen.DuelScene
         public static void SetSlotCondition(int conditionId, SlotEnum slotEnum, Action onRemove)
         {
             SetOneTimeHandler<RemoveSlotConditionMessage>(msg => msg.ConditionId == conditionId && msg.SlotEnum == slotEnum, msg => onRemove());
+        }
+
+        /// <summary>
+        /// onRemove runs delay seconds after the condition leaves the slot.
+        /// </summary>
+        public static void SetSlotCondition(int conditionId, SlotEnum slotEnum, Action onRemove, float delay)
+        {
+            SetSlotCondition(conditionId, slotEnum, () => DOVirtualEx.DelayedCallFix(delay, () => onRemove()));
+        }
+
+        /// <summary>
+        /// onRemove runs when the condition leaves any slot.
+        /// </summary>
+        public static void SetSlotCondition(int conditionId, Action<RemoveSlotConditionMessage> onRemove)
+        {
+            SetOneTimeHandler<RemoveSlotConditionMessage>(msg => msg.ConditionId == conditionId, onRemove);
         }
 
         /// <summary>
@@ -135,6 +188,21 @@ namespace ZenviRen.DuelScene
             }
         }
 
+        /// <summary>
+        /// The source card's condition on the target card's UI: action plays it at once, and is
+        /// kept until RemoveUiCondition.
+        /// </summary>
+        public static void SetUiCondition(int sourceCardId, int targetCardId, Action action)
+        {
+            uiConditions[new KeyValuePair<int, int>(sourceCardId, targetCardId)] = action;
+            action();
+        }
+
+        public static void RemoveUiCondition(int sourceCardId, int targetCardId)
+        {
+            uiConditions.Remove(new KeyValuePair<int, int>(sourceCardId, targetCardId));
+        }
+
         public static void Clear()
         {
             foreach (var unregister in unregisters)
@@ -145,6 +213,7 @@ namespace ZenviRen.DuelScene
             unregisters.Clear();
             characterConditions.Clear();
             ignoreDamageShakeCards.Clear();
+            uiConditions.Clear();
         }
     }
 }

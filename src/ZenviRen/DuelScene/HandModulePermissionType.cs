@@ -8,8 +8,9 @@ namespace ZenviRen.DuelScene {
     /// </summary>
     public enum HandModulePermissionType {
         /// <summary>
-        /// The only member is 0, so every unset field already holds DetailCardPopup.
+        /// 0, so every unset field already holds DetailCardPopup.
         /// </summary>
-        DetailCardPopup
+        DetailCardPopup,
+        ScrollView
     }
 }

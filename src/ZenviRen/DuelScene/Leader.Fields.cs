@@ -37,11 +37,16 @@ namespace ZenviRen.DuelScene
             MaximumShards,
             InsufficientShards,
             CardSwitch,
+            /// <summary>
+            /// The leader's line as an all-out attack focuses on it, alive or knocked out.
+            /// </summary>
+            FOCUS_ALL_OUT_ATTACK,
+            FOCUS_DEAD_ALL_OUT_ATTACK,
         }
 
         /// <summary>
-        /// Which leader a speech is for, seen from the local player; My and Opp, You are other
-        /// names of Me and Opponent.
+        /// Which leader a speech is for, seen from the local player; My, SELF and Opp, You,
+        /// OPPONENT are other names of Me and Opponent.
         /// </summary>
         public enum SpeechTarget
         {
@@ -51,6 +56,8 @@ namespace ZenviRen.DuelScene
             My = Me,
             Opp = Opponent,
             You = Opponent,
+            SELF = Me,
+            OPPONENT = Opponent,
         }
 
         public partial class LeaderNormalSpeech
@@ -69,6 +76,7 @@ namespace ZenviRen.DuelScene
         public partial class LeaderCutsceneSpeech
         {
             public SpeechTarget SpeechTarget;
+            public string LeaderName;
             /// <summary>
             /// Gives the words when the bubble opens.
             /// </summary>

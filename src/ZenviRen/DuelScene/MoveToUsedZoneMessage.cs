@@ -15,5 +15,9 @@ namespace ZenviRen.DuelScene
         public PlayerNo PlayerNo;
         public int TargetIndex;
         public int CardID;
+        /// <summary>
+        /// The character's object that moves into the zone.
+        /// </summary>
+        public GameObject CardObject;
     }
 }

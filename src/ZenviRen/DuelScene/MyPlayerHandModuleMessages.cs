@@ -88,6 +88,10 @@ namespace ZenviRen.DuelScene {
 
     public class PlayReuseableCardPresentation : PresentationMessageBase {
         public Transform TargetTransform;
+        /// <summary>
+        /// Places the effect object once it is made.
+        /// </summary>
+        public System.Action<GameObject> InitAction;
     }
 
     public class AskFlag : QueryBase {

@@ -7,6 +7,7 @@ namespace ZenviRen.DuelScene
     /// </summary> 
     public class OdinBattleLineTauntResolveTriggerMessage : TriggerPresentationMessageBase
     {
+        public Leader LeaderTarget;
 
     }
 }

@@ -7,6 +7,7 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class OdinBattleLineTauntTriggerMessage : TriggerPresentationMessageBase
     {
+        public Leader LeaderTarget;
 
     }
 }

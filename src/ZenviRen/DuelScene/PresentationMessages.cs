@@ -34,7 +34,7 @@ namespace  ZenviRen.DuelScene
         public bool BounceUp = false;
     }
 
-    public class HeliCarrierStrikeTriggerMessage : TriggerPresentationMessageBase { }
+    public class HeliCarrierStrikeTriggerMessage : TriggerPresentationMessageBase { public Slot CenterTarget; }
     public class CarImpactTriggerMessage        : TriggerPresentationMessageBase { }
 
     public class DraxFranzyTriggerMessage : TriggerPresentationMessageBase { }
@@ -45,6 +45,7 @@ namespace  ZenviRen.DuelScene
     /// </summary>
     public class SpiderGwenTriggerMessage : TriggerPresentationMessageBase
     {
+        public BattlefieldBoard BattlefieldBoard;
         public int  ShardCount;       // Opponent player's Energy Manual Count
         public bool IsBattleLineAttack;       // Whether an attack on the battle line should occur
         public int  ChangeShardCount;
@@ -102,9 +103,9 @@ namespace  ZenviRen.DuelScene
     /// The pre-presentation message and RhinoTriggerMessage are separate types, so the two stages
     /// can be queued at different times.
     /// </summary>
-    public class RhinoPrePresentationTriggerMessage : TriggerPresentationMessageBase { }
+    public class RhinoPrePresentationTriggerMessage : TriggerPresentationMessageBase { public Slot FirstTarget; }
 
-    public class RhinoTriggerMessage : TriggerPresentationMessageBase { }
+    public class RhinoTriggerMessage : TriggerPresentationMessageBase { public Slot FirstTarget; }
     
     public class BladeEricBrooksTriggerMessage     : TriggerPresentationMessageBase { }
     public class SkurgeExecutionerTriggerMessage : TriggerPresentationMessageBase { }
@@ -130,6 +131,7 @@ namespace  ZenviRen.DuelScene
     /// </summary>
     public class BlackWidowTriggerMessage : TriggerPresentationMessageBase
     {
+        public BattlefieldBoard BattlefieldBoard;
         public bool IsMyPlayer;       // Whether the hand belongs to me.
         public int  ShardCount;       // Opponent player's Energy Manual Count
         public int  ChangeShardCount;
@@ -139,6 +141,7 @@ namespace  ZenviRen.DuelScene
     
     public class JessicaJonesTriggerMessage : TriggerPresentationMessageBase
     {
+        public BattlefieldBoard BattlefieldBoard;
         public bool IsMyPlayer;       // Whether the hand belongs to me.
         public int  ShardCount;       // Opponent player's Energy Manual Count
         public int  ChangeShardCount;
@@ -222,6 +225,7 @@ namespace  ZenviRen.DuelScene
 
     public class GwenPoolTriggerMessage : TriggerPresentationMessageBase
     {
+        public BattlefieldBoard BattlefieldBoard;
         public bool IsMyPlayer; // Whether the hand belongs to me.
     }
 

@@ -19,11 +19,11 @@ namespace ZenviRen.DuelScene
 
     partial class WebLineController
     {
-        [SerializeField] Transform Head;
-        [SerializeField] Transform Tail;
-        [SerializeField] GameObject WebHit;
-        [SerializeField] GameObject LensGlow;
-        [SerializeField] GameObject ResourceImage;
+        [SerializeField] public Transform Head;
+        [SerializeField] public Transform Tail;
+        [SerializeField] public GameObject WebHit;
+        [SerializeField] public GameObject LensGlow;
+        [SerializeField] public GameObject ResourceImage;
         [SerializeField] SoundTag soundTag;
 
         bool isRegistered;

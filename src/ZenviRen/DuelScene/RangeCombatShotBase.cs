@@ -1,5 +1,6 @@
 namespace ZenviRen.DuelScene
 {
+	using Melvezo;
 	using ZenviRen.Data;
 	using UnityEngine;
 

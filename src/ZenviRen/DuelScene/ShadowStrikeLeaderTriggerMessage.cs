@@ -11,5 +11,6 @@ namespace ZenviRen.DuelScene
        /// IsFromMyPlayer is false unless the builder sets it.
        /// </summary>
        public bool IsFromMyPlayer = false;
+       public System.Collections.Generic.List<Leader> LeaderTargets;
     }
 }

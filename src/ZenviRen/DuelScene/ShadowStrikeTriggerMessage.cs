@@ -10,5 +10,6 @@ namespace ZenviRen.DuelScene
         /// Plain presentation message; the trigger data is held here, not in a base class.
         /// </summary>
         public TriggerPresentationData Trigger;
+        public UnityEngine.GameObject CardHolder;
     }
 }

@@ -786,11 +786,15 @@ namespace ZenviRen.DuelScene
 
         public class SlotCutsceneSpeech : PresentationMessageBase
         {
-
+            public string Speech;
+            public float Duration;
+            public SpeechBubbleType BubbleType;
+            public SlotEnum SlotEnum;
         }
         public class HideSlotCutsceneSpeech : PresentationMessageBase
         {
-
+            public SlotEnum SlotEnum;
+            public bool IsHideAll;
         }
         public class UpdateBackStateMessage : PresentationMessageBase
         {

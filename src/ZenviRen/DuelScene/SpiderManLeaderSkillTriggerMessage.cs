@@ -12,5 +12,6 @@ namespace ZenviRen.DuelScene
 		/// Resource change travels with the trigger data.
 		/// </summary>
 		public SetPlayerResourceCount SetResource;
+		public Leader MyLeader;
 	}
 }

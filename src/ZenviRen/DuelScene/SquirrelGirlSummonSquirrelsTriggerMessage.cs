@@ -7,5 +7,6 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class SquirrelGirlSummonSquirrelsTriggerMessage : TriggerPresentationMessageBase
     {
+        public Leader TargetLeader;
     }
 }

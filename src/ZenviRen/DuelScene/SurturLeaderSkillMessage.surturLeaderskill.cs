@@ -7,5 +7,6 @@ namespace ZenviRen.DuelScene
 	/// </summary>
 	public class SurturLeaderSkillMessage : TriggerPresentationMessageBase
 	{
+		public System.Collections.Generic.List<Slot> HitTarget;
 	}
 }

@@ -9,5 +9,7 @@ namespace ZenviRen.DuelScene
 		/// Carries the trigger's presentation data to the scene.
 		/// </summary>
 		public TriggerPresentationData Trigger;
+		public Leader Leader;
+		public System.Collections.Generic.List<Slot> Targets;
 	}
 }

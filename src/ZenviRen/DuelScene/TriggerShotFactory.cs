@@ -53,7 +53,6 @@ namespace ZenviRen.DuelScene
         protected TriggerShotFactoryBase()
         {
             this.graphicsConfigQuery = new GraphicsConfigModule.GraphicsConfigQuery() {ConfigType = GraphicsConfigModule.ConfigType.NoFX};
-            this.TriggerShotHelper = new TriggerShotHelper();
 
             // GetType() gives the runtime type, so [Shot] routines declared on the derived class
             // are found. Data selects them by bare method name through FunctionName.
@@ -102,6 +101,15 @@ namespace ZenviRen.DuelScene
                     Debug.LogError($"{methodInfo.Name} 함수의 파라메터는 {nameof(TriggerExecution)}, {nameof(ConditionTriggerExecution)}, {nameof(HandCardUIExecution)} 중 하나여야 합니다.");
                 }
             }
+        }
+
+        /// <summary>
+        /// The helper is made once this module is registered, so that the hand and board modules
+        /// registered before it are injected into it.
+        /// </summary>
+        public override void OnRegistered()
+        {
+            this.TriggerShotHelper = new TriggerShotHelper();
         }
 
         public override void OnUnregistering()
@@ -765,7 +773,7 @@ namespace ZenviRen.DuelScene
             }
         }
 
-        public static float CalculateXZPlaneAngle(Vector3 startPos, Vector3 endPos)
+        public static float CalculateXZPlaneAngle(this Vector3 startPos, Vector3 endPos)
         {
             startPos = startPos.OverrideY(0);
             endPos = endPos.OverrideY(0);

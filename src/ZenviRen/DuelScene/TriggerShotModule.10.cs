@@ -92,7 +92,7 @@ namespace ZenviRen.DuelScene
     partial class TriggerShotModule
     {
         /// <summary>
-        /// Debuff targets get the Buff prefab plus BlueSucceed hit feedback with no hit prefab;
+        /// Debuff targets get the Buff prefab plus the default hit feedback with no hit prefab;
         /// buff targets get only the Buff prefab.
         /// </summary>
         [Melvezo.Handler]
@@ -116,7 +116,7 @@ namespace ZenviRen.DuelScene
                 foreach (var target in msg.DebuffTargets)
                 {
                     PlayPrefab(target, prefab["Buff"]);
-                    PlayDamaged(target.Character, HitData.BlueSucceed, null);
+                    PlayDamaged(target.Character, CharacterHitData.DefaultHitData, null);
                 }
 
                 foreach (var target in msg.BuffTargets)

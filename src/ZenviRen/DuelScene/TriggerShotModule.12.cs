@@ -431,7 +431,7 @@ namespace ZenviRen.DuelScene
             Dictionary<string, float> timing = msg.Trigger.TriggerTiming;
             Dictionary<string, TriggerPrefab> prefab = msg.Trigger.TriggerPrefab;
 
-            TriggerProjectileData projData = msg.Trigger.ProjectileData;
+            ProjectileData projData = msg.Trigger.ProjectileData;
             ProjectileBaseData baseData = projData.CurrentProjectileData;
 
             Vector3 startPos = GetPivotPositionAt(msg.From.Character, prefab["Pivot"]);
@@ -824,7 +824,7 @@ namespace ZenviRen.DuelScene
                 {
                     // The reverse effect waits until the slot's use count sums back to zero; see
                     // RemoveSlotChore.
-                    ChoreController.Run(RemoveSlotChore(() =>
+                    Chore.Execute(RemoveSlotChore(() =>
                     {
                         GameObject gb = PlayPrefab(msg.Targets[0], prefab["Reverse"]);
                         // The reverse effect is destroyed after RemoveRemainTime so it does not
@@ -852,7 +852,7 @@ namespace ZenviRen.DuelScene
                 var waitMsg = WaitFor.Message<LostPowerSource_ChangeSlotUseCount>();
                 yield return waitMsg;
 
-                totalUsageCount += waitMsg.Message.Change;
+                totalUsageCount += waitMsg.Msg.Change;
                 if (totalUsageCount == 0)
                 {
                     break;

@@ -443,7 +443,7 @@ namespace ZenviRen.DuelScene
                     // slot must hold a character at that point.
                     Transform toTransform = to.Character.CharacterCenterTransform;
 
-                    seq.AppendCallbackFix(() => LaunchKnife(fromTransform, toTransform, to, hitData, msg.Trigger.TriggerDuration));
+                    seq.AppendCallbackFix(() => LaunchKnife(fromTransform, toTransform, to, hitData, msg.Trigger.Duration));
                     seq.AppendIntervalFix(timing["EachTargetDelay"]);
                 }
             }));
@@ -458,7 +458,7 @@ namespace ZenviRen.DuelScene
         [Melvezo.Handler]
         void OnHandle(BeamToCharacterMessage msg)
         {
-            TriggerData trigger = msg.Trigger;
+            TriggerPresentationData trigger = msg.Trigger;
 
             Dictionary<string, float> timing = trigger.TriggerTiming;
             Dictionary<string, TriggerPrefab> prefab = trigger.TriggerPrefab;
@@ -474,15 +474,15 @@ namespace ZenviRen.DuelScene
                 beamProjectile.Fire(msg.From.transform.position, targetPosition,
                     () => {
                         // On arrival, the SmokeBallPath2 particle child of the start effect is
-                        // paused. Its actual child name is resolved through the beam data.
-                        beamOnStart.FindChild(beamData.GetChildGoName("SmokeBallPath2")).GetComponent<ParticleSystem>().Pause();
-                        PlayDamaged(msg.Target.Character, prefab["OnHitEffect"]);
+                        // paused.
+                        beamOnStart.FindChild("SmokeBallPath2").GetComponent<ParticleSystem>().Pause();
+                        PlayDamaged(msg.Target.Character, trigger.HitData, prefab["OnHitEffect"]);
                     });
 
                 // Besides the hit on arrival, damage keeps repeating for BeamDuration.
                 RepeatUntil(timing["BeamDuration"], () =>
                 {
-                    PlayDamaged(msg.Target.Character, prefab["OnHitEffect"]);
+                    PlayDamaged(msg.Target.Character, trigger.HitData, prefab["OnHitEffect"]);
                 });
             });
         }
@@ -494,7 +494,7 @@ namespace ZenviRen.DuelScene
         void OnHandle(MissileToCharacterMessage msg)
         {
             Dictionary<string, float> timing = msg.Trigger.TriggerTiming;
-            Dictionary<string, string> easing = msg.Trigger.TriggerEasing;
+            Dictionary<string, Ease> easing = msg.Trigger.TriggerEasing;
 
             CharacterHitData hitData = msg.Trigger.HitData;
             Transform fromBillboard = msg.From.Character.BillboardTransform;
@@ -557,12 +557,12 @@ namespace ZenviRen.DuelScene
                     toSequence.AppendIntervalFix(eachMissileDelay * UnityEngine.Random.Range(0.9f, 1.1f));
                     toSequence.AppendCallbackFix(() =>
                     {
-                        PlayPrefabAt(fromCharacter, prefab["CannonEffect"], "PlayPrefabAt");
-                        PlayPrefabAt(fromCharacter, prefab["CannonSlotEffect"], "PlayPrefabAt");
+                        PlayPrefab(fromCharacter, prefab["CannonEffect"]);
+                        PlayPrefab(fromCharacter, prefab["CannonSlotEffect"]);
 
-                        // The sound depends on whether the target slot is an enemy slot.
-                        string soundName = (to.slotType == Slot.Type.Enemy ? "_Dave_To_Dave_Pom° .wav" : "_Dave_To_Dave_Pang° Impact Attack.wav");
-                        SoundModule.PlaySound(soundName);
+                        // The sound depends on whether the target slot is the opponent's.
+                        string soundName = (to.PlayerNo != DuelSceneMainModule.MyPlayerNo ? "_Dave_To_Dave_Pom° .wav" : "_Dave_To_Dave_Pang° Impact Attack.wav");
+                        SoundModule.PlaySoundGroup(soundName);
 
                         BaseProjectile projectile = ProjectileFactory.CreateProjectile(projData);
                         projectile.Fire(fromBillboard.position,
@@ -571,7 +571,7 @@ namespace ZenviRen.DuelScene
                             {
                                 PlayHitEffect(prefab, to);
                                 PlayPrefabAt(character, prefab["MissileHit"], prefab["CannonSlotEffect"]);
-                                PlayPrefabAt(character, prefab["HitDamageText"], character, false);
+                                PlayPrefab(character, prefab["HitDamageText"]);
 
                                 //마지막 공격여부 검사후 진동처리
                                 if (character != null && isVibrate && missileCount - 1 <= sequenceNum)
@@ -701,7 +701,7 @@ namespace ZenviRen.DuelScene
                                     character.Card.Name, 
                                     prefab["FrenzyEffect"].Prefab);
                             }
-                            else if (effectData.EffectType == EffectType.Particle)
+                            else if (effectData.EffectType == EffectType.ParticleSystem)
                             {
                                 var effect = EffectTool.PlayOnce(effectData.Prefab,
                                 GetEffectPositionTransform(to, effectData.EffectLocation, to.transform),
@@ -800,7 +800,7 @@ namespace ZenviRen.DuelScene
             DelayedCall(timing["UiDelay"], () =>
             {
                 GameObject masteryTree = EffectTool.PlayOnce(prefab["Ui"].Prefab,
-                    myUi, isSynced: true);
+                    myUi);
                 masteryTree.transform.localScale = new Vector3(100f, 100f, 100f);
                 masteryTree.transform.localPosition = hpUiPosition;
             });

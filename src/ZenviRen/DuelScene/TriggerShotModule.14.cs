@@ -508,7 +508,7 @@ namespace ZenviRen.DuelScene
                     EffectFactory.RedBlink(targetCharacter);
                     Func<int, Transform, Vector3, BaseProjectile> createPiece = (columnIndex, source, hitPos) =>{
                         var projectile = ProjectileFactory.CreateProjectile(ProjectileType.EnergyPiece, prefab["Piece"].Prefab);
-                        projectile.Fire(source.position, hitPos);
+                        projectile.Fire(source.position, hitPos, null);
                         return projectile;
                     };
                     // Pieces fly from the target's center to the head pivot when one is
@@ -545,7 +545,7 @@ namespace ZenviRen.DuelScene
                 foreach (var target in msg.Targets)
                 {
                     // The smoke line is replayed on the source slot once per target.
-                    PlayPrefab(msg.From, prefab["SmokeLine"].Prefab);
+                    PlayPrefab(msg.From, prefab["SmokeLine"]);
                     PlayDamaged(target.Character, msg.Trigger.HitData, prefab["Hit"]);
                 }
             });

@@ -71,16 +71,16 @@ namespace ZenviRen.DuelScene
                     obj.transform.localPosition = right ? new Vector3(obj.transform.localPosition.x, obj.transform.localPosition.y, 10f) : new Vector3(obj.transform.localPosition.x, obj.transform.localPosition.y, 10f);
                 }, null, false);
 
-                AppendIntervalFix(sq, top);
-                AppendCallbackFix(sq, () =>
+                DOTweenEx.AppendIntervalFix(sq, top);
+                DOTweenEx.AppendCallbackFix(sq, () =>
                 {
                     // One jump of height bounceHeight lasting InsideSafety. The following interval
                     // has the same length, so the jump finishes before the next step.
                     bomb.transform.DOJump(toPosition, bounceHeight, 1, timing["InsideSafety"]).Play();
                 });
 
-                AppendIntervalFix(sq, timing["InsideSafety"]);
-                AppendCallbackFix(sq, () =>
+                DOTweenEx.AppendIntervalFix(sq, timing["InsideSafety"]);
+                DOTweenEx.AppendCallbackFix(sq, () =>
                 {
                     // Move, rotation and scale share DownSafety and InSine so they end together.
                     // The interval after them waits exactly that long.
@@ -89,8 +89,8 @@ namespace ZenviRen.DuelScene
                     bomb.transform.DOScale(Vector3.one, timing["DownSafety"]).SetEase(Ease.InSine);
                 });
 
-                AppendIntervalFix(sq, timing["DownSafety"]);
-                AppendCallbackFix(sq, () =>
+                DOTweenEx.AppendIntervalFix(sq, timing["DownSafety"]);
+                DOTweenEx.AppendCallbackFix(sq, () =>
                 {
                     if (bomb != null)
                     {
@@ -161,17 +161,17 @@ namespace ZenviRen.DuelScene
                 {
                     var seq = DOTween.Sequence();
 
-                    AppendCallbackFix(seq, () => PlayPrefab(sorted.Value, msg.Trigger.TriggerPrefab["Shock"]));
+                    DOTweenEx.AppendCallbackFix(seq, () => PlayPrefab(sorted.Value, msg.Trigger.TriggerPrefab["Shock"]));
 
                     // Each target is hit 0.5s plus 1.2s per key after its shock: key 0 after 0.5s,
                     // key 2 after 2.9s. Its object is removed one second after its hit.
-                    AppendIntervalFix(seq, (1.2f * sorted.Key) + 0.5f);
+                    DOTweenEx.AppendIntervalFix(seq, (1.2f * sorted.Key) + 0.5f);
 
 
-                    AppendCallbackFix(seq, () => PlayDamaged(sorted.Value.Character, msg.Trigger.HitData, msg.Trigger.TriggerPrefab["Hit"]));
+                    DOTweenEx.AppendCallbackFix(seq, () => PlayDamaged(sorted.Value.Character, msg.Trigger.HitData, msg.Trigger.TriggerPrefab["Hit"]));
 
-                    AppendIntervalFix(seq, 1f);
-                    AppendCallbackFix(seq, () => ObjectLifecycleHelper.RemoveCallEndOfFrame(sorted.Value.gameObject));
+                    DOTweenEx.AppendIntervalFix(seq, 1f);
+                    DOTweenEx.AppendCallbackFix(seq, () => ObjectLifecycleHelper.RemoveCallEndOfFrame(sorted.Value.gameObject));
                 });
             });
         }
@@ -216,13 +216,13 @@ namespace ZenviRen.DuelScene
                 {
                     var seq = DOTween.Sequence();
 
-                    AppendCallbackFix(seq, () => PlayPrefab(sorted.Value, msg.Trigger.TriggerPrefab["ChargeSlot"]));
+                    DOTweenEx.AppendCallbackFix(seq, () => PlayPrefab(sorted.Value, msg.Trigger.TriggerPrefab["ChargeSlot"]));
 
                     // The charge hit follows the charge by 1s plus 0.5s per key: key 0 at 1s, key
                     // 2 at 2s.
-                    AppendIntervalFix(seq, (0.5f * sorted.Key) + 1f);
+                    DOTweenEx.AppendIntervalFix(seq, (0.5f * sorted.Key) + 1f);
 
-                    AppendCallbackFix(seq,
+                    DOTweenEx.AppendCallbackFix(seq,
                         () => PlayPrefab(sorted.Value, msg.Trigger.TriggerPrefab["ChargeHit"]));
                 });
             });
@@ -239,17 +239,17 @@ namespace ZenviRen.DuelScene
                     // Reverses the first pass's order. The highest key shocks at once and each
                     // lower key waits 0.35s more per step: with keys 0 to 2, key 0 shocks after
                     // 0.7s and is damaged 0.75s later.
-                    AppendIntervalFix(seq, 0.35f * (maxLength - sorted.Key));
+                    DOTweenEx.AppendIntervalFix(seq, 0.35f * (maxLength - sorted.Key));
 
-                    AppendCallbackFix(seq, () => PlayPrefab(sorted.Value, msg.Trigger.TriggerPrefab["Shock"]));
+                    DOTweenEx.AppendCallbackFix(seq, () => PlayPrefab(sorted.Value, msg.Trigger.TriggerPrefab["Shock"]));
 
-                    AppendIntervalFix(seq, 0.75f);
+                    DOTweenEx.AppendIntervalFix(seq, 0.75f);
 
-                    AppendCallbackFix(seq,
+                    DOTweenEx.AppendCallbackFix(seq,
                         () => PlayDamaged(sorted.Value.Character, msg.Trigger.HitData,
                             msg.Trigger.TriggerPrefab["Hit"]));
 
-                    AppendIntervalFix(seq, 0.8f);
+                    DOTweenEx.AppendIntervalFix(seq, 0.8f);
                 });
             });
         }
@@ -375,24 +375,24 @@ namespace ZenviRen.DuelScene
                 // its size before the jump.
                 var initScale = fromCharacter.transform.localScale;
 
-                AppendCallbackFix(seq, () =>
+                DOTweenEx.AppendCallbackFix(seq, () =>
                 {
                     fromCharacter.BounceUp(timing["UpDuration"], timing["UpDistance"], easing["UpEasing"]);
                     fromCharacter.transform.DOScale(timing["Scale"], timing["UpDuration"]).SetEase(easing["UpEasing"]);
                 });
 
-                AppendIntervalFix(seq, timing["UpDuration"]);
+                DOTweenEx.AppendIntervalFix(seq, timing["UpDuration"]);
 
-                AppendCallbackFix(seq, () =>
+                DOTweenEx.AppendCallbackFix(seq, () =>
                 {
                     fromCharacter.transform.DOScale(initScale, timing["UpDuration"]).SetEase(easing["DownEasing"]);
                     // The negative UpDistance moves the character back down by the height it rose.
                     fromCharacter.BounceUp(timing["DownDuration"], -timing["UpDistance"], easing["DownEasing"]);
                 });
 
-                AppendIntervalFix(seq, timing["DownDuration"]);
+                DOTweenEx.AppendIntervalFix(seq, timing["DownDuration"]);
 
-                AppendCallbackFix(seq, () =>
+                DOTweenEx.AppendCallbackFix(seq, () =>
                 {
                     // Both the slot and the character shake, with randomness 90 and no snapping.
                     msg.From.transform.DOShakePosition(duration, strength, vibrato, 90.0f, false);
@@ -505,15 +505,15 @@ namespace ZenviRen.DuelScene
             // at 0.3s. Every target is damaged at 0.6s.
             var seq = DOTween.Sequence();
 
-            AppendCallbackFix(seq, () => EffectTool.PlayOnce(warningPrefabPath, toSlot.transform, true));
+            DOTweenEx.AppendCallbackFix(seq, () => EffectTool.PlayOnce(warningPrefabPath, toSlot.transform, true));
 
-            AppendIntervalFix(seq, 0.3f);
+            DOTweenEx.AppendIntervalFix(seq, 0.3f);
 
-            AppendCallbackFix(seq, () => DirectorTool.PlayOnce(prefabPath, CharacterLayer, (effect) => effect.transform.position = toSlot.transform.position));
+            DOTweenEx.AppendCallbackFix(seq, () => DirectorTool.PlayOnce(prefabPath, CharacterLayer, (effect) => effect.transform.position = toSlot.transform.position));
 
-            AppendIntervalFix(seq, 0.3f);
+            DOTweenEx.AppendIntervalFix(seq, 0.3f);
 
-            AppendCallbackFix(seq, () =>
+            DOTweenEx.AppendCallbackFix(seq, () =>
             {
                 targets.ForEach(target =>
                 {
@@ -535,9 +535,9 @@ namespace ZenviRen.DuelScene
             var seq = DOTween.Sequence();
 
             // The heal effects start HealStart seconds into the sequence.
-            AppendIntervalFix(seq, timing["HealStart"]);
+            DOTweenEx.AppendIntervalFix(seq, timing["HealStart"]);
 
-            AppendCallbackFix(seq, () =>
+            DOTweenEx.AppendCallbackFix(seq, () =>
             {
                 foreach (var target in msg.Targets)
                 {
@@ -580,7 +580,7 @@ namespace ZenviRen.DuelScene
             {
                 var seq = DOTween.Sequence();
 
-                AppendCallbackFix(seq, () =>
+                DOTweenEx.AppendCallbackFix(seq, () =>
                 {
                     foreach (var character in characters)
                     {
@@ -589,9 +589,9 @@ namespace ZenviRen.DuelScene
                 });
 
                 // The UI effect follows the character effect after the trigger's Duration.
-                AppendIntervalFix(seq, msg.Trigger.Duration);
+                DOTweenEx.AppendIntervalFix(seq, msg.Trigger.Duration);
 
-                AppendCallbackFix(seq, () =>
+                DOTweenEx.AppendCallbackFix(seq, () =>
                 {
                     foreach (var character in characters)
                     {
@@ -640,9 +640,9 @@ namespace ZenviRen.DuelScene
                 var seq = DOTween.Sequence();
 
                 // The indicator loop and the falling meteor start halfway through IndleTime.
-                AppendIntervalFix(seq, timing["IndleTime"] * 0.5f);
+                DOTweenEx.AppendIntervalFix(seq, timing["IndleTime"] * 0.5f);
 
-                AppendCallbackFix(seq, () =>
+                DOTweenEx.AppendCallbackFix(seq, () =>
                 {
                     EffectTool.PlayKeepAlive(indicator, "loop_middle", true);
                     EffectTool.PlayOnce("Prefabs/FX/Fx_Duel_MeteorStrike_MeteorLoop", indicator.transform, false,
@@ -749,8 +749,8 @@ namespace ZenviRen.DuelScene
             
             var seq = DOTween.Sequence();
             
-            AppendIntervalFix(seq, timing["ScreamStart"]);
-            AppendCallbackFix(seq, () =>
+            DOTweenEx.AppendIntervalFix(seq, timing["ScreamStart"]);
+            DOTweenEx.AppendCallbackFix(seq, () =>
             {
                 var obj = PlayPrefab(msg.From, prefab["Scream"]);
                 obj.transform.localEulerAngles = obj.transform.localEulerAngles.OverrideY(rotation);
@@ -805,7 +805,7 @@ namespace ZenviRen.DuelScene
                  {
                      var character = target.Character;
 
-                     AppendCallbackFix(seq, () => PlayPrefab(character, prefabs["CharacterHit"]));
+                     DOTweenEx.AppendCallbackFix(seq, () => PlayPrefab(character, prefabs["CharacterHit"]));
 
                      // All icons are spawned at the source position while this loop builds the
                      // sequence. Each one is removed only when its own target's damage fires. With
@@ -815,16 +815,16 @@ namespace ZenviRen.DuelScene
                      icon.transform.position = fromTransform.position;
                      icon.transform.localScale = Vector3.one;
 
-                     AppendIntervalFix(seq, 1.0f);
+                     DOTweenEx.AppendIntervalFix(seq, 1.0f);
 
-                     AppendCallbackFix(seq, () =>
+                     DOTweenEx.AppendCallbackFix(seq, () =>
                      {
                          ObjectLifecycleHelper.RemoveCallEndOfFrame(icon);
                          
                          PlayDamaged(character, msg.Trigger.HitData, prefabs["CharacterBoomHit"]);
                      });
 
-                     AppendIntervalFix(seq, 0.5f);
+                     DOTweenEx.AppendIntervalFix(seq, 0.5f);
                  }
              });
 

@@ -13,15 +13,6 @@ namespace ZenviRen.DuelScene
 {
 	internal partial class TriggerShotModule : TriggerShotModuleBase
 	{
-		#region DuelTriggerMessages
-
-		public class SimpleMagicMessage : TriggerPresentationMessageBase
-		{
-			public float HitDelay;
-		}
-
-		#endregion
-
 		#region DuelTriggerHandlers
 
 		[Melvezo.Handler]

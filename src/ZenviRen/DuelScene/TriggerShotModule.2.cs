@@ -33,23 +33,23 @@ namespace ZenviRen.DuelScene
             foreach (var hitPivot in hitPivots)
             {
                 var targetPos = hitPivot;
-                seq.AppendCallbackFix(() => createStickBullet());
+                seq.AppendCallbackFix(() => createStickBullet(targetPos));
                 seq.AppendIntervalFix(timing["EachFireDelay"]);
             }
 
-            void createStickBullet()
+            void createStickBullet(Vector3 targetPos)
             {
                 var size = Slot.GetSize();
-                var leftMargin = projData.GetData("PassiveStickBullet").FloatData["LeftMargin"];
-                var scaleX = projData.GetData("PassiveStickBullet").FloatData["ScaleX"];
-                var scaleZ = projData.GetData("PassiveStickBullet").FloatData["ScaleZ"];
+                var leftMargin = projData.CurrentProjectileData.FloatData["LeftMargin"];
+                var scaleX = projData.CurrentProjectileData.FloatData["ScaleX"];
+                var scaleZ = projData.CurrentProjectileData.FloatData["ScaleZ"];
 
                 var parent = Root.Find("Canvas/CombatTriggerLayer");
                 // Start and target differ by exactly one slot width, so each bullet travels one
                 // slot toward +x. With size.x = 100, index 2 and leftMargin 10, start x is -240
                 // and target x is -140.
-                startPos.x = -msg.From.Index.Index * size.x - size.x + (size.x * 0.5f) + leftMargin;
-                targetPos.x = -msg.From.Index.Index * size.x + (size.x * 0.5f) + leftMargin;
+                startPos.x = -msg.From.Index * size.x - size.x + (size.x * 0.5f) + leftMargin;
+                targetPos.x = -msg.From.Index * size.x + (size.x * 0.5f) + leftMargin;
 
 
                 var go = PlayPrefab(parent, prefab["PassiveStickBullet"]);

@@ -584,9 +584,9 @@ namespace ZenviRen.DuelScene
             EffectType effectType = msg.Prefab.EffectType;
 
             GameObject effect = null;
-            // Only EffectType.Play goes through EffectTool; every other type is played as a
-            // timeline through DirectorTool.
-            if (effectType == EffectType.Play)
+            // Only EffectType.ParticleSystem goes through EffectTool; every other type is played
+            // as a timeline through DirectorTool.
+            if (effectType == EffectType.ParticleSystem)
             {
                 effect = EffectTool.PlayOnce(prefabName, parentTransform, true);
             }
@@ -730,7 +730,7 @@ namespace ZenviRen.DuelScene
                 ProcessColorVariation(projectile.GameObject, projectilePrefab);
             }
 
-            projectile.Fire(FrontLayerCanvas, startPosition, endPosition);
+            projectile.Fire(FrontLayerCanvas, startPosition, endPosition, null, null, null);
         }
 
         #endregion

@@ -100,6 +100,18 @@ namespace ZenviRen.DuelScene
             DelayedCall(timing["DroneStartTime"], () => Drone());
             DelayedCall(timing["GetResourceStartTime"], () => GetResource());
 
+            // The drone appears on the source slot.
+            void Drone()
+            {
+                PlayPrefab(msg.From, prefabs["Drone"]);
+            }
+
+            // The resources fly from the source slot to its owner's board.
+            void GetResource()
+            {
+                FireResourceToBoard(msg.SetPlayerResourceCount, msg.SetPlayerResourceCount.PlayerNo, msg.From.transform.position);
+            }
+
             List<PlayableDirectorHelper> helperList = new List<PlayableDirectorHelper>();
             var offset = new Vector3(-0.3f, -1, 0);
 
@@ -115,7 +127,7 @@ namespace ZenviRen.DuelScene
 
                 var slot = msg.Targets[0];
                 // The box spawns 0.5 units above the slot and drops onto the slot's position.
-                var boxEffect = EffectTool.PlayOnce(prefabs["BoxDrop"].Prefab, slot.transform.position + (Vector3.up * 0.5f), true);
+                var boxEffect = EffectTool.PlayOnce(prefabs["BoxDrop"].Prefab, slot.transform.position + (Vector3.up * 0.5f), Quaternion.identity, true);
                 boxEffect.transform.SetParent(this.Root);
                 helperList.Add(boxEffect.GetComponent<PlayableDirectorHelper>());
 

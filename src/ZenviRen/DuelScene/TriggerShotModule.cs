@@ -489,7 +489,7 @@ namespace ZenviRen.DuelScene {
                 toPos += new Vector3(UnityEngine.Random.Range(-projData.FloatData["RandomOffsetX"], projData.FloatData["RandomOffsetX"]), UnityEngine.Random.Range(-projData.FloatData["RandomOffsetY"], projData.FloatData["RandomOffsetY"]));
                 seq.AppendCallbackFix(() => {
                     var prefab = projData.ProjectilePrefab;
-                    var proj = ProjectileFactory.CreateProjectile(projData.Type, prefab);
+                    var proj = ProjectileFactory.CreateProjectile(msg.Data.ProjectileData.ProjectileType, prefab);
                
                     proj.Fire(fromPos, toPos, null);
                     // Only the last missile carries ProcessAfterComplete, so the follow-up runs

@@ -9,5 +9,7 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class UltronSummonBotOnHitTriggerMessage : TriggerPresentationMessageBase
     {
+        public System.Collections.Generic.List<Slot> BuffTargets;
+        public System.Collections.Generic.List<Slot> DebuffTargets;
     }
 }

@@ -14,5 +14,6 @@ namespace ZenviRen.DuelScene
         public Slot From;
         public Leader Target;
         public CombatPresentationData Data;
+        public System.Action ProcessAfterComplete;
     }
 }

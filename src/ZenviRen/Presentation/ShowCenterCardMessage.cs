@@ -41,6 +41,10 @@ namespace ZenviRen.Presentation
 		/// OnComplete is a callback for when the library card presentation finishes.
 		/// </summary>
 		public System.Action OnComplete;
+		/// <summary>
+		/// Gets the shown card's object once it is made.
+		/// </summary>
+		public System.Action<UnityEngine.GameObject> OnInitialize;
 	}
 	#endregion
 }

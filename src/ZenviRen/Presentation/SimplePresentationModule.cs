@@ -8,7 +8,7 @@ namespace ZenviRen.Presentation
     /// levelled up) under the scene's "Root", one helper each; when one ends, in success or not,
     /// its PresentationEnd runs the helper's MustComplete.
     /// </summary>
-    public class SimplePresentationModule : Module
+    public partial class SimplePresentationModule : Module
     {
         [Handler]
         private void OnHandle(ShowCardGet msg)
@@ -33,6 +33,12 @@ namespace ZenviRen.Presentation
     public class ShowCardGet : MessageBase
     {
         public string CardName;
+        public Action OnComplete;
+    }
+
+    public class ShowLeaderGet : MessageBase
+    {
+        public string LeaderName;
         public Action OnComplete;
     }
 

@@ -26,6 +26,14 @@ namespace ZenviRen.Repositories
         }
 
         /// <summary>
+        /// The names of every leader row.
+        /// </summary>
+        public IEnumerable<string> GetAllNames()
+        {
+            return leaderDataTable.Keys;
+        }
+
+        /// <summary>
         /// The duel's leader. skillParameter, when not null, replaces the parameters of the
         /// leader's skill.
         /// </summary>

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using EvtaRel;
 using EvtaRel.Duel.Scenario;
 using Melvezo;
-using EvtaRel.Duel.Enemy;
+using IxmeZa;
 using EvtaRel.Duel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;

@@ -1,6 +1,6 @@
 using EvtaRel;
 using EvtaRel.Duel.Scenario;
-using EvtaRel.Duel.Wave;
+using static EvtaRel.Duel.Wave;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 

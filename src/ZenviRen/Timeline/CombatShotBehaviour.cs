@@ -72,7 +72,7 @@ namespace ZenviRen.Timeline
                 targetData = new CombatTargetData(battlefieldModule.OpponentLeader);
             else
                 targetData = new CombatTargetData(battlefieldModule.GetSlot(this.targetSlotEnum));
-            var factory = GameSystem.FindModule<CombatShotFactoryBase>();
+            var factory = GameSystem.FindModule<CombatShotFactory>();
             // Presentation data is chosen by the source character's name and this clip's combat
             // data type.
             var presData = factory.GetCombatPresData(sourceChar.Name, this.combatDataType);

@@ -7,7 +7,6 @@ using EvtaRel.Duel.Execution;
 using UnityEngine;
 using UnityEngine.Playables;
 using Melvezo;
-using MelvezoUtility;
 using DG.Tweening;
 using ZenviRen.DuelScene;
 using ZenviRen.Presentation;

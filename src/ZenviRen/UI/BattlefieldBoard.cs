@@ -556,7 +556,7 @@ namespace ZenviRen.UI
             FireResourceOnScreen(fromPosition, resourcesIcon.position, isLeft, magnitude);
         }
 
-        public void FireResourceOnScreen(Vector3 fromPosition, Vector3 toPosition, bool? isLeft, float? magnitude = null)
+        public void FireResourceOnScreen(Vector3 fromPosition, Vector3 toPosition, bool? isLeft = null, float? magnitude = null)
         {
             string prefabPath = "Prefabs/FX/Fx_Duel_SlotResource_Piece";
 

@@ -59,7 +59,6 @@ namespace ZenviRen.UI
             // These are hidden, not skipped, so list indices stay aligned with the enum values.
             this.buttonSelectors[(int)SortType.Level].SetActive(false);
             this.buttonSelectors[(int)SortType.Star].SetActive(false);
-            this.buttonSelectors[(int)SortType.Level_RankLowLv].SetActive(false);
             this.buttonSelectors[(int)SortType.Upradeable].SetActive(false);
 
             // Stays hidden until a Show message opens it.

@@ -339,7 +339,7 @@ namespace ZenviRen.UI
                     var duelSceneMainModule = GameSystem.FindModule<DuelSceneMainModule>();
                     string leaderName = GetStageLeaderName(recentDeck.LeaderCard);
                     LeaderData leaderData = LeaderDataRepository.Find(leaderName);
-                    Leader stageLeader = LeaderDataRepository.CreateLogicLeader(leaderName, leaderData.DefaultHp, leaderData.LeaderSkillUsable, null);
+                    EvtaRel.Duel.Leader stageLeader = LeaderDataRepository.CreateLogicLeader(leaderName, leaderData.DefaultHp, leaderData.LeaderSkillUsable, null);
                     int hp = stageData.MyLife;
                     // Sets the new leader before MaxHp and SetHp, so the stage's MyLife is applied
                     // to that leader. The leader's DefaultHp passed at creation is then replaced

@@ -107,8 +107,8 @@ namespace ZenviRen.UI
 				return;
 			
 			Rect targetBounds = targetRectTm.rect;
-			if (Vector2ExtMethod.Approximately(targetBounds.size, bounds.Value.size) &&
-				Vector2ExtMethod.Approximately(targetBounds.center, bounds.Value.center))
+			if (VectorExtMethod.Approximately(targetBounds.size, bounds.Value.size) &&
+				VectorExtMethod.Approximately(targetBounds.center, bounds.Value.center))
 				return;
 
 			// Unlock first because the properties are driven. Clearing bounds applies the size

@@ -1,9 +1,7 @@
-using System.Reflection;
 using DG.Tweening;
 using Melvezo;
 using EvtaRel;
 using EvtaRel.Data;
-using ZenviRen.UI.Modal.ModalModule;
 using SELRINOR.Network;
 
 namespace ZenviRen.UI

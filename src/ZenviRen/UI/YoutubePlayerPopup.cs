@@ -14,7 +14,7 @@ namespace ZenviRen.UI
 {
     [RequireComponent(typeof(RectTransform))]
     [DisallowMultipleComponent]
-    public class YoutubePlayerPopup : BasePopup
+    public partial class YoutubePlayerPopup : BasePopup
     {
         [SerializeField]
         private Image background;
@@ -231,7 +231,7 @@ namespace ZenviRen.UI
                 subtitles.SetActive(true);
                 subtitles.uiSubtitle.text = string.Empty;
                 // If the localization repository is null, Korean is used.
-                subtitles.uiSubtitle.font = FontManager.FindFont(FontEnum.Default, (Language?)LocalizationDataRepository?.TargetLanguage ?? Language.KR);
+                subtitles.uiSubtitle.font = FontManager.FindFont(FontEnum.Default, LocalizationDataRepository.TargetLanguage);
                 subtitles.uiSubtitle.color = subtitleColor;
                 subtitles.langCode = subtitleLang;
                 subtitles.videoID = youtubeId;

@@ -18,12 +18,71 @@ namespace SilvervineServerEngine.InProcess
             ""GuardiansOfGalaxy"": {
                 ""cards"": [ ""StarLordPeterQuill"" ],
                 ""reward"": { ""Gold"": 100 }
+            },
+            ""SpecialMission1Card"": {
+                ""cards"": [ ""WaspJanetVanDyne"", ""StarLordPeterQuill"" ],
+                ""reward"": { ""Gold"": 300 }
+            }
+        }";
+
+        /// <summary>
+        /// The special missions' star collections: the missions of the chapter (every difficulty),
+        /// whose three sub-missions each count, and the money given once all are cleared.
+        /// </summary>
+        public static string StarJson = @"{
+            ""SpecialMission1Star"": {
+                ""missions"": [ ""200001"", ""200002"", ""200003"", ""200011"", ""200021"" ],
+                ""reward"": { ""Gold"": 300 }
             }
         }";
 
         public static void Register(GameServer server)
         {
             server.Handle("Collection", "ReceiveCardReward", ReceiveCardReward);
+            server.Handle("Collection", "ReceiveStarReward", ReceiveStarReward);
+        }
+
+        /// <summary>
+        /// {collectionName, chapterIndex} -> {userPatch}: the reward of a star collection
+        /// (UNKNOWN_COLLECTION) whose missions' sub-missions are all cleared (stars in the
+        /// storyHistory rows), once (NOT_ACQUIRABLE).
+        /// </summary>
+        private static JObject ReceiveStarReward(ServerSession session, JObject arg)
+        {
+            var user = session.RequireUser();
+            var name = (string)arg["collectionName"];
+            var collection = JObject.Parse(StarJson)[name];
+            if (collection == null)
+            {
+                throw new LogicException("UNKNOWN_COLLECTION");
+            }
+            var missions = ((JArray)collection["missions"]).Select(mission => (string)mission).ToList();
+            var max = missions.Count * 3;
+            var cleared = missions.Sum(mission =>
+            {
+                var history = user.Document.Read("storyHistory", mission);
+                return history == null ? 0 : new[] { "star1", "star2", "star3" }.Count(star => (bool?)history[star] == true);
+            });
+            var row = user.Document.Read("progressReward", name) ?? new JObject { ["progress"] = 0, ["lastReward"] = 0 };
+            if ((int)row["lastReward"] >= max || cleared < max)
+            {
+                throw new LogicException("NOT_ACQUIRABLE");
+            }
+            row["progress"] = cleared;
+            row["lastReward"] = max;
+            user.Document.Write("progressReward", name, row);
+            GiveMoney(user, (JObject)collection["reward"]);
+            return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
+        }
+
+        private static void GiveMoney(ServerUser user, JObject reward)
+        {
+            foreach (var money in reward)
+            {
+                var row = user.Document.Read("money", money.Key) ?? new JObject { ["moneyType"] = money.Key, ["cash"] = 0, ["free"] = 0 };
+                row["free"] = (int)row["free"] + (int)money.Value;
+                user.Document.Write("money", money.Key, row);
+            }
         }
 
         /// <summary>

@@ -189,6 +189,12 @@ namespace ZenviRen.UI.InfinityMode
         }
 
         [Handler]
+        void Handler(InfinityModeSceneUI.GoDeckEditor msg)
+        {
+            new MVStateModule.SwitchToState(MVStateModule.State.DeckEditor).Dispatch();
+        }
+
+        [Handler]
         void Handler(InfinityModeSceneUI.StartDuel msg)
         {
             bool firstPlay = IsFirstPlay();

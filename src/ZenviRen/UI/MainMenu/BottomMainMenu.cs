@@ -37,7 +37,7 @@ namespace ZenviRen.UI.MainMenu
         [SceneObject("./")]
         StatusSelector statusSelector;
 
-        [SceneObject("Normal")]
+        [SceneObject("./Normal")]
         Transform normalRoot;
 
         PanelState panelState;

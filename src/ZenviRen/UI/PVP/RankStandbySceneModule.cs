@@ -111,6 +111,12 @@ namespace ZenviRen.UI.PVP
 		}
 
 		[Handler]
+		private void Handler(RankStandByUI.GoDeckEditor msg)
+		{
+			new MVStateModule.SwitchToState(MVStateModule.State.DeckEditor).Dispatch();
+		}
+
+		[Handler]
 		private void Handler(RankStandByUI.StartDuel msg) //신청하기 버튼이 선택됨
 		{
 			StartRankDuel();

@@ -1,0 +1,10 @@
+namespace ZenviRen.DuelScene
+{
+    partial class AllOutAttackStartDefenderLeaderMoveSequence
+    {
+        /// <summary>
+        /// The leader being attacked.
+        /// </summary>
+        Leader defenderLeader;
+    }
+}

@@ -1,0 +1,9 @@
+using ZenviRen.Presentation;
+
+namespace ZenviRen.DuelScene
+{
+    public partial class CameraMove
+    {
+        PlayableDirectorHelper helper;
+    }
+}

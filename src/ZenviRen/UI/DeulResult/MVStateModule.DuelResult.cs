@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Melvezo;
+
+/// <summary>
+/// The result screen after a duel.
+/// </summary>
+public partial class MVStateModule
+{
+    static partial void CreateDuelResultStateModules(MessageBase msg, List<IModule> modules)
+    {
+        modules.Add(new ZenviRen.UI.DeulResult.DuelResultSceneModule((SwitchToDuelResult)msg));
+    }
+}

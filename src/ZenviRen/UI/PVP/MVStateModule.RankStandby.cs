@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using Melvezo;
+
+public partial class MVStateModule
+{
+    static partial void CreateRankStandbyStateModules(List<IModule> modules)
+    {
+        modules.Add(new ZenviRen.UI.PVP.RankStandbySceneModule());
+        modules.Add(new ZenviRen.RankPVPQueueModule());
+    }
+}

@@ -1,0 +1,9 @@
+using ZenviRen.Localization;
+
+namespace ZenviRen.UI
+{
+    public partial class TextSynchronization
+    {
+        TextTranslator textTranslator;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ZenviRen.UI
+{
+    public partial class WaitingIndicatorModule
+    {
+        GameObject loadingIcon;
+    }
+}
