@@ -85,6 +85,13 @@ public class MVEditorBootstrap : IBootstrap
         GameSystem.RegisterModule(new MailModule());
         GameSystem.RegisterModule(new EventModeModule());
         GameSystem.RegisterModule(new BoosterModule());
+        GameSystem.RegisterModule(new ShopModule());
+        GameSystem.RegisterModule(new CardLevelUpModule());
+        GameSystem.RegisterModule(new CardRenewalModule());
+        GameSystem.RegisterModule(new ZenviRen.UI.MailBoxUIController());
+        GameSystem.RegisterModule(new FriendModule());
+        GameSystem.RegisterModule(new FriendUIModule());
+        GameSystem.RegisterModule(new ZenviRen.ReddotIndicator.ReddotIndicatorModule());
         GameSystem.RegisterModule(new HttpModule());
         GameSystem.RegisterModule(new RankingManagerModule());
     }

@@ -153,6 +153,12 @@ public partial class MVStateModule
             case State.RankStandby:
                 CreateRankStandbyStateModules(modules);
                 break;
+            case State.Laboratory:
+                CreateLaboratoryStateModules(modules);
+                break;
+            case State.Matching:
+                CreateMatchingStateModules(msg, modules);
+                break;
         }
         return modules;
     }
@@ -189,4 +195,6 @@ public partial class MVStateModule
     static partial void CreateDeckEditorStateModules(List<IModule> modules);
     static partial void CreateContentsDeckEditorStateModules(MessageBase msg, List<IModule> modules, ref Action onEntered);
     static partial void CreateRankStandbyStateModules(List<IModule> modules);
+    static partial void CreateLaboratoryStateModules(List<IModule> modules);
+    static partial void CreateMatchingStateModules(MessageBase msg, List<IModule> modules);
 }

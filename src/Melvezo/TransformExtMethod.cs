@@ -42,16 +42,20 @@ namespace Melvezo
         }
 
         /// <summary>
-        /// The descendant at a path below this one ("A/B"), or null.
+        /// The descendant at a path ("A/B") below this one, or else below the first descendant that
+        /// has it, depth first (a holder's "HitBox" is its card's); null when none has it.
         /// </summary>
         public static Transform FindChildByPath(this Transform tr, string path)
         {
-            return tr.Find(path);
+            var found = tr.Find(path);
+            for (int i = 0; found == null && i < tr.childCount; ++i)
+                found = tr.GetChild(i).FindChildByPath(path);
+            return found;
         }
 
         public static T FindChildByPath<T>(this Transform tr, string path) where T : Component
         {
-            var found = tr.Find(path);
+            var found = tr.FindChildByPath(path);
             return found != null ? found.GetComponent<T>() : null;
         }
 

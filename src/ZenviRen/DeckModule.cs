@@ -135,6 +135,24 @@ namespace ZenviRen
                 });
         }
 
+        /// <summary>
+        /// Adds a deck of these cards and leader under the name, in the next free slot; onAdded
+        /// runs when the server has it.
+        /// </summary>
+        public void AddDeckList(List<string> cardNames, string name, LeaderName leaderName, Action onAdded = null)
+        {
+            rpc.Deck.AddDeckAsync(
+                name,
+                leaderName,
+                cardNames.Select(EnumImpl<CardName>.FromRawValue).ToList(),
+                ret =>
+                {
+                    if (onAdded != null)
+                        onAdded();
+                },
+                error => UnityEngine.Debug.LogWarning("AddDeck failed: " + error.msg));
+        }
+
         [Handler]
         void OnHandle(ChangeCurrentDeck msg)
         {

@@ -95,11 +95,17 @@ namespace UnityEngine
     // makes the children Transform.Find asks for and the components GetComponent asks for, and a
     // component made so gets placeholders for its missing references. Objects the game makes itself
     // never make anything.
+    // Every placeholder object is made with a RectTransform: a RectTransform is a Transform, so it
+    // serves a world object as it is, and a UI object (a canvas's child, a card or popup prefab) finds
+    // the RectTransform that Unity gives it. Made so from the start, its Transform is never replaced
+    // later, so a Transform already handed out (to an injected field) stays the object's own, as in
+    // Unity.
     internal static class Placeholders
     {
         // How deep a made component's component references are made in turn.
         const int MaxFillDepth = 3;
         static readonly Assembly s_EngineAssembly = typeof(Object).Assembly;
+        static readonly Dictionary<(Type, string), Type> s_Kinds = new Dictionary<(Type, string), Type>();
 
         static bool CanAdd(Type type)
         {
@@ -109,37 +115,79 @@ namespace UnityEngine
         // GetComponent on a placeholder: the component is added, and wakes as on any object.
         internal static Component Materialize(GameObject go, Type type)
         {
-            type = EngineKind(type);
+            type = ConcreteKind(type, go.name);
             if (go.m_Destroyed || !CanAdd(type))
                 return null;
             return EngineCore.AddComponent(go, type, 0);
         }
 
-        // An abstract engine component (a layout group, a selectable...) is made as the first of the
-        // engine's own kinds of it, by name; any other type stays as asked.
-        static Type EngineKind(Type type)
+        // An abstract component (the engine's: a layout group, a graphic...; or the game's: a card
+        // view...) is made as a concrete kind of it from the assembly that declares it: a prefab asked
+        // for the abstract type holds one of its concrete kinds, and which one no file tells but the
+        // object's name may (a "CARD_Detail" prefab holds the detail kind of card view): the kind whose
+        // name shares the most words with the object's is taken; among those, the nearest to the asked
+        // type (fewest steps of inheritance below it: the kind that adds least to it), then the first
+        // by full name, so that every run makes the same. Any other type stays as asked.
+        static Type ConcreteKind(Type type, string objectName)
         {
-            if (!type.IsAbstract || type.Assembly != s_EngineAssembly || !typeof(Component).IsAssignableFrom(type))
+            if (!type.IsAbstract || !typeof(Component).IsAssignableFrom(type))
                 return type;
+            var key = (type, objectName);
+            if (s_Kinds.TryGetValue(key, out Type cached))
+                return cached;
+            HashSet<string> nameWords = Words(objectName);
             Type kind = null;
-            foreach (Type t in s_EngineAssembly.GetTypes())
+            int kindShared = 0, kindSteps = 0;
+            foreach (Type t in type.Assembly.GetTypes())
             {
-                if (type.IsAssignableFrom(t) && CanAdd(t) && t.IsPublic && (kind == null || string.CompareOrdinal(t.FullName, kind.FullName) < 0))
+                if (!type.IsAssignableFrom(t) || !CanAdd(t))
+                    continue;
+                int steps = 0;
+                for (Type b = t; b != type; b = b.BaseType)
+                    steps++;
+                HashSet<string> words = Words(t.Name);
+                words.IntersectWith(nameWords);
+                int shared = words.Count;
+                if (kind == null || shared > kindShared || (shared == kindShared && (steps < kindSteps ||
+                    (steps == kindSteps && string.CompareOrdinal(t.FullName, kind.FullName) < 0))))
+                {
                     kind = t;
+                    kindShared = shared;
+                    kindSteps = steps;
+                }
             }
-            return kind ?? type;
+            kind = kind ?? type;
+            s_Kinds[key] = kind;
+            return kind;
         }
 
-        // A placeholder child; under a RectTransform it gets one too, as UI objects have.
+        // The words of a name, lower case: split at what is no letter or digit and where a capital
+        // follows a small letter ("CARD_Detail" -> card, detail; "CardViewDetailLayout" -> card, view,
+        // detail, layout).
+        static HashSet<string> Words(string name)
+        {
+            var words = new HashSet<string>();
+            var word = new System.Text.StringBuilder();
+            for (int i = 0; i <= name.Length; i++)
+            {
+                char c = i < name.Length ? name[i] : ' ';
+                bool boundary = !char.IsLetterOrDigit(c) || (char.IsUpper(c) && i > 0 && char.IsLower(name[i - 1]));
+                if (boundary && word.Length > 0)
+                {
+                    words.Add(word.ToString().ToLowerInvariant());
+                    word.Clear();
+                }
+                if (char.IsLetterOrDigit(c))
+                    word.Append(c);
+            }
+            return words;
+        }
+
+        // A placeholder child.
         internal static Transform CreateChild(Transform parent, string name)
         {
-            return CreateChild(parent, name, parent is RectTransform);
-        }
-
-        static Transform CreateChild(Transform parent, string name, bool rect)
-        {
             var go = new GameObject(name, true);
-            EngineCore.AddBareTransform(go, rect);
+            EngineCore.AddBareTransform(go, true);
             go.m_Placeholder = true;
             Transform t = go.transform;
             t.m_Parent = parent;
@@ -197,7 +245,7 @@ namespace UnityEngine
             if (best == null)
             {
                 var root = new GameObject(parts[0], true);
-                EngineCore.AddBareTransform(root, false);
+                EngineCore.AddBareTransform(root, true);
                 root.m_Placeholder = true;
                 EngineCore.AddRoot(scene, root);
                 best = root.transform;
@@ -257,10 +305,10 @@ namespace UnityEngine
             if (type == typeof(Transform))
                 return CreateChild(parent, name);
             if (type == typeof(RectTransform))
-                return CreateChild(parent, name, true);
+                return CreateChild(parent, name);
             if (typeof(Component).IsAssignableFrom(type))
             {
-                type = EngineKind(type);
+                type = ConcreteKind(type, name);
                 if (depth >= MaxFillDepth || !CanAdd(type))
                     return null;
                 Transform child = CreateChild(parent, name);
@@ -286,7 +334,7 @@ namespace UnityEngine
         internal static GameObject CreatePrefab(string name)
         {
             var go = new GameObject(name, true);
-            EngineCore.AddBareTransform(go, false);
+            EngineCore.AddBareTransform(go, true);
             go.m_Placeholder = true;
             go.m_IsAsset = true;
             return go;

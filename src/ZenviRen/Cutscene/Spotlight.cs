@@ -35,6 +35,30 @@ namespace ZenviRen.Cutscene
             shade.DOFade(shadeAlpha, FADE_DURATION);
         }
 
+        /// <summary>
+        /// Lights an object: the light moves onto it and the shade fades in over duration;
+        /// onComplete runs once it is shown.
+        /// </summary>
+        public void Focus(GameObject target, float duration, System.Action onComplete)
+        {
+            gameObject.SetActive(true);
+            light.position = target.transform.position;
+            shade.DOKill();
+            shade.DOFade(shadeAlpha, duration).OnComplete(() =>
+            {
+                if (onComplete != null)
+                    onComplete();
+            });
+        }
+
+        /// <summary>
+        /// Stops the fade; with complete it jumps to its end first, running its callback.
+        /// </summary>
+        public void Kill(bool complete)
+        {
+            shade.DOKill(complete);
+        }
+
         public void QuickHide()
         {
             shade.DOKill();

@@ -3,7 +3,6 @@ using Melvezo;
 using static ZenviRen.Data.DB;
 using ZenviRen.Localization;
 using static ZenviRen.UI.Modal.ModalModule;
-using Google.Protobuf.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -110,6 +110,26 @@ namespace ZenviRen.UI.PVP
 			}
 		}
 
+		/// <summary>
+		/// The ranking arena's info (its season's end and top rankers), from the rank panel's
+		/// button.
+		/// </summary>
+		[Handler]
+		private void Handler(RankPVPUI.ShowRankingArenaInfoUI msg)
+		{
+			this.rankingArenaModule.InitRankingArenaInfo
+			(
+				(season, rank, score) =>
+				{
+					new RankingArenaInfoUI.Show()
+					{
+						EndTime = season.lastSeason.endTime != null ? season.lastSeason.endTime.Value : season.schedule.endTime,
+						Top100RankList = rank.topRankers.Select(x => ArenaScrollData.CreateRankingArenaScrollData(x, rank.userCaches[x.userId])).ToList(),
+					}.Dispatch();
+				}
+			);
+		}
+
 		[Handler]
 		private void Handler(RankStandByUI.GoDeckEditor msg)
 		{
