@@ -94,5 +94,21 @@ public class MVEditorBootstrap : IBootstrap
         GameSystem.RegisterModule(new ZenviRen.ReddotIndicator.ReddotIndicatorModule());
         GameSystem.RegisterModule(new HttpModule());
         GameSystem.RegisterModule(new RankingManagerModule());
+        GameSystem.RegisterModule(new ZenviRen.UI.Modal.ModalModule());
+        GameSystem.RegisterModule(new NoticeBoardModule());
+        GameSystem.RegisterModule(new ZenviRen.Presentation.SceneTransition());
+        GameSystem.RegisterModule(new ZenviRen.UI.UIHistoryModule());
+        GameSystem.RegisterModule(new UserLevelDataModule());
+        GameSystem.RegisterModule(new AttendanceCheckModule());
+        GameSystem.RegisterModule(new AlertGoalModule());
+        GameSystem.RegisterModule(new LiveNoticeModule());
+        GameSystem.RegisterModule(new StoryModule());
+        GameSystem.RegisterModule(new StoryHistoryModule());
+        GameSystem.RegisterModule(new ZenviRen.Unlock.UnlockController());
+        GameSystem.RegisterModule(new ZenviRen.DailyMission.DailyMissionMainModule());
+        GameSystem.RegisterModule(new ZenviRen.Presentation.SimplePresentationModule());
+        GameSystem.RegisterModule(new ZenviRen.Presentation.RandomBoxPresentationHelper());
+        GameSystem.RegisterModule(new LabArenaModule());
+        GameSystem.RegisterModule(new RankingArenaModule());
     }
 }

@@ -103,6 +103,7 @@ public partial class MVStateModule
                 break;
             case State.MainMenu:
                 CreateMainMenuStateModules(modules);
+                modules.Add(new ZenviRen.DailyMission.DailyMissionController());
                 break;
             case State.Duel:
                 CreateDuelStateModules(msg, modules, ref onEntered);

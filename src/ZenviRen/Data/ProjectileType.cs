@@ -27,5 +27,10 @@ namespace ZenviRen.Data
         /// Appended last at 9, so earlier values stayed the same.
         /// </summary>
         GuidedMissile,
+        /// <summary>
+        /// A shot that bends sideways on its way and stays where it lands until it is moved on
+        /// (MoveToDirection).
+        /// </summary>
+        Curve,
     }
 }

@@ -65,7 +65,7 @@ namespace ZenviRen.DuelScene
 			Duration = ProjectileData.Duration;
 		}
 
-		public void Fire(Vector3 fromPosition, Vector3 toPosition, Action onArrive)
+		public void Fire(Vector3 fromPosition, Vector3 toPosition, Action onArrive = null)
 		{
 			var obj = GetObject();
 			SetTrailRendererStartPosition(obj, fromPosition);

@@ -7,9 +7,10 @@ namespace ZenviRen.DuelScene
     public partial class OpponentPlayerHandModule
     {
         /// <summary>
-        /// Where the hidden cards are shown from: every card of a hidden hand is this object.
+        /// Where the hidden cards are shown from: every card of a hidden hand is this object. It sits
+        /// beside the hand, whose children are all its cards.
         /// </summary>
-        [SceneObject("OpponentPlayerHandLayer/OpponentPlayerHand/Pivot")]
+        [SceneObject("OpponentPlayerHandLayer/OpponentPlayerHandPivot")]
         GameObject opponentPlayerHandPivot;
 
         GameObject cardSpritePrefab;

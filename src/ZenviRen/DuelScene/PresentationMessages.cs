@@ -112,7 +112,7 @@ namespace  ZenviRen.DuelScene
 
     public class SquirrelGirlTriggerMessage : TriggerPresentationMessageBase { }
 
-    public class PublicEnemyTriggerMessage : TriggerPresentationMessageBase { }
+    public class PublicEnemyTriggerMessage : TriggerPresentationMessageBase { public Slot CenterTarget; }
 
     public class ShroudTriggerMessage : TriggerPresentationMessageBase { }
 
@@ -159,7 +159,7 @@ namespace  ZenviRen.DuelScene
 
     public class VenomEdwardBrockTriggerMessage : TriggerPresentationMessageBase { }
 
-    public class PunisherTriggerMessage : TriggerPresentationMessageBase { }
+    public class PunisherTriggerMessage : TriggerPresentationMessageBase { public Vector3 BaseMoveDirection; }
 
     public class KickedOutTriggeMessage : TriggerPresentationMessageBase { }
     public class PumpkinBombDeliveryTriggerMessage : TriggerPresentationMessageBase { }
@@ -172,12 +172,14 @@ namespace  ZenviRen.DuelScene
     }
     public class SharpshootersArrowTriggerMessage : TriggerPresentationMessageBase {
         public string SourceCardName; // Who fires the arrow (source)
+        public Slot SharpshootersArrow;
     }
     /// <summary>
-    /// This has the same single field as SharpshootersArrowTriggerMessage but is a separate type.
+    /// This has the same fields as SharpshootersArrowTriggerMessage but is a separate type.
     /// </summary>
     public class TargetLockedTriggerMessage : TriggerPresentationMessageBase {
         public string SourceCardName; // Who fires the arrow (source)
+        public Slot SharpshootersArrow;
     }
     public class FirstAidTriggerMessage : TriggerPresentationMessageBase { }
     public class CleaTriggerMessage : TriggerPresentationMessageBase { }

@@ -62,6 +62,8 @@ namespace ZenviRen.DuelScene
                         return new BombProjectile(type);
                 case ProjectileType.GuidedMissile:
                         return new GuidedMissileProjectile(type);
+                case ProjectileType.Curve:
+                        return new CurveProjectile(type);
                 // Unknown types fall back to an arrow created as Default, not as the requested
                 // type.
                 default:

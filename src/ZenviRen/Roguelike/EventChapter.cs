@@ -39,7 +39,7 @@ namespace ZenviRen.Roguelike
 			pageList[0].Add(RoguelikeEventType.DuelNormal, duelNormalDispensor.Pop());
 
 			// 마지막 칸
-			pageList[7].Add(isMainBoss ? RoguelikeEventType.DuelMainBoss : RoguelikeEventType.DuelMidBoss,
+			pageList[7].Add(isMainBoss ? RoguelikeEventType.DuelMainBoss : RoguelikeEventType.DuelMinorBoss,
 				isMainBoss ? duelMainBossDispensor.Pop() : duelMinorBossDispensor.Pop());
 
             // 보스 전용 이벤트1

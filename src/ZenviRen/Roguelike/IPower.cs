@@ -1,10 +1,8 @@
 using Random = UnityEngine.Random;
-using ZenviRen.DataPool;
 using Melvezo;
 using UnityEngine;
 using EvtaRel.Duel.Action;
 using EvtaRel;
-using ZenviRen.UI.DuelPopup;
 using IxmeZa;
 
 namespace ZenviRen.Roguelike
