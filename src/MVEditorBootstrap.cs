@@ -110,5 +110,6 @@ public class MVEditorBootstrap : IBootstrap
         GameSystem.RegisterModule(new ZenviRen.Presentation.RandomBoxPresentationHelper());
         GameSystem.RegisterModule(new LabArenaModule());
         GameSystem.RegisterModule(new RankingArenaModule());
+        GameSystem.RegisterModule(new ZenviRen.Roguelike.RoguelikeModule());
     }
 }

@@ -92,6 +92,8 @@ public partial class MVStateModule
 
         modules.Add(new ZenviRen.HistoryModule());
         modules.Add(new BattlefieldModule());
+        modules.Add(new AllOutAttackOptionModule());
+        modules.Add(new AllOutAttackPresentationModule());
         modules.Add(new MatchingLineModule());
         modules.Add(new ZenviRen.UI.DetailCardModule());
         modules.Add(new LeaderInfoPopupModule());

@@ -14,7 +14,7 @@ namespace IxmeZa
 	{
 		protected ShuffledDispensor() { }
 
-		public ShuffledDispensor(T[] items_)
+		public ShuffledDispensor(params T[] items_)
 		{
 			Count = items_.Length;
 			// Uses the caller's array and reorders it. The list constructor copies.

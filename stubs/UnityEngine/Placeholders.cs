@@ -260,7 +260,7 @@ namespace UnityEngine
         // placeholder. A GameObject or Transform field gets a child named after the field; a component
         // field gets such a child holding that component (made in turn, to MaxFillDepth); an art field gets
         // the blank art. Arrays and lists stay empty; of the references the engine's own components keep,
-        // only their rects, sprites and fonts are made.
+        // only their rects, sprites, fonts and cameras are made.
         internal static void FillReferences(Component component, int depth)
         {
             FillReferences(component, component, depth, 0);
@@ -272,8 +272,9 @@ namespace UnityEngine
             {
                 // Of the engine's own references only the rects it lays out in (a scroll view's
                 // content and viewport, a slider's fill and handle), the sprites it shows (an
-                // image's) and the font a text draws with are made.
-                if (f.DeclaringType.Assembly == s_EngineAssembly && f.FieldType != typeof(RectTransform) && f.FieldType != typeof(Sprite) && f.FieldType != typeof(Font))
+                // image's), the font a text draws with and the camera a canvas draws through are
+                // made.
+                if (f.DeclaringType.Assembly == s_EngineAssembly && f.FieldType != typeof(RectTransform) && f.FieldType != typeof(Sprite) && f.FieldType != typeof(Font) && f.FieldType != typeof(Camera))
                     continue;
                 Type t = f.FieldType;
                 object current = f.GetValue(target);

@@ -107,6 +107,32 @@ namespace ZenviRen.CommonTools
         }
 
         /// <summary>
+        /// Plays the named part (a child) of an effect that is already playing: the part is shown
+        /// and its particles play. With keepAlive, the effect no longer removes itself when it
+        /// completes.
+        /// </summary>
+        public static GameObject PlayKeepAlive(GameObject effectObj, string partName, bool keepAlive)
+        {
+            if (keepAlive)
+            {
+                effectObj.GetOrAddComponent<EffectController>().SelfDestroyAfterComplete = false;
+            }
+
+            var part = effectObj.FindChildByName(partName);
+            if (part == null)
+            {
+                return null;
+            }
+
+            part.SetActive(true);
+            foreach (var particle in part.GetComponentsInChildren<ParticleSystem>(true))
+            {
+                particle.Play();
+            }
+            return part;
+        }
+
+        /// <summary>
         /// Lets every particle of the effect draw whatever masks lie over it, inactive parts
         /// included.
         /// </summary>

@@ -32,5 +32,9 @@ namespace ZenviRen.Data
         /// (MoveToDirection).
         /// </summary>
         Curve,
+        /// <summary>
+        /// A missile that drops on its target from above along a parabola.
+        /// </summary>
+        ParabolicMissile,
     }
 }

@@ -1,12 +1,13 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using Melvezo;
+using UnityEngine;
 
 namespace ZenviRen.Data
 {
     /// <summary>
-    /// One effect of a presentation: the prefab's path, where it is placed, how it plays, and the
-    /// colour set that tints it (empty: as authored).
+    /// One effect of a presentation: the prefab's path, where it is placed, how it plays, the
+    /// colour set that tints it (empty: as authored) and the sound that plays with it.
     /// </summary>
     public class TriggerPrefab
     {
@@ -14,6 +15,14 @@ namespace ZenviRen.Data
         public EffectPosition EffectLocation;
         public EffectType EffectType;
         public string ColorSetName;
+        /// <summary>
+        /// The sound group that plays with it (empty: none).
+        /// </summary>
+        public string SoundName;
+        /// <summary>
+        /// How far the effect is moved from where it is placed.
+        /// </summary>
+        public Vector3 Offset;
     }
 
     /// <summary>

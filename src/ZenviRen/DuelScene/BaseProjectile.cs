@@ -71,6 +71,10 @@ namespace ZenviRen.DuelScene
 			SetTrailRendererStartPosition(obj, fromPosition);
 			MakePath(obj, fromPosition, toPosition, () => { onArrive?.Invoke(); FireCompleteAction?.Invoke(); }, Duration);
 			SoundModule.PlayTagSound(obj);
+			if (!string.IsNullOrEmpty(SoundID))
+			{
+				SoundModule.PlaySoundGroup(SoundID);
+			}
 		}
 
 		/// <summary>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 
@@ -13,5 +14,10 @@ namespace ZenviRen.DuelScene
         /// Melee attack data for the reflected hit; null until assigned.
         /// </summary>
         public MeleeAttack MeleeAttack;
+
+        /// <summary>
+        /// The characters whose attack is reflected back at them.
+        /// </summary>
+        public List<Character> TargetCharacters = new List<Character>();
     }
 }

@@ -78,6 +78,13 @@ namespace ZenviRen.DuelScene {
         }
 
         /// <summary>
+        /// Plays the named effect of Prefabs/FX under parent at the position and rotation.
+        /// </summary>
+        public static GameObject Get(string effectName, Transform parent, Vector3 position, Quaternion rotation, bool autoDestroy) {
+            return EffectTool.PlayOnce("Prefabs/FX/" + effectName, parent, position, rotation, autoDestroy);
+        }
+
+        /// <summary>
         /// The static initializer runs before any static method of this class is used, so TRIGGER
         /// is never null when called.
         /// </summary>

@@ -9,6 +9,6 @@ namespace ZenviRen.DuelScene
 		/// Carries the trigger's presentation data to the scene.
 		/// </summary>
 		public TriggerPresentationData Trigger;
-		public EvtaRel.Duel.Execution.SetPlayerResourceCount SetResource;
+		public LeaderSkillResource SetResource;
 	}
 }

@@ -684,6 +684,16 @@ namespace ZenviRen.DuelScene
                         word = CreateSpeechInternal(msg.LeaderName, VoiceHelper.VoiceType.CardSwitch, out soundDuration, msg.SpeechIndex, delayTime);
                         break;
                     }
+                case SpeechType.FOCUS_ALL_OUT_ATTACK:
+                    {
+                        word = CreateSpeechInternal(msg.LeaderName, VoiceHelper.VoiceType.ALL_OUT_ATTACK_ANNOUNCE, out soundDuration, msg.SpeechIndex);
+                        break;
+                    }
+                case SpeechType.FOCUS_DEAD_ALL_OUT_ATTACK:
+                    {
+                        word = CreateSpeechInternal(msg.LeaderName, VoiceHelper.VoiceType.ALL_OUT_ATTACK_FINISH, out soundDuration, msg.SpeechIndex);
+                        break;
+                    }
                 default:
                     // Any SpeechType not listed throws.
                     throw new ArgumentOutOfRangeException();

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 using ZenviRen.Data;
 using ZenviRen.Presentation;
 using ZenviRenPresentationMessageBase = ZenviRen.Presentation.PresentationMessageBase;
@@ -39,5 +40,9 @@ namespace ZenviRen.DuelScene
     public class OutsideTheBoxTriggerCardMessage : ZenviRenPresentationMessageBase
     {
         public TriggerPresentationData Trigger = null;
+        /// <summary>
+        /// The card that turns face down.
+        /// </summary>
+        public GameObject CardObject;
     }
 }

@@ -206,15 +206,21 @@ namespace  ZenviRen.DuelScene
 
     public class HydrasElectromagneticExplosiveTriggerMessage : TriggerPresentationMessageBase { }
 
-    public class ChainLightningTriggerMessage : TriggerPresentationMessageBase { }
+    /// <summary>
+    /// SortedTargets: the targets by their step along the chain (0: the first one struck).
+    /// </summary>
+    public class ChainLightningTriggerMessage : TriggerPresentationMessageBase { public SortedDictionary<int, Slot> SortedTargets = new SortedDictionary<int, Slot>(); }
 
-    public class LightningStormTriggerMessage : TriggerPresentationMessageBase { }
+    /// <summary>
+    /// SortedTargets: the targets by their step along the chain (0: the first one struck).
+    /// </summary>
+    public class LightningStormTriggerMessage : TriggerPresentationMessageBase { public SortedDictionary<int, Slot> SortedTargets = new SortedDictionary<int, Slot>(); }
 
     public class FalconTriggerMessage : TriggerPresentationMessageBase { }
 
     public class WaspTriggerMessage : TriggerPresentationMessageBase { }
 
-    public class MoonDragonTriggerMessage : TriggerPresentationMessageBase { }
+    public class MoonDragonTriggerMessage : TriggerPresentationMessageBase { public Vector3 TargetPosition; }
 
     /// <summary>
     /// ReverseEffect here and Reverse on GhostRiderTriggerMessage are different fields, and they do

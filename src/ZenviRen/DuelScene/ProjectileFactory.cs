@@ -64,6 +64,8 @@ namespace ZenviRen.DuelScene
                         return new GuidedMissileProjectile(type);
                 case ProjectileType.Curve:
                         return new CurveProjectile(type);
+                case ProjectileType.ParabolicMissile:
+                        return new ParabolicMissileProjectile(type);
                 // Unknown types fall back to an arrow created as Default, not as the requested
                 // type.
                 default:

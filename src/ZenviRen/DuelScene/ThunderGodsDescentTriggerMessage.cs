@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using EvtaRel;
 using ZenviRen.Presentation;
 
 namespace ZenviRen.DuelScene
@@ -7,6 +9,15 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class ThunderGodsDescentTriggerMessage : TriggerPresentationMessageBase
     {
+        /// <summary>
+        /// The player whose trigger it is.
+        /// </summary>
+        public PlayerNo PlayerNo;
+
+        /// <summary>
+        /// The characters that the storm takes off the board, each with its owner.
+        /// </summary>
+        public List<KeyValuePair<PlayerNo, Character>> DisappearedCharacters = new List<KeyValuePair<PlayerNo, Character>>();
     }
     
     /// <summary>

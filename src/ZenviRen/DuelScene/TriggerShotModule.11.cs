@@ -616,7 +616,7 @@ namespace ZenviRen.DuelScene
 		        // the fade.
 		        var warningSoundDelay = Mathf.Min( timing[ "WarningSoundDelay" ], timing[ "ThunderStartTime" ] - lastCallTime );
 		        DelayedCall( lastCallTime + warningSoundDelay, () => {
-		            SoundManager.Instance.PlayTensionSound( "STS_Wrn_Land" );
+		            ZenviRen.Sound.SoundModule.PlaySoundGroup( "STS_Wrn_Land" );
 		        } );
 		    } );
 		    DelayedCall( timing[ "ThunderStartTime" ], () => {

@@ -13,6 +13,7 @@ using Melvezo;
 using static ZenviRen.Data.DB;
 using ZenviRen.CommonTools;
 using ZenviRen.Presentation;
+using Sirenix.Utilities;
 
 namespace ZenviRen.DuelScene
 {
@@ -50,6 +51,7 @@ namespace ZenviRen.DuelScene
             var makeBomb = new Action<Sequence, Slot, bool>((sq, target, right) =>
             {
                 if (target == null) return;
+                sq = sq ?? DOTween.Sequence();
 
                 AppendEffectStartDelay(sq);
 
@@ -85,7 +87,7 @@ namespace ZenviRen.DuelScene
                     // Move, rotation and scale share DownSafety and InSine so they end together.
                     // The interval after them waits exactly that long.
                     bomb.transform.DOMove(startPos, timing["DownSafety"]).SetEase(Ease.InSine);
-                    bomb.transform.DORotate(msg.Trigger.TriggerPrefab["BoomDirector"].Prefab.transform.eulerAngles, timing["DownSafety"]).SetEase(Ease.InSine);
+                    bomb.transform.DORotate(BundleResources.Load<GameObject>(msg.Trigger.TriggerPrefab["BoomDirector"].Prefab).transform.eulerAngles, timing["DownSafety"]).SetEase(Ease.InSine);
                     bomb.transform.DOScale(Vector3.one, timing["DownSafety"]).SetEase(Ease.InSine);
                 });
 
@@ -96,12 +98,12 @@ namespace ZenviRen.DuelScene
                     {
                         // The thrown bomb is removed in the callback that starts the explosion at
                         // the destination.
-                        ObjectLifecycleHelper.RemoveCallEndOfFrame(bomb);
+                        EffectTool.Destroy(bomb);
                     }
              
                     // The target slot's DieOnSlot runs 10 seconds after the explosion director
                     // starts.
-                    DirectorTool.PlayOnce(msg.Trigger.TriggerPrefab["BoomDirector"].Prefab, destination, (director) => MonoBehaviourTool.DelayedMethod(10f, () => DieOnSlot(target)));
+                    DirectorTool.PlayOnce(msg.Trigger.TriggerPrefab["BoomDirector"].Prefab, destination, Quaternion.identity, (director) => DOVirtualEx.DelayedCallFix(10f, () => DieOnSlot(target)));
 
                     OnAppliedTriggerSkillEffect();
                 });
@@ -160,18 +162,19 @@ namespace ZenviRen.DuelScene
                 msg.SortedTargets.ForEach(sorted =>
                 {
                     var seq = DOTween.Sequence();
+                    GameObject shock = null;
 
-                    DOTweenEx.AppendCallbackFix(seq, () => PlayPrefab(sorted.Value, msg.Trigger.TriggerPrefab["Shock"]));
+                    DOTweenEx.AppendCallbackFix(seq, () => shock = PlayPrefab(sorted.Value, msg.Trigger.TriggerPrefab["Shock"]));
 
                     // Each target is hit 0.5s plus 1.2s per key after its shock: key 0 after 0.5s,
-                    // key 2 after 2.9s. Its object is removed one second after its hit.
+                    // key 2 after 2.9s. Its shock is removed one second after its hit.
                     DOTweenEx.AppendIntervalFix(seq, (1.2f * sorted.Key) + 0.5f);
 
 
                     DOTweenEx.AppendCallbackFix(seq, () => PlayDamaged(sorted.Value.Character, msg.Trigger.HitData, msg.Trigger.TriggerPrefab["Hit"]));
 
                     DOTweenEx.AppendIntervalFix(seq, 1f);
-                    DOTweenEx.AppendCallbackFix(seq, () => ObjectLifecycleHelper.RemoveCallEndOfFrame(sorted.Value.gameObject));
+                    DOTweenEx.AppendCallbackFix(seq, () => { if (shock != null) EffectTool.Destroy(shock); });
                 });
             });
         }
@@ -620,12 +623,13 @@ namespace ZenviRen.DuelScene
             var timing = msg.Trigger.TriggerTiming;
             var easing = msg.Trigger.TriggerEasing;
 
-            var halfRow = Battlefield.Row / 2.0f;
-            var halfColumn = Battlefield.Column / 2.0f;
+            var halfRow = EvtaRel.Duel.Battlefield.Row / 2.0f;
+            var halfColumn = EvtaRel.Duel.Battlefield.Column / 2.0f;
             var slotSize = Slot.GetSize();
             var rowMax = halfRow * slotSize.x;
             var columnMax = halfColumn * slotSize.y;
 
+            Func<float> range = () => UnityEngine.Random.Range(0f, 360f);
             Action<int, int> makeMeteorStrikeOnSection = (row, column) =>
             {
                 // Offsets are 0.7 of the half board extent per unit of row or column. With
@@ -677,7 +681,7 @@ namespace ZenviRen.DuelScene
                     // Empty slots get no damage or hit effect.
                     if (hSlot.Character == null) return;
                     PlayDamaged(hSlot.Character, msg.Trigger.HitData);
-                    msg.Trigger.TriggerPrefab["Hit"].Play(hSlot.Character);
+                    PlayPrefab(hSlot.Character, msg.Trigger.TriggerPrefab["Hit"]);
                 });
             });
         }
@@ -819,7 +823,7 @@ namespace ZenviRen.DuelScene
 
                      DOTweenEx.AppendCallbackFix(seq, () =>
                      {
-                         ObjectLifecycleHelper.RemoveCallEndOfFrame(icon);
+                         EffectTool.Destroy(icon);
                          
                          PlayDamaged(character, msg.Trigger.HitData, prefabs["CharacterBoomHit"]);
                      });
@@ -972,10 +976,10 @@ namespace ZenviRen.DuelScene
                 OnAppliedTriggerSkillEffect();
                 // The other targets' back effects start 0.4s after the centre's. Each slot's
                 // DieOnSlot runs 10 seconds after its own director starts.
-                MonoBehaviourTool.DelayedMethod(0.4f, () => {
-                    msg.Targets.ForEach(target => DirectorTool.PlayOnce("Prefabs/FX/Fx_Duel_NormanOsborn_Back", target.BillboardTransform, director => MonoBehaviourTool.DelayedMethod(10f, () => DieOnSlot(target))));
+                DOVirtualEx.DelayedCallFix(0.4f, () => {
+                    msg.Targets.ForEach(target => DirectorTool.PlayOnce("Prefabs/FX/Fx_Duel_NormanOsborn_Back", target.BillboardTransform, director => DOVirtualEx.DelayedCallFix(10f, () => DieOnSlot(target))));
                 });
-                DirectorTool.PlayOnce("Prefabs/FX/Fx_Duel_NormanOsborn_Back", centerTarget.BillboardTransform, director => MonoBehaviourTool.DelayedMethod(10f, () => DieOnSlot(centerTarget)));
+                DirectorTool.PlayOnce("Prefabs/FX/Fx_Duel_NormanOsborn_Back", centerTarget.BillboardTransform, director => DOVirtualEx.DelayedCallFix(10f, () => DieOnSlot(centerTarget)));
             });
 
             DelayedCall(timing["EffectStartTime"], () =>

@@ -130,7 +130,7 @@ namespace ZenviRen.DuelScene
 
 			// Stays null until the back effect's timeline is found; the delayed despawn skips
 			// pausing while it is null.
-			Timeline startTimeline = null;
+			PlayableDirectorHelper startTimeline = null;
 			DelayedCall(timing["EffectStartTime"], () =>
 			{
 				// Ground effect
@@ -194,8 +194,9 @@ namespace ZenviRen.DuelScene
 						
 						// Assigned in the same callback that schedules the delayed despawn, so the
 						// despawn check sees it unless the total delay is zero.
-						startTimeline = backEffect.GetComponentInChildren<Timeline>();
-						startTimeline.GotoAndPlay();
+						startTimeline = backEffect.GetComponentInChildren<PlayableDirectorHelper>();
+						startTimeline.Reset();
+						startTimeline.Play();
 					}
 				});
 			});
@@ -219,20 +220,20 @@ namespace ZenviRen.DuelScene
 
 				// Beam start/end pivot
 				{
-					startPivot = beam.transform.FindDeep(Character.PREFAB_TRIGGER_KEY + Character.PREFAB_KEY_2ND_PIVOT + 0);
-					var startPivotFront = beam.transform.FindDeep(Character.PREFAB_TRIGGER_KEY + Character.PREFAB_KEY_2ND_PIVOT + 0 + "_F");
-					endPivot = beam.transform.FindDeep(Character.PREFAB_TRIGGER_KEY + Character.PREFAB_KEY_2ND_PIVOT + 1);
-					var endPivotFront = beam.transform.FindDeep(Character.PREFAB_TRIGGER_KEY + Character.PREFAB_KEY_2ND_PIVOT + 1 + "_F");
+					startPivot = beam.transform.FindChildByName(Character.PREFAB_TRIGGER_KEY + Character.PREFAB_KEY_2ND_PIVOT + 0);
+					var startPivotFront = beam.transform.FindChildByName(Character.PREFAB_TRIGGER_KEY + Character.PREFAB_KEY_2ND_PIVOT + 0 + "_F");
+					endPivot = beam.transform.FindChildByName(Character.PREFAB_TRIGGER_KEY + Character.PREFAB_KEY_2ND_PIVOT + 1);
+					var endPivotFront = beam.transform.FindChildByName(Character.PREFAB_TRIGGER_KEY + Character.PREFAB_KEY_2ND_PIVOT + 1 + "_F");
 					pivotPos = GetPivotPositionAt(fromCharacter, prefab["Pivot"]);
 
 					startPos = pivotPos;
 					endPos = msg.TargetPosition;
 
 					// FixSpreadSkillEffectDistance, CharacterEffectRotationHelper, 
-					var startPivotFrontCamFitter = startPivotFront.GetComponentDeep<SpreadFitter>();
+					var startPivotFrontCamFitter = startPivotFront.gameObject.GetComponentDeep<SpreadFitter>();
 					startPivotFrontCamFitter.ForceRefreshByChangeTarget(Camera.main.gameObject);
 					var startPivotFrontCamController = startPivotFront.GetComponentInChildren<FxPrefabController>();
-					var endPivotFrontCamFitter = endPivotFront.GetComponentDeep<SpreadFitter>();
+					var endPivotFrontCamFitter = endPivotFront.gameObject.GetComponentDeep<SpreadFitter>();
 					endPivotFrontCamFitter.ForceRefreshByChangeTarget(Camera.main.gameObject);
 					var endPivotFrontCamController = endPivotFront.GetComponentInChildren<FxPrefabController>();
 
@@ -300,7 +301,7 @@ namespace ZenviRen.DuelScene
 					PlayOnce(iconEffect, hud.ResourcesIcon);
 					// The impact effect plays only after the particle effect has finished.
 					EffectTool.PlayOnce(prefab["CharacterParticle"].Prefab, fromBillboard,
-						onPlayEnd: (go) =>
+						onComplete: () =>
 						{
 							EffectTool.PlayOnce(prefab["CharacterImpact"].Prefab, fromBillboard);
 						});

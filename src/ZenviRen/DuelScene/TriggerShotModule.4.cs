@@ -167,8 +167,8 @@ namespace ZenviRen.DuelScene
                                 msg.From.transform.position, msg.From.transform.rotation);
 
                 ColorizeTool.PlayOnce(prefab["Reflect"].Prefab,
-                    msg.From.CharacterCenterTransform.position,
-                    msg.From.CharacterCenterTransform.rotation,
+                    msg.From.Character.CharacterCenterTransform.position,
+                    msg.From.Character.CharacterCenterTransform.rotation,
                     prefab["Reflect"].ColorSetName);
 
                 for (int i = 0; i < msg.TargetCharacters.Count; ++i)
@@ -270,7 +270,7 @@ namespace ZenviRen.DuelScene
                     rightBack.gameObject.SetActive(false);
 
                     var blade = this.Blade;
-                    blade.position = msg.From.CenterTransform.position;
+                    blade.position = msg.From.Character.CharacterCenterTransform.position;
                     blade.gameObject.SetActive(true);
                 });
             });

@@ -6,6 +6,9 @@ namespace ZenviRen.DuelScene
 {
     public class UltronStyleDistributedProcessingTriggerMessage : TriggerPresentationMessageBase
     {
-
+        /// <summary>
+        /// The leader whose beams strike the targets.
+        /// </summary>
+        public Leader Attackers;
     }
 }

@@ -155,7 +155,7 @@ namespace ZenviRen.Roguelike
             // text.
             for (int idx = 0; idx < candidateCardNames.Length; ++idx)
             {
-                Text text = this.candidateTransforms[idx].GetComponentInChildren<Text>();
+                Text text = this.candidateTransforms[idx].GetComponentInChildren<Text>(true);
                 FontManager.CheckDefaultFont(text).text = candidateCardNames[idx];
             }
         }
@@ -166,7 +166,7 @@ namespace ZenviRen.Roguelike
             for (int idx = 0; idx < Deck.MaxCardCount; ++idx)
             {
                 Transform cardTransform = this.myDeckTransform.GetChild(idx);
-                Text text = cardTransform.GetComponentInChildren<Text>();
+                Text text = cardTransform.GetComponentInChildren<Text>(true);
                 FontManager.CheckDefaultFont(text).text = cardInfoList[idx].CardName;
             }
         }

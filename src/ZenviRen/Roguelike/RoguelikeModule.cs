@@ -49,7 +49,7 @@ namespace ZenviRen.Roguelike
 
         private void StartRun()
         {
-            var starterDeck = InitialDeckDataRepository.Get("StarterDeck");
+            var starterDeck = DB.InitialDeckDataRepository.Get("StarterDeck");
             var deckInfo = new DeckInfo(starterDeck.Name, starterDeck.LeaderCard, starterDeck.Cards.Select(x => new CardInfo(x, 1)).ToList());
             UserStatus = new RoguelikeUserStatus(this, deckInfo, CommonConstants.GetOrDefault("LeaderHpDefault", 1000));
 

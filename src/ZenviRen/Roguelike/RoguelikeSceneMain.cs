@@ -82,7 +82,7 @@ namespace ZenviRen.Roguelike
                     page.SelectEventNode(cut1);
                 });
 
-                Text text = eventCutButton.GetComponentInChildren<Text>();
+                Text text = eventCutButton.GetComponentInChildren<Text>(true);
                 text.CheckDefaultFont().text = GetButtonText(eventCut);
 
                 eventCutButton.SetActive(true);

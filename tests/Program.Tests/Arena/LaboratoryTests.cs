@@ -1,0 +1,82 @@
+using System;
+using System.Linq;
+using EvtaRel.Duel;
+using Melvezo;
+
+using SilvervineServerEngine.InProcess;
+using Xunit;
+using ZenviRen;
+using ZenviRen.Presentation;
+using ZenviRen.UI.RankingArena;
+
+namespace Program.Tests.Arena
+{
+    /// <summary>
+    /// Job 13: the laboratory lists its modes, the lab arena with the season the server runs and
+    /// the reward of the season the user played before; the lab arena's ranking is the server's
+    /// order of its players.
+    /// </summary>
+    public class LaboratoryTests : ArenaTestBase
+    {
+        [Fact]
+        public void TheLaboratoryShowsTheLabArenaSeasonFromTheServer()
+        {
+            var season = PVPSeasons.SeasonNumber(ServerClock.Now);
+            WriteSeasonRecord(user, "labArena:" + (season - 1), "LabArena_Silver", 150, 4);
+
+            var inits = Listen<LaboratoryUI.Initialize>();
+            var waitsFinished = Listen<SceneTransition.ManualWaitFinish>();
+            SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.Laboratory).Dispatch(), MVStateModule.State.Laboratory);
+            Wait(() => inits.Count == 1);
+
+            var contents = inits[0].ContentsDataDic;
+            Assert.Equal(new[] { DuelType.LabArena, DuelType.Infinity, DuelType.SlotPVP }, contents.Keys);
+            var labArena = contents[DuelType.LabArena];
+            Assert.Equal(PVPSeasons.SeasonStart(season), labArena.StartTime);
+            Assert.Equal(PVPSeasons.SeasonStart(season + 1), labArena.EndTime);
+            // Last season's reward waits: the user was ranked in it.
+            Assert.True(labArena.IsReward);
+            Assert.True(labArena.IsReceiveReward);
+            Assert.Null(contents[DuelType.Infinity].EndTime);
+            // The scene transition ends once the season is in.
+            Assert.Single(waitsFinished);
+
+            // The lab arena's start leads to its deck.
+            var editors = Listen<MVStateModule.SwitchToContentsDeckEditor>();
+            labArena.OnClickStart();
+            Assert.Equal(ZenviRen.DeckEditor.DeckType.Laboratory_Arena, Assert.Single(editors).DeckType);
+        }
+
+        [Fact]
+        public void TheLabArenaRankingIsTheServersOrderOfItsPlayers()
+        {
+            var seasonKey = "labArena:" + PVPSeasons.SeasonNumber(ServerClock.Now);
+            var first = CreateOtherUser();
+            var tied = CreateOtherUser();
+            var last = CreateOtherUser();
+            WriteSeasonRecord(first, seasonKey, "LabArena_Gold", 250, 9);
+            WriteSeasonRecord(tied, seasonKey, "LabArena_Silver", 120, 6);
+            WriteSeasonRecord(user, seasonKey, "LabArena_Silver", 120, 5);
+            WriteSeasonRecord(last, seasonKey, "LabArena_Bronze", 40, 1);
+
+            SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.Laboratory).Dispatch(), MVStateModule.State.Laboratory);
+            ZenviRen.Protocol.LabArena_ReadRanking.Ret ranking = null;
+            GameSystem.FindModule<SELRINOR.Network.RPCModule>().LabArena.ReadRankingAsync(r => ranking = r, e => Assert.Fail(e.msg));
+            Wait(() => ranking != null);
+
+            var seeded = new[] { first.Id, tied.Id, user.Id, last.Id };
+            // Higher score first; the tie goes to more wins.
+            Assert.Equal(seeded, ranking.topRankers.Where(x => seeded.Contains(x.userId)).Select(x => x.userId));
+            var ranks = ranking.topRankers.Where(x => seeded.Contains(x.userId)).Select(x => x.rank).ToList();
+            Assert.Equal(ranks.OrderBy(x => x), ranks);
+            Assert.Equal(user.Id, ranking.myInfo.userId);
+            Assert.Contains(ranking.nearbyRankers, x => x.userId == user.Id);
+
+            var rows = ranking.topRankers.Select(x => ArenaScrollData.CreateLabArenaScrollData(x, ranking.userCaches[x.userId])).ToList();
+            var mine = rows.Single(x => x.IsMyRank);
+            Assert.Equal(ranking.myInfo.rank, mine.Rank);
+            Assert.Equal("Silver", mine.Icon);
+            Assert.Equal(NameOf(first), rows.Single(x => x.Rank == ranks[0]).UserName);
+        }
+    }
+}

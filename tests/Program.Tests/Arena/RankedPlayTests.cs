@@ -1,0 +1,82 @@
+using System.Linq;
+using Melvezo;
+
+using SilvervineServerEngine.InProcess;
+using Xunit;
+using ZenviRen;
+using ZenviRen.UI.Rank;
+using ZenviRen.UI.RankingArena;
+
+namespace Program.Tests.Arena
+{
+    /// <summary>
+    /// Job 15: ranked play shows the user's tier and starts matchmaking; at the last tier it is
+    /// the ranking arena, whose ranking the server computes from its players.
+    /// </summary>
+    public class RankedPlayTests : ArenaTestBase
+    {
+        /// <summary>
+        /// Ranked wins through the test tools (RankingManagerModule's calls); the record comes
+        /// back with each reply.
+        /// </summary>
+        void Win(int count)
+        {
+            for (int i = 0; i < count; ++i)
+            {
+                var before = serverData.User.SeasonRecord.ReadByKey("rankingPVP")?.tierScore;
+                var tier = serverData.User.SeasonRecord.ReadByKey("rankingPVP")?.tier;
+                new RankingManagerModule.IncreaseWinCall().Dispatch();
+                Wait(() => serverData.User.SeasonRecord.ReadByKey("rankingPVP")?.tierScore != before
+                    || serverData.User.SeasonRecord.ReadByKey("rankingPVP")?.tier != tier);
+            }
+        }
+
+        [Fact]
+        public void BelowTheLastTierRankedPlayShowsTheTierAndLooksForAMatch()
+        {
+            Win(4);
+            Assert.Equal("RankPVP_Bronze1", serverData.User.SeasonRecord.ReadByKey("rankingPVP").tier);
+
+            var panels = Listen<RankPVPUI.Initialize>();
+            SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch(), MVStateModule.State.RankStandby);
+            Wait(() => panels.Count == 1);
+            Assert.Equal("RankPVP_Bronze1", panels[0].TierName);
+            Assert.Equal(1, panels[0].TierIndex);
+            Assert.Equal(1, panels[0].CurrentTrophyCount);
+            Assert.Equal(3, panels[0].MaxTrophyCount);
+
+            // The panel's start button: the user is in the ranked line with the current deck.
+            SwitchAndWait(() => new RankStandByUI.StartDuel().Dispatch(), MVStateModule.State.Matching);
+            Wait(() => PVPQueues.IsInQueue(server, user, "RankingPVP"));
+        }
+
+        [Fact]
+        public void AtTheLastTierRankedPlayIsTheRankingArena()
+        {
+            Win(9);
+            Assert.Equal("RankPVP_Master", serverData.User.SeasonRecord.ReadByKey("rankingPVP").tier);
+
+            var seasonKey = "rankingArena:" + PVPSeasons.SeasonNumber(ServerClock.Now);
+            var rival = CreateOtherUser();
+            var below = CreateOtherUser();
+            WriteSeasonRecord(rival, seasonKey, "Arena_Gold", 320, 12);
+            WriteSeasonRecord(user, seasonKey, "Arena_Silver", 150, 6);
+            WriteSeasonRecord(below, seasonKey, "Arena_Bronze", 20, 1);
+
+            var arenas = Listen<RankingArenaUI.Initialize>();
+            var panels = Listen<RankPVPUI.Initialize>();
+            SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch(), MVStateModule.State.RankStandby);
+            Wait(() => arenas.Count == 1);
+            Assert.Empty(panels);
+
+            var arena = arenas[0];
+            Assert.Equal(150, arena.MyScore);
+            Assert.Equal(PVPSeasons.SeasonStart(PVPSeasons.SeasonNumber(ServerClock.Now) + 1), arena.EndTime);
+            var names = new[] { NameOf(rival), NameOf(user), NameOf(below) };
+            Assert.Equal(names, arena.Top100RankList.Select(x => x.UserName).Where(names.Contains));
+            var mine = Assert.Single(arena.MyRankList, x => x.IsMyRank);
+            Assert.Equal("Silver", mine.Icon);
+            Assert.Equal(arena.Top100RankList.Single(x => x.IsMyRank).Rank, mine.Rank);
+        }
+    }
+}

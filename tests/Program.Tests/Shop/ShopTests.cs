@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using EvtaRel;
+using Melvezo;
+using Newtonsoft.Json.Linq;
+using SELRINOR.Network;
+using SilvervineServerEngine.InProcess;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using ZenviRen;
+using ZenviRen.UI.Shop;
+
+namespace Program.Tests.Shop
+{
+    /// <summary>
+    /// Job 19: from the main menu to the shop; a random box bought with gems through the shop's
+    /// own popup, ShopModule and the server (the money and the cards follow); the gems and the
+    /// free box's time as the server checks them; and a gem pack sold for real money, which the
+    /// store never takes payment for.
+    /// </summary>
+    public class ShopTests : IDisposable
+    {
+        ServerDataModule serverData;
+        ServerUser user;
+
+        public ShopTests()
+        {
+            EngineHost.Reset();
+            GameSystem.Cleanup();
+            var completed = new List<MVStateModule.State>();
+            bool listening = false;
+            // The example's Program class is hidden here by this project's Program namespace.
+            Type.GetType("Program, Example", true).GetMethod("LoadStartScene").Invoke(null, null);
+            for (int i = 0; i < 600 && !completed.Contains(MVStateModule.State.MainMenu); ++i)
+            {
+                EngineHost.Frame();
+                if (GameSystem.IsInitialized && !listening)
+                {
+                    GameSystem.Dispatcher.RegisterHandler<MVStateModule.StateSwitchComplete>(m => completed.Add(m.State));
+                    listening = true;
+                }
+            }
+            Assert.Contains(MVStateModule.State.MainMenu, completed);
+
+            // The bottom menu's shop button.
+            var groups = new List<string>();
+            GameSystem.Dispatcher.RegisterHandler<ShopUI.AddShopGroup>(m => groups.Add(m.ShopType));
+            new MVStateModule.SwitchToShop().Dispatch();
+            serverData = GameSystem.FindModule<ServerDataModule>();
+            Wait(() => completed.Contains(MVStateModule.State.Shop) && groups.Contains(ShopType.CardPack));
+            user = GameServer.Find(GameSystem.FindModule<LoginModule>().ServerAddress).Users.Single(u => u.Id == serverData.UserId);
+        }
+
+        public void Dispose()
+        {
+            GameSystem.Cleanup();
+            EngineHost.Reset();
+        }
+
+        static void Wait(Func<bool> until, int frames = 120)
+        {
+            for (int i = 0; i < frames && !until(); ++i)
+                EngineHost.Frame();
+            Assert.True(until());
+        }
+
+        int Money(MoneyType type)
+        {
+            var row = serverData.User.Money.ReadByKey(type);
+            return row == null ? 0 : row.cash + row.free;
+        }
+
+        /// <summary>
+        /// How many of each card the user has.
+        /// </summary>
+        Dictionary<string, int> Cards()
+        {
+            return serverData.User.Card.ReadAll().ToDictionary(card => card.cardName.RawValue, card => 1 + card.extra);
+        }
+
+        ShopItemUIData Item(string name)
+        {
+            return new ShopItemUIData(ZenviRen.Data.DB.ShopItemDataRepository.Data[name], serverData.User.ShopItem.ReadByKey(name));
+        }
+
+        static Button Child(string popupPath, string button)
+        {
+            return GameObject.Find(popupPath).transform.Find(button).GetComponent<Button>();
+        }
+
+        [Fact]
+        public void ARandomBoxBoughtWithGemsGivesACardOfTheBox()
+        {
+            int gems = Money(MoneyType.Gem);
+            var before = Cards();
+            var shown = new List<string>();
+            GameSystem.Dispatcher.RegisterHandler<ZenviRen.Presentation.ShowRandomBox>(m => shown.AddRange(m.CardNames), null, HandlerPriority.Early);
+
+            // The box's shop item opens its popup; its buy button buys one box.
+            new ShopMessage.ShowShopRandomBoxDetailPopup { Data = Item("G1_Single") }.Dispatch();
+            Child("Root/PopupCanvas/RandomBoxDetailPopup", "Buy1Button").onClick.Invoke();
+            Wait(() => Money(MoneyType.Gem) != gems);
+
+            Assert.Equal(gems - 30, Money(MoneyType.Gem));
+            Assert.Equal(gems - 30, (int)user.Document.Read("money", "Gem")["free"] + (int)user.Document.Read("money", "Gem")["cash"]);
+            var after = Cards();
+            var drawn = after.Keys.Where(x => after[x] != (before.ContainsKey(x) ? before[x] : 0)).ToList();
+            Assert.Single(drawn);
+            Assert.Equal(after.Values.Sum(), before.Values.Sum() + 1);
+            Assert.Contains(drawn[0], JObject.Parse(ShopCalls.Json)["boxes"]["G1"]["cards"].ToObject<Dictionary<string, int>>().Keys);
+
+            // The box opens on its own screen, with the card it gave.
+            Wait(() => shown.Count > 0);
+            Assert.Equal(drawn, shown);
+        }
+
+        [Fact]
+        public void ABoxCostingMoreGemsThanTheUserHasIsNotSold()
+        {
+            int gems = Money(MoneyType.Gem);
+            var cards = Cards();
+            bool failed = false;
+
+            new ShopMessage.BuyShopItem(Item("G1_Ten"), () => { }, () => failed = true).Dispatch();
+            Wait(() => failed);
+
+            Assert.True(gems < 300);
+            Assert.Equal(gems, Money(MoneyType.Gem));
+            Assert.Equal(cards, Cards());
+        }
+
+        [Fact]
+        public void AFreeBoxIsGivenOnceUntilItsTimeComes()
+        {
+            int gems = Money(MoneyType.Gem);
+            var cards = Cards().Values.Sum();
+            var free = Item("G1_Free");
+            Assert.True(free.TimeBonus);
+            bool bought = false;
+
+            new ShopMessage.BuyShopItem(free, () => bought = true).Dispatch();
+            Wait(() => bought);
+
+            Assert.Equal(gems, Money(MoneyType.Gem));
+            Assert.Equal(cards + 1, Cards().Values.Sum());
+            // The next one comes a day later; until then the item is not on sale.
+            Assert.False(Item("G1_Free").Available);
+            bool failed = false;
+            new ShopMessage.BuyShopItem(free, () => { }, () => failed = true).Dispatch();
+            Wait(() => failed);
+            Assert.Equal(cards + 1, Cards().Values.Sum());
+        }
+
+        [Fact]
+        public void AGemPackForRealMoneyIsRefusedUnpaid()
+        {
+            int gems = Money(MoneyType.Gem);
+            var asked = new List<string>();
+            GameSystem.Dispatcher.RegisterHandler<ToyModule.CheckBillingPolicy>(m => asked.Add(m.productId));
+
+            // The gem pack's shop item opens its popup; its buy button goes to the store.
+            new ShopMessage.ShowShopMoneyDetailPopup { Data = Item("Gem100") }.Dispatch();
+            Child("Root/PopupCanvas/ShopDetailCardPopup", "BuyButton").onClick.Invoke();
+            for (int i = 0; i < 60; ++i)
+                EngineHost.Frame();
+
+            Assert.Equal(new[] { "gem_100" }, asked);
+            Assert.Equal(gems, Money(MoneyType.Gem));
+            Assert.DoesNotContain(serverData.User.Mail.ReadAll(), mail => mail.args != null && mail.args.Contains("Gem100"));
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Linq;
+using EvtaRel;
+using Melvezo;
+using UnityEngine;
+using Xunit;
+using ZenviRen.Data;
+using ZenviRen.DuelScene;
+using ZenviRen.Presentation;
+using Scheduler = ZenviRen.Presentation.Scheduler;
+
+namespace Program.Tests.Shots
+{
+    /// <summary>
+    /// A trigger as the duel scene plays it: the trigger's shot is scheduled, the scheduler sends
+    /// its messages, and the trigger shot module (internal, made as the Duel state makes it) plays
+    /// the trigger's own effect at its timing.
+    /// </summary>
+    public class TriggerHandlerTests : IDisposable
+    {
+        public TriggerHandlerTests()
+        {
+            EngineHost.Reset();
+            GameSystem.Cleanup();
+            GameSystem.Initialize();
+            Scheduler.Clear();
+            Scheduler.Register();
+            DB.PreAssetBundleInit();
+            EngineHost.LoadScene("DuelScene");
+            EngineHost.Frame();
+            GameSystem.RegisterModule((IModule)Activator.CreateInstance(typeof(Slot).Assembly.GetType("ZenviRen.DuelScene.TriggerShotModule", true)));
+        }
+
+        public void Dispose()
+        {
+            GameSystem.Cleanup();
+            Scheduler.Unregister();
+            Scheduler.Clear();
+            EngineHost.Reset();
+        }
+
+        private static Slot GetSlot(SlotEnum slotEnum)
+        {
+            return GameObject.Find("Root/Battlefield/SlotLayer").transform.Find(slotEnum.ToString()).GetOrAddComponent<Slot>();
+        }
+
+        [Fact]
+        public void ATriggersStartEffectPlaysOnItsSourceSlotAtItsStartTime()
+        {
+            var from = GetSlot(SlotEnum.Slot2);
+            var trigger = new TriggerPresentationData("Surtur") { Duration = 2f };
+            trigger.TriggerTiming["EffectStartTime"] = 0.5f;
+            trigger.TriggerTiming["TotalDuration"] = 2f;
+            trigger.TriggerPrefab["Start"] = new TriggerPrefab { Prefab = "Prefabs/FX/Fx_Test_SurturStart", EffectLocation = EffectPosition.SlotTransform, EffectType = EffectType.ParticleSystem };
+
+            Scheduler.Add(new SurturTriggerShot(trigger, from));
+
+            float firstSeen = -1f;
+            for (int frame = 0; frame < 60 && firstSeen < 0f; frame++)
+            {
+                Scheduler.Update(1f / 30);
+                EngineHost.Frame();
+                if (from.GetComponentsInChildren<Transform>(true).Any(t => t.name.Contains("Fx_Test_SurturStart")))
+                {
+                    firstSeen = (frame + 1) / 30f;
+                }
+            }
+
+            Assert.True(firstSeen >= 0.5f, "the start effect played at " + firstSeen + "s, before its start time");
+            Assert.True(firstSeen < 1f, "the start effect did not play by 1s");
+        }
+    }
+}

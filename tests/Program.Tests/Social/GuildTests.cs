@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using System.Linq;
+using Melvezo;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using ZenviRen.UI.Guild;
+
+namespace Program.Tests.Social
+{
+    /// <summary>
+    /// Job 20: from the main menu to the guild screen; outside a guild the user makes one, a
+    /// message typed in the chat reaches the guild and is read back with another member's, and a
+    /// card asked for is given by that member.
+    /// </summary>
+    public class GuildTests : SocialTestBase
+    {
+        readonly List<bool> joins = new List<bool>();
+        readonly List<IChatData> received = new List<IChatData>();
+
+        void EnterGuild()
+        {
+            SwitchAndWait(() =>
+            {
+                GameSystem.Dispatcher.RegisterHandler<GuildMessage.JoiningGuild>(m => joins.Add(m.IsJoin));
+                GameSystem.Dispatcher.RegisterHandler<GuildMessage.ReceiveChatData>(m => received.Add(m.ChatData));
+                new MVStateModule.SwitchToState(MVStateModule.State.Guild).Dispatch();
+            }, MVStateModule.State.Guild);
+            Wait(() => joins.Count == 1);
+        }
+
+        List<IChatData> ReadChat()
+        {
+            List<IChatData> chat = null;
+            new GuildMessage.RequestChatDataList().Request<GuildMessage.RequestChatDataList>(reply => chat = reply.ChatDataList);
+            Wait(() => chat != null);
+            return chat;
+        }
+
+        /// <summary>
+        /// Made by the user, who has the gold for it.
+        /// </summary>
+        void CreateGuild(string name)
+        {
+            var gold = user.Document.Read("money", "Gold");
+            gold["free"] = 6000;
+            user.Document.Write("money", "Gold", gold);
+            bool? created = null;
+            new GuildMessage.CreateGuild
+            {
+                GuildName = name,
+                CreateData = new GuildOptionData { EmblemName = "Emblem01", Location = "Global", OpenType = OpenType.Public },
+            }.Request<GuildMessage.CreateGuild>(reply => created = reply.IsSuccess);
+            Wait(() => created != null);
+            Assert.True(created);
+        }
+
+        [Fact]
+        public void AChatMessagePostedIsReadBack()
+        {
+            EnterGuild();
+            Assert.Equal(new[] { false }, joins);
+
+            CreateGuild("Guild_" + System.Guid.NewGuid().ToString("N").Substring(0, 6));
+            Assert.Equal(new[] { false, true }, joins);
+            Assert.Equal(1000, serverData.User.Money.ReadByKey(EvtaRel.MoneyType.Gold).free);
+
+            // The tab bar opens the chat (the blank scene holds no tabs to click).
+            new GuildMessage.ChangeTab { Tab = GuildTabUI.Tab.Chat }.Dispatch();
+            // Typed in the chat's input field, as the player ends the edit.
+            var input = GameObject.Find("GuildMain Canvas/GuildChatUI/ChatInputField").GetComponent<InputField>();
+            input.onEndEdit.Invoke("Hello guild");
+            Wait(() => received.Count == 1);
+            var mine = Assert.IsType<ChatData_Chat>(received[0]);
+            Assert.Equal(ChatType.Chat_Me, mine.ChatType);
+            Assert.Equal("Hello guild", mine.ChatText);
+
+            // Another member writes too; the chat is read back, oldest first.
+            var rival = CreateOtherUser();
+            var search = server.Call(rival, "Guild", "Search", new JObject { ["guildName"] = "" });
+            server.Call(rival, "Guild", "Apply", new JObject { ["guildId"] = search["guilds"].First(g => g["members"].Any(m => (long)m["userId"] == user.Id))["guildId"], ["introduce"] = "hi" });
+            server.Call(rival, "GuildChat", "Post", new JObject { ["text"] = "Welcome" });
+
+            var chat = ReadChat();
+            Assert.Equal(new[] { "Notice:RoomCreated", "Chat_Me:Hello guild", "Notice:Join", "Chat:Welcome" },
+                chat.Select(c => c.ChatType + ":" + (c is ChatData_Notice ? ((ChatData_Notice)c).NoticeType : c.ChatText)));
+            Assert.Equal(NameOf(rival), ((ChatData_Chat)chat[3]).CharacterName);
+        }
+
+        [Fact]
+        public void ACardAskedForIsGivenByAnotherMember()
+        {
+            EnterGuild();
+            CreateGuild("Guild_" + System.Guid.NewGuid().ToString("N").Substring(0, 6));
+            var rival = CreateOtherUser();
+            var guildId = server.Call(user, "Guild", "ReadMyGuild", new JObject())["guild"]["guildId"];
+            server.Call(rival, "Guild", "Apply", new JObject { ["guildId"] = guildId, ["introduce"] = "hi" });
+            var rivalCard = rival.Document.Read("card", "SquirrelGirlDoreenAlleneGreen");
+            rivalCard["extra"] = 2;
+            rival.Document.Write("card", "SquirrelGirlDoreenAlleneGreen", rivalCard);
+
+            // Only the rarities of the guild's level can be asked for.
+            Assert.True(new GuildMessage.CardRequestable { CardRarity = EvtaRel.CardRarity.Common }.Query());
+            Assert.False(new GuildMessage.CardRequestable { CardRarity = EvtaRel.CardRarity.Epic }.Query());
+
+            var card = serverData.User.Card.ReadByKey(EvtaRel.EnumImpl<EvtaRel.CardName>.FromRawValue("SquirrelGirlDoreenAlleneGreen"));
+            int extra = card.extra;
+            new GuildMessage.RequestCard { CardRow = card }.Dispatch();
+            Wait(() => received.Count == 1);
+            var request = Assert.IsType<ChatData_RequestCard>(received[0]);
+            Assert.True(request.IsMyReqeust);
+            Assert.Equal(new[] { 0, 10 }, new[] { request.Count, request.MaxCount });
+            Assert.Equal("SquirrelGirlDoreenAlleneGreen", serverData.User.CardRequest.TryRead().cardName);
+
+            server.Call(rival, "GuildChat", "SupportCard", new JObject { ["userId"] = user.Id, ["chatIndex"] = request.ChatIndex, ["cardName"] = "SquirrelGirlDoreenAlleneGreen" });
+            var read = ReadChat().OfType<ChatData_RequestCard>().Single();
+            Assert.Equal(1, read.Count);
+            // The copy given is in the user's data with the next reply.
+            Assert.Equal(extra + 1, serverData.User.Card.ReadByKey(card.cardName).extra);
+            Assert.Equal(1, (int)rival.Document.Read("card", "SquirrelGirlDoreenAlleneGreen")["extra"]);
+        }
+    }
+}
