@@ -1,17 +1,36 @@
+using System.Linq;
 using EvtaRel;
 using Melvezo;
 using Xunit;
 using ZenviRen;
+using ZenviRen.Protocol;
 using ZenviRen.UI;
 
 namespace Program.Tests.Daily
 {
     /// <summary>
-    /// Job 23, attendance: the login of a new day counts it; the fifth day's login gives the
-    /// cumulative reward, which the reward popup shows.
+    /// Job 23, attendance: at the main menu the attendance popup opens with today's rewards
+    /// unclaimed; the day's reward is claimed once and shown.
     /// </summary>
     public class AttendanceTests : DailyTestBase
     {
+        [Fact]
+        public void TodaysAttendanceRewardIsClaimedOnce()
+        {
+            var attendance = GameSystem.FindModule<AttendanceCheckModule>();
+            Assert.True(attendance.IsRewardNotReceived(AttendanceRewardType.Weekly));
+
+            // What today's slot of the weekly sheet sends.
+            var info = attendance.FindRewardInfo(AttendanceRewardType.Weekly);
+            Assert.Equal(0, info.CurrentIndex);
+            int gold = Money(MoneyType.Gold);
+            new AttendanceCheckMessage.RequestReward { IsWeekly = true, RewardNameKey = info.RewardNameKey, currentIndex = info.CurrentIndex }.Dispatch();
+            Wait(() => Shown<AttendanceRewardPopup>() != null);
+            Assert.Equal(gold + 100, Money(MoneyType.Gold));
+            Assert.False(attendance.IsRewardNotReceived(AttendanceRewardType.Weekly));
+            Assert.Equal(0, serverData.User.AttendanceReward.ReadByKey(AttendanceRewardType.Weekly).index);
+        }
+
         [Fact]
         public void TheFifthDaysAttendanceGivesTheCumulativeReward()
         {

@@ -31,6 +31,12 @@ namespace Program.Tests.Daily
             serverData = GameSystem.FindModule<ServerDataModule>();
             server = GameServer.Find(GameSystem.FindModule<LoginModule>().ServerAddress);
             user = server.Users.Single(u => u.Id == serverData.UserId);
+
+            // The new day's login opens the attendance popup over the main menu; the player
+            // closes it.
+            Wait(() => Shown<ZenviRen.UI.AttendanceCheckPopup_new>() != null);
+            Click(Shown<ZenviRen.UI.AttendanceCheckPopup_new>(), "Button_Close");
+            Wait(() => Shown<ZenviRen.UI.AttendanceCheckPopup_new>() == null);
         }
 
         public void Dispose()

@@ -1,0 +1,36 @@
+using Melvezo;
+using Newtonsoft.Json.Linq;
+using UnityEngine.UI;
+using Xunit;
+using ZenviRen;
+using ZenviRen.DailyMission;
+using ZenviRen.UI;
+
+namespace Program.Tests.Daily
+{
+    /// <summary>
+    /// Job 23, level-up: a reward of exp that ends the user's level raises it; once the reward
+    /// popup is closed the level-up popup shows the new level.
+    /// </summary>
+    public class LevelUpTests : DailyTestBase
+    {
+        [Fact]
+        public void AnExpRewardThatEndsTheLevelShowsTheLevelUpPopup()
+        {
+            // A stage won today.
+            user.Document.Write("dailyMission", "DailyWinStage", new JObject { ["missionName"] = "DailyWinStage", ["progress"] = 1, ["rewardedTime"] = null });
+            var level = GameSystem.FindModule<UserLevelDataModule>();
+            Assert.Equal(1, level.Level);
+
+            new OpenMissionRewards { Name = "DailyWinStage" }.Dispatch();
+            Wait(() => Shown<MailRewardPopup>() != null);
+            Assert.Equal(2, level.Level);
+            Assert.Equal(0, level.Exp);
+            Assert.Null(Shown<UserLevelUpPopup>());
+
+            Click(Shown<MailRewardPopup>(), "Button_Confirm");
+            Wait(() => Shown<UserLevelUpPopup>() != null);
+            Assert.Equal("2", Shown<UserLevelUpPopup>().transform.Find("TopMessageGroup/LevelGroup/NumberText").GetComponent<Text>().text);
+        }
+    }
+}
