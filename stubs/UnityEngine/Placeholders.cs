@@ -272,8 +272,8 @@ namespace UnityEngine
             {
                 // Of the engine's own references only the rects it lays out in (a scroll view's
                 // content and viewport, a slider's fill and handle), the sprites it shows (an
-                // image's), the font a text draws with and the camera a canvas draws through are
-                // made.
+                // image's), the font a text draws with and the camera a canvas draws through (an
+                // object of its own, at the root of the scene, as the scene's cameras are) are made.
                 if (f.DeclaringType.Assembly == s_EngineAssembly && f.FieldType != typeof(RectTransform) && f.FieldType != typeof(Sprite) && f.FieldType != typeof(Font) && f.FieldType != typeof(Camera))
                     continue;
                 Type t = f.FieldType;
@@ -301,6 +301,14 @@ namespace UnityEngine
         static Object MakeReference(Component owner, Type type, string name, int depth)
         {
             Transform parent = owner.transform;
+            if (type == typeof(Camera))
+            {
+                var go = new GameObject(name, true);
+                EngineCore.AddBareTransform(go, true);
+                go.m_Placeholder = true;
+                EngineCore.AddRoot(owner.gameObject.m_Scene ?? EngineCore.s_ActiveScene, go);
+                return EngineCore.AddComponent(go, type, depth + 1);
+            }
             if (type == typeof(GameObject))
                 return CreateChild(parent, name).gameObject;
             if (type == typeof(Transform))

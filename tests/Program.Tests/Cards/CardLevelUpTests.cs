@@ -14,9 +14,9 @@ using ZenviRen.UI.Modal;
 namespace Program.Tests.Cards
 {
     /// <summary>
-    /// Job 18: from the main menu to the card book, a card is levelled up as its detail's upgrade
-    /// button asks: CardLevelUpModule asks the server, which spends the extra copies and the gold;
-    /// the level-up presentation plays and, tapped through, shows the card's detail at its new
+    /// Job 18: from the main menu to the card book, a card's detail is opened with its level-up
+    /// part and levelled up: CardLevelUpModule asks the server, which spends the extra copies and
+    /// the gold; the level-up presentation plays and, tapped through, shows the card at its new
     /// level.
     /// </summary>
     public class CardLevelUpTests : IDisposable
@@ -62,6 +62,11 @@ namespace Program.Tests.Cards
                 }
                 return completed.Contains(MVStateModule.State.MainMenu);
             });
+            // The new day's login opens the attendance popup over the main menu; the player
+            // closes it.
+            RunUntil(() => FindLoaded<ZenviRen.UI.AttendanceCheckPopup_new>() != null);
+            FindLoaded<ZenviRen.UI.AttendanceCheckPopup_new>().transform.Find("Button_Close").GetComponent<Button>().onClick.Invoke();
+            RunUntil(() => FindLoaded<ZenviRen.UI.AttendanceCheckPopup_new>() == null);
 
             // The new user's Common card got its two extra copies (the first level-up step costs
             // 2 copies and 50 gold).
@@ -74,8 +79,14 @@ namespace Program.Tests.Cards
             new MVStateModule.SwitchToState(MVStateModule.State.CardBook).Dispatch();
             RunUntil(() => completed.Contains(MVStateModule.State.CardBook));
 
-            // The detail's upgrade button asks CardLevelUpModule for the card's next level.
-            new ZenviRen.CardLevelUpModule.RequestCardLevelUp { CardName = CardName, Level = 1 }.Dispatch();
+            new ModalModule.OpenDetailCardPopup
+            {
+                CardData = ZenviRen.Data.DB.CardDataRepository.GetCardData(CardName),
+                Level = 1,
+                SetupUpgrade = true,
+            }.Dispatch();
+            RunUntil(() => FindLoaded<DetailCardPopup>() != null);
+            FindLoaded<DetailCardPopup>().transform.Find("UpgradeButton").GetComponent<Button>().onClick.Invoke();
 
             var card = EvtaRel.EnumImpl<EvtaRel.CardName>.FromRawValue(CardName);
             RunUntil(() => serverData.User.Card.ReadByKey(card).level == 2);

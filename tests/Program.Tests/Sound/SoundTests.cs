@@ -66,10 +66,14 @@ namespace Program.Tests.Sound
             var controller = MasterAudio.OnlyPlaylistController;
             Assert.Equal("MainMenuScene", controller.PlaylistName);
             Assert.Equal(PlaylistController.PlaylistStates.Playing, controller.PlaylistState);
+            // The deck editor shows the user's cards: it is reached once logged in.
+            RunUntil(() => completed.Count == 2);
+            Assert.Equal(MVStateModule.State.MainMenu, states.CurrentState);
+            Assert.Equal("MainMenuScene", controller.PlaylistName);
 
             // The deck editor's music comes in after the menu's has faded out.
             new MVStateModule.SwitchToState(MVStateModule.State.DeckEditor).Dispatch();
-            RunUntil(() => completed.Count == 2);
+            RunUntil(() => completed.Count == 3);
             Assert.Equal("MainMenuScene", controller.PlaylistName);
             RunUntil(() => controller.PlaylistName == "DeckEditor");
             Assert.Equal(PlaylistController.PlaylistStates.Playing, controller.PlaylistState);
@@ -79,7 +83,7 @@ namespace Program.Tests.Sound
 
             // The world map's starts at once.
             new MVStateModule.SwitchToWorldmap().Dispatch();
-            RunUntil(() => completed.Count == 3);
+            RunUntil(() => completed.Count == 4);
             Assert.Equal("WorldMapScene", controller.PlaylistName);
             Assert.Equal(PlaylistController.PlaylistStates.Playing, controller.PlaylistState);
         }

@@ -1,0 +1,102 @@
+using System;
+using System.Linq;
+using EvtaRel;
+using Melvezo;
+using UnityEngine;
+using Xunit;
+using ZenviRen.Data;
+using ZenviRen.DuelScene;
+using ZenviRen.Presentation;
+using Scheduler = ZenviRen.Presentation.Scheduler;
+
+namespace Program.Tests.Shots
+{
+    /// <summary>
+    /// The duel's attacks as the duel scene plays them: the combat shot factory makes the shot,
+    /// the scheduler sends its messages, and the trigger shot module (internal, made as the Duel
+    /// state makes it) plays their effects.
+    /// </summary>
+    public class TriggerShotModuleTests : IDisposable
+    {
+        public TriggerShotModuleTests()
+        {
+            EngineHost.Reset();
+            GameSystem.Cleanup();
+            GameSystem.Initialize();
+            Scheduler.Clear();
+            Scheduler.Register();
+            DB.PreAssetBundleInit();
+            EngineHost.LoadScene("DuelScene");
+            EngineHost.Frame();
+            GameSystem.RegisterModule(new CombatShotFactory());
+            GameSystem.RegisterModule((IModule)Activator.CreateInstance(typeof(Slot).Assembly.GetType("ZenviRen.DuelScene.TriggerShotModule", true)));
+        }
+
+        public void Dispose()
+        {
+            GameSystem.Cleanup();
+            Scheduler.Unregister();
+            Scheduler.Clear();
+            EngineHost.Reset();
+        }
+
+        /// <summary>
+        /// A slot of the board as BattlefieldModule finds it in the duel scene.
+        /// </summary>
+        private static Slot GetSlot(SlotEnum slotEnum)
+        {
+            return GameObject.Find("Root/Battlefield/SlotLayer").transform.Find(slotEnum.ToString()).GetOrAddComponent<Slot>();
+        }
+
+        private static TriggerPrefab SlotEffect(string path)
+        {
+            return new TriggerPrefab { Prefab = path, EffectLocation = EffectPosition.SlotTransform, EffectType = EffectType.ParticleSystem };
+        }
+
+        [Fact]
+        public void AnAttackPlaysItsStartEffectOnTheAttackerAndItsHitEffectOnTheDefender()
+        {
+            var attacker = GetSlot(SlotEnum.Slot1);
+            var defender = GetSlot(SlotEnum.Slot8);
+            var data = new CombatPresentationData();
+            data.Prefab["Start"] = SlotEffect("Prefabs/FX/Fx_Test_Start");
+            data.Prefab["Hit"] = SlotEffect("Prefabs/FX/Fx_Test_Hit");
+
+            var shot = GameSystem.FindModule<CombatShotFactory>().CreateShot(new CombatTargetData(attacker), new CombatTargetData(defender), data);
+            Assert.IsType<DefaultMeleeCombat>(shot);
+            Scheduler.Add(shot);
+
+            bool startOnAttacker = false, hitOnDefender = false, hitOnAttacker = false;
+            for (int frame = 0; frame < 300; frame++)
+            {
+                Scheduler.Update(1f / 30);
+                startOnAttacker |= attacker.GetComponentsInChildren<Transform>(true).Any(t => t.name.Contains("Fx_Test_Start"));
+                hitOnDefender |= defender.GetComponentsInChildren<Transform>(true).Any(t => t.name.Contains("Fx_Test_Hit"));
+                hitOnAttacker |= attacker.GetComponentsInChildren<Transform>(true).Any(t => t.name.Contains("Fx_Test_Hit"));
+                EngineHost.Frame();
+            }
+
+            Assert.True(startOnAttacker);
+            Assert.True(hitOnDefender);
+            Assert.False(hitOnAttacker);
+        }
+
+        [Fact]
+        public void AnEffectMessageWithNoTargetOrPrefabPlaysNothing()
+        {
+            var slot = GetSlot(SlotEnum.Slot1);
+            GameObject spawned = null;
+            int inits = 0;
+            Action<GameObject> init = go => { inits++; spawned = go; };
+
+            new PlayPrefabCombatMessage { Target = null, Prefab = SlotEffect("Prefabs/FX/Fx_Test"), InitAction = init }.Dispatch();
+            new PlayPrefabCombatMessage { Target = new CombatTargetData(slot), Prefab = null, InitAction = init }.Dispatch();
+            Assert.Equal(0, inits);
+
+            new PlayPrefabCombatMessage { Target = new CombatTargetData(slot), Prefab = SlotEffect("Prefabs/FX/Fx_Test"), InitAction = init }.Dispatch();
+            Assert.Equal(1, inits);
+            Assert.NotNull(spawned);
+            Assert.Same(slot.transform, spawned.transform.parent);
+        }
+    }
+}
