@@ -1,77 +1,26 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
 using Melvezo;
 using Newtonsoft.Json.Linq;
 using SELRINOR.Network;
 using SilvervineServerEngine.InProcess;
 using UnityEngine;
-using Xunit;
 using ZenviRen;
 
 namespace Program.Tests.Arena
 {
     /// <summary>
-    /// The program started from the example's start scene and at the main menu, with its user on
-    /// the in-process server; messages seen by type.
+    /// The program at the main menu, its user named apart from the others; messages seen by type.
     /// </summary>
-    public abstract class ArenaTestBase : IDisposable
+    public abstract class ArenaTestBase : TestHost
     {
-        static int userCount;
-
-        protected readonly ServerDataModule serverData;
-        protected readonly GameServer server;
-        protected readonly ServerUser user;
-
         protected ArenaTestBase()
         {
-            EngineHost.Reset();
-            GameSystem.Cleanup();
-            SwitchAndWait(() => Type.GetType("Program, Example", true).GetMethod("LoadStartScene").Invoke(null, null), MVStateModule.State.MainMenu);
-
-            serverData = GameSystem.FindModule<ServerDataModule>();
-            server = GameServer.Find(GameSystem.FindModule<LoginModule>().ServerAddress);
-            user = server.Users.Single(u => u.Id == serverData.UserId);
-
             // New users are all "Guest"; rankings tell their players by name. The client hears of
             // the name with the next reply that brings the user's data (the test tools' record
             // clear).
-            var account = user.Document.Read("account", "");
-            account["name"] = "Me_" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            user.Document.Write("account", "", account);
+            var name = RenameUser();
             new RankingManagerModule.ClearRecordCall().Dispatch();
-            Wait(() => serverData.UserName == (string)account["name"]);
-        }
-
-        public void Dispose()
-        {
-            GameSystem.Cleanup();
-            EngineHost.Reset();
-        }
-
-        /// <summary>
-        /// Runs frames until the state is entered.
-        /// </summary>
-        protected static void SwitchAndWait(Action start, MVStateModule.State state)
-        {
-            bool entered = false;
-            bool listening = false;
-            if (GameSystem.IsInitialized)
-            {
-                GameSystem.Dispatcher.RegisterHandler<MVStateModule.StateSwitchComplete>(m => entered |= m.State == state);
-                listening = true;
-            }
-            start();
-            for (int i = 0; i < 600 && !entered; ++i)
-            {
-                EngineHost.Frame();
-                if (GameSystem.IsInitialized && !listening)
-                {
-                    GameSystem.Dispatcher.RegisterHandler<MVStateModule.StateSwitchComplete>(m => entered |= m.State == state);
-                    listening = true;
-                }
-            }
-            Assert.True(entered);
+            Wait(() => ServerData.UserName == name);
         }
 
         /// <summary>
@@ -100,13 +49,6 @@ namespace Program.Tests.Arena
             return GameObject.Find(path).GetComponent<T>();
         }
 
-        protected static void Wait(Func<bool> until)
-        {
-            for (int i = 0; i < 30 && !until(); ++i)
-                EngineHost.Frame();
-            Assert.True(until());
-        }
-
         /// <summary>
         /// Every message of the type from now on.
         /// </summary>
@@ -115,16 +57,6 @@ namespace Program.Tests.Arena
             var seen = new List<T>();
             GameSystem.Dispatcher.RegisterHandler<T>(m => seen.Add(m));
             return seen;
-        }
-
-        protected ServerUser CreateOtherUser()
-        {
-            return server.CreateUser("Rival" + (++userCount) + "_" + Guid.NewGuid().ToString("N").Substring(0, 6));
-        }
-
-        protected static string NameOf(ServerUser other)
-        {
-            return (string)other.Document.Read("account", "")["name"];
         }
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace Program.Tests.Arena
         public void TheLaboratoryShowsTheLabArenaSeasonFromTheServer()
         {
             var season = PVPSeasons.SeasonNumber(ServerClock.Now);
-            WriteSeasonRecord(user, "labArena:" + (season - 1), "LabArena_Silver", 150, 4);
+            WriteSeasonRecord(User, "labArena:" + (season - 1), "LabArena_Silver", 150, 4);
 
             var inits = Listen<LaboratoryUI.Initialize>();
             var waitsFinished = Listen<SceneTransition.ManualWaitFinish>();
@@ -56,7 +56,7 @@ namespace Program.Tests.Arena
             var last = CreateOtherUser();
             WriteSeasonRecord(first, seasonKey, "LabArena_Gold", 250, 9);
             WriteSeasonRecord(tied, seasonKey, "LabArena_Silver", 120, 6);
-            WriteSeasonRecord(user, seasonKey, "LabArena_Silver", 120, 5);
+            WriteSeasonRecord(User, seasonKey, "LabArena_Silver", 120, 5);
             WriteSeasonRecord(last, seasonKey, "LabArena_Bronze", 40, 1);
 
             SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.Laboratory).Dispatch(), MVStateModule.State.Laboratory);
@@ -64,13 +64,13 @@ namespace Program.Tests.Arena
             GameSystem.FindModule<SELRINOR.Network.RPCModule>().LabArena.ReadRankingAsync(r => ranking = r, e => Assert.Fail(e.msg));
             Wait(() => ranking != null);
 
-            var seeded = new[] { first.Id, tied.Id, user.Id, last.Id };
+            var seeded = new[] { first.Id, tied.Id, User.Id, last.Id };
             // Higher score first; the tie goes to more wins.
             Assert.Equal(seeded, ranking.topRankers.Where(x => seeded.Contains(x.userId)).Select(x => x.userId));
             var ranks = ranking.topRankers.Where(x => seeded.Contains(x.userId)).Select(x => x.rank).ToList();
             Assert.Equal(ranks.OrderBy(x => x), ranks);
-            Assert.Equal(user.Id, ranking.myInfo.userId);
-            Assert.Contains(ranking.nearbyRankers, x => x.userId == user.Id);
+            Assert.Equal(User.Id, ranking.myInfo.userId);
+            Assert.Contains(ranking.nearbyRankers, x => x.userId == User.Id);
 
             var rows = ranking.topRankers.Select(x => ArenaScrollData.CreateLabArenaScrollData(x, ranking.userCaches[x.userId])).ToList();
             var mine = rows.Single(x => x.IsMyRank);

@@ -32,18 +32,18 @@ namespace Program.Tests.Arena
                 GameObject.Find("BattleContentsSelect/RandomPVP/StartButton").GetComponent<Button>().onClick.Invoke();
                 // The deck popup's select button.
                 SwitchAndWait(() => Assert.Single(deckPopups).OnClickSelect(), MVStateModule.State.Matching);
-                Wait(() => PVPQueues.IsInQueue(server, user, "InstantPVP"));
+                Wait(() => PVPQueues.IsInQueue(Server, User, "InstantPVP"));
             }
 
             EnterMatching();
             Part<MatchingSceneMain>("MatchingSceneMain");
             SwitchAndWait(() => GameObject.Find("MatchingSceneMain/Button_Back").GetComponent<Button>().onClick.Invoke(), MVStateModule.State.Battle);
-            Assert.False(PVPQueues.IsInQueue(server, user, "InstantPVP"));
+            Assert.False(PVPQueues.IsInQueue(Server, User, "InstantPVP"));
 
             EnterMatching();
             var locks = Listen<QueueModuleBase.LockBackButton>();
             var rival = CreateOtherUser();
-            server.Call(rival, "InstantPVP", "Wait", new JObject { ["deckIndex"] = 0 });
+            Server.Call(rival, "InstantPVP", "Wait", new JObject { ["deckIndex"] = 0 });
             Wait(() => locks.Count == 1);
 
             // Matched: going back is refused and the match stays.
@@ -53,7 +53,7 @@ namespace Program.Tests.Arena
             for (int i = 0; i < 10; ++i)
                 EngineHost.Frame();
             Assert.Empty(states);
-            Assert.True(PVPQueues.IsInQueue(server, rival, "InstantPVP"));
+            Assert.True(PVPQueues.IsInQueue(Server, rival, "InstantPVP"));
         }
     }
 }

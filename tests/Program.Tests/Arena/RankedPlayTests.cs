@@ -23,11 +23,11 @@ namespace Program.Tests.Arena
         {
             for (int i = 0; i < count; ++i)
             {
-                var before = serverData.User.SeasonRecord.ReadByKey("rankingPVP")?.tierScore;
-                var tier = serverData.User.SeasonRecord.ReadByKey("rankingPVP")?.tier;
+                var before = ServerData.User.SeasonRecord.ReadByKey("rankingPVP")?.tierScore;
+                var tier = ServerData.User.SeasonRecord.ReadByKey("rankingPVP")?.tier;
                 new RankingManagerModule.IncreaseWinCall().Dispatch();
-                Wait(() => serverData.User.SeasonRecord.ReadByKey("rankingPVP")?.tierScore != before
-                    || serverData.User.SeasonRecord.ReadByKey("rankingPVP")?.tier != tier);
+                Wait(() => ServerData.User.SeasonRecord.ReadByKey("rankingPVP")?.tierScore != before
+                    || ServerData.User.SeasonRecord.ReadByKey("rankingPVP")?.tier != tier);
             }
         }
 
@@ -35,7 +35,7 @@ namespace Program.Tests.Arena
         public void BelowTheLastTierRankedPlayShowsTheTierAndLooksForAMatch()
         {
             Win(4);
-            Assert.Equal("RankPVP_Bronze1", serverData.User.SeasonRecord.ReadByKey("rankingPVP").tier);
+            Assert.Equal("RankPVP_Bronze1", ServerData.User.SeasonRecord.ReadByKey("rankingPVP").tier);
 
             var panels = Listen<RankPVPUI.Initialize>();
             SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch(), MVStateModule.State.RankStandby);
@@ -47,20 +47,20 @@ namespace Program.Tests.Arena
 
             // The panel's start button: the user is in the ranked line with the current deck.
             SwitchAndWait(() => new RankStandByUI.StartDuel().Dispatch(), MVStateModule.State.Matching);
-            Wait(() => PVPQueues.IsInQueue(server, user, "RankingPVP"));
+            Wait(() => PVPQueues.IsInQueue(Server, User, "RankingPVP"));
         }
 
         [Fact]
         public void AtTheLastTierRankedPlayIsTheRankingArena()
         {
             Win(9);
-            Assert.Equal("RankPVP_Master", serverData.User.SeasonRecord.ReadByKey("rankingPVP").tier);
+            Assert.Equal("RankPVP_Master", ServerData.User.SeasonRecord.ReadByKey("rankingPVP").tier);
 
             var seasonKey = "rankingArena:" + PVPSeasons.SeasonNumber(ServerClock.Now);
             var rival = CreateOtherUser();
             var below = CreateOtherUser();
             WriteSeasonRecord(rival, seasonKey, "Arena_Gold", 320, 12);
-            WriteSeasonRecord(user, seasonKey, "Arena_Silver", 150, 6);
+            WriteSeasonRecord(User, seasonKey, "Arena_Silver", 150, 6);
             WriteSeasonRecord(below, seasonKey, "Arena_Bronze", 20, 1);
 
             var arenas = Listen<RankingArenaUI.Initialize>();
@@ -72,7 +72,7 @@ namespace Program.Tests.Arena
             var arena = arenas[0];
             Assert.Equal(150, arena.MyScore);
             Assert.Equal(PVPSeasons.SeasonStart(PVPSeasons.SeasonNumber(ServerClock.Now) + 1), arena.EndTime);
-            var names = new[] { NameOf(rival), NameOf(user), NameOf(below) };
+            var names = new[] { NameOf(rival), NameOf(User), NameOf(below) };
             Assert.Equal(names, arena.Top100RankList.Select(x => x.UserName).Where(names.Contains));
             var mine = Assert.Single(arena.MyRankList, x => x.IsMyRank);
             Assert.Equal("Silver", mine.Icon);

@@ -28,23 +28,23 @@ namespace Program.Tests.Daily
             Wait(() => Shown<AttendanceRewardPopup>() != null);
             Assert.Equal(gold + 100, Money(MoneyType.Gold));
             Assert.False(attendance.IsRewardNotReceived(AttendanceRewardType.Weekly));
-            Assert.Equal(0, serverData.User.AttendanceReward.ReadByKey(AttendanceRewardType.Weekly).index);
+            Assert.Equal(0, ServerData.User.AttendanceReward.ReadByKey(AttendanceRewardType.Weekly).index);
         }
 
         [Fact]
         public void TheFifthDaysAttendanceGivesTheCumulativeReward()
         {
             // Four days came before; the fifth starts with the next run.
-            var account = user.Document.Read("account", "");
+            var account = User.Document.Read("account", "");
             account["attendCount"] = 4;
             account["lastAttendDate"] = (int)account["lastAttendDate"] - 1;
-            user.Document.Write("account", "", account);
+            User.Document.Write("account", "", account);
             int gold = Money(MoneyType.Gold);
 
             Restart();
             Wait(() => Shown<MailRewardPopup>() != null, 90);
             Assert.Equal(gold + 500, Money(MoneyType.Gold));
-            Assert.Equal(5, (int)user.Document.Read("account", "")["attendCount"]);
+            Assert.Equal(5, (int)User.Document.Read("account", "")["attendCount"]);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Program.Tests.Daily
     {
         DailyMissionRow Row(string name)
         {
-            return serverData.User.DailyMission.ReadByKey(name);
+            return ServerData.User.DailyMission.ReadByKey(name);
         }
 
         [Fact]
@@ -54,7 +54,7 @@ namespace Program.Tests.Daily
             Assert.Equal(1, Row("DailyMissionComplete").progress);
 
             // A stage won today: its reward is the second one taken.
-            user.Document.Write("dailyMission", "DailyWinStage", new JObject { ["missionName"] = "DailyWinStage", ["progress"] = 1, ["rewardedTime"] = null });
+            User.Document.Write("dailyMission", "DailyWinStage", new JObject { ["missionName"] = "DailyWinStage", ["progress"] = 1, ["rewardedTime"] = null });
             new OpenMissionRewards { Name = "DailyWinStage" }.Dispatch();
             Wait(() => Row("DailyWinStage").rewardedTime != null);
             Assert.Equal(2, Row("DailyMissionComplete").progress);

@@ -18,7 +18,7 @@ namespace Program.Tests.Daily
         public void AnExpRewardThatEndsTheLevelShowsTheLevelUpPopup()
         {
             // A stage won today.
-            user.Document.Write("dailyMission", "DailyWinStage", new JObject { ["missionName"] = "DailyWinStage", ["progress"] = 1, ["rewardedTime"] = null });
+            User.Document.Write("dailyMission", "DailyWinStage", new JObject { ["missionName"] = "DailyWinStage", ["progress"] = 1, ["rewardedTime"] = null });
             var level = GameSystem.FindModule<UserLevelDataModule>();
             Assert.Equal(1, level.Level);
 

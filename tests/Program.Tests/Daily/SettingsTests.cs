@@ -65,9 +65,7 @@ namespace Program.Tests.Daily
             Wait(() => Shown<ConfirmCancelPopup>() != null);
             Click(Shown<ConfirmCancelPopup>(), "ConfirmButton");
 
-            for (int i = 0; i < 600 && !(GameSystem.IsInitialized && GameSystem.FindModule<MVStateModule>().CurrentState == MVStateModule.State.MainMenu); ++i)
-                EngineHost.Frame();
-            Assert.True(LoginModule.IsLoggedIn);
+            RunToMainMenu();
             Assert.Equal(ZenviRen.Localization.Language.Korean, ZenviRen.Data.DB.LocalizationDataRepository.TargetLanguage);
         }
     }

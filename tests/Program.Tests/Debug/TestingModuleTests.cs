@@ -17,7 +17,7 @@ namespace Program.Tests.Debug
         [Fact]
         public void GoldGivenAndTakenByTheTestCallsFollowsTheServer()
         {
-            using (var host = new Modes.ModesTestHost())
+            using (var host = new TestHost())
             {
                 GameSystem.Config.Load("FeatureMatrix=Dev");
                 Assert.Equal(FeatureOption.Enable, FeatureMatrix.Get("TestingModule"));
@@ -39,7 +39,7 @@ namespace Program.Tests.Debug
         [Fact]
         public void TheLevelFollowsTheClientsLevelTable()
         {
-            using (var host = new Modes.ModesTestHost())
+            using (var host = new TestHost())
             {
                 var testing = GameSystem.FindModule<TestingModule>();
                 var table = LevelTableData.GetLevelTableData().levelTable;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using EvtaRel;
 using Melvezo;
-using Program.Tests.Modes;
 using Xunit;
 using ZenviRen;
 
@@ -15,7 +14,7 @@ namespace Program.Tests.Deck
     /// </summary>
     public class DeckSaveRuleTests
     {
-        static string Save(ModesTestHost host, string leaderName, IEnumerable<string> cardNames)
+        static string Save(TestHost host, string leaderName, IEnumerable<string> cardNames)
         {
             return host.Call((done, fail) => host.Rpc.Deck.ModifyDeckAsync(0,
                 EnumImpl<LeaderName>.FromRawValue(leaderName),
@@ -26,7 +25,7 @@ namespace Program.Tests.Deck
         [Fact]
         public void ADeckOutsideTheRulesIsRefusedAndTheSavedDeckStays()
         {
-            using (var host = new ModesTestHost())
+            using (var host = new TestHost())
             {
                 var deckModule = GameSystem.FindModule<DeckModule>();
                 var leader = deckModule.CurrentDeckInfo.LeaderCard;

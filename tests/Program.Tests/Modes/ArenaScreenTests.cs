@@ -17,7 +17,7 @@ namespace Program.Tests.Modes
         [Fact]
         public void TheArenaButtonOpensTheArenaScreen()
         {
-            using (var host = new ModesTestHost())
+            using (var host = new TestHost())
             {
                 var arena = GameSystem.FindModule<ChallengeModule>();
                 bool read = false;

@@ -16,7 +16,7 @@ namespace Program.Tests.Modes
         [Fact]
         public void TheRecordAndTheRankingOfTheSeason()
         {
-            using (var host = new ModesTestHost())
+            using (var host = new TestHost())
             {
                 var arena = GameSystem.FindModule<ChallengeModule>();
                 bool read = false;

@@ -18,7 +18,7 @@ namespace Program.Tests.Modes
     /// </summary>
     public class EventStageTests
     {
-        static string Play(ModesTestHost host, int stageId, bool useTicket, bool win)
+        static string Play(TestHost host, int stageId, bool useTicket, bool win)
         {
             var module = GameSystem.FindModule<EventModeModule>();
             var error = host.Call((done, fail) => module.Start(stageId, 0, useTicket, done, () => fail("start")));
@@ -31,7 +31,7 @@ namespace Program.Tests.Modes
         [Fact]
         public void AStagesPlaysAreCountedThenBoughtWithGold()
         {
-            using (var host = new ModesTestHost())
+            using (var host = new TestHost())
             {
                 var mail = GameSystem.FindModule<MailModule>();
                 DB.EventModeDataRepository.LoadProgress();
@@ -70,7 +70,7 @@ namespace Program.Tests.Modes
         [Fact]
         public void AnEventsQuestsAreClaimedOnceTheirGoalsAreReached()
         {
-            using (var host = new ModesTestHost())
+            using (var host = new TestHost())
             {
                 var rpc = host.Rpc;
                 string Claim(string quest) => host.Call((done, fail) => rpc.Quest.CompleteQuestAsync(quest, r => done(), e => fail(e.msg)));

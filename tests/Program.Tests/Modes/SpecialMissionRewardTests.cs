@@ -19,7 +19,7 @@ namespace Program.Tests.Modes
         [Fact]
         public void TheChapterStarRewardIsTakenOnceEveryStarIsWon()
         {
-            using (var host = new ModesTestHost())
+            using (var host = new TestHost())
             {
                 // The module the SpecialMission state registers for the chapters' collections.
                 var collections = new CollectionModule();

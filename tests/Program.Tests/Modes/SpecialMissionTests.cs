@@ -18,7 +18,7 @@ namespace Program.Tests.Modes
         [Fact]
         public void MissionsProgressByDifficulty()
         {
-            using (var host = new ModesTestHost())
+            using (var host = new TestHost())
             {
                 var missions = DB.SpecialMissionDataManager;
                 var chapter = missions.GetChapterDataTable(StageDifficulty.Normal)[1];
@@ -39,7 +39,7 @@ namespace Program.Tests.Modes
         [Fact]
         public void AMissionWonWithEveryStarIsWonAgainWithTickets()
         {
-            using (var host = new ModesTestHost())
+            using (var host = new TestHost())
             {
                 string Use(int count) => host.Call((done, fail) => host.Rpc.Story.UseInstantTicketAsync("special", "200001", count, r => done(), e => fail(e.msg)));
                 int Tickets() => host.ServerData.User.Money.ReadByKey(MoneyType.InstantCompleteTicket)?.free ?? 0;

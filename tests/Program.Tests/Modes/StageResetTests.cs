@@ -21,7 +21,7 @@ namespace Program.Tests.Modes
         [Fact]
         public void ANewTrialPeriodDealsTheOpponentsAndStartsTheLadderOver()
         {
-            using (var host = new ModesTestHost())
+            using (var host = new TestHost())
             {
                 Assert.Null(host.ServerData.User.Trial.TryRead());
                 Assert.Null(host.Call((done, fail) => host.Rpc.Testing.SetStoryProgressAsync("operation", "300002", r => done(), e => fail(e.msg))));
@@ -41,7 +41,7 @@ namespace Program.Tests.Modes
         [Fact]
         public void AnInfinityRunBeginsFreeOrForATicket()
         {
-            using (var host = new ModesTestHost())
+            using (var host = new TestHost())
             {
                 string Reset(bool useTicket) => host.Call((done, fail) => host.Rpc.Story.ResetInfinityAsync(useTicket, r => done(), e => fail(e.msg)));
 

@@ -1,10 +1,8 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvtaRel;
 using Melvezo;
 using Newtonsoft.Json.Linq;
-using SELRINOR.Network;
 using SilvervineServerEngine.InProcess;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,55 +18,20 @@ namespace Program.Tests.Shop
     /// free box's time as the server checks them; and a gem pack sold for real money, which the
     /// store never takes payment for.
     /// </summary>
-    public class ShopTests : IDisposable
+    public class ShopTests : TestHost
     {
-        ServerDataModule serverData;
-        ServerUser user;
-
         public ShopTests()
         {
-            EngineHost.Reset();
-            GameSystem.Cleanup();
-            var completed = new List<MVStateModule.State>();
-            bool listening = false;
-            // The example's Program class is hidden here by this project's Program namespace.
-            Type.GetType("Program, Example", true).GetMethod("LoadStartScene").Invoke(null, null);
-            for (int i = 0; i < 600 && !completed.Contains(MVStateModule.State.MainMenu); ++i)
-            {
-                EngineHost.Frame();
-                if (GameSystem.IsInitialized && !listening)
-                {
-                    GameSystem.Dispatcher.RegisterHandler<MVStateModule.StateSwitchComplete>(m => completed.Add(m.State));
-                    listening = true;
-                }
-            }
-            Assert.Contains(MVStateModule.State.MainMenu, completed);
-
             // The bottom menu's shop button.
             var groups = new List<string>();
             GameSystem.Dispatcher.RegisterHandler<ShopUI.AddShopGroup>(m => groups.Add(m.ShopType));
             new MVStateModule.SwitchToShop().Dispatch();
-            serverData = GameSystem.FindModule<ServerDataModule>();
-            Wait(() => completed.Contains(MVStateModule.State.Shop) && groups.Contains(ShopType.CardPack));
-            user = GameServer.Find(GameSystem.FindModule<LoginModule>().ServerAddress).Users.Single(u => u.Id == serverData.UserId);
-        }
-
-        public void Dispose()
-        {
-            GameSystem.Cleanup();
-            EngineHost.Reset();
-        }
-
-        static void Wait(Func<bool> until, int frames = 120)
-        {
-            for (int i = 0; i < frames && !until(); ++i)
-                EngineHost.Frame();
-            Assert.True(until());
+            Wait(() => Entered.Contains(MVStateModule.State.Shop) && groups.Contains(ShopType.CardPack));
         }
 
         int Money(MoneyType type)
         {
-            var row = serverData.User.Money.ReadByKey(type);
+            var row = ServerData.User.Money.ReadByKey(type);
             return row == null ? 0 : row.cash + row.free;
         }
 
@@ -77,12 +40,12 @@ namespace Program.Tests.Shop
         /// </summary>
         Dictionary<string, int> Cards()
         {
-            return serverData.User.Card.ReadAll().ToDictionary(card => card.cardName.RawValue, card => 1 + card.extra);
+            return ServerData.User.Card.ReadAll().ToDictionary(card => card.cardName.RawValue, card => 1 + card.extra);
         }
 
         ShopItemUIData Item(string name)
         {
-            return new ShopItemUIData(ZenviRen.Data.DB.ShopItemDataRepository.Data[name], serverData.User.ShopItem.ReadByKey(name));
+            return new ShopItemUIData(ZenviRen.Data.DB.ShopItemDataRepository.Data[name], ServerData.User.ShopItem.ReadByKey(name));
         }
 
         static Button Child(string popupPath, string button)
@@ -104,7 +67,7 @@ namespace Program.Tests.Shop
             Wait(() => Money(MoneyType.Gem) != gems);
 
             Assert.Equal(gems - 30, Money(MoneyType.Gem));
-            Assert.Equal(gems - 30, (int)user.Document.Read("money", "Gem")["free"] + (int)user.Document.Read("money", "Gem")["cash"]);
+            Assert.Equal(gems - 30, (int)User.Document.Read("money", "Gem")["free"] + (int)User.Document.Read("money", "Gem")["cash"]);
             var after = Cards();
             var drawn = after.Keys.Where(x => after[x] != (before.ContainsKey(x) ? before[x] : 0)).ToList();
             Assert.Single(drawn);
@@ -168,7 +131,7 @@ namespace Program.Tests.Shop
 
             Assert.Equal(new[] { "gem_100" }, asked);
             Assert.Equal(gems, Money(MoneyType.Gem));
-            Assert.DoesNotContain(serverData.User.Mail.ReadAll(), mail => mail.args != null && mail.args.Contains("Gem100"));
+            Assert.DoesNotContain(ServerData.User.Mail.ReadAll(), mail => mail.args != null && mail.args.Contains("Gem100"));
         }
     }
 }

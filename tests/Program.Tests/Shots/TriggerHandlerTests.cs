@@ -1,7 +1,5 @@
-using System;
 using System.Linq;
 using EvtaRel;
-using Melvezo;
 using UnityEngine;
 using Xunit;
 using ZenviRen.Data;
@@ -16,34 +14,8 @@ namespace Program.Tests.Shots
     /// its messages, and the trigger shot module (internal, made as the Duel state makes it) plays
     /// the trigger's own effect at its timing.
     /// </summary>
-    public class TriggerHandlerTests : IDisposable
+    public class TriggerHandlerTests : ShotTestBase
     {
-        public TriggerHandlerTests()
-        {
-            EngineHost.Reset();
-            GameSystem.Cleanup();
-            GameSystem.Initialize();
-            Scheduler.Clear();
-            Scheduler.Register();
-            DB.PreAssetBundleInit();
-            EngineHost.LoadScene("DuelScene");
-            EngineHost.Frame();
-            GameSystem.RegisterModule((IModule)Activator.CreateInstance(typeof(Slot).Assembly.GetType("ZenviRen.DuelScene.TriggerShotModule", true)));
-        }
-
-        public void Dispose()
-        {
-            GameSystem.Cleanup();
-            Scheduler.Unregister();
-            Scheduler.Clear();
-            EngineHost.Reset();
-        }
-
-        private static Slot GetSlot(SlotEnum slotEnum)
-        {
-            return GameObject.Find("Root/Battlefield/SlotLayer").transform.Find(slotEnum.ToString()).GetOrAddComponent<Slot>();
-        }
-
         [Fact]
         public void ATriggersStartEffectPlaysOnItsSourceSlotAtItsStartTime()
         {
@@ -51,7 +23,7 @@ namespace Program.Tests.Shots
             var trigger = new TriggerPresentationData("Surtur") { Duration = 2f };
             trigger.TriggerTiming["EffectStartTime"] = 0.5f;
             trigger.TriggerTiming["TotalDuration"] = 2f;
-            trigger.TriggerPrefab["Start"] = new TriggerPrefab { Prefab = "Prefabs/FX/Fx_Test_SurturStart", EffectLocation = EffectPosition.SlotTransform, EffectType = EffectType.ParticleSystem };
+            trigger.TriggerPrefab["Start"] = SlotEffect("Prefabs/FX/Fx_Test_SurturStart");
 
             Scheduler.Add(new SurturTriggerShot(trigger, from));
 

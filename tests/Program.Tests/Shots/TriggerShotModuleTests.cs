@@ -16,43 +16,8 @@ namespace Program.Tests.Shots
     /// the scheduler sends its messages, and the trigger shot module (internal, made as the Duel
     /// state makes it) plays their effects.
     /// </summary>
-    public class TriggerShotModuleTests : IDisposable
+    public class TriggerShotModuleTests : ShotTestBase
     {
-        public TriggerShotModuleTests()
-        {
-            EngineHost.Reset();
-            GameSystem.Cleanup();
-            GameSystem.Initialize();
-            Scheduler.Clear();
-            Scheduler.Register();
-            DB.PreAssetBundleInit();
-            EngineHost.LoadScene("DuelScene");
-            EngineHost.Frame();
-            GameSystem.RegisterModule(new CombatShotFactory());
-            GameSystem.RegisterModule((IModule)Activator.CreateInstance(typeof(Slot).Assembly.GetType("ZenviRen.DuelScene.TriggerShotModule", true)));
-        }
-
-        public void Dispose()
-        {
-            GameSystem.Cleanup();
-            Scheduler.Unregister();
-            Scheduler.Clear();
-            EngineHost.Reset();
-        }
-
-        /// <summary>
-        /// A slot of the board as BattlefieldModule finds it in the duel scene.
-        /// </summary>
-        private static Slot GetSlot(SlotEnum slotEnum)
-        {
-            return GameObject.Find("Root/Battlefield/SlotLayer").transform.Find(slotEnum.ToString()).GetOrAddComponent<Slot>();
-        }
-
-        private static TriggerPrefab SlotEffect(string path)
-        {
-            return new TriggerPrefab { Prefab = path, EffectLocation = EffectPosition.SlotTransform, EffectType = EffectType.ParticleSystem };
-        }
-
         [Fact]
         public void AnAttackPlaysItsStartEffectOnTheAttackerAndItsHitEffectOnTheDefender()
         {

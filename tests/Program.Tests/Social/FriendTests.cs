@@ -13,7 +13,7 @@ namespace Program.Tests.Social
     /// the server; a request sent is accepted by the other player, one received is accepted here,
     /// and the friend list shows both.
     /// </summary>
-    public class FriendTests : SocialTestBase
+    public class FriendTests : TestHost
     {
         readonly List<FriendUIModule.FriendList> lists = new List<FriendUIModule.FriendList>();
 
@@ -47,13 +47,13 @@ namespace Program.Tests.Social
             Assert.Equal("i", (string)rival.Document.Read("friendRequest", me)["status"]);
 
             // The other player takes it.
-            server.Call(rival, "Friend", "AcceptFriend", new JObject { ["friendName"] = me });
+            Server.Call(rival, "Friend", "AcceptFriend", new JObject { ["friendName"] = me });
             Assert.Empty(ShowList(FriendListType.Send));
             Assert.Equal(new[] { NameOf(rival) }, ShowList(FriendListType.Friend));
 
             // A third player asks; the request shows among those received and is taken here.
             var other = CreateOtherUser();
-            server.Call(other, "Friend", "InviteFriend", new JObject { ["friendName"] = me });
+            Server.Call(other, "Friend", "InviteFriend", new JObject { ["friendName"] = me });
             Assert.Equal(new[] { NameOf(other) }, ShowList(FriendListType.Received));
             var query = new HasFriendRequestQuery();
             Assert.True(query.Query() && query.HasFriendRequest);
@@ -79,7 +79,7 @@ namespace Program.Tests.Social
             Assert.Equal(new[] { "USER_NOT_FOUND", "sent", "ALREADY_REQUESTED", "NO_REQUEST" }, failures);
 
             // Two requests crossing make friends at once.
-            server.Call(rival, "Friend", "InviteFriend", new JObject { ["friendName"] = me });
+            Server.Call(rival, "Friend", "InviteFriend", new JObject { ["friendName"] = me });
             Assert.NotNull(rival.Document.Read("friend", me));
         }
 

@@ -14,7 +14,7 @@ namespace Program.Tests.Social
     /// message typed in the chat reaches the guild and is read back with another member's, and a
     /// card asked for is given by that member.
     /// </summary>
-    public class GuildTests : SocialTestBase
+    public class GuildTests : TestHost
     {
         readonly List<bool> joins = new List<bool>();
         readonly List<IChatData> received = new List<IChatData>();
@@ -43,9 +43,9 @@ namespace Program.Tests.Social
         /// </summary>
         void CreateGuild(string name)
         {
-            var gold = user.Document.Read("money", "Gold");
+            var gold = User.Document.Read("money", "Gold");
             gold["free"] = 6000;
-            user.Document.Write("money", "Gold", gold);
+            User.Document.Write("money", "Gold", gold);
             bool? created = null;
             new GuildMessage.CreateGuild
             {
@@ -64,7 +64,7 @@ namespace Program.Tests.Social
 
             CreateGuild("Guild_" + System.Guid.NewGuid().ToString("N").Substring(0, 6));
             Assert.Equal(new[] { false, true }, joins);
-            Assert.Equal(1000, serverData.User.Money.ReadByKey(EvtaRel.MoneyType.Gold).free);
+            Assert.Equal(1000, ServerData.User.Money.ReadByKey(EvtaRel.MoneyType.Gold).free);
 
             // The tab bar opens the chat (the blank scene holds no tabs to click).
             new GuildMessage.ChangeTab { Tab = GuildTabUI.Tab.Chat }.Dispatch();
@@ -78,9 +78,9 @@ namespace Program.Tests.Social
 
             // Another member writes too; the chat is read back, oldest first.
             var rival = CreateOtherUser();
-            var search = server.Call(rival, "Guild", "Search", new JObject { ["guildName"] = "" });
-            server.Call(rival, "Guild", "Apply", new JObject { ["guildId"] = search["guilds"].First(g => g["members"].Any(m => (long)m["userId"] == user.Id))["guildId"], ["introduce"] = "hi" });
-            server.Call(rival, "GuildChat", "Post", new JObject { ["text"] = "Welcome" });
+            var search = Server.Call(rival, "Guild", "Search", new JObject { ["guildName"] = "" });
+            Server.Call(rival, "Guild", "Apply", new JObject { ["guildId"] = search["guilds"].First(g => g["members"].Any(m => (long)m["userId"] == User.Id))["guildId"], ["introduce"] = "hi" });
+            Server.Call(rival, "GuildChat", "Post", new JObject { ["text"] = "Welcome" });
 
             var chat = ReadChat();
             Assert.Equal(new[] { "Notice:RoomCreated", "Chat_Me:Hello guild", "Notice:Join", "Chat:Welcome" },
@@ -94,8 +94,8 @@ namespace Program.Tests.Social
             EnterGuild();
             CreateGuild("Guild_" + System.Guid.NewGuid().ToString("N").Substring(0, 6));
             var rival = CreateOtherUser();
-            var guildId = server.Call(user, "Guild", "ReadMyGuild", new JObject())["guild"]["guildId"];
-            server.Call(rival, "Guild", "Apply", new JObject { ["guildId"] = guildId, ["introduce"] = "hi" });
+            var guildId = Server.Call(User, "Guild", "ReadMyGuild", new JObject())["guild"]["guildId"];
+            Server.Call(rival, "Guild", "Apply", new JObject { ["guildId"] = guildId, ["introduce"] = "hi" });
             var rivalCard = rival.Document.Read("card", "SquirrelGirlDoreenAlleneGreen");
             rivalCard["extra"] = 2;
             rival.Document.Write("card", "SquirrelGirlDoreenAlleneGreen", rivalCard);
@@ -104,20 +104,20 @@ namespace Program.Tests.Social
             Assert.True(new GuildMessage.CardRequestable { CardRarity = EvtaRel.CardRarity.Common }.Query());
             Assert.False(new GuildMessage.CardRequestable { CardRarity = EvtaRel.CardRarity.Epic }.Query());
 
-            var card = serverData.User.Card.ReadByKey(EvtaRel.EnumImpl<EvtaRel.CardName>.FromRawValue("SquirrelGirlDoreenAlleneGreen"));
+            var card = ServerData.User.Card.ReadByKey(EvtaRel.EnumImpl<EvtaRel.CardName>.FromRawValue("SquirrelGirlDoreenAlleneGreen"));
             int extra = card.extra;
             new GuildMessage.RequestCard { CardRow = card }.Dispatch();
             Wait(() => received.Count == 1);
             var request = Assert.IsType<ChatData_RequestCard>(received[0]);
             Assert.True(request.IsMyReqeust);
             Assert.Equal(new[] { 0, 10 }, new[] { request.Count, request.MaxCount });
-            Assert.Equal("SquirrelGirlDoreenAlleneGreen", serverData.User.CardRequest.TryRead().cardName);
+            Assert.Equal("SquirrelGirlDoreenAlleneGreen", ServerData.User.CardRequest.TryRead().cardName);
 
-            server.Call(rival, "GuildChat", "SupportCard", new JObject { ["userId"] = user.Id, ["chatIndex"] = request.ChatIndex, ["cardName"] = "SquirrelGirlDoreenAlleneGreen" });
+            Server.Call(rival, "GuildChat", "SupportCard", new JObject { ["userId"] = User.Id, ["chatIndex"] = request.ChatIndex, ["cardName"] = "SquirrelGirlDoreenAlleneGreen" });
             var read = ReadChat().OfType<ChatData_RequestCard>().Single();
             Assert.Equal(1, read.Count);
             // The copy given is in the user's data with the next reply.
-            Assert.Equal(extra + 1, serverData.User.Card.ReadByKey(card.cardName).extra);
+            Assert.Equal(extra + 1, ServerData.User.Card.ReadByKey(card.cardName).extra);
             Assert.Equal(1, (int)rival.Document.Read("card", "SquirrelGirlDoreenAlleneGreen")["extra"]);
         }
     }

@@ -14,13 +14,13 @@ namespace Program.Tests.Social
     /// Job 22 through the mail box's controller: the box lists the mails waiting, taking one
     /// opens the reward popup with what it gave and leaves the rest in the box.
     /// </summary>
-    public class MailBoxTests : SocialTestBase
+    public class MailBoxTests : TestHost
     {
         [Fact]
         public void TakingAMailShowsItsRewardsAndLeavesTheOthers()
         {
-            MailCalls.Send(user, MailTemplate.COUPON_REWARD, new string[0], new JArray { new JArray("Money", "Gold", 300) }, false);
-            MailCalls.Send(user, MailTemplate.COUPON_REWARD, new string[0], new JArray { new JArray("Money", "Gem", 5) }, false);
+            MailCalls.Send(User, MailTemplate.COUPON_REWARD, new string[0], new JArray { new JArray("Money", "Gold", 300) }, false);
+            MailCalls.Send(User, MailTemplate.COUPON_REWARD, new string[0], new JArray { new JArray("Money", "Gem", 5) }, false);
             bool synced = false;
             GameSystem.FindModule<MailModule>().Sync(() => synced = true);
             Wait(() => synced);
@@ -33,14 +33,14 @@ namespace Program.Tests.Social
             var updates = new List<MailBoxUIMessage.UpdateMailDataList>();
             GameSystem.Dispatcher.RegisterHandler<ModalModule.OpenMailRewardCall>(m => rewards.Add(m));
             GameSystem.Dispatcher.RegisterHandler<MailBoxUIMessage.UpdateMailDataList>(m => updates.Add(m));
-            int gold = serverData.User.Money.ReadByKey(EvtaRel.MoneyType.Gold).free;
+            int gold = ServerData.User.Money.ReadByKey(EvtaRel.MoneyType.Gold).free;
             new MailBoxUIMessage.RequestMailReward { MailUIData = query.MailDataList[0] }.Dispatch();
             Wait(() => updates.Count == 1);
 
             Assert.Equal(300, rewards.Single().RewardDataList.Single().Count);
-            Assert.Equal(gold + 300, serverData.User.Money.ReadByKey(EvtaRel.MoneyType.Gold).free);
+            Assert.Equal(gold + 300, ServerData.User.Money.ReadByKey(EvtaRel.MoneyType.Gold).free);
             Assert.Equal(new[] { "Gem" }, updates[0].MailDataList.Select(x => x.FirstProductName));
-            Assert.Single(user.Document.ReadAll("mail"));
+            Assert.Single(User.Document.ReadAll("mail"));
         }
     }
 }

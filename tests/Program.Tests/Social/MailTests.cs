@@ -17,7 +17,7 @@ namespace Program.Tests.Social
     /// module syncs the box, and delivering the mail puts its reward into the user's data. The
     /// rewards the server gives at once come as delivered mails that the screens pop.
     /// </summary>
-    public class MailTests : SocialTestBase
+    public class MailTests : TestHost
     {
         readonly MailModule mail;
 
@@ -33,13 +33,13 @@ namespace Program.Tests.Social
 
         int Gold()
         {
-            return serverData.User.Money.ReadByKey(MoneyType.Gold).free;
+            return ServerData.User.Money.ReadByKey(MoneyType.Gold).free;
         }
 
         [Fact]
         public void AMailsRewardIsDeliveredIntoTheUsersData()
         {
-            MailCalls.Send(user, MailTemplate.COUPON_REWARD, new string[0], Products(new object[] { "Money", "Gold", 500 }), false);
+            MailCalls.Send(User, MailTemplate.COUPON_REWARD, new string[0], Products(new object[] { "Money", "Gold", 500 }), false);
             bool synced = false;
             mail.Sync(() => synced = true);
             Wait(() => synced);
@@ -66,11 +66,11 @@ namespace Program.Tests.Social
         [Fact]
         public void AMailIsDeliveredOnceAndNotOnceExpired()
         {
-            MailCalls.Send(user, MailTemplate.COUPON_REWARD, new string[0], Products(new object[] { "Money", "Gold", 10 }), false);
-            var expired = MailCalls.Send(user, MailTemplate.COUPON_REWARD, new string[0], Products(new object[] { "Money", "Gold", 10 }), false);
-            var expiredRow = user.Document.Read("mail", expired.ToString());
+            MailCalls.Send(User, MailTemplate.COUPON_REWARD, new string[0], Products(new object[] { "Money", "Gold", 10 }), false);
+            var expired = MailCalls.Send(User, MailTemplate.COUPON_REWARD, new string[0], Products(new object[] { "Money", "Gold", 10 }), false);
+            var expiredRow = User.Document.Read("mail", expired.ToString());
             expiredRow["expireTime"] = 0;
-            user.Document.Write("mail", expired.ToString(), expiredRow);
+            User.Document.Write("mail", expired.ToString(), expiredRow);
             bool synced = false;
             mail.Sync(() => synced = true);
             Wait(() => synced);
@@ -96,10 +96,10 @@ namespace Program.Tests.Social
         [Fact]
         public void RewardsGivenAtOnceArePoppedByTheScreenThatShowsThem()
         {
-            MailCalls.Send(user, MailTemplate.STAGE_WIN_REWARD, new[] { "story", "3" }, Products(new object[] { "Money", "Gold", 100 }), true);
-            MailCalls.Send(user, MailTemplate.STAGE_WIN_REWARD, new[] { "story", "3" }, Products(new object[] { "Exp", "Exp", 20 }, new object[] { "Money", "Gold", 5 }), true);
-            MailCalls.Send(user, MailTemplate.STAGE_WIN_REWARD, new[] { "event", "3" }, Products(new object[] { "Money", "Gem", 1 }), true);
-            MailCalls.Send(user, MailTemplate.CUMULATIVE_REWARD, new string[0], Products(new object[] { "Money", "Gold", 7 }), true);
+            MailCalls.Send(User, MailTemplate.STAGE_WIN_REWARD, new[] { "story", "3" }, Products(new object[] { "Money", "Gold", 100 }), true);
+            MailCalls.Send(User, MailTemplate.STAGE_WIN_REWARD, new[] { "story", "3" }, Products(new object[] { "Exp", "Exp", 20 }, new object[] { "Money", "Gold", 5 }), true);
+            MailCalls.Send(User, MailTemplate.STAGE_WIN_REWARD, new[] { "event", "3" }, Products(new object[] { "Money", "Gem", 1 }), true);
+            MailCalls.Send(User, MailTemplate.CUMULATIVE_REWARD, new string[0], Products(new object[] { "Money", "Gold", 7 }), true);
             bool synced = false;
             mail.Sync(() => synced = true);
             Wait(() => synced);
@@ -121,7 +121,7 @@ namespace Program.Tests.Social
             Assert.Empty(mail.PopRewards(MailTemplate.CUMULATIVE_REWARD));
 
             // The popped mails leave the server too.
-            Wait(() => user.Document.ReadAll("mail").Count == 0);
+            Wait(() => User.Document.ReadAll("mail").Count == 0);
         }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -16,45 +14,11 @@ namespace Program.Tests.States
     /// come with the MainMenu state and whose bottom menu shows over it; a map button leads to
     /// another state and the back step of the history returns to the home screen.
     /// </summary>
-    public class HomeScreenTests : IDisposable
+    public class HomeScreenTests : TestHost
     {
-        readonly List<MVStateModule.State> completed = new List<MVStateModule.State>();
-
-        public HomeScreenTests()
-        {
-            EngineHost.Reset();
-            GameSystem.Cleanup();
-        }
-
-        public void Dispose()
-        {
-            GameSystem.Cleanup();
-            EngineHost.Reset();
-        }
-
-        void RunUntil(Func<bool> until)
-        {
-            for (int i = 0; i < 600 && !until(); ++i)
-                EngineHost.Frame();
-            Assert.True(until());
-        }
-
         [Fact]
         public void TheHomeScreenLeadsToAModeAndTheBackStepReturnsToIt()
         {
-            bool listening = false;
-            // The example's Program class is hidden here by this project's Program namespace.
-            Type.GetType("Program, Example", true).GetMethod("LoadStartScene").Invoke(null, null);
-            RunUntil(() =>
-            {
-                if (GameSystem.IsInitialized && !listening)
-                {
-                    GameSystem.Dispatcher.RegisterHandler<MVStateModule.StateSwitchComplete>(m => completed.Add(m.State));
-                    listening = true;
-                }
-                return completed.Contains(MVStateModule.State.MainMenu);
-            });
-
             // The home screen's modules are the MainMenu state's; the bottom menu shows over it with
             // the home button selected.
             Assert.NotNull(GameSystem.FindModule<MainMenuModule>());
@@ -63,17 +27,17 @@ namespace Program.Tests.States
             Assert.Equal(ZenviRen.UI.MainMenu.State.Show, mainUI.GetMainMenuState());
 
             // The map's card book button leads to the card book, which has no bottom menu.
-            completed.Clear();
+            Entered.Clear();
             var map = GameObject.Find("HomeMenuMap").GetComponent<HomeMenuMap>();
             map.Button_Collection.onClick.Invoke();
-            RunUntil(() => completed.Contains(MVStateModule.State.CardBook));
+            Wait(() => Entered.Contains(MVStateModule.State.CardBook));
             Assert.Null(GameSystem.FindModule<MainMenuModule>());
             Assert.Equal(ZenviRen.UI.MainMenu.State.Hide, mainUI.GetMainMenuState());
 
             // With nothing on the history, its back step is the home screen.
             new UIHistoryModule.PopHistory().Dispatch();
-            RunUntil(() => completed.Contains(MVStateModule.State.MainMenu));
-            Assert.Equal(new[] { MVStateModule.State.CardBook, MVStateModule.State.MainMenu }, completed);
+            Wait(() => Entered.Contains(MVStateModule.State.MainMenu));
+            Assert.Equal(new[] { MVStateModule.State.CardBook, MVStateModule.State.MainMenu }, Entered);
             Assert.Equal("MainMenuScene", SceneManager.GetActiveScene().name);
             Assert.NotNull(GameSystem.FindModule<MainMenuModule>());
             Assert.Equal(ZenviRen.UI.MainMenu.State.Show, mainUI.GetMainMenuState());

@@ -24,7 +24,7 @@ namespace Program.Tests.Story
     /// </summary>
     public class CampaignTests : IDisposable
     {
-        readonly StoryTestHost host = new StoryTestHost();
+        readonly TestHost host = new TestHost();
 
         public void Dispose()
         {
@@ -101,13 +101,11 @@ namespace Program.Tests.Story
             LayOutStageMapPrefab();
             EngineHost.RegisterScene("StoryCH1Comics_P2", () => LayOutComicsScene(2));
 
-            new MVStateModule.SwitchToWorldmap().Dispatch();
-            host.WaitForState(MVStateModule.State.Worldmap);
+            host.SwitchAndWait(() => new MVStateModule.SwitchToWorldmap().Dispatch(), MVStateModule.State.Worldmap);
             Assert.Equal("WorldmapScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 
             // The stage's button on the map: stage 3 is its chapter's comics alone.
-            new StageInfoScrollItem.StartCampain { StageID = 100003 }.Dispatch();
-            host.WaitForState(MVStateModule.State.CampaignComics);
+            host.SwitchAndWait(() => new StageInfoScrollItem.StartCampain { StageID = 100003 }.Dispatch(), MVStateModule.State.CampaignComics);
             var comics = GameSystem.FindModule<ComicsBookModule>();
             Assert.NotNull(comics);
             // The server was told the stage started.
@@ -117,8 +115,7 @@ namespace Program.Tests.Story
             // The first page is shown once the server answered; a touch turns to the last page,
             // which ends the book.
             host.Wait(() => comics.GetCurrentPage().gameObject.activeSelf);
-            new MVUIInputModule.MVUIDown().Dispatch("Next");
-            host.WaitForState(MVStateModule.State.Worldmap);
+            host.SwitchAndWait(() => new MVUIInputModule.MVUIDown().Dispatch("Next"), MVStateModule.State.Worldmap);
 
             Assert.Null(host.User.DuelKind);
             Assert.Equal("100003", (string)host.User.Document.Read("story", "story")["lastPlayed"]);
@@ -157,8 +154,7 @@ namespace Program.Tests.Story
 
             // The world map opens on the next stage, now the one to clear.
             LayOutStageMapPrefab();
-            new MVStateModule.SwitchToWorldmap().Dispatch();
-            host.WaitForState(MVStateModule.State.Worldmap);
+            host.SwitchAndWait(() => new MVStateModule.SwitchToWorldmap().Dispatch(), MVStateModule.State.Worldmap);
             Assert.Equal(100002, DB.CampaignStageDataManager.GetSucceedingStageID());
             Assert.Equal(StageState.Cleared, DB.CampaignStageDataManager.GetStageDataByID(100001).ClearData.State);
             Assert.Equal(StageState.ToClear, DB.CampaignStageDataManager.GetStageDataByID(100002).ClearData.State);

@@ -28,7 +28,7 @@ namespace Program.Tests.Story
         [Fact]
         public void WinsRankTheUsersByFloorThenTurns()
         {
-            using (var host = new StoryTestHost())
+            using (var host = new TestHost())
             {
                 host.Call<Story_Start.Ret>((rpc, done, fail) => rpc.Story.StartAsync("infinity", "600001", 0, done, fail));
                 host.Call<Story_Finish.Ret>((rpc, done, fail) => rpc.Story.FinishAsync("infinity", "600001", new DuelFinishRecord { isWin = true, turn = 7 }, new List<bool> { false, false, false }, done, fail));
@@ -53,7 +53,7 @@ namespace Program.Tests.Story
         [Fact]
         public void AUserWithNoWinIsNotRanked()
         {
-            using (var host = new StoryTestHost())
+            using (var host = new TestHost())
             {
                 var ranking = host.Call<Story_ReadInfinityRanking.Ret>((rpc, done, fail) => rpc.Story.ReadInfinityRankingAsync(done, fail));
                 Assert.Null(ranking.myInfo);

@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using IxmeZa;
+using Melvezo;
+using SELRINOR.Network;
+using SilvervineServerEngine.InProcess;
+using UnityEngine;
+using Xunit;
+using ZenviRen;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The program started from the example's start scene and run to the main menu, with the
+    /// states it entered and the server's record of its logged-in user.
+    /// </summary>
+    public class TestHost : IDisposable
+    {
+        static int userCount;
+
+        public readonly List<MVStateModule.State> Entered = new List<MVStateModule.State>();
+        public readonly GameServer Server;
+        public readonly ServerUser User;
+        public ServerDataModule ServerData;
+        public RPCModule Rpc;
+
+        public TestHost()
+        {
+            EngineHost.Reset();
+            GameSystem.Cleanup();
+            bool listening = false;
+            // The example's Program class is hidden here by this project's Program namespace.
+            Type.GetType("Program, Example", true).GetMethod("LoadStartScene").Invoke(null, null);
+            for (int i = 0; i < 600 && !Entered.Contains(MVStateModule.State.MainMenu); ++i)
+            {
+                EngineHost.Frame();
+                // The bootstrap has run: the Start state is entered on the next frame.
+                if (GameSystem.IsInitialized && !listening)
+                {
+                    GameSystem.Dispatcher.RegisterHandler<MVStateModule.StateSwitchComplete>(m => Entered.Add(m.State));
+                    listening = true;
+                }
+            }
+            Assert.Contains(MVStateModule.State.MainMenu, Entered);
+
+            Rpc = GameSystem.FindModule<RPCModule>();
+            ServerData = GameSystem.FindModule<ServerDataModule>();
+            Server = GameServer.Find(GameSystem.FindModule<LoginModule>().ServerAddress);
+            User = Server.Users.Single(u => u.Id == ServerData.UserId);
+        }
+
+        public void Dispose()
+        {
+            GameSystem.Cleanup();
+            EngineHost.Reset();
+        }
+
+        public void Wait(Func<bool> until, int frames = 600)
+        {
+            for (int i = 0; i < frames && !until(); ++i)
+                EngineHost.Frame();
+            Assert.True(until());
+        }
+
+        /// <summary>
+        /// Runs frames until the state is entered.
+        /// </summary>
+        public void SwitchAndWait(Action start, MVStateModule.State state)
+        {
+            int count = Entered.Count;
+            start();
+            Wait(() => Entered.Skip(count).Contains(state));
+        }
+
+        /// <summary>
+        /// Restarts the program (RestartManager) and runs it back to the main menu.
+        /// </summary>
+        public void Restart()
+        {
+            RestartManager.Restart();
+            RunToMainMenu();
+        }
+
+        /// <summary>
+        /// Runs the restarted program back to the main menu.
+        /// </summary>
+        public void RunToMainMenu()
+        {
+            for (int i = 0; i < 600 && !(GameSystem.IsInitialized && GameSystem.FindModule<MVStateModule>().CurrentState == MVStateModule.State.MainMenu); ++i)
+                EngineHost.Frame();
+            Assert.True(GameSystem.IsInitialized && LoginModule.IsLoggedIn);
+            Rpc = GameSystem.FindModule<RPCModule>();
+            ServerData = GameSystem.FindModule<ServerDataModule>();
+        }
+
+        /// <summary>
+        /// The server's answer to a call: null on success, else its error.
+        /// </summary>
+        public string Call(Action<Action, Action<string>> call)
+        {
+            string result = null;
+            bool done = false;
+            call(() => done = true, error => { result = error; done = true; });
+            Wait(() => done);
+            return result;
+        }
+
+        /// <summary>
+        /// Runs a call of the client's RPCModule to its reply and returns the reply.
+        /// </summary>
+        public T Call<T>(Action<RPCModule, Action<T>, Action<ZenviRen.Protocol.LogicError>> call) where T : class
+        {
+            T reply = null;
+            string error = null;
+            call(Rpc, r => reply = r, e => error = e.msg);
+            Wait(() => reply != null || error != null);
+            Assert.Null(error);
+            return reply;
+        }
+
+        /// <summary>
+        /// Another player on the server, with a name of its own.
+        /// </summary>
+        public ServerUser CreateOtherUser()
+        {
+            return Server.CreateUser("Player" + (++userCount) + "_" + Guid.NewGuid().ToString("N").Substring(0, 6));
+        }
+
+        /// <summary>
+        /// Gives the program's user a name no other user has (new users are all "Guest"); the
+        /// client hears of it with its next reply.
+        /// </summary>
+        public string RenameUser()
+        {
+            var name = "Me_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var account = User.Document.Read("account", "");
+            account["name"] = name;
+            User.Document.Write("account", "", account);
+            return name;
+        }
+
+        public static string NameOf(ServerUser other)
+        {
+            return (string)other.Document.Read("account", "")["name"];
+        }
+
+        /// <summary>
+        /// The active object of the type, or null.
+        /// </summary>
+        public static T Shown<T>() where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().FirstOrDefault(x => x.gameObject.activeInHierarchy);
+        }
+
+        /// <summary>
+        /// The new day's login opens the attendance popup over the main menu; the player closes it.
+        /// </summary>
+        public void CloseAttendancePopup()
+        {
+            Wait(() => Shown<ZenviRen.UI.AttendanceCheckPopup_new>() != null);
+            Click(Shown<ZenviRen.UI.AttendanceCheckPopup_new>(), "Button_Close");
+            Wait(() => Shown<ZenviRen.UI.AttendanceCheckPopup_new>() == null);
+        }
+
+        public static void Click(Component popup, string button)
+        {
+            popup.transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        }
+    }
+}
