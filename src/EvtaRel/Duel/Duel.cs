@@ -34,7 +34,10 @@ namespace EvtaRel.Duel
             CardLevelEnhanceTable cardEnhanceTable, TurnByCosmicFragmentTable turnByCosmicFragmentTable, BattleConfigData battleConfig)
         {
             SetTables(cardFactory, triggerTable, synergyTable, cardEnhanceTable, turnByCosmicFragmentTable);
-            Random = duelParameter.RandomSeed.HasValue ? new Random(duelParameter.RandomSeed.Value) : new Random();
+            // A seed taken from the clock is kept in the parameter, so a recorded duel replays alike.
+            if (!duelParameter.RandomSeed.HasValue)
+                duelParameter.RandomSeed = Environment.TickCount;
+            Random = new Random(duelParameter.RandomSeed.Value);
 
             DuelType = duelParameter.Type;
             StageID = duelParameter.stageID;

@@ -46,7 +46,7 @@ namespace EvtaRel.Duel
         public bool IsDebugUsable;
 
         /// <summary>
-        /// Seeds the duel's shuffles and picks. Null seeds from the clock.
+        /// Seeds the duel's shuffles and picks. Null seeds from the clock, and the duel keeps that seed here.
         /// </summary>
         public int? RandomSeed;
 

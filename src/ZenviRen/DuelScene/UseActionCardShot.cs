@@ -14,11 +14,7 @@ namespace ZenviRen.DuelScene
     {
         public UseActionCardShot(Duel duel, PlayerNo playerNo, CardDesc card, bool isReusable, bool isShowCenter)
         {
-            if (duel.MyPlayerNo == playerNo)
-            {
-                messages.Add(duration, new DiscardMyCardMessage { CardIdToDiscard = card.CardId });
-            }
-            else
+            if (duel.MyPlayerNo != playerNo)
             {
                 messages.Add(duration, new DiscardOpponentCardMessage { CardsToDiscard = new System.Collections.Generic.List<CardDesc> { card } });
             }
@@ -29,6 +25,12 @@ namespace ZenviRen.DuelScene
                 duration += PresentationDataRepository.Data.PlayerHand.CenterPositionDuration;
                 duration += PresentationDataRepository.Data.Common.ShowCenterCardWaitDuration;
                 duration += PresentationDataRepository.Data.Common.ShowCenterCardFadeOutDuration;
+            }
+
+            // As RecruitCharacterShot does: my card leaves the hand after it has shown in the centre.
+            if (duel.MyPlayerNo == playerNo)
+            {
+                messages.Add(duration, new DiscardMyCardMessage { CardIdToDiscard = card.CardId });
             }
 
             if (!isReusable)
