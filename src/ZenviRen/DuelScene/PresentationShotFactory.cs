@@ -279,6 +279,12 @@ namespace ZenviRen.DuelScene
         }
 
         [ShotAttribute]
+        PresentationShotBase OnHandle(KnockOutCharacter execution, Duel duel)
+        {
+            return new RemoveCharacterShot(execution.CardId, execution.SlotEnum, true);
+        }
+
+        [ShotAttribute]
         PresentationShotBase OnHandle(RemoveCondition execution, Duel duel)
         {
             return new RemoveConditionShot(execution.CardId, execution.ConditionId);
