@@ -13,8 +13,9 @@ namespace ZenviRen
 {
     /// <summary>
     /// The user's decks, as the server keeps them by slot, and the deck the player plays with:
-    /// CurrentDeckIndex picks it among the decks of the current deck type. ScriptedDeckInfo is the
-    /// deck handed to the next duel.
+    /// CurrentDeckIndex picks it among the decks of the current deck type. Each content's deck type
+    /// (Laboratory_Arena, Laboratory_Roulette) has one deck of its own beside them. ScriptedDeckInfo
+    /// is the deck handed to the next duel.
     /// </summary>
     public class DeckModule : Module
     {
@@ -90,12 +91,13 @@ namespace ZenviRen
         }
 
         /// <summary>
-        /// The current deck of the type; null when the user has none.
+        /// The current deck of the type, a content's own deck for a content's type; null when the
+        /// user has none.
         /// </summary>
         public DeckInfo GetDeckInfo(DeckType deckType)
         {
             if (deckType != DeckType.Default)
-                return null;
+                return serverData.User == null ? null : ToDeckInfo(serverData.User.ContentsDeck.ReadByKey(deckType));
             return ToDeckInfo(ReadDeck(CurrentDeckIndex));
         }
 

@@ -26,6 +26,11 @@ namespace SELRINOR.Network
             Call("ModifyDeck", new Deck_ModifyDeck.Arg(deckIndex, leaderName, cardNames), callback, errorCallback);
         }
 
+        public void ModifyContentsDeckAsync(string deckType, LeaderName leaderName, List<CardName> cardNames, Action<Deck_ModifyContentsDeck.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("ModifyContentsDeck", new Deck_ModifyContentsDeck.Arg(deckType, leaderName, cardNames), callback, errorCallback);
+        }
+
         public void RenameAsync(int deckIndex, string name, Action<Deck_Rename.Ret> callback, Action<LogicError> errorCallback)
         {
             Call("Rename", new Deck_Rename.Arg(deckIndex, name), callback, errorCallback);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using EvtaRel;
+using ZenviRen.DeckEditor;
 using ZenviRen.Protocol;
 
 namespace SELRINOR.Network
@@ -34,6 +35,7 @@ namespace SELRINOR.Network
         public DocumentTable<string, ShopItemRow> ShopItem { get; private set; }
         public DocumentTable<string, ShopRow> Shop { get; private set; }
         public DocumentTable<int, DeckRow> Deck { get; private set; }
+        public DocumentTable<DeckType, DeckRow> ContentsDeck { get; private set; }
         public DocumentTable<AttendanceRewardType, AttendanceRewardRow> AttendanceReward { get; private set; }
         public DocumentTable<long, MailRow> Mail { get; private set; }
         public DocumentSingleton<CardRequestRow> CardRequest { get; private set; }
@@ -65,6 +67,7 @@ namespace SELRINOR.Network
             ShopItem = Add(new DocumentTable<string, ShopItemRow>("shopItem"));
             Shop = Add(new DocumentTable<string, ShopRow>("shop"));
             Deck = Add(new DocumentTable<int, DeckRow>("deck"));
+            ContentsDeck = Add(new DocumentTable<DeckType, DeckRow>("contentsDeck"));
             AttendanceReward = Add(new DocumentTable<AttendanceRewardType, AttendanceRewardRow>("attendanceReward"));
             Mail = Add(new DocumentTable<long, MailRow>("mail"));
             CardRequest = Add(new DocumentSingleton<CardRequestRow>("cardRequest"));

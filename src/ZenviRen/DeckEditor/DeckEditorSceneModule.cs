@@ -190,15 +190,25 @@ namespace ZenviRen.DeckEditor
         }
 
         /// <summary>
-        /// Saves the current deck as it is in the slots.
+        /// Saves the current deck as it is in the slots: a content's deck type saves the content's
+        /// own deck.
         /// </summary>
         void SubmitDeck()
         {
             DispatchDeckValid();
+            var leader = EnumImpl<LeaderName>.FromRawValue(leaderName);
+            var cardNames = GetDeckCardNames().Select(EnumImpl<CardName>.FromRawValue).ToList();
+            if (helper.DeckType != DeckType.Default)
+            {
+                rpc.Deck.ModifyContentsDeckAsync(helper.DeckType.ToString(), leader, cardNames,
+                    ret => { },
+                    error => Debug.LogWarning("ModifyContentsDeck failed: " + error.msg));
+                return;
+            }
             rpc.Deck.ModifyDeckAsync(
                 deckIndex,
-                EnumImpl<LeaderName>.FromRawValue(leaderName),
-                GetDeckCardNames().Select(EnumImpl<CardName>.FromRawValue).ToList(),
+                leader,
+                cardNames,
                 ret => { },
                 error => Debug.LogWarning("ModifyDeck failed: " + error.msg));
         }

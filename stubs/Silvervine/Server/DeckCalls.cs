@@ -11,6 +11,7 @@ namespace SilvervineServerEngine.InProcess
             server.Handle("Deck", "AddDeck", AddDeck);
             server.Handle("Deck", "DeleteDeck", DeleteDeck);
             server.Handle("Deck", "ModifyDeck", ModifyDeck);
+            server.Handle("Deck", "ModifyContentsDeck", ModifyContentsDeck);
             server.Handle("Deck", "Rename", Rename);
         }
 
@@ -74,6 +75,26 @@ namespace SilvervineServerEngine.InProcess
             stored["leaderName"] = deck["leaderName"];
             stored["cardNames"] = deck["cardNames"];
             user.Document.Write("deck", deckIndex.ToString(), stored);
+            return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
+        }
+
+        /// <summary>
+        /// {deckType, leaderName, cardNames} -> {userPatch}: the content's own deck (table
+        /// "contentsDeck", by deck type) gets the leader and the cards; its name stays.
+        /// </summary>
+        private static JObject ModifyContentsDeck(ServerSession session, JObject arg)
+        {
+            var user = session.RequireUser();
+            var deckType = (string)arg["deckType"] ?? "";
+            var stored = user.Document.Read("contentsDeck", deckType);
+            if (stored == null)
+            {
+                throw new LogicException("INVALID_DECK_TYPE");
+            }
+            var deck = RequireDeck(user, arg);
+            stored["leaderName"] = deck["leaderName"];
+            stored["cardNames"] = deck["cardNames"];
+            user.Document.Write("contentsDeck", deckType, stored);
             return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
         }
 

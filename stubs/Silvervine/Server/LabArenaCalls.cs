@@ -73,13 +73,13 @@ namespace SilvervineServerEngine.InProcess
         }
 
         /// <summary>
-        /// {} -> {}: in line with the user's lab arena deck (table "labArenaDeck": leaderName,
-        /// cardNames), which the user must have written (INVALID_DECK).
+        /// {} -> {}: in line with the user's lab arena deck (table "contentsDeck", key
+        /// "Laboratory_Arena": leaderName, cardNames), which the user must have (INVALID_DECK).
         /// </summary>
         private static JObject Wait(ServerSession session, JObject arg)
         {
             var user = session.RequireUser();
-            var deck = user.Document.Read("labArenaDeck", "");
+            var deck = user.Document.Read("contentsDeck", "Laboratory_Arena");
             if (deck == null || deck["cardNames"] == null)
             {
                 throw new LogicException("INVALID_DECK");

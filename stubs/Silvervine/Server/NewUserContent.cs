@@ -7,7 +7,8 @@ namespace SilvervineServerEngine.InProcess
     {
         /// <summary>
         /// Money by type (free amounts), leaders, cards, and the decks by slot: the client's
-        /// initial deck (InitialDeckData "StarterDeck") with its leader and cards.
+        /// initial deck (InitialDeckData "StarterDeck") with its leader and cards. Each content's
+        /// own deck (by the client's DeckType) starts as the first deck.
         /// </summary>
         public static string Json = @"{
             ""level"": 1,
@@ -28,7 +29,8 @@ namespace SilvervineServerEngine.InProcess
                         ""ThorThorOdinson"", ""DoctorStrangeStephenVincentStrange"", ""MassiveEarthquake"", ""AsgardianHerbalMedicine""
                     ]
                 }
-            ]
+            ],
+            ""contentsDecks"": [ ""Laboratory_Arena"", ""Laboratory_Roulette"" ]
         }";
 
         internal static void Give(ServerUser user)
@@ -58,6 +60,10 @@ namespace SilvervineServerEngine.InProcess
                 });
             }
             var decks = (JArray)content["decks"];
+            foreach (var deckType in content["contentsDecks"])
+            {
+                document.Write("contentsDeck", (string)deckType, (JObject)decks[0].DeepClone());
+            }
             for (var i = 0; i < decks.Count; i++)
             {
                 var deck = (JObject)decks[i].DeepClone();

@@ -1,12 +1,15 @@
 using System;
 using System.Linq;
 using EvtaRel.Duel;
+using EvtaRel;
 using Melvezo;
-
+using Newtonsoft.Json.Linq;
 using SilvervineServerEngine.InProcess;
 using Xunit;
 using ZenviRen;
+using ZenviRen.DeckEditor;
 using ZenviRen.Presentation;
+using ZenviRen.UI.DeckEditor;
 using ZenviRen.UI.RankingArena;
 
 namespace Program.Tests.Arena
@@ -14,7 +17,8 @@ namespace Program.Tests.Arena
     /// <summary>
     /// Job 13: the laboratory lists its modes, the lab arena with the season the server runs and
     /// the reward of the season the user played before; the lab arena's ranking is the server's
-    /// order of its players.
+    /// order of its players. The slot machine's start leads to the roulette deck's editor and its
+    /// duel.
     /// </summary>
     public class LaboratoryTests : ArenaTestBase
     {
@@ -45,6 +49,42 @@ namespace Program.Tests.Arena
             var editors = Listen<MVStateModule.SwitchToContentsDeckEditor>();
             labArena.OnClickStart();
             Assert.Equal(ZenviRen.DeckEditor.DeckType.Laboratory_Arena, Assert.Single(editors).DeckType);
+        }
+
+        [Fact]
+        public void TheSlotMachineDuelIsPlayedWithTheRouletteDeckEditedInTheLaboratory()
+        {
+            var inits = Listen<LaboratoryUI.Initialize>();
+            SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.Laboratory).Dispatch(), MVStateModule.State.Laboratory);
+            Wait(() => inits.Count == 1);
+
+            // The slot machine's start opens the contents deck editor on the roulette deck, which a
+            // new user has as the starter deck; its event cards are no roulette deck's.
+            var editors = Listen<ContentsDeckEditorUI.Initialize>();
+            var valid = Listen<DeckValidHelper.UpdateDeckValid>();
+            SwitchAndWait(inits[0].ContentsDataDic[DuelType.SlotPVP].OnClickStart, MVStateModule.State.ContentsDeckEditor);
+            Assert.Equal(DuelType.SlotPVP, Assert.Single(editors).DuelType);
+            var deckModule = GameSystem.FindModule<DeckModule>();
+            var starterDeck = deckModule.GetDeckInfo(DeckType.Default);
+            Assert.Equal(starterDeck.Cards.Select(card => card.CardName), deckModule.GetDeckInfo(DeckType.Laboratory_Roulette).Cards.Select(card => card.CardName));
+            Assert.Equal(DeckValidType.UnavailableAction, valid.Last().DeckValidType);
+
+            // A leader the user has just got, picked in the editor, is saved to the roulette deck
+            // alone.
+            User.Document.Write("leader", "BlackPantherTChalla", new JObject { ["leaderName"] = "BlackPantherTChalla" });
+            new LeaderScrollItem.SelectLeader { LeaderName = "BlackPantherTChalla" }.Dispatch();
+            Wait(() => deckModule.GetDeckInfo(DeckType.Laboratory_Roulette).LeaderCard == "BlackPantherTChalla");
+            Assert.Equal("BlackPantherTChalla", (string)User.Document.Read("contentsDeck", "Laboratory_Roulette")["leaderName"]);
+            Assert.Equal(starterDeck.LeaderCard, deckModule.GetDeckInfo(DeckType.Default).LeaderCard);
+
+            // The editor's start: the slot-machine duel, the user's side playing the roulette deck,
+            // up to its first turn's spin.
+            SwitchAndWait(() => new ContentsDeckEditorUI.StartDuel { DuelType = DuelType.SlotPVE }.Dispatch(), MVStateModule.State.Duel);
+            Wait(() => GameSystem.FindModule<DuelModule>().Duel != null && GameSystem.FindModule<DuelModule>().Duel.Phase == Phase.SlotSpinningPhase);
+            var duel = Assert.IsType<SlotMachineDuel>(GameSystem.FindModule<DuelModule>().Duel);
+            var me = duel.GetPlayer(PlayerNo.Player1);
+            Assert.Equal("BlackPantherTChalla", me.Leader.Name);
+            Assert.Equal(starterDeck.Cards.Select(card => card.CardName).OrderBy(x => x), me.GetDeck().GetCards().Select(card => card.Name).OrderBy(x => x));
         }
 
         [Fact]
