@@ -103,16 +103,6 @@ namespace ZenviRen.DuelScene
         /// </summary>
         public bool IsSpikeBroken { get; private set; }
 
-        public override void OnRegistered()
-        {
-            Presentation.Handlers.Add(this);
-        }
-
-        public override void OnUnregistering()
-        {
-            Presentation.Handlers.Remove(this);
-        }
-
         #region Set up
 
         /// <summary>
