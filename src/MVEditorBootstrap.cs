@@ -83,6 +83,7 @@ public class MVEditorBootstrap : IBootstrap
         GameSystem.RegisterModule(new ZenviRen.Sound.SoundSceneController());
         GameSystem.RegisterModule(new ZenviRen.Sound.SoundModule());
         GameSystem.RegisterModule(new MailModule());
+        GameSystem.RegisterModule(new RewardModule());
         GameSystem.RegisterModule(new EventModeModule());
         GameSystem.RegisterModule(new BoosterModule());
         GameSystem.RegisterModule(new ShopModule());

@@ -1,7 +1,8 @@
-// Stand-in for the game's server: the advanced arena's seasons and their rewards (category "Challenge").
+// Stand-in for the game's server: the advanced arena's seasons, duels and rewards (category "Challenge").
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace SilvervineServerEngine.InProcess
@@ -20,12 +21,33 @@ namespace SilvervineServerEngine.InProcess
             server.Handle("Challenge", "ReceiveReward", ReceiveReward);
             server.Handle("Challenge", "ReadSeasonRecord", ReadSeasonRecord);
             server.Handle("Challenge", "ReadRanking", ReadRanking);
+            server.Handle("Challenge", "StartDuel", StartDuel);
+            server.Handle("Challenge", "FinishDuel", FinishDuel);
         }
 
         /// <summary>
         /// The arena's lowest tier, where a season's record starts (the client's AdvancedArenaTierData).
         /// </summary>
         public const string FirstTier = "AdvancedArena_Bronze";
+
+        /// <summary>
+        /// The tiers from the lowest, the score each starts at, and the score a win gives and a
+        /// loss or a concede takes there (the client's AdvancedArenaTierData).
+        /// </summary>
+        private static readonly string[] Tiers = { FirstTier, "AdvancedArena_Silver", "AdvancedArena_Gold" };
+        private static readonly int[] TierMinScores = { 0, 100, 200 };
+        private static readonly int[] WinScores = { 20, 20, 15 };
+        private static readonly int[] LoseScores = { 10, 15, 20 };
+
+        /// <summary>
+        /// The duel's sides: both leaders' HP, the resource each starts with and the field's, the
+        /// hand dealt and the resource cap (the client's duel constants).
+        /// </summary>
+        private const int DuelHp = 30;
+        private const int InitialResource = 1;
+        private const int InitialFieldResource = 2;
+        private const int HandCount = 4;
+        private const int MaxResource = 10;
 
         /// <summary>
         /// Rows of the top rankers, and of those either side of the user.
@@ -40,17 +62,7 @@ namespace SilvervineServerEngine.InProcess
         private static JObject ReadSeasonRecord(ServerSession session, JObject arg)
         {
             var user = session.RequireUser();
-            var seasonKey = "Advanced:" + SeasonNumber(session.Server, ServerClock.Now);
-            var record = user.Document.Read("challengeRecord", seasonKey);
-            if (record == null)
-            {
-                record = new JObject
-                {
-                    ["seasonKey"] = seasonKey, ["tier"] = FirstTier, ["tierScore"] = 0,
-                    ["win"] = 0, ["lose"] = 0, ["concede"] = 0,
-                };
-                user.Document.Write("challengeRecord", seasonKey, record);
-            }
+            var record = RunningRecord(session.Server, user);
             return new JObject
             {
                 ["userPatch"] = JObject.FromObject(user.Document.TakePatch()),
@@ -63,6 +75,177 @@ namespace SilvervineServerEngine.InProcess
         }
 
         /// <summary>
+        /// The user's record ({seasonKey, tier, tierScore, win, lose, concede}) of the running
+        /// season; a new one at the first tier is written when there is none.
+        /// </summary>
+        private static JObject RunningRecord(GameServer server, ServerUser user)
+        {
+            var seasonKey = "Advanced:" + SeasonNumber(server, ServerClock.Now);
+            var record = user.Document.Read("challengeRecord", seasonKey);
+            if (record == null)
+            {
+                record = new JObject
+                {
+                    ["seasonKey"] = seasonKey, ["tier"] = FirstTier, ["tierScore"] = 0,
+                    ["win"] = 0, ["lose"] = 0, ["concede"] = 0,
+                };
+                user.Document.Write("challengeRecord", seasonKey, record);
+            }
+            return record;
+        }
+
+        /// <summary>
+        /// {challengeType, deckIndex} -> {opponent, userPatch, serializedDuel}: the opponent is
+        /// the player of the season (before anyone has played, any other user) whose score is
+        /// nearest the user's, as its row of the ranking with its first deck, which the AI plays.
+        /// The duel is dealt here; FinishDuel ends it.
+        /// </summary>
+        private static JObject StartDuel(ServerSession session, JObject arg)
+        {
+            var user = session.RequireUser();
+            if (string.IsNullOrEmpty((string)arg["challengeType"]))
+            {
+                throw new LogicException("INVALID_CHALLENGE_TYPE");
+            }
+            var deck = Decks.RequireUsable(user, (int)arg["deckIndex"]);
+            var record = RunningRecord(session.Server, user);
+            var seasonKey = (string)record["seasonKey"];
+            var score = (int)record["tierScore"];
+            var played = Played(session.Server, seasonKey);
+            var pool = played.Select(x => x.Key).Where(other => other != user && other.Document.Read("deck", "0") != null).ToList();
+            if (pool.Count == 0)
+            {
+                pool = session.Server.Users.Where(other => other != user && other.Document.Read("deck", "0") != null).ToList();
+            }
+            var opponent = pool.OrderBy(other => Math.Abs((int)Record(other, seasonKey)["tierScore"] - score)).FirstOrDefault();
+            if (opponent == null)
+            {
+                throw new LogicException("NO_OPPONENT");
+            }
+            var opponentRow = RankerRow(opponent, Record(opponent, seasonKey), played.FindIndex(x => x.Key == opponent) + 1);
+
+            user.DuelKind = "Challenge";
+            return new JObject
+            {
+                ["opponent"] = opponentRow,
+                ["userPatch"] = JObject.FromObject(user.Document.TakePatch()),
+                ["serializedDuel"] = DealDuel(PVPSeasons.DeckInfo(user, deck), (JObject)opponentRow["deck"]),
+            };
+        }
+
+        /// <summary>
+        /// {challengeType, result, finishRecord} -> {userPatch}: ends the duel StartDuel began; the
+        /// result (the client's PVPResult: 0 win, 1 lose, 2 concede) counts in the season's
+        /// record, its score moved by the tier's win or lose score (never below 0), the tier the
+        /// one the score falls in.
+        /// </summary>
+        private static JObject FinishDuel(ServerSession session, JObject arg)
+        {
+            var user = session.RequireUser();
+            if (user.DuelKind != "Challenge")
+            {
+                throw new LogicException("NOT_IN_DUEL");
+            }
+            user.DuelKind = null;
+            var record = RunningRecord(session.Server, user);
+            var tier = Math.Max(0, Array.IndexOf(Tiers, (string)record["tier"]));
+            var result = (int)arg["result"];
+            var counted = result == 0 ? "win" : result == 1 ? "lose" : "concede";
+            record[counted] = (int)record[counted] + 1;
+            record["tierScore"] = Math.Max(0, (int)record["tierScore"] + (result == 0 ? WinScores[tier] : -LoseScores[tier]));
+            record["tier"] = Tiers[Array.FindLastIndex(TierMinScores, min => min <= (int)record["tierScore"])];
+            user.Document.Write("challengeRecord", (string)record["seasonKey"], record);
+            return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
+        }
+
+        /// <summary>
+        /// The duel the client takes up, as the duel engine writes it: the user is Player1 with
+        /// its deck, the AI (mode Arena) Player2 with the opponent's; each deck's cards are
+        /// numbered from side * 100 + 1, shuffled, the first HandCount in hand, the rest the
+        /// library. The duel has not started: the client's start action begins it.
+        /// </summary>
+        private static string DealDuel(JObject myDeck, JObject opponentDeck)
+        {
+            var random = new Random();
+            var sides = new[] { "Player1", "Player2" };
+            var decks = new[] { myDeck, opponentDeck };
+            var players = new JArray();
+            for (int side = 0; side < 2; side++)
+            {
+                var cards = new JArray();
+                foreach (var card in (JArray)decks[side]["Cards"])
+                {
+                    cards.Add(new JObject
+                    {
+                        ["Name"] = card["CardName"], ["CardId"] = side * 100 + 1 + cards.Count, ["Level"] = card["Level"],
+                        ["Owner"] = sides[side], ["Controller"] = sides[side], ["IsCardAvailable"] = true,
+                    });
+                }
+                var ids = cards.Select(card => (int)card["CardId"]).OrderBy(id => random.Next()).ToList();
+                players.Add(new JObject
+                {
+                    ["PlayerNo"] = sides[side],
+                    ["Leader"] = new JObject { ["Name"] = decks[side]["LeaderCard"] },
+                    ["HP"] = DuelHp, ["MaxHp"] = DuelHp,
+                    ["MaxResourceCount"] = MaxResource, ["MaxHandAfterDraw"] = HandCount,
+                    ["deck"] = new JObject { ["Cards"] = cards },
+                    ["hand"] = new JObject { ["cardIds"] = new JArray(ids.Take(HandCount)) },
+                    ["library"] = new JObject { ["cardIds"] = new JArray(ids.Skip(HandCount)) },
+                });
+            }
+            return new JObject
+            {
+                ["DuelType"] = "Challenge", ["MyPlayerNo"] = sides[0], ["TurnSide"] = sides[0], ["Phase"] = "Invalid", ["Winner"] = "Neutral",
+                ["Players"] = players,
+                ["AIPlayers"] = new JArray(
+                    new JObject { ["PlayerNo"] = sides[0], ["AIMode"] = "Disable" },
+                    new JObject { ["PlayerNo"] = sides[1], ["AIMode"] = "Arena" }),
+                ["InitialPlayerResource"] = new JArray(InitialResource, InitialResource),
+                ["InitialFieldResource"] = InitialFieldResource,
+            }.ToString(Formatting.None);
+        }
+
+        /// <summary>
+        /// A user's record of the season, or a first-tier one with nothing played.
+        /// </summary>
+        private static JObject Record(ServerUser user, string seasonKey)
+        {
+            return user.Document.Read("challengeRecord", seasonKey)
+                ?? new JObject { ["tier"] = FirstTier, ["tierScore"] = 0, ["win"] = 0, ["lose"] = 0, ["concede"] = 0 };
+        }
+
+        /// <summary>
+        /// The users who played the season, with their records, by score (ties: more wins first).
+        /// </summary>
+        private static List<KeyValuePair<ServerUser, JObject>> Played(GameServer server, string seasonKey)
+        {
+            return server.Users
+                .Select(other => new KeyValuePair<ServerUser, JObject>(other, other.Document.Read("challengeRecord", seasonKey)))
+                .Where(x => x.Value != null && ((int?)x.Value["win"] ?? 0) + ((int?)x.Value["lose"] ?? 0) + ((int?)x.Value["concede"] ?? 0) > 0)
+                .OrderByDescending(x => (int?)x.Value["tierScore"] ?? 0).ThenByDescending(x => (int?)x.Value["win"] ?? 0)
+                .ToList();
+        }
+
+        /// <summary>
+        /// A user's row of the ranking: {rank, tier, userName, userLevel, win, score, deck (the
+        /// first, as a DeckInfo)}.
+        /// </summary>
+        private static JObject RankerRow(ServerUser other, JObject record, int rank)
+        {
+            var deck = other.Document.Read("deck", "0");
+            return new JObject
+            {
+                ["rank"] = rank,
+                ["tier"] = record["tier"],
+                ["userName"] = FriendCalls.Name(other),
+                ["userLevel"] = other.Document.Read("levelAndExp", "")["level"],
+                ["win"] = record["win"],
+                ["score"] = record["tierScore"],
+                ["deck"] = deck == null ? null : PVPSeasons.DeckInfo(other, deck),
+            };
+        }
+
+        /// <summary>
         /// {seasonKey} -> {myInfo, totalCount, topRankers, nearbyRankers, friends}: the users who
         /// played that season, by score (ties: more wins first), as {rank, tier, userName,
         /// userLevel, win, score, deck}.
@@ -71,27 +254,9 @@ namespace SilvervineServerEngine.InProcess
         {
             var user = session.RequireUser();
             var seasonKey = (string)arg["seasonKey"] ?? "";
-            var played = session.Server.Users
-                .Select(other => new { User = other, Record = other.Document.Read("challengeRecord", seasonKey) })
-                .Where(x => x.Record != null && ((int?)x.Record["win"] ?? 0) + ((int?)x.Record["lose"] ?? 0) + ((int?)x.Record["concede"] ?? 0) > 0)
-                .OrderByDescending(x => (int?)x.Record["tierScore"] ?? 0).ThenByDescending(x => (int?)x.Record["win"] ?? 0)
-                .ToList();
-            var rankers = new List<JObject>();
-            for (int i = 0; i < played.Count; i++)
-            {
-                var deck = played[i].User.Document.Read("deck", "0");
-                rankers.Add(new JObject
-                {
-                    ["rank"] = i + 1,
-                    ["tier"] = played[i].Record["tier"],
-                    ["userName"] = FriendCalls.Name(played[i].User),
-                    ["userLevel"] = played[i].User.Document.Read("levelAndExp", "")["level"],
-                    ["win"] = played[i].Record["win"],
-                    ["score"] = played[i].Record["tierScore"],
-                    ["deck"] = deck == null ? null : PVPSeasons.DeckInfo(played[i].User, deck),
-                });
-            }
-            var index = played.FindIndex(x => x.User == user);
+            var played = Played(session.Server, seasonKey);
+            var rankers = played.Select((x, i) => RankerRow(x.Key, x.Value, i + 1)).ToList();
+            var index = played.FindIndex(x => x.Key == user);
             var nearby = index < 0 ? new List<JObject>() : rankers.Skip(Math.Max(0, index - NearbyRange)).Take(index - Math.Max(0, index - NearbyRange) + NearbyRange + 1).ToList();
             var friendNames = user.Document.ReadAll("friend").Select(friend => (string)friend["userName"]).ToList();
             return new JObject
