@@ -58,9 +58,17 @@ namespace Program.Tests
 
         public void Wait(Func<bool> until, int frames = 600)
         {
-            for (int i = 0; i < frames && !until(); ++i)
+            RunUntil(until, frames);
+        }
+
+        /// <summary>
+        /// Runs frames until done, at most maxFrames.
+        /// </summary>
+        public static void RunUntil(Func<bool> done, int maxFrames = 300)
+        {
+            for (int i = 0; i < maxFrames && !done(); ++i)
                 EngineHost.Frame();
-            Assert.True(until());
+            Assert.True(done(), "not reached in " + maxFrames + " frames");
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using UnityEngine;
 using Xunit;
 using ZenviRen.AssetBundle;
 using ZenviRen.Data;
+using static Program.Tests.TestHost;
 
 namespace Program.Tests.Assets
 {
@@ -27,13 +28,6 @@ namespace Program.Tests.Assets
         {
             GameSystem.Cleanup();
             EngineHost.Reset();
-        }
-
-        static void RunUntil(Func<bool> done, int maxFrames = 300)
-        {
-            for (int i = 0; i < maxFrames && !done(); ++i)
-                EngineHost.Frame();
-            Assert.True(done(), "not reached in " + maxFrames + " frames");
         }
 
         [Fact]

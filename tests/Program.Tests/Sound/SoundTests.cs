@@ -9,6 +9,7 @@ using Xunit;
 using ZenviRen;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
+using static Program.Tests.TestHost;
 
 namespace Program.Tests.Sound
 {
@@ -31,13 +32,6 @@ namespace Program.Tests.Sound
         {
             GameSystem.Cleanup();
             EngineHost.Reset();
-        }
-
-        static void RunUntil(Func<bool> done, int maxFrames = 300)
-        {
-            for (int i = 0; i < maxFrames && !done(); ++i)
-                EngineHost.Frame();
-            Assert.True(done(), "not reached in " + maxFrames + " frames");
         }
 
         // A sound group on the start scene's sound manager, for the timeline's message clip.

@@ -4,6 +4,7 @@ using Melvezo;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Program.Tests.TestHost;
 
 namespace Program.Tests.States
 {
@@ -34,13 +35,6 @@ namespace Program.Tests.States
         {
             GameSystem.Cleanup();
             EngineHost.Reset();
-        }
-
-        static void RunUntil(Func<bool> done, int maxFrames = 300)
-        {
-            for (int i = 0; i < maxFrames && !done(); ++i)
-                EngineHost.Frame();
-            Assert.True(done(), "not reached in " + maxFrames + " frames");
         }
 
         void SwitchAndWait(MessageBase msg, MVStateModule.State state)
