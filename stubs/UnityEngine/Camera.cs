@@ -54,7 +54,7 @@ namespace UnityEngine
                     if (c.gameObject.tag == "MainCamera")
                         return c;
                 }
-                return null;
+                return Placeholders.MainCamera();
             }
         }
 

@@ -24,6 +24,8 @@ namespace UnityEngine
 
         static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         static readonly List<MonoBehaviour> s_StartQueue = new List<MonoBehaviour>();
+        // Placeholders' behaviours that start as soon as they are made (see Placeholders.Materialize).
+        static readonly List<MonoBehaviour> s_LateStarts = new List<MonoBehaviour>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         static readonly List<Object> s_PendingDestroys = new List<Object>();
         static readonly List<KeyValuePair<Object, double>> s_DelayedDestroys = new List<KeyValuePair<Object, double>>();
@@ -34,6 +36,8 @@ namespace UnityEngine
 
         // Time
         internal static int s_FrameCount;
+        // The start passes run (RunStarts): what was there before the last one has started.
+        internal static int s_StartPasses;
         internal static double s_Time;
         internal static double s_UnscaledTime;
         internal static double s_FixedTime;
@@ -78,6 +82,7 @@ namespace UnityEngine
             s_NextSceneHandle = 0;
             s_Behaviours.Clear();
             s_StartQueue.Clear();
+            s_LateStarts.Clear();
             s_Coroutines.Clear();
             s_PendingDestroys.Clear();
             s_DelayedDestroys.Clear();
@@ -87,6 +92,7 @@ namespace UnityEngine
             s_Animated.Clear();
             Playables.PlayableGraph.ResetAll();
             s_FrameCount = 0;
+            s_StartPasses = 0;
             s_Time = 0;
             s_UnscaledTime = 0;
             s_FixedTime = 0;
@@ -234,6 +240,8 @@ namespace UnityEngine
                 AddBehaviour(mb);
                 if (go.activeInHierarchy)
                     Activate(mb);
+                if (fillDepth >= 0 && mb.m_StartQueued && go.m_StartPass < s_StartPasses)
+                    s_LateStarts.Add(mb);
             }
             return component;
         }
@@ -1211,20 +1219,36 @@ namespace UnityEngine
         //----------------------------------------------------------
         static void RunStarts()
         {
+            s_StartPasses++;
             while (s_StartQueue.Count > 0)
             {
                 List<MonoBehaviour> batch = InExecutionOrder(s_StartQueue);
                 s_StartQueue.Clear();
-                foreach (MonoBehaviour mb in batch)
-                {
-                    mb.m_StartQueued = false;
-                    if (mb.m_Destroyed || mb.m_Started || !mb.isActiveAndEnabled)
-                        continue;
-                    mb.m_Started = true;
-                    object result = Call(mb, "Start");
-                    if (result is IEnumerator routine && !mb.m_Destroyed && mb.m_GameObject.activeInHierarchy)
-                        StartCoroutine(mb, routine);
-                }
+                CallStarts(batch);
+            }
+        }
+
+        // The placeholders' behaviours made since the last call whose objects were there before the
+        // last start pass start now, in execution order.
+        internal static void StartLate()
+        {
+            List<MonoBehaviour> batch = InExecutionOrder(s_LateStarts);
+            s_LateStarts.Clear();
+            s_StartQueue.RemoveAll(batch.Contains);
+            CallStarts(batch);
+        }
+
+        static void CallStarts(List<MonoBehaviour> batch)
+        {
+            foreach (MonoBehaviour mb in batch)
+            {
+                mb.m_StartQueued = false;
+                if (mb.m_Destroyed || mb.m_Started || !mb.isActiveAndEnabled)
+                    continue;
+                mb.m_Started = true;
+                object result = Call(mb, "Start");
+                if (result is IEnumerator routine && !mb.m_Destroyed && mb.m_GameObject.activeInHierarchy)
+                    StartCoroutine(mb, routine);
             }
         }
 

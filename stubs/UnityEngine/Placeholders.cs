@@ -112,13 +112,30 @@ namespace UnityEngine
             return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters;
         }
 
-        // GetComponent on a placeholder: the component is added, and wakes as on any object.
+        static int s_Materializing;
+
+        // GetComponent on a placeholder: the component is added and wakes as on any object. A placeholder
+        // stands for an object that was there from its scene's load (or its copy's making): once a start
+        // pass has run since then, Unity had started it, so what is made for it starts at once, after
+        // all that is made with it (its references, and what their Awake looks up) has woken.
         internal static Component Materialize(GameObject go, Type type)
         {
             type = ConcreteKind(type, go.name);
             if (go.m_Destroyed || !CanAdd(type))
                 return null;
-            return EngineCore.AddComponent(go, type, 0);
+            Component made;
+            s_Materializing++;
+            try
+            {
+                made = EngineCore.AddComponent(go, type, 0);
+            }
+            finally
+            {
+                s_Materializing--;
+            }
+            if (s_Materializing == 0)
+                EngineCore.StartLate();
+            return made;
         }
 
         // An abstract component (the engine's: a layout group, a graphic...; or the game's: a card
@@ -189,6 +206,7 @@ namespace UnityEngine
             var go = new GameObject(name, true);
             EngineCore.AddBareTransform(go, true);
             go.m_Placeholder = true;
+            go.m_StartPass = parent.gameObject.m_StartPass;
             Transform t = go.transform;
             t.m_Parent = parent;
             parent.m_Children.Add(t);
@@ -247,6 +265,7 @@ namespace UnityEngine
                 var root = new GameObject(parts[0], true);
                 EngineCore.AddBareTransform(root, true);
                 root.m_Placeholder = true;
+                root.m_StartPass = scene.StartPass;
                 EngineCore.AddRoot(scene, root);
                 best = root.transform;
                 matched = 1;
@@ -254,6 +273,17 @@ namespace UnityEngine
             for (int i = matched; i < parts.Count; i++)
                 best = CreateChild(best, parts[i]);
             return best.gameObject;
+        }
+
+        // Camera.main with no camera tagged so: in a blank active scene, the scene's "Main Camera", a
+        // blank camera at its root, as GameObject.Find makes what it misses.
+        internal static Camera MainCamera()
+        {
+            if (!EngineCore.s_ActiveScene.IsBlank)
+                return null;
+            GameObject go = MaterializePath("/Main Camera");
+            go.tag = "MainCamera";
+            return (Camera)go.GetComponent(typeof(Camera));
         }
 
         // A component made for a placeholder: each reference field of the game's own that is empty gets a
@@ -306,6 +336,7 @@ namespace UnityEngine
                 var go = new GameObject(name, true);
                 EngineCore.AddBareTransform(go, true);
                 go.m_Placeholder = true;
+                go.m_StartPass = owner.gameObject.m_StartPass;
                 EngineCore.AddRoot(owner.gameObject.m_Scene ?? EngineCore.s_ActiveScene, go);
                 return EngineCore.AddComponent(go, type, depth + 1);
             }

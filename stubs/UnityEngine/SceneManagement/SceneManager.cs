@@ -20,6 +20,8 @@ namespace UnityEngine.SceneManagement
         internal bool IsLoaded;
         // Loaded by name with no layout registered: the game's lookups make what they ask for in it.
         internal bool IsBlank;
+        // The start pass at its load (see GameObject.m_StartPass).
+        internal readonly int StartPass = EngineCore.s_StartPasses;
         internal readonly List<GameObject> Roots = new List<GameObject>();
 
         internal SceneData(int handle, string name, int buildIndex)

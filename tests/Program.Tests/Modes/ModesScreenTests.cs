@@ -12,34 +12,11 @@ namespace Program.Tests.Modes
 {
     /// <summary>
     /// Jobs 10 and 11 joined: the home map's buttons enter the special missions and the event
-    /// portal, whose screens show the tables' chapters and events. The screens' parts are in
-    /// their scenes, awake and started before the state's modules come in and fill them.
+    /// portal, whose screens, in their scenes as loaded with no layout, show the tables' chapters
+    /// and events.
     /// </summary>
     public class ModesScreenTests : TestHost
     {
-        /// <summary>
-        /// The scene as its scene file holds it: its camera and, under its root, its screen's parts.
-        /// </summary>
-        static void LayOut(string scene, string root, string parent, params Type[] parts)
-        {
-            EngineHost.RegisterScene(scene, () =>
-            {
-                new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-                var canvas = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(root));
-                canvas.name = root;
-                foreach (var part in parts)
-                    canvas.transform.Find(parent + part.Name).GetComponent(part);
-            });
-        }
-
-        /// <summary>
-        /// The event portal's scene: its list of events, an event's stages and its quests.
-        /// </summary>
-        internal static void LayOutEventModeScene()
-        {
-            LayOut("EventModeScene", "Root", "EventModeCanvas/NotchSupport/", typeof(EventModeUI), typeof(EventStageUI), typeof(EventQuestUI));
-        }
-
         static IScrollItemData[] Shown(string part)
         {
             return GameObject.Find(part + "/ScrollRect").GetComponent<MVScrollRect>().GetData().ToArray();
@@ -52,29 +29,19 @@ namespace Program.Tests.Modes
         }
 
         /// <summary>
-        /// Job 10: the map's special mission button; the screen shows the mission table's chapter
-        /// with its missions.
+        /// The special mission button shows the mission table's chapter with its missions; the
+        /// back button returns to the main menu, whose portal button shows the daily events, and an
+        /// event's card its stages from the event table.
         /// </summary>
         [Fact]
-        public void TheSpecialMissionButtonShowsTheChapters()
+        public void TheMapsButtonsShowTheMissionsAndTheEvents()
         {
-            LayOut("SpecialMissionScene", "SpecialMissionCanvas", "", typeof(SpecialMissionUI), typeof(StageDifficultyPopup), typeof(SpecialMissionRewardPopup));
             Enter(map => map.Button_SpecialMission, MVStateModule.State.SpecialMission);
-
             var chapter = (ChapterScrollData)Assert.Single(Shown("SpecialMissionCanvas/SpecialMissionUI"));
             Assert.Equal(new[] { 200001, 200002, 200003 }, chapter.ChapterDataList[(int)StageDifficulty.Normal].Missions.Select(x => x.ID));
-        }
+            SwitchAndWait(() => new UIHistoryModule.PopHistory().Dispatch(), MVStateModule.State.MainMenu);
 
-        /// <summary>
-        /// Job 11: the map's portal button opens the daily events; an event's card shows its
-        /// stages from the event table.
-        /// </summary>
-        [Fact]
-        public void ThePortalButtonShowsTheDailyEventsAndTheirStages()
-        {
-            LayOutEventModeScene();
             Enter(map => map.Button_Portal, MVStateModule.State.EventMode);
-
             var events = Shown("Root/EventModeCanvas/NotchSupport/EventModeUI").Cast<EventModeScrollData>();
             Assert.Equal(new[] { "DailyGold" }, events.Select(x => x.StageGroupData.Id));
             new EventModeScrollItem.SelectEventMode { StageGroupId = "DailyGold", IsDailyStage = true }.Dispatch();

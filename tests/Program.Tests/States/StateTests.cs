@@ -103,7 +103,6 @@ namespace Program.Tests.States
         [Fact]
         public void ASwitchAskedDuringAnotherFollowsIt()
         {
-            Modes.ModesScreenTests.LayOutEventModeScene();
             new MVStateModule.SwitchToState(MVStateModule.State.MainMenu).Dispatch();
             Assert.True(states.IsSwitching);
             new MVStateModule.SwitchToState(MVStateModule.State.Battle).Dispatch();
