@@ -156,7 +156,7 @@ namespace DG.Tweening
             }
             catch (Exception e)
             {
-                UnityEngine.Debug.LogException(e);
+                LogCaught("setting its value", e);
                 Drop();
                 return false;
             }
@@ -215,8 +215,15 @@ namespace DG.Tweening
             }
             catch (Exception e)
             {
-                UnityEngine.Debug.LogException(e);
+                LogCaught("a callback", e);
             }
+        }
+
+        // DOTween's safe mode, on by default: what a tween's setter or callback throws stays inside
+        // the tween and is logged as a warning.
+        static void LogCaught(string what, Exception e)
+        {
+            UnityEngine.Debug.LogWarning("DOTween safe mode caught what a tween threw in " + what + ": " + e);
         }
     }
 
