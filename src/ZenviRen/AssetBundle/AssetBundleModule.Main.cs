@@ -4,7 +4,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
+using Newtonsoft.Json;
 using UnityEngine;
+using UnityEngine.Networking;
 
 using Melvezo;
 using IxmeZa;
@@ -21,9 +23,11 @@ namespace ZenviRen.AssetBundle
     ///
     /// With the config AssetBundleSimulator on (the default) no bundle file is read: every bundle
     /// counts as present and settled, and the asset "b" of the bundle "x/a@app" is the bundle
-    /// resource "x/a/b"; no bundle is listed as valid. With it off, the bundles are the files in
-    /// the local bundle folder (persistentDataPath/DLC), each loaded when first settled. Nothing
-    /// in either is missing, so the download size is 0 and nothing is downloaded.
+    /// resource "x/a/b"; no bundle is listed as valid and nothing is downloaded. With it off, the
+    /// bundles are the files in the local bundle folder (persistentDataPath/DLC), each loaded when
+    /// first settled; the app and patch bundles of the bundle server's list (config
+    /// AssetBundleServer, the server's address) that the folder lacks are downloaded into it at
+    /// the start, once the player agrees.
     /// </summary>
     public partial class AssetBundleModule
     {
@@ -148,7 +152,23 @@ namespace ZenviRen.AssetBundle
             }
         }
 
+        /// <summary>
+        /// A row of the bundle server's list, and of the local list of the bundles downloaded from
+        /// it (AssetBundleList.json in the local bundle folder).
+        /// </summary>
+        private class ServedBundle
+        {
+            public string name;
+            public long size;
+            public string version;
+        }
+
+        const string BUNDLE_LIST_NAME = "AssetBundleList.json";
+
         private Dictionary<string, AssetBundleInfo> bundles = new Dictionary<string, AssetBundleInfo>();
+        private Dictionary<string, ServedBundle> downloaded = new Dictionary<string, ServedBundle>();
+        private List<ServedBundle> downloads = new List<ServedBundle>();
+        private long downloadTotalSize = -1;
 
         public Status CurrentStatus { get; private set; }
 
@@ -162,6 +182,11 @@ namespace ZenviRen.AssetBundle
         public static string LocalBundlePath
         {
             get { return Path.Combine(Application.persistentDataPath, "DLC"); }
+        }
+
+        private static string ServerAddress
+        {
+            get { return GameSystem.Config.Get("AssetBundleServer"); }
         }
 
         /// <summary>
@@ -194,9 +219,10 @@ namespace ZenviRen.AssetBundle
 
         /// <summary>
         /// The start's bundle step, run once as a chore: the app bundles settle and the app tables
-        /// load (ReadyApp), the size left to download is told, the other bundles settle, the
-        /// related modules and the tables finish (ReadyFully, LoadingCompleteMessage) and the play
-        /// starts (StartPlayMessage).
+        /// load (ReadyApp), the size left to download is told and what is missing downloads, the
+        /// other bundles settle, the related modules and the tables finish (ReadyFully,
+        /// LoadingCompleteMessage) and, once the download presentation has ended, the play starts
+        /// (StartPlayMessage).
         /// </summary>
         public IEnumerator Initialize()
         {
@@ -211,8 +237,12 @@ namespace ZenviRen.AssetBundle
             InitRelatedModulesAfterSettleAppBundles();
             CurrentStatus = Status.ReadyApp;
 
-            // Nothing is missing (see the class), so the size to download is 0.
-            new DownloadableAssetBundleSizeMessage { DownloadTotalSize = 0L }.Dispatch();
+            if (!IsSimulator)
+                yield return FetchBundleList();
+            downloadTotalSize = downloads.Sum(entry => entry.size);
+            new DownloadableAssetBundleSizeMessage { DownloadTotalSize = downloadTotalSize }.Dispatch();
+            if (downloads.Count > 0)
+                yield return Download();
             IsDownloadCompleted = true;
             new BackgroundDownloadIndicatorModule.VisibleIndicatorMessage { Visible = false }.Dispatch();
 
@@ -220,6 +250,14 @@ namespace ZenviRen.AssetBundle
             InitRelatedModulesAfterSettleOtherBundles();
             CurrentStatus = Status.ReadyFully;
             new LoadingCompleteMessage().Dispatch();
+
+            // The download presentation plays while bundles download; the play waits for its end.
+            if (downloadTotalSize > 0)
+            {
+                var allow = new AllowToGoAfterLoadingStepQuery();
+                while (allow.Query() && !allow.IsAllowed)
+                    yield return null;
+            }
             new StartPlayMessage().Dispatch();
         }
 
@@ -323,8 +361,8 @@ namespace ZenviRen.AssetBundle
         }
 
         /// <summary>
-        /// Nothing of the additional bundles is missing (see the class), so there is nothing to
-        /// download.
+        /// The additional bundles are not downloaded (only the start's download is written), so
+        /// none is offered.
         /// </summary>
         public bool IsNeedDownloadAdditional()
         {
@@ -363,8 +401,8 @@ namespace ZenviRen.AssetBundle
         [Handler]
         private bool OnQuery(TryGetDownloadableAssetBundleSizeQuery query)
         {
-            query.DownloadTotalSize = 0L;
-            return CurrentStatus >= Status.ReadyApp;
+            query.DownloadTotalSize = downloadTotalSize;
+            return downloadTotalSize >= 0;
         }
 
         [Handler]
@@ -394,19 +432,136 @@ namespace ZenviRen.AssetBundle
                 return;
 
             foreach (var path in Directory.GetFiles(LocalBundlePath, "*@*", SearchOption.AllDirectories))
+                AddBundle(Path.GetRelativePath(LocalBundlePath, path).Replace('\\', '/'), path);
+        }
+
+        /// <summary>
+        /// A bundle file by its name, when the name ends with a level's suffix.
+        /// </summary>
+        private void AddBundle(string name, string path)
+        {
+            var level = LevelOf(name);
+            if (level.HasValue)
+                bundles[name] = new AssetBundleInfo { Name = name, Path = path, Level = level.Value };
+        }
+
+        private static BundleLevel? LevelOf(string name)
+        {
+            if (name.EndsWith(APP_BUNDLE_SUFFIX))
+                return BundleLevel.App;
+            if (name.EndsWith(PATCH_BUNDLE_SUFFIX))
+                return BundleLevel.Patch;
+            if (name.EndsWith(ADDITIONAL_BUNDLE_SUFFIX))
+                return BundleLevel.Additional;
+            return null;
+        }
+
+        /// <summary>
+        /// The bundle server's list, asked again through the retry window while it can't be had.
+        /// The app and then the patch bundles of it that the local bundle folder lacks, or holds
+        /// as downloaded at another version, are the ones to download.
+        /// </summary>
+        private IEnumerator FetchBundleList()
+        {
+            while (true)
             {
-                var name = Path.GetRelativePath(LocalBundlePath, path).Replace('\\', '/');
-                BundleLevel level;
-                if (name.EndsWith(APP_BUNDLE_SUFFIX))
-                    level = BundleLevel.App;
-                else if (name.EndsWith(PATCH_BUNDLE_SUFFIX))
-                    level = BundleLevel.Patch;
-                else if (name.EndsWith(ADDITIONAL_BUNDLE_SUFFIX))
-                    level = BundleLevel.Additional;
-                else
-                    continue;
-                bundles.Add(name, new AssetBundleInfo { Name = name, Path = path, Level = level });
+                using (var request = UnityWebRequest.Get(ServerAddress + "/" + BUNDLE_LIST_NAME))
+                {
+                    yield return WaitFor.Async(request.SendWebRequest());
+                    if (request.result == UnityWebRequest.Result.Success)
+                    {
+                        var localList = Path.Combine(LocalBundlePath, BUNDLE_LIST_NAME);
+                        if (File.Exists(localList))
+                            downloaded = JsonConvert.DeserializeObject<List<ServedBundle>>(File.ReadAllText(localList)).ToDictionary(entry => entry.name);
+                        downloads = JsonConvert.DeserializeObject<List<ServedBundle>>(request.downloadHandler.text)
+                            .Where(entry => (LevelOf(entry.name) is BundleLevel.App or BundleLevel.Patch) && !IsPresent(entry))
+                            .OrderBy(entry => LevelOf(entry.name))
+                            .ToList();
+                        yield break;
+                    }
+                    Debug.LogWarningFormat("The bundle list can't be had from {0}: {1}", request.url, request.error);
+                }
+                yield return AskRetry("Text/Push/AssetDownload/DownloadFailed".TranslateText());
             }
+        }
+
+        private bool IsPresent(ServedBundle entry)
+        {
+            ServedBundle local;
+            return bundles.ContainsKey(entry.name) && (!downloaded.TryGetValue(entry.name, out local) || local.version == entry.version);
+        }
+
+        /// <summary>
+        /// Once the player agrees (a cancel asks through the retry window and then again), the
+        /// bundles download one by one into the local bundle folder with DownloadProgress; each
+        /// counts as present once its whole file is there. A failed one asks through the retry
+        /// window and the download goes on from it.
+        /// </summary>
+        private IEnumerator Download()
+        {
+            while (true)
+            {
+                var confirm = new DownloadConfirmWindowController.DownloadConfirmRequest { DownloadSize = downloadTotalSize };
+                yield return WaitFor.Reply(confirm);
+                if (confirm.Success)
+                    break;
+                var description = "Text/Download/DownloadSize/Description".TranslateText();
+                yield return AskRetry(string.Format(description, DownloadConfirmWindowController.FileSizeToText(downloadTotalSize)));
+            }
+
+            long downloadedSize = 0;
+            while (downloads.Count > 0)
+            {
+                var entry = downloads[0];
+                var path = Path.Combine(LocalBundlePath, entry.name);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                UnsettleAssetBundle(entry.name);
+                bundles.Remove(entry.name);
+
+                bool success;
+                using (var request = UnityWebRequest.Get(ServerAddress + "/" + entry.name))
+                {
+                    request.downloadHandler = new DownloadHandlerFile(path);
+                    var operation = request.SendWebRequest();
+                    while (!operation.isDone)
+                    {
+                        new DownloadProgress { DownloadedSize = downloadedSize + (long)request.downloadedBytes, TotalSize = downloadTotalSize, DescriptionText = entry.name }.Dispatch();
+                        yield return null;
+                    }
+                    success = request.result == UnityWebRequest.Result.Success && new FileInfo(path).Length == entry.size;
+                    if (!success)
+                        Debug.LogErrorFormat("Can't download {0}: {1}", request.url, request.error ?? "size mismatch");
+                }
+
+                if (success)
+                {
+                    downloadedSize += entry.size;
+                    downloaded[entry.name] = entry;
+                    File.WriteAllText(Path.Combine(LocalBundlePath, BUNDLE_LIST_NAME), JsonConvert.SerializeObject(downloaded.Values));
+                    AddBundle(entry.name, path);
+                    downloads.RemoveAt(0);
+                    new DownloadProgress { DownloadedSize = downloadedSize, TotalSize = downloadTotalSize, DescriptionText = entry.name }.Dispatch();
+                }
+                else
+                {
+                    File.Delete(path);
+                    yield return AskRetry("Text/Push/AssetDownload/DownloadFailed".TranslateText());
+                }
+            }
+        }
+
+        /// <summary>
+        /// The retry window: its confirm goes on, its cancel quits the game.
+        /// </summary>
+        private IEnumerator AskRetry(string message)
+        {
+            var retry = new DownloadConfirmWindowController.RetryConfirmRequest { RetryMessage = message };
+            yield return WaitFor.Reply(retry);
+            if (retry.Success)
+                yield break;
+            Application.Quit();
+            while (true)
+                yield return null;
         }
 
         private IEnumerator SettleBundles(BundleLevel level)
