@@ -14,11 +14,14 @@ public partial class MVStateModule
     const string MAIN_UI_SCENE = "MainUI";
 
     /// <summary>
-    /// The home screen: its map's buttons lead to the modes, states and popups.
+    /// The home screen: its map's buttons lead to the modes, states and popups; its red dots are
+    /// loaded as it opens, and a bubble guides the player to the mode the level has reached.
     /// </summary>
     static partial void CreateMainMenuStateModules(List<IModule> modules)
     {
+        modules.Add(new ZenviRen.ReddotIndicator.ReddotLoader());
         modules.Add(new ZenviRen.MainMenuModule());
+        modules.Add(new ZenviRen.ModeGuideModule());
     }
 
     partial void UpdateMainUI(State next, string sceneName, ref IEnumerator wait)

@@ -353,7 +353,18 @@ public partial class MVStateModule : Module
         Action onEntered;
         stateModules = CreateStateModules(next, msg, out onEntered);
         foreach (var module in stateModules)
-            GameSystem.RegisterModule(module);
+        {
+            // As a scene object's failing Awake is in Unity, a module that fails as it comes in
+            // (its screen lacks what it reads) is logged, and the state's others still come in.
+            try
+            {
+                GameSystem.RegisterModule(module);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+        }
         onEntered?.Invoke();
 
         ReplayHistory(next);

@@ -88,8 +88,12 @@ namespace ZenviRen.Connect
             return result;
         }
 
+        /// <summary>
+        /// A caller that gives no errorCallback (ShopModule.BuyCardByGold) has its refusals dropped.
+        /// </summary>
         public void SendAsync<ReqType, ResType>(string category, string method, ReqType arg, Action<ResType> callback, Action<LogicError> errorCallback) where ResType : class
         {
+            errorCallback = errorCallback ?? (error => { });
             if (connection.CurrentState == Connection.State.Closed)
             {
                 deferred.Enqueue(() => errorCallback(new LogicError("NotConnected")));
