@@ -25,7 +25,15 @@ namespace Program.Tests
         public ServerDataModule ServerData;
         public RPCModule Rpc;
 
-        public TestHost()
+        public TestHost() : this(true)
+        {
+        }
+
+        /// <summary>
+        /// A new user's tutorial starts at the main menu; with skipTutorial the user skips it as
+        /// soon as logged in, as the program's skip does (TutorialModule.SkipAllCall).
+        /// </summary>
+        public TestHost(bool skipTutorial)
         {
             EngineHost.Reset();
             GameSystem.Cleanup();
@@ -40,6 +48,11 @@ namespace Program.Tests
                 {
                     GameSystem.Dispatcher.RegisterHandler<MVStateModule.StateSwitchComplete>(m => Entered.Add(m.State));
                     listening = true;
+                }
+                if (skipTutorial && listening && GameSystem.FindModule<ServerDataModule>().User != null)
+                {
+                    new TutorialModule.SkipAllCall().Dispatch();
+                    skipTutorial = false;
                 }
             }
             Assert.Contains(MVStateModule.State.MainMenu, Entered);

@@ -24,6 +24,16 @@ namespace SELRINOR.Network
             Call("ReceiveExtraExpReward", new Account_ReceiveExtraExpReward.Arg(), callback, errorCallback);
         }
 
+        public void SetTutorialProgressAsync(int progress, Action<Account_SetTutorialProgress.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("SetTutorialProgress", new Account_SetTutorialProgress.Arg(progress), callback, errorCallback);
+        }
+
+        public void ReceiveTenCouponItemAsync(string coupon, Action<Account_ReceiveTenCouponItem.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("ReceiveTenCouponItem", new Account_ReceiveTenCouponItem.Arg(coupon), callback, errorCallback);
+        }
+
         public void ReadEventNewsAsync(Action<Account_ReadEventNews.Ret> callback, Action<LogicError> errorCallback)
         {
             Call("ReadEventNews", new Account_ReadEventNews.Arg(), callback, errorCallback);

@@ -1,34 +1,70 @@
 using System.Collections.Generic;
 using IxmeZa;
-using UnityEngine;
+using Melvezo;
 
 namespace ZenviRen.Repositories
 {
     /// <summary>
-    /// The keys of the guides TutorialModule runs (Data/TutorialData), and whether the player
-    /// cleared each.
+    /// The tutorial's guides (Data/TutorialData) in the order they are played: each is keyed by
+    /// the scene it runs on and shows its steps one by one.
     /// </summary>
     public class TutorialDataRepository
     {
-        private readonly List<string> tutorialKeys;
+        public class TutorialData
+        {
+            public string Key;
+            public List<TutorialStepData> Steps;
+        }
+
+        /// <summary>
+        /// A step: the object lit up (a path, none for none) and the message shown at the height
+        /// given, over a dark background or not. A click on what is lit, or anywhere when nothing
+        /// is, ends it.
+        /// </summary>
+        public class TutorialStepData
+        {
+            public string Target;
+            public string Message;
+            public float MessageY;
+            public bool Background;
+        }
+
+        private readonly List<TutorialData> tutorials;
 
         public TutorialDataRepository()
         {
-            tutorialKeys = BundleResources.LoadEncodedJson<List<string>>("Data/TutorialData") ?? new List<string>();
+            tutorials = BundleResources.LoadEncodedJson<List<TutorialData>>("Data/TutorialData") ?? new List<TutorialData>();
+        }
+
+        public int Count
+        {
+            get { return tutorials.Count; }
+        }
+
+        /// <summary>
+        /// The guide played after index others, or null past the last.
+        /// </summary>
+        public TutorialData Get(int index)
+        {
+            return index < tutorials.Count ? tutorials[index] : null;
+        }
+
+        public int IndexOf(string key)
+        {
+            return tutorials.FindIndex(x => x.Key == key);
         }
 
         public List<string> GetAllKeys()
         {
-            return new List<string>(tutorialKeys);
+            return tutorials.ConvertAll(x => x.Key);
         }
 
         /// <summary>
-        /// Cleared as TutorialModule keeps it: the guide itself, or all of them skipped.
+        /// Finished, as TutorialModule keeps it.
         /// </summary>
         public bool Cleared(string key)
         {
-            return PlayerPrefs.GetInt(TutorialModule.CLEARED_KEY_PREFIX + key, 0) == 1
-                || PlayerPrefs.GetInt(TutorialModule.SKIP_ALL_KEY, 0) == 1;
+            return GameSystem.FindModule<TutorialModule>().IsCleared(IndexOf(key));
         }
     }
 }

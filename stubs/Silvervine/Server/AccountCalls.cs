@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the account's attendance and its rewards (category "Account").
+// Stand-in for the game's server: the account's attendance and its rewards, and its tutorial progress (category "Account").
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -40,6 +40,20 @@ namespace SilvervineServerEngine.InProcess
             server.Handle("Account", "Attend", Attend);
             server.Handle("Account", "ReceiveAttendanceReward", ReceiveAttendanceReward);
             server.Handle("Account", "ReceiveExtraExpReward", ReceiveExtraExpReward);
+            server.Handle("Account", "SetTutorialProgress", SetTutorialProgress);
+        }
+
+        /// <summary>
+        /// {progress} -> {userPatch}: the number of the tutorial's guides the user finished, kept
+        /// on the account.
+        /// </summary>
+        private static JObject SetTutorialProgress(ServerSession session, JObject arg)
+        {
+            var user = session.RequireUser();
+            var account = user.Document.Read("account", "");
+            account["tutorialProgress"] = (int)arg["progress"];
+            user.Document.Write("account", "", account);
+            return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
         }
 
         /// <summary>

@@ -72,6 +72,7 @@ namespace SilvervineServerEngine.InProcess
             AIDuelCalls.Register(this);
             ChallengeCalls.Register(this);
             AccountCalls.Register(this);
+            CouponCalls.Register(this);
             DailyMissionCalls.Register(this);
             CardCalls.Register(this);
             DeckCalls.Register(this);
