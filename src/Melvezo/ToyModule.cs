@@ -6,8 +6,8 @@ using UnityEngine;
 namespace Melvezo
 {
     /// <summary>
-    /// The game's front to the platform: the account SDK (sign-in, country, web pages), the ad
-    /// placements, tracking events and local pushes. Screens send its messages; it answers the
+    /// The game's front to the platform: the account SDK (sign-in, country, web pages), the
+    /// store's billing, the ad placements, tracking events and local pushes. Screens send its messages; it answers the
     /// requests from the SDKs.
     /// </summary>
     public class ToyModule : Module
@@ -164,10 +164,31 @@ namespace Melvezo
             Debug.Log("[Toy] help center");
         }
 
+        /// <summary>
+        /// The payment notice (logged: no screen here), then the store is asked to sell the
+        /// product while the shop takes no touch. Paid, its receipt goes to the server, which
+        /// gives the item; unpaid or refused, the shop says so.
+        /// </summary>
         [Handler]
         void OnHandle(CheckBillingPolicy msg)
         {
             Debug.Log("[Toy] billing policy " + msg.productId + " " + msg.itemLocalName + " " + msg.itemLocalPrice);
+            new ZenviRen.UI.Shop.ShopUI.EnableInputBlock().Dispatch();
+            NPBilling.Instance.Purchase(msg.productId, result =>
+            {
+                if (!result.IsPaid)
+                {
+                    new ZenviRen.UI.Shop.ShopUI.DisableInputBlock().Dispatch();
+                    ShowPurchaseFailed("NOT_PAID");
+                    return;
+                }
+                GameSystem.FindModule<ZenviRen.ShopModule>().BuyInAppPurchase(result.Receipt, result.ProductId, 0, null, 0, null, GetCountryCode(), () => { }, ShowPurchaseFailed);
+            });
+        }
+
+        static void ShowPurchaseFailed(string reason)
+        {
+            new ZenviRen.UI.Modal.ModalModule.ShowErrorPopupMessage { LocalizePath = "Text/Shop/Billing/", FailReason = reason }.Dispatch();
         }
 
         [Handler]

@@ -105,6 +105,16 @@ namespace ZenviRen
         }
 
         /// <summary>
+        /// The event portal on the events the server announces, as news cards.
+        /// </summary>
+        [Handler("EventNews/Show")]
+        void OnEventNews(MVUIClick msg)
+        {
+            SoundModule.PlayUISound(UISound.Click);
+            new MVStateModule.SwitchToEventMode { StageGroupId = null, IsDailyEvent = false }.Dispatch();
+        }
+
+        /// <summary>
         /// The deck is picked first; the match is then looked for with it.
         /// </summary>
         [Handler("GoRandomPvp")]

@@ -281,13 +281,25 @@ namespace SilvervineServerEngine.InProcess
 
         /// <summary>
         /// {stamToken, productId, ...} -> {userPatch}: the store's proof of a purchase, checked
-        /// with the store before the product is given. The store here takes no payment and so
-        /// issues no proof: every one is refused.
+        /// with the store (NPA.NPBilling, once) before the item the store sold as that product is
+        /// given, as a delivered SHOP_ITEM_PURCHASED mail. INVALID_RECEIPT for a proof the store
+        /// didn't give for it.
         /// </summary>
         private static JObject DeliverInAppPurchaseData(ServerSession session, JObject arg)
         {
-            session.RequireUser();
-            throw new LogicException("INVALID_RECEIPT");
+            var user = session.RequireUser();
+            Stock(user);
+            var productId = (string)arg["productId"];
+            var data = Data;
+            var item = ((JObject)data["items"]).Properties().FirstOrDefault(x => (string)x.Value["toyProductId"] == productId);
+            var name = item == null ? null : item.Name;
+            Sellable(user, data, name, true);
+            if (!NPA.NPBilling.Instance.Redeem((string)arg["stamToken"], productId))
+            {
+                throw new LogicException("INVALID_RECEIPT");
+            }
+            GiveAsMail(user, data, name, (JArray)item.Value["products"]);
+            return Patch(user);
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace Program.Tests.Daily
     /// <summary>
     /// Job 25: in the options the user picks the low graphics quality and turns the duel
     /// vibration off; both are kept across a restart (PlayerPrefs) and shown when the options
-    /// open again. A language chosen restarts the game in it.
+    /// open again. A language chosen restarts the game in it. A coupon gives its items.
     /// </summary>
     public class SettingsTests : DailyTestBase
     {
@@ -67,6 +67,31 @@ namespace Program.Tests.Daily
 
             RunToMainMenu();
             Assert.Equal(ZenviRen.Localization.Language.Korean, ZenviRen.Data.DB.LocalizationDataRepository.TargetLanguage);
+        }
+
+        /// <summary>
+        /// The options' coupon button (shown on Android) opens the coupon popup; a coupon typed
+        /// in gives its items once, then is refused with the reason.
+        /// </summary>
+        [Fact]
+        public void ACouponGivesItsItemsOnce()
+        {
+            var reasons = new System.Collections.Generic.List<string>();
+            GameSystem.Dispatcher.RegisterHandler<ModalModule.OpenDialogueMessage>(m => reasons.Add(m.Description));
+            int gems = Money(EvtaRel.MoneyType.Gem);
+            for (int i = 0; i < 2; ++i)
+            {
+                new ModalModule.OpenInputCouponPopup().Dispatch();
+                Wait(() => Shown<InputCouponPopup>() != null);
+                Shown<InputCouponPopup>().transform.Find("InputField").GetComponent<InputField>().text = "WELCOME2020";
+                Click(Shown<InputCouponPopup>(), "Button_OK");
+                if (i == 0)
+                    Wait(() => Shown<ZenviRen.UI.MailRewardPopup>() != null && Shown<InputCouponPopup>() == null);
+            }
+            Wait(() => reasons.Count == 1);
+
+            Assert.Equal(gems + 100, Money(EvtaRel.MoneyType.Gem));
+            Assert.Equal(ZenviRen.Data.DB.LocalizationDataRepository.TranslateText("Text/Coupon/ALREADY_USED"), reasons[0]);
         }
     }
 }

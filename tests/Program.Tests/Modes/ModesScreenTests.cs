@@ -12,7 +12,8 @@ namespace Program.Tests.Modes
 {
     /// <summary>
     /// Jobs 10 and 11 joined: the home map's buttons enter the special missions and the event
-    /// portal, whose screens show the tables' chapters and events. The screens' parts are in
+    /// portal (its daily events, or the events announced), whose screens show the tables'
+    /// chapters and events. The screens' parts are in
     /// their scenes, awake and started before the state's modules come in and fill them.
     /// </summary>
     public class ModesScreenTests : TestHost
@@ -81,6 +82,23 @@ namespace Program.Tests.Modes
             var stages = Shown("Root/EventModeCanvas/NotchSupport/EventStageUI").Cast<EventStageScrollData>().ToList();
             Assert.Equal(new[] { 400001, 400002 }, stages.Select(x => x.StageData.ID));
             Assert.Equal(StageState.ToClear, stages[0].StageData.ClearData.State);
+        }
+
+        /// <summary>
+        /// The map's event news button opens the portal on the events the server announces: an
+        /// event's stages, or a quest group's quests.
+        /// </summary>
+        [Fact]
+        public void TheEventNewsButtonShowsTheAnnouncedEvents()
+        {
+            LayOutEventModeScene();
+            Enter(map => map.Button_EventNews, MVStateModule.State.EventMode);
+            Wait(() => Shown("Root/EventModeCanvas/NotchSupport/EventModeUI").Length == 2);
+
+            var events = Shown("Root/EventModeCanvas/NotchSupport/EventModeUI").Cast<EventScrollData>().ToList();
+            Assert.Equal(new[] { "Weekend", "SpringQuest" }, events.Select(x => x.EventNewsItem.LinkTarget));
+            Assert.IsType<EventModeScrollData>(events[0]);
+            Assert.IsType<EventNewsScrollData>(events[1]);
         }
     }
 }

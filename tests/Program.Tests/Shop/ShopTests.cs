@@ -16,7 +16,8 @@ namespace Program.Tests.Shop
     /// Job 19: from the main menu to the shop; a random box bought with gems through the shop's
     /// own popup, ShopModule and the server (the money and the cards follow); the gems and the
     /// free box's time as the server checks them; and a gem pack sold for real money, which the
-    /// store never takes payment for.
+    /// store takes no payment for unless a test makes it, and which the server gives only for the
+    /// store's receipt.
     /// </summary>
     public class ShopTests : TestHost
     {
@@ -116,22 +117,53 @@ namespace Program.Tests.Shop
             Assert.Equal(cards + 1, Cards().Values.Sum());
         }
 
+        /// <summary>
+        /// The gem pack's popup and its buy button: the store is asked after its payment notice.
+        /// </summary>
+        void BuyGemPack()
+        {
+            new ShopMessage.ShowShopMoneyDetailPopup { Data = Item("Gem100") }.Dispatch();
+            Child("Root/PopupCanvas/ShopDetailCardPopup", "BuyButton").onClick.Invoke();
+        }
+
         [Fact]
         public void AGemPackForRealMoneyIsRefusedUnpaid()
         {
             int gems = Money(MoneyType.Gem);
-            var asked = new List<string>();
-            GameSystem.Dispatcher.RegisterHandler<ToyModule.CheckBillingPolicy>(m => asked.Add(m.productId));
+            var dialogues = new List<string>();
+            GameSystem.Dispatcher.RegisterHandler<ZenviRen.UI.Modal.ModalModule.OpenDialogueMessage>(m => dialogues.Add(m.Description));
+            var blocked = new List<bool>();
+            GameSystem.Dispatcher.RegisterHandler<ShopUI.EnableInputBlock>(m => blocked.Add(true));
+            GameSystem.Dispatcher.RegisterHandler<ShopUI.DisableInputBlock>(m => blocked.Add(false));
 
-            // The gem pack's shop item opens its popup; its buy button goes to the store.
-            new ShopMessage.ShowShopMoneyDetailPopup { Data = Item("Gem100") }.Dispatch();
-            Child("Root/PopupCanvas/ShopDetailCardPopup", "BuyButton").onClick.Invoke();
-            for (int i = 0; i < 60; ++i)
-                EngineHost.Frame();
+            BuyGemPack();
+            Wait(() => dialogues.Count > 0);
 
-            Assert.Equal(new[] { "gem_100" }, asked);
+            Assert.Equal(new[] { ZenviRen.Data.DB.LocalizationDataRepository.TranslateText("Text/Shop/Billing/NOT_PAID") }, dialogues);
+            // The shop took no touch while the store was asked.
+            Assert.Equal(new[] { true, false }, blocked);
             Assert.Equal(gems, Money(MoneyType.Gem));
             Assert.DoesNotContain(ServerData.User.Mail.ReadAll(), mail => mail.args != null && mail.args.Contains("Gem100"));
+        }
+
+        [Fact]
+        public void AGemPackThatTheStoreTookPaymentForIsGivenOnce()
+        {
+            int gems = Money(MoneyType.Gem);
+            var receipts = new List<string>();
+            GameSystem.Dispatcher.RegisterHandler<ShopMessage.CompleteBuyShopItem>(m => receipts.Add(m.ProductId));
+            NPA.NPBilling.Instance.AnswerPaid(true);
+            try
+            {
+                BuyGemPack();
+                Wait(() => Money(MoneyType.Gem) == gems + 100);
+            }
+            finally
+            {
+                NPA.NPBilling.Instance.AnswerPaid(false);
+            }
+            Assert.Equal(new[] { "gem_100" }, receipts);
+            Assert.Contains(ServerData.User.Mail.ReadAll(), mail => mail.template == "SHOP_ITEM_PURCHASED" && mail.args.Contains("Gem100"));
         }
     }
 }

@@ -1544,6 +1544,26 @@ namespace ZenviRen.UI.Modal
             Instantiate<InputCouponPopup>("Prefabs/UI/InputCouponPopup", commonLayer.transform);
         }
 
+        /// <summary>
+        /// The coupon typed in: the server gives its items, the popup closes and they are shown. A
+        /// coupon refused leaves the popup open under the reason.
+        /// </summary>
+        [Handler]
+        private void OnHandle(InputCouponPopup.InputCoupon msg)
+        {
+            GameSystem.FindModule<RPCModule>().Account.ReceiveTenCouponItemAsync(msg.Coupon, ret =>
+            {
+                var popup = GetPopup<InputCouponPopup>();
+                if (popup != null)
+                    popup.Close();
+                new OpenMailRewardCall
+                {
+                    RewardKey = MailTemplate.COUPON_REWARD,
+                    RewardDataList = GameSystem.FindModule<MailModule>().PopRewards(MailTemplate.COUPON_REWARD),
+                }.Dispatch();
+            }, error => new ShowErrorPopupMessage { LocalizePath = "Text/Coupon/", FailReason = error.msg }.Dispatch());
+        }
+
         [Handler]
         private void OnHandle(OpenDeckSelectPopup msg)
         {
