@@ -11,8 +11,8 @@ namespace Program.Tests.States
 {
     /// <summary>
     /// Job 4: the program runs from the example's start scene to the home screen, whose modules
-    /// come with the MainMenu state and whose bottom menu shows over it; a map button leads to
-    /// another state and the back step of the history returns to the home screen.
+    /// come with the MainMenu state, with its red dots, and whose bottom menu shows over it; a map
+    /// button leads to another state and the back step of the history returns to the home screen.
     /// </summary>
     public class HomeScreenTests : TestHost
     {
@@ -25,6 +25,10 @@ namespace Program.Tests.States
             var mainUI = GameSystem.FindModule<MainUIModule>();
             Assert.NotNull(mainUI);
             Assert.Equal(ZenviRen.UI.MainMenu.State.Show, mainUI.GetMainMenuState());
+            // Its red dots are loaded: the new day's attendance reward is still to claim.
+            var reddot = GameSystem.FindModule<ZenviRen.ReddotIndicator.ReddotIndicatorModule>();
+            Assert.Equal(System.Enum.GetValues(typeof(ZenviRen.Data.IndicatorData)).Length, reddot.IndicatorData.ContentStatus.Count);
+            Assert.True(reddot.GetContentStatus(ZenviRen.Data.IndicatorData.AttendanceCheck));
 
             // The map's card book button leads to the card book, which has no bottom menu.
             Entered.Clear();
