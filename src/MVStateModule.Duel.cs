@@ -66,9 +66,10 @@ public partial class MVStateModule
 
     /// <summary>
     /// The duel scene: the board and hands, the duel's own modules (DuelFactory.CreateDuelModules
-    /// for its type), the presentation, then the main module, the event cards' use guide beside
-    /// it, the end module, which take the others in, and the duel's debug menu (its button opens the options). Once they are in, the duel is made
-    /// (or the one that came whole is set) and the entrance starts it.
+    /// for its type), the presentation, then the main module with the event cards' use guide and
+    /// the end module, which take the others in, and the duel's debug menu (its button opens the
+    /// options). Once they are in, the duel is made (or the one that came whole is set) and the
+    /// entrance starts it.
     /// </summary>
     static partial void CreateDuelStateModules(MessageBase msg, List<IModule> modules, ref Action onEntered)
     {

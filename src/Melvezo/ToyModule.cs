@@ -7,8 +7,8 @@ namespace Melvezo
 {
     /// <summary>
     /// The game's front to the platform: the account SDK (sign-in, country, web pages), the
-    /// store's billing, the ad placements, tracking events and local pushes. Screens send its messages; it answers the
-    /// requests from the SDKs.
+    /// store's billing, the ad placements, tracking events and local pushes. Screens send its
+    /// messages; it answers the requests from the SDKs.
     /// </summary>
     public class ToyModule : Module
     {
@@ -182,6 +182,7 @@ namespace Melvezo
                     ShowPurchaseFailed("NOT_PAID");
                     return;
                 }
+                // The store's answer is its receipt; what was paid the server reads from it.
                 GameSystem.FindModule<ZenviRen.ShopModule>().BuyInAppPurchase(result.Receipt, result.ProductId, 0, null, 0, null, GetCountryCode(), () => { }, ShowPurchaseFailed);
             });
         }
