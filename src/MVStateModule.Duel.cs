@@ -65,8 +65,8 @@ public partial class MVStateModule
     }
 
     /// <summary>
-    /// The duel scene: the board and hands, the duel's own modules (DuelFactory.CreateDuelModules
-    /// for its type), the presentation, then the main and end modules, which take the others in,
+    /// The duel scene: the board and hands, the presentation, the main module, the duel's own
+    /// modules (DuelFactory.CreateDuelModules for its type) and the end module, which take the others in,
     /// and the duel's debug menu (its button opens the options). Once they are in, the duel is made
     /// (or the one that came whole is set) and the entrance starts it.
     /// </summary>
@@ -100,13 +100,14 @@ public partial class MVStateModule
         modules.Add(new MyPlayerHandModule());
         modules.Add(new OpponentPlayerHandModule());
         modules.Add(new StartPVEModule());
-        modules.AddRange(DuelFactory.CreateDuelModules(duelParameter.Type));
         // With SaveObserveData the duel is recorded, from its start, for the replay.
         if (GameSystem.Config.GetBool("SaveObserveData", false))
             modules.Add(new ZenviRen.ObserveDataModule());
         modules.Add(new CutsceneController());
         modules.Add(new PresentationInterpreter());
         modules.Add(new DuelSceneMainModule());
+        // The duel's own modules take the main module in (ObjectiveController).
+        modules.AddRange(DuelFactory.CreateDuelModules(duelParameter.Type));
         AddShotFactories(modules);
         modules.Add(new TriggerShotModule());
         modules.Add(new DuelSceneEndModule());

@@ -47,6 +47,7 @@ namespace EvtaRel.Duel
                 case DuelType.SpecialMission:
                 case DuelType.CampaignStage:
                 case DuelType.OriginalStory:
+                case DuelType.Trial:
                 case DuelType.Roguelike:
                 case DuelType.Infinity:
                     return true;
