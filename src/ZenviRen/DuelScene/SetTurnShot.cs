@@ -99,11 +99,17 @@ namespace ZenviRen.DuelScene
         }
     }
 
+    /// <summary>
+    /// The popup holds the presentation: the interrupt begun as the shot is built ends with the
+    /// popup's start (StageStartPopup.InitForCampaign).
+    /// </summary>
     public class ShowMissionStartPopupShot : PresentationShotBase
     {
-        public ShowMissionStartPopupShot()
+        public override float Build()
         {
+            Scheduler.BeginInterrupt();
             messages.Add(duration, new ShowMissionStartPopupMessage());
+            return duration;
         }
     }
 

@@ -122,6 +122,63 @@ namespace Program.Tests.Story
         }
 
         /// <summary>
+        /// The duel scene's background as the scene holds it: the list of battlefields, the
+        /// stages' one among them.
+        /// </summary>
+        static void LayOutDuelSceneBackground()
+        {
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                if (scene.name != "DuelScene")
+                    return;
+                var background = GameObject.Find("Back Layers/Background").GetComponent<ZenviRen.DuelScene.BattlefieldBackground>();
+                var list = (List<ZenviRen.DuelScene.BattlefieldBackground.TextureData>)typeof(ZenviRen.DuelScene.BattlefieldBackground)
+                    .GetField("data", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(background);
+                list.Add(new ZenviRen.DuelScene.BattlefieldBackground.TextureData
+                {
+                    name = "Battlefield_NewYork",
+                    Elements = new List<ZenviRen.DuelScene.BattlefieldBackground.BackgroundElement>(),
+                });
+            };
+        }
+
+        /// <summary>
+        /// A stage with no comics starts its duel from the map; the scenario's start popup starts
+        /// it, and the win (the duel's debug menu) gives the stage's first-win reward.
+        /// </summary>
+        [Fact]
+        public void AStageStartsItsDuelFromTheMapAndAWinGivesItsReward()
+        {
+            LayOutStageMapPrefab();
+            LayOutDuelSceneBackground();
+            host.CloseAttendancePopup();
+            host.SwitchAndWait(() => new MVStateModule.SwitchToWorldmap().Dispatch(), MVStateModule.State.Worldmap);
+
+            host.SwitchAndWait(() => new StageInfoScrollItem.StartCampain { StageID = 100002 }.Dispatch(), MVStateModule.State.Duel);
+            Assert.Equal("story/100002", host.User.DuelStage);
+            var duelModule = GameSystem.FindModule<DuelModule>();
+            var duel = duelModule.Duel;
+            Assert.Equal(DuelType.CampaignStage, duel.DuelType);
+            // The tutorial's stage picks no deck: the player plays the fallback deck.
+            Assert.Equal(DB.InitialDeckDataRepository.Get("Sandbag(Test)").LeaderCard, duel.UserPlayer.Leader.Name);
+
+            host.Wait(() => Story.TrialTests.StageStartPopup() != null);
+            TestHost.Click(Story.TrialTests.StageStartPopup(), "ConfirmButton");
+            host.Wait(() => duel.Phase == Phase.MainPhase && duel.TurnSide == duel.MyPlayerNo, 3000);
+
+            var results = new List<MVStateModule.SwitchToDuelResult>();
+            GameSystem.Dispatcher.RegisterHandler<MVStateModule.SwitchToDuelResult>(m => results.Add(m));
+            var gold = host.ServerData.User.Money.ReadByKey(MoneyType.Gold).free;
+            duelModule.AddDuelAction(new EvtaRel.Duel.Action.DuelActionForceDuelWinScript(duel.MyPlayerNo));
+            host.Wait(() => results.Count == 1);
+
+            Assert.True(results[0].IsWin);
+            Assert.Equal(new[] { "Gold 150", "Exp 50" }, results[0].Rewards.SelectMany(w => w).Select(r => r.ProductName + " " + r.Count));
+            Assert.Equal(gold + 150, host.ServerData.User.Money.ReadByKey(MoneyType.Gold).free);
+            Assert.Equal(100002, MaxFinished());
+        }
+
+        /// <summary>
         /// The story row's last stage finished, as StoryHistoryModule answers it; null when it
         /// has none.
         /// </summary>
