@@ -125,7 +125,7 @@ namespace Program.Tests.Story
         /// The duel scene's background as the scene holds it: the list of battlefields, the
         /// stages' one among them.
         /// </summary>
-        static void LayOutDuelSceneBackground()
+        internal static void LayOutDuelSceneBackground()
         {
             UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
             {
