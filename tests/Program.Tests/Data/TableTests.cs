@@ -14,7 +14,7 @@ namespace Program.Tests.Data
         {
             DB.PreAssetBundleInit();
 
-            foreach (var name in new[] { "StarterDeck", InitialDeckDataRepository.SampleDeckName1, InitialDeckDataRepository.SampleDeckName2 })
+            foreach (var name in new[] { "StarterDeck", InitialDeckDataRepository.SampleDeckName1, InitialDeckDataRepository.SampleDeckName2, "Sandbag(Test)" })
             {
                 var deck = (DeckInfo)DB.InitialDeckDataRepository.Get(name);
                 Assert.Equal(12, deck.Cards.Count);
