@@ -108,8 +108,11 @@ namespace Program.Tests.Shop
 
             Assert.Equal(gems, Money(MoneyType.Gem));
             Assert.Equal(cards + 1, Cards().Values.Sum());
-            // The next one comes a day later; until then the item is not on sale.
+            // The next one comes a day later; until then the item is not on sale and its shop
+            // item counts the time down.
             Assert.False(Item("G1_Free").Available);
+            Wait(() => Object.FindObjectsOfType(typeof(ShopItem_EventRandomBox)).Cast<Component>().Any(item =>
+                item.transform.Find("Text_FreePurchaseCount").GetComponent<Text>().text.StartsWith("Free in 23:")));
             bool failed = false;
             new ShopMessage.BuyShopItem(free, () => { }, () => failed = true).Dispatch();
             Wait(() => failed);
