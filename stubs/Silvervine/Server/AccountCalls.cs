@@ -186,7 +186,8 @@ namespace SilvervineServerEngine.InProcess
 
         /// <summary>
         /// Exp counts within the level: the exp that ends a level raises the user to the next one
-        /// and the rest counts there; at the last level exp only adds up.
+        /// and the rest counts there; at the last level, which has no exp to end it, exp counts as
+        /// activity points ("ExtraExp"), which the client shows there in its place.
         /// </summary>
         internal static void AddExp(ServerUser user, int count)
         {
@@ -198,6 +199,13 @@ namespace SilvervineServerEngine.InProcess
             {
                 exp -= (int)levelExp[level - 1];
                 level++;
+            }
+            if (level > levelExp.Count && exp > 0)
+            {
+                var progress = user.Document.Read("progressReward", "ExtraExp") ?? new JObject { ["progress"] = 0, ["lastReward"] = 0 };
+                progress["progress"] = (int)progress["progress"] + exp;
+                user.Document.Write("progressReward", "ExtraExp", progress);
+                exp = 0;
             }
             row["level"] = level;
             row["exp"] = exp;

@@ -32,5 +32,26 @@ namespace Program.Tests.Daily
             Wait(() => Shown<UserLevelUpPopup>() != null);
             Assert.Equal("2", Shown<UserLevelUpPopup>().transform.Find("TopMessageGroup/LevelGroup/NumberText").GetComponent<Text>().text);
         }
+
+        /// <summary>
+        /// The test menu's exp past the last level (30): the level stops there and the rest counts
+        /// as the activity points the top level shows; the level-up popup shows the last level.
+        /// </summary>
+        [Fact]
+        public void ExpPastTheLastLevelCountsAsActivityPoints()
+        {
+            var level = GameSystem.FindModule<UserLevelDataModule>();
+            GameSystem.FindModule<TestingModule>().AddUserExp(100000);
+            Wait(() => level.Level != 1);
+
+            // Levels 1 to 29 take 23200 exp.
+            Assert.Equal(30, level.Level);
+            Assert.Equal(0, level.Exp);
+            Assert.Equal(100000 - 23200, level.ActivityPoint);
+
+            new LevelUpPopupMessage().Dispatch();
+            Wait(() => Shown<UserLevelUpPopup>() != null);
+            Assert.Equal("30", Shown<UserLevelUpPopup>().transform.Find("TopMessageGroup/LevelGroup/NumberText").GetComponent<Text>().text);
+        }
     }
 }
