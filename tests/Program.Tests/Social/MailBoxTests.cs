@@ -34,12 +34,28 @@ namespace Program.Tests.Social
             GameSystem.Dispatcher.RegisterHandler<ModalModule.OpenMailRewardCall>(m => rewards.Add(m));
             GameSystem.Dispatcher.RegisterHandler<MailBoxUIMessage.UpdateMailDataList>(m => updates.Add(m));
             int gold = ServerData.User.Money.ReadByKey(EvtaRel.MoneyType.Gold).free;
-            new MailBoxUIMessage.RequestMailReward { MailUIData = query.MailDataList[0] }.Dispatch();
+            // A row of the box holds its mail's data (the query's list is the box's own, which
+            // later changes refill).
+            var taken = query.MailDataList[0];
+            new MailBoxUIMessage.RequestMailReward { MailUIData = taken }.Dispatch();
             Wait(() => updates.Count == 1);
 
             Assert.Equal(300, rewards.Single().RewardDataList.Single().Count);
             Assert.Equal(gold + 300, ServerData.User.Money.ReadByKey(EvtaRel.MoneyType.Gold).free);
             Assert.Equal(new[] { "Gem" }, updates[0].MailDataList.Select(x => x.FirstProductName));
+            Assert.Single(User.Document.ReadAll("mail"));
+
+            // The taken mail's row taken again: the server refuses it, and nothing of the other
+            // mail is given or shown.
+            int gem = ServerData.User.Money.ReadByKey(EvtaRel.MoneyType.Gem).free;
+            new MailBoxUIMessage.RequestMailReward { MailUIData = taken }.Dispatch();
+            // The server answers in turn: once this second ask is refused, so was the row's.
+            string error = null;
+            Rpc.Mail.DeliverParcelAsync(taken.ID, r => error = "delivered", e => error = e.msg);
+            Wait(() => error != null);
+            Assert.Equal("NO_MAIL", error);
+            Assert.Single(rewards);
+            Assert.Equal(gem, ServerData.User.Money.ReadByKey(EvtaRel.MoneyType.Gem).free);
             Assert.Single(User.Document.ReadAll("mail"));
         }
     }
