@@ -52,9 +52,17 @@ namespace Program.Tests.Story
                 Assert.Equal(DuelType.Trial, duel.DuelType);
                 Assert.Equal(ZenviRen.Data.DB.OperationDataManager.GetDeckInfo("Rookie").LeaderCard, duel.GetPlayer(PlayerNo.Player2).Leader.Name);
 
+                // The opponent's draws after its cards flew back onto its library find the pile.
+                var pileErrors = new System.Collections.Generic.List<string>();
+                Application.logMessageReceived += (message, stack, type) =>
+                {
+                    if (type == LogType.Exception && stack.Contains("GetTopTransform"))
+                        pileErrors.Add(message);
+                };
                 DuelSceneEndModule.DuelEndMessage end = null;
                 GameSystem.Dispatcher.RegisterHandler<DuelSceneEndModule.DuelEndMessage>(m => end = m);
                 host.Wait(() => end != null, 20000);
+                Assert.Empty(pileErrors);
                 host.Wait(() => host.User.DuelKind == null);
                 var story = host.User.Document.Read("story", "operation");
                 Assert.Equal(end.IsWin ? "300001" : null, (string)story["maxFinished"]);
