@@ -49,7 +49,6 @@ namespace ZenviRen.DuelScene
 			return this.libraryCards[0].transform;
 		}
 
-		[Handler]
 		void OnHandlePresentation(AddCardsToLibraryMessage msg)
 		{
 			if (this.player == msg.Player)
@@ -58,7 +57,6 @@ namespace ZenviRen.DuelScene
 			}
 		}
 
-		[Handler]
 		void OnHandlePresentation(UpdateLibraryMessage msg)
 		{
 			if (this.player == msg.Player)

@@ -172,13 +172,11 @@ namespace ZenviRen.DuelScene
             // The start sound plays only on the first flight, and only when more than 3 cards are
             // discarded.
             var drawSound = handCount > 3 ? DrawSound.Start : DrawSound.None;
-            // The cards fly onto the pile, which keeps the count it shows.
-            var libraryCount = GameSystem.FindModule<BattlefieldModule>().OpponentLibrary.GetLibraryCount();
 
             for (var i = 0; i < handCount; i++)
             {
                 var sound = i == 0 ? drawSound : DrawSound.None;
-                Chore.Execute(MoveLibraryToHand(i * secondDuration, libraryCount, sound, true));
+                Chore.Execute(MoveLibraryToHand(i * secondDuration, 0, sound, true));
             }
         }
 
