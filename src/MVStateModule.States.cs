@@ -111,6 +111,12 @@ public partial class MVStateModule
             case State.DuelResult:
                 CreateDuelResultStateModules(msg, modules);
                 break;
+            case State.RankResult:
+                CreateRankResultStateModules(msg, modules);
+                break;
+            case State.LabArenaResult:
+                CreateLabArenaResultStateModules(msg, modules);
+                break;
             case State.Battle:
                 CreateBattleStateModules(modules);
                 break;
@@ -174,6 +180,8 @@ public partial class MVStateModule
     /// (ZenviRen/UI/DeulResult/MVStateModule.DuelResult.cs).
     /// </summary>
     static partial void CreateDuelResultStateModules(MessageBase msg, List<IModule> modules);
+    static partial void CreateRankResultStateModules(MessageBase msg, List<IModule> modules);
+    static partial void CreateLabArenaResultStateModules(MessageBase msg, List<IModule> modules);
 
     /// <summary>
     /// The home screen's modules (MVStateModule.MainUI.cs).

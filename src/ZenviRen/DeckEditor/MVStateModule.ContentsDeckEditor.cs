@@ -5,16 +5,22 @@ using Melvezo;
 public partial class MVStateModule
 {
     /// <summary>
-    /// The lab arena's deck screen, with its queue; it edits the deck of the type asked for.
+    /// The deck type the contents deck editor last opened, which a switch back to the state (the
+    /// lab arena's line cancelled) opens again.
+    /// </summary>
+    static ZenviRen.DeckEditor.DeckType contentsDeckType;
+
+    /// <summary>
+    /// The lab arena's and the roulette's deck screen; it edits the deck of the type asked for.
     /// </summary>
     static partial void CreateContentsDeckEditorStateModules(MessageBase msg, List<IModule> modules, ref Action onEntered)
     {
         var editor = new ZenviRen.DeckEditor.ContentsDeckEditorModule();
         var toEditor = msg as SwitchToContentsDeckEditor;
-        var deckType = toEditor == null ? default(ZenviRen.DeckEditor.DeckType) : toEditor.DeckType;
+        var deckType = toEditor == null ? contentsDeckType : toEditor.DeckType;
+        contentsDeckType = deckType;
         modules.Add(editor);
         modules.Add(new ZenviRen.DeckEditor.DeckEditorSceneModule(new ZenviRen.DeckEditor.ContentsDeckEditorHelper(deckType)));
-        modules.Add(new ZenviRen.LabArenaPVPQueueModule());
         onEntered = () => editor.Initialize(deckType);
     }
 }

@@ -50,7 +50,14 @@ namespace ZenviRen.DuelScene
                     yield break;
                 }
 
+                // A duel the server runs (ServerPveModule) takes the action in once the room's
+                // executions are back: the next think waits for them.
+                var applied = duelModule is ServerPveModule ? WaitFor.Message<PvpModule.OnNewExecuitionDone>() : null;
                 duelModule.AddDuelAction(brain.SelectedAction);
+                if (applied != null)
+                {
+                    yield return applied;
+                }
             }
         }
     }

@@ -16,10 +16,15 @@ namespace ZenviRen.DuelScene
 		}
 	}
 
+	/// <summary>
+	/// Once the main phase shows, the duel scene looks again at the side's end-turn button and
+	/// hand, as it does after each action of that phase.
+	/// </summary>
 	public class SetMainPhaseShot : SetPhaseShot
 	{
 		public SetMainPhaseShot(PlayerNo playerNo, float delay) : base(playerNo, Phase.MainPhase, delay)
 		{
+			this.messages.Add(this.duration, new DuelSceneMainModule.UpdateAfterUseCardMessage { PlayerNo = playerNo });
 		}
 	}
 

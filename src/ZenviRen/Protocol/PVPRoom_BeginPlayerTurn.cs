@@ -3,7 +3,8 @@ using SilvervineServerEngine;
 namespace ZenviRen.Protocol
 {
 	/// <summary>
-	/// Tells the duel room that the player's main phase of the turn has begun.
+	/// Tells the duel room that the player's main phase of the turn has begun. What the duel
+	/// changed in the user's data comes back.
 	/// </summary>
 	public class PVPRoom_BeginPlayerTurn
 	{
@@ -18,8 +19,10 @@ namespace ZenviRen.Protocol
 
 		public class Ret : IJsonMessage
 		{
-			public Ret()
+			public DocumentPatch userPatch;
+			public Ret(DocumentPatch userPatch)
 			{
+				this.userPatch = userPatch;
 			}
 		}
 	}

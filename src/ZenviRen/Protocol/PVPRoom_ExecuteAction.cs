@@ -6,7 +6,8 @@ namespace ZenviRen.Protocol
 {
 	/// <summary>
 	/// Sends a duel action to the room, which runs it on its duel: the action's class name and its
-	/// JSON. The executions it made come back; the opponent gets them in a Duel inbox message.
+	/// JSON. The executions it made come back, with what the duel changed in the user's data; the
+	/// opponent gets them in a Duel inbox message.
 	/// </summary>
 	public class PVPRoom_ExecuteAction
 	{
@@ -25,9 +26,11 @@ namespace ZenviRen.Protocol
 		public class Ret : IJsonMessage
 		{
 			public List<DuelExecutionItem> executions;
-			public Ret(List<DuelExecutionItem> executions)
+			public DocumentPatch userPatch;
+			public Ret(List<DuelExecutionItem> executions, DocumentPatch userPatch)
 			{
 				this.executions = executions;
+				this.userPatch = userPatch;
 				Assert.IsNotNull(executions, "must not be null: executions List<DuelExecutionItem>");
 			}
 		}

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace SilvervineServerEngine.InProcess
@@ -38,16 +37,6 @@ namespace SilvervineServerEngine.InProcess
         private static readonly int[] TierMinScores = { 0, 100, 200 };
         private static readonly int[] WinScores = { 20, 20, 15 };
         private static readonly int[] LoseScores = { 10, 15, 20 };
-
-        /// <summary>
-        /// The duel's sides: both leaders' HP, the resource each starts with and the field's, the
-        /// hand dealt and the resource cap (the client's duel constants).
-        /// </summary>
-        private const int DuelHp = 30;
-        private const int InitialResource = 1;
-        private const int InitialFieldResource = 2;
-        private const int HandCount = 4;
-        private const int MaxResource = 10;
 
         /// <summary>
         /// Rows of the top rankers, and of those either side of the user.
@@ -97,8 +86,9 @@ namespace SilvervineServerEngine.InProcess
         /// <summary>
         /// {challengeType, deckIndex} -> {opponent, userPatch, serializedDuel}: the opponent is
         /// the player of the season (before anyone has played, any other user) whose score is
-        /// nearest the user's, as its row of the ranking with its first deck, which the AI plays.
-        /// The duel is dealt here; FinishDuel ends it.
+        /// nearest the user's, as its row of the ranking with its first deck, which the AI (mode
+        /// Arena) plays. The duel is dealt in a room (PVPRooms), the user Player1; FinishDuel ends
+        /// it.
         /// </summary>
         private static JObject StartDuel(ServerSession session, JObject arg)
         {
@@ -124,85 +114,37 @@ namespace SilvervineServerEngine.InProcess
             }
             var opponentRow = RankerRow(opponent, Record(opponent, seasonKey), played.FindIndex(x => x.Key == opponent) + 1);
 
-            user.DuelKind = "Challenge";
+            var serializedDuel = PVPRooms.Open(session.Server, "Challenge", "Challenge", new[] { user, null },
+                new[] { PVPSeasons.DeckInfo(user, deck), (JObject)opponentRow["deck"] }, new[] { PVPRooms.LevelOf(user), (int)opponentRow["userLevel"] },
+                new[] { "Disable", "Arena" });
             return new JObject
             {
                 ["opponent"] = opponentRow,
                 ["userPatch"] = JObject.FromObject(user.Document.TakePatch()),
-                ["serializedDuel"] = DealDuel(PVPSeasons.DeckInfo(user, deck), (JObject)opponentRow["deck"]),
+                ["serializedDuel"] = serializedDuel,
             };
         }
 
         /// <summary>
-        /// {challengeType, result, finishRecord} -> {userPatch}: ends the duel StartDuel began; the
-        /// result (the client's PVPResult: 0 win, 1 lose, 2 concede) counts in the season's
-        /// record, its score moved by the tier's win or lose score (never below 0), the tier the
-        /// one the score falls in.
+        /// {challengeType, result, finishRecord} -> {userPatch}: ends the duel StartDuel began,
+        /// once its room's duel is over (NOT_IN_DUEL before); the room's result, not the one
+        /// reported, counts in the season's record (a win, a loss or a concede), its score moved by
+        /// the tier's win or lose score (never below 0), the tier the one the score falls in.
         /// </summary>
         private static JObject FinishDuel(ServerSession session, JObject arg)
         {
             var user = session.RequireUser();
-            if (user.DuelKind != "Challenge")
-            {
-                throw new LogicException("NOT_IN_DUEL");
-            }
-            user.DuelKind = null;
+            var room = PVPRooms.TakeEnded(session.Server, user, "Challenge");
+            bool conceded;
+            var win = room.Duel.IsWinner(room.SideOf(user), out conceded);
             var record = RunningRecord(session.Server, user);
             var tier = Math.Max(0, Array.IndexOf(Tiers, (string)record["tier"]));
-            var result = (int)arg["result"];
-            var counted = result == 0 ? "win" : result == 1 ? "lose" : "concede";
+            var counted = win ? "win" : conceded ? "concede" : "lose";
             record[counted] = (int)record[counted] + 1;
-            record["tierScore"] = Math.Max(0, (int)record["tierScore"] + (result == 0 ? WinScores[tier] : -LoseScores[tier]));
+            record["tierScore"] = Math.Max(0, (int)record["tierScore"] + (win ? WinScores[tier] : -LoseScores[tier]));
             record["tier"] = Tiers[Array.FindLastIndex(TierMinScores, min => min <= (int)record["tierScore"])];
             user.Document.Write("challengeRecord", (string)record["seasonKey"], record);
             return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
-        }
-
-        /// <summary>
-        /// The duel the client takes up, as the duel engine writes it: the user is Player1 with
-        /// its deck, the AI (mode Arena) Player2 with the opponent's; each deck's cards are
-        /// numbered from side * 100 + 1, shuffled, the first HandCount in hand, the rest the
-        /// library. The duel has not started: the client's start action begins it.
-        /// </summary>
-        private static string DealDuel(JObject myDeck, JObject opponentDeck)
-        {
-            var random = new Random();
-            var sides = new[] { "Player1", "Player2" };
-            var decks = new[] { myDeck, opponentDeck };
-            var players = new JArray();
-            for (int side = 0; side < 2; side++)
-            {
-                var cards = new JArray();
-                foreach (var card in (JArray)decks[side]["Cards"])
-                {
-                    cards.Add(new JObject
-                    {
-                        ["Name"] = card["CardName"], ["CardId"] = side * 100 + 1 + cards.Count, ["Level"] = card["Level"],
-                        ["Owner"] = sides[side], ["Controller"] = sides[side], ["IsCardAvailable"] = true,
-                    });
-                }
-                var ids = cards.Select(card => (int)card["CardId"]).OrderBy(id => random.Next()).ToList();
-                players.Add(new JObject
-                {
-                    ["PlayerNo"] = sides[side],
-                    ["Leader"] = new JObject { ["Name"] = decks[side]["LeaderCard"] },
-                    ["HP"] = DuelHp, ["MaxHp"] = DuelHp,
-                    ["MaxResourceCount"] = MaxResource, ["MaxHandAfterDraw"] = HandCount,
-                    ["deck"] = new JObject { ["Cards"] = cards },
-                    ["hand"] = new JObject { ["cardIds"] = new JArray(ids.Take(HandCount)) },
-                    ["library"] = new JObject { ["cardIds"] = new JArray(ids.Skip(HandCount)) },
-                });
-            }
-            return new JObject
-            {
-                ["DuelType"] = "Challenge", ["MyPlayerNo"] = sides[0], ["TurnSide"] = sides[0], ["Phase"] = "Invalid", ["Winner"] = "Neutral",
-                ["Players"] = players,
-                ["AIPlayers"] = new JArray(
-                    new JObject { ["PlayerNo"] = sides[0], ["AIMode"] = "Disable" },
-                    new JObject { ["PlayerNo"] = sides[1], ["AIMode"] = "Arena" }),
-                ["InitialPlayerResource"] = new JArray(InitialResource, InitialResource),
-                ["InitialFieldResource"] = InitialFieldResource,
-            }.ToString(Formatting.None);
         }
 
         /// <summary>

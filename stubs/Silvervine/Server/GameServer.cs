@@ -85,6 +85,7 @@ namespace SilvervineServerEngine.InProcess
             RankingPVPCalls.Register(this);
             RankingArenaCalls.Register(this);
             LabArenaCalls.Register(this);
+            PVPRooms.Register(this);
         }
 
         public void Handle(string category, string method, CallHandler handler)

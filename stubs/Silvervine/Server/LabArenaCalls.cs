@@ -24,6 +24,20 @@ namespace SilvervineServerEngine.InProcess
             server.Handle("LabArena", "Wait", Wait);
             server.Handle("LabArena", "Cancel", (session, arg) => { PVPQueues.Cancel(session.Server, session.RequireUser(), Queue); return new JObject(); });
             server.Handle("LabArena", "Confirm", (session, arg) => { PVPQueues.Confirm(session.Server, session.RequireUser(), Queue); return new JObject(); });
+            server.Handle("LabArena", "FinishDuel", FinishDuel);
+        }
+
+        /// <summary>
+        /// {finishRecord} -> {userPatch}: the user's lab arena duel is over; the room's result,
+        /// not the record reported, counts in the running season's record.
+        /// </summary>
+        private static JObject FinishDuel(ServerSession session, JObject arg)
+        {
+            var user = session.RequireUser();
+            var room = PVPRooms.TakeEnded(session.Server, user, Queue);
+            bool conceded;
+            PVPSeasons.CountScore(user, Ranking, room.Duel.IsWinner(room.SideOf(user), out conceded));
+            return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
         }
 
         /// <summary>

@@ -7,8 +7,9 @@ namespace SilvervineServerEngine.InProcess
     {
         /// <summary>
         /// Money by type (free amounts), leaders, cards, and the decks by slot: the client's
-        /// initial deck (InitialDeckData "StarterDeck") with its leader and cards. Each content's
-        /// own deck (by the client's DeckType) starts as the first deck.
+        /// initial deck (InitialDeckData "StarterDeck") with its leader and cards. The contents'
+        /// own decks (by the client's DeckType): the lab arena's starts as the first deck; the
+        /// roulette's, which holds no event card (DeckValidHelper), is its own.
         /// </summary>
         public static string Json = @"{
             ""level"": 1,
@@ -17,7 +18,8 @@ namespace SilvervineServerEngine.InProcess
             ""cards"": [
                 ""WaspJanetVanDyne"", ""WarMachineJamesRhodes"", ""SquirrelGirlDoreenAlleneGreen"", ""RhinoAlekseiMikhailovichSytsevich"",
                 ""StarLordPeterQuill"", ""VenomEdwardBrock"", ""LokiLaufeyson"", ""GhostRiderJohnathonBlaze"",
-                ""ThorThorOdinson"", ""DoctorStrangeStephenVincentStrange"", ""MassiveEarthquake"", ""AsgardianHerbalMedicine""
+                ""ThorThorOdinson"", ""DoctorStrangeStephenVincentStrange"", ""MassiveEarthquake"", ""AsgardianHerbalMedicine"",
+                ""HawkeyeClintonBarton"", ""BlackWidowNatashaRomanoff""
             ],
             ""decks"": [
                 {
@@ -30,7 +32,18 @@ namespace SilvervineServerEngine.InProcess
                     ]
                 }
             ],
-            ""contentsDecks"": [ ""Laboratory_Arena"", ""Laboratory_Roulette"" ]
+            ""contentsDecks"": [ ""Laboratory_Arena"" ],
+            ""ownContentsDecks"": {
+                ""Laboratory_Roulette"": {
+                    ""name"": ""RouletteDeck"",
+                    ""leaderName"": ""SpiderManPeterParker"",
+                    ""cardNames"": [
+                        ""WaspJanetVanDyne"", ""WarMachineJamesRhodes"", ""SquirrelGirlDoreenAlleneGreen"", ""RhinoAlekseiMikhailovichSytsevich"",
+                        ""StarLordPeterQuill"", ""VenomEdwardBrock"", ""LokiLaufeyson"", ""GhostRiderJohnathonBlaze"",
+                        ""ThorThorOdinson"", ""DoctorStrangeStephenVincentStrange"", ""HawkeyeClintonBarton"", ""BlackWidowNatashaRomanoff""
+                    ]
+                }
+            }
         }";
 
         internal static void Give(ServerUser user)
@@ -63,6 +76,10 @@ namespace SilvervineServerEngine.InProcess
             foreach (var deckType in content["contentsDecks"])
             {
                 document.Write("contentsDeck", (string)deckType, (JObject)decks[0].DeepClone());
+            }
+            foreach (var deck in (JObject)content["ownContentsDecks"])
+            {
+                document.Write("contentsDeck", deck.Key, (JObject)deck.Value);
             }
             for (var i = 0; i < decks.Count; i++)
             {

@@ -8,9 +8,9 @@ namespace SilvervineServerEngine.InProcess
     /// <summary>
     /// Per server, one queue per mode: Wait puts the user in line with a deck; two users in line
     /// are matched at once and both told (inbox "MATCH_FOUND"); once both have confirmed, the room
-    /// is made and both get its players (inbox "MATCH_COMPLETE" with roomInfo). Cancel leaves the
-    /// line, not a match. The room's duel ("duel", the serialized duel the client's DuelFactory
-    /// resumes) is not made here: it belongs with the PVP room's duel (category "PVPRoom").
+    /// is made (PVPRooms) and both get its players and its duel (inbox "MATCH_COMPLETE" with
+    /// roomInfo and "duel", the serialized duel the client's DuelFactory resumes). Cancel leaves
+    /// the line, not a match.
     /// </summary>
     public static class PVPQueues
     {
@@ -45,6 +45,17 @@ namespace SilvervineServerEngine.InProcess
             { "InstantPVP", "PVPMatch" },
             { "RankingPVP", "RankingPVPMatch" },
             { "RankingArena", "RankingPVPMatch" },
+            { "LabArena", "LabArena" },
+        };
+
+        /// <summary>
+        /// The duel type of each queue's rooms (the client's DuelType).
+        /// </summary>
+        private static readonly Dictionary<string, string> duelTypes = new Dictionary<string, string>
+        {
+            { "InstantPVP", "RandomPVP" },
+            { "RankingPVP", "RankingPVP" },
+            { "RankingArena", "RankingPVP" },
             { "LabArena", "LabArena" },
         };
 
@@ -121,8 +132,8 @@ namespace SilvervineServerEngine.InProcess
         }
 
         /// <summary>
-        /// The user accepts the match; when both have, the room is made: player A is the one who
-        /// waited first.
+        /// The user accepts the match; when both have, the room is made: player A (Player1) is the
+        /// one who waited first.
         /// </summary>
         public static void Confirm(GameServer server, ServerUser user, string queue)
         {
@@ -147,6 +158,9 @@ namespace SilvervineServerEngine.InProcess
                     ["playerA"] = Player(match.A),
                     ["playerB"] = Player(match.B),
                 },
+                ["duel"] = PVPRooms.Open(server, queue, duelTypes[queue], new[] { match.A.User, match.B.User },
+                    new[] { match.A.Deck, match.B.Deck }, new[] { PVPRooms.LevelOf(match.A.User), PVPRooms.LevelOf(match.B.User) },
+                    new[] { "Disable", "Disable" }),
             };
             Notify(server, match.A.User, queue, notice);
             Notify(server, match.B.User, queue, notice);

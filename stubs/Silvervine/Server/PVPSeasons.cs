@@ -39,6 +39,12 @@ namespace SilvervineServerEngine.InProcess
             { "labArena", new[] { Tier("LabArena_Bronze", 0), Tier("LabArena_Silver", 100), Tier("LabArena_Gold", 200) } },
         };
 
+        /// <summary>
+        /// The score a win gives and a loss takes in the seasoned rankings (never below 0).
+        /// </summary>
+        public const int WinScore = 20;
+        public const int LoseScore = 10;
+
         private static KeyValuePair<string, int> Tier(string name, int minScore)
         {
             return new KeyValuePair<string, int>(name, minScore);
@@ -124,6 +130,18 @@ namespace SilvervineServerEngine.InProcess
             var ranking = rankingName.Substring(0, rankingName.LastIndexOf(':'));
             record["tier"] = TierOf(ranking, (int)record["tierScore"]);
             user.Document.Write("seasonRecord", rankingName, record);
+        }
+
+        /// <summary>
+        /// A duel's result in the running season's record: a win or a loss more, the score moved.
+        /// </summary>
+        public static void CountScore(ServerUser user, string ranking, bool win)
+        {
+            var record = RunningRecord(user, ranking);
+            record[win ? "win" : "lose"] = (int)record[win ? "win" : "lose"] + 1;
+            record["lastWin"] = win;
+            record["tierScore"] = Math.Max(0, (int)record["tierScore"] + (win ? WinScore : -LoseScore));
+            WriteRecord(user, record);
         }
 
         /// <summary>

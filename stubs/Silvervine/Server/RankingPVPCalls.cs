@@ -41,18 +41,33 @@ namespace SilvervineServerEngine.InProcess
             return new JObject();
         }
 
-        /// <summary>
-        /// {} -> {userPatch}: a win: a trophy more, and at the tier's trophy count the next tier
-        /// with none. The last tier keeps its trophies.
-        /// </summary>
         private static JObject IncreaseWin(ServerSession session, JObject arg)
         {
-            var user = session.RequireUser();
+            Count(session.RequireUser(), true);
+            return Patch(session.User);
+        }
+
+        private static JObject IncreaseLose(ServerSession session, JObject arg)
+        {
+            Count(session.RequireUser(), false);
+            return Patch(session.User);
+        }
+
+        /// <summary>
+        /// A win: a trophy more, and at the tier's trophy count the next tier with none; the last
+        /// tier keeps its trophies. A loss: a trophy less, never below none.
+        /// </summary>
+        public static void Count(ServerUser user, bool win)
+        {
             var record = Record(user);
+            record[win ? "win" : "lose"] = (int)record[win ? "win" : "lose"] + 1;
+            record["lastWin"] = win;
             var index = Array.IndexOf(PVPSeasons.PVPTiers, (string)record["tier"]);
-            record["win"] = (int)record["win"] + 1;
-            record["lastWin"] = true;
-            if (index < PVPSeasons.PVPTiers.Length - 1)
+            if (!win)
+            {
+                record["tierScore"] = Math.Max(0, (int)record["tierScore"] - 1);
+            }
+            else if (index < PVPSeasons.PVPTiers.Length - 1)
             {
                 record["tierScore"] = (int)record["tierScore"] + 1;
                 if ((int)record["tierScore"] >= PVPSeasons.PVPTierTrophies[index])
@@ -62,21 +77,6 @@ namespace SilvervineServerEngine.InProcess
                 }
             }
             user.Document.Write("seasonRecord", PVPSeasons.RankingPVP, record);
-            return Patch(user);
-        }
-
-        /// <summary>
-        /// {} -> {userPatch}: a loss: a trophy less, never below none.
-        /// </summary>
-        private static JObject IncreaseLose(ServerSession session, JObject arg)
-        {
-            var user = session.RequireUser();
-            var record = Record(user);
-            record["lose"] = (int)record["lose"] + 1;
-            record["lastWin"] = false;
-            record["tierScore"] = Math.Max(0, (int)record["tierScore"] - 1);
-            user.Document.Write("seasonRecord", PVPSeasons.RankingPVP, record);
-            return Patch(user);
         }
 
         private static JObject ClearRecord(ServerSession session, JObject arg)

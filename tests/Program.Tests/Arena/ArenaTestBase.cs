@@ -4,6 +4,7 @@ using Newtonsoft.Json.Linq;
 using SELRINOR.Network;
 using SilvervineServerEngine.InProcess;
 using UnityEngine;
+using Xunit;
 using ZenviRen;
 
 namespace Program.Tests.Arena
@@ -42,6 +43,25 @@ namespace Program.Tests.Arena
         }
 
         /// <summary>
+        /// The PVP duels' entrance as its prefab holds it: the timelines of its directors, and the
+        /// players' tiers with their parts.
+        /// </summary>
+        protected static void LayOutPVPEntrance()
+        {
+            var root = Resources.Load<GameObject>("Prefabs/Cutscene/PVPEntrance/PVP_EntranceRoot");
+            foreach (var director in new[] { "VS", "HUDMover", "Fx_Duel_Slot" })
+                root.transform.Find(director).GetComponent<UnityEngine.Playables.PlayableDirector>().playableAsset =
+                    ScriptableObject.CreateInstance<UnityEngine.Timeline.TimelineAsset>();
+            foreach (var tier in new[] { "VS_MyTier", "VS_OpponentTier" })
+            {
+                var parts = root.transform.Find(tier);
+                parts.Find("Arena").GetComponent<ZenviRen.UI.StateSelector.StateSelector_V3>();
+                parts.Find("RankPVP");
+                parts.GetComponent(typeof(DuelModule).Assembly.GetType("ZenviRen.PVPEntranceScene.Tier", true));
+            }
+        }
+
+        /// <summary>
         /// The menu's part as the scene holds it, awake from now on.
         /// </summary>
         protected static T Part<T>(string path) where T : Component
@@ -57,6 +77,26 @@ namespace Program.Tests.Arena
             var seen = new List<T>();
             GameSystem.Dispatcher.RegisterHandler<T>(m => seen.Add(m));
             return seen;
+        }
+
+        /// <summary>
+        /// Plays the user's side of the duel the program shows until the duel ends: on each of the
+        /// user's main phases the user ends the turn with the scene's button.
+        /// </summary>
+        protected static EvtaRel.Duel.Duel PlayDuel(int maxFrames = 20000)
+        {
+            EvtaRel.Duel.Duel duel = null;
+            for (int i = 0; i < maxFrames && (duel == null || !duel.IsDuelEnd); ++i)
+            {
+                EngineHost.Frame();
+                var duelModule = GameSystem.FindModule<DuelModule>();
+                duel = duelModule == null ? null : duelModule.Duel;
+                var endTurn = Shown<EndTurnButton>();
+                if (duel != null && endTurn != null && endTurn.Interactable)
+                    GameSystem.Dispatch(new MVUIInputModule.MVUIClick(), "Front UI Layer/EndTurnButton");
+            }
+            Assert.True(duel != null && duel.IsDuelEnd, "the duel has not ended");
+            return duel;
         }
 
         /// <summary>

@@ -16,9 +16,10 @@ using ZenviRen.UI.Battle;
 namespace Program.Tests.Arena
 {
     /// <summary>
-    /// Job 16: the arena screen's start has the server pick an opponent and deal the duel, which
-    /// opens as a challenge duel against that player's deck; its result, reported by the duel
-    /// module, counts in the season's record that the result screen shows.
+    /// Job 16: the arena screen's start has the server pick an opponent and deal the duel in a
+    /// room, which opens as a challenge duel against that player's deck; the AI plays it through
+    /// the room to the end, and the room's result counts in the season's record that the result
+    /// screen shows.
     /// </summary>
     public class ChallengeDuelTests : ArenaTestBase
     {
@@ -59,23 +60,23 @@ namespace Program.Tests.Arena
                     duel.GetPlayer(PlayerNo.Player2).GetDeck().GetCards().Select(card => card.Name).OrderBy(x => x));
                 Assert.Equal(AIMode.Arena, duel.GetAIPlayer(PlayerNo.Player2).AIMode);
 
-                // The duel's actions are run by the server's PVP room, which the server stand-in
-                // doesn't hold: the duel goes no further than its dealt hands. Its end shown as a
-                // win: the duel module reports it, and the result screen shows the season's
-                // record with the win and its score.
+                // The user only ends turns; each action of either side is run by the room. The
+                // AI wins: the result screen shows the season's record with the loss.
                 var results = Listen<MVStateModule.SwitchToDuelResult>();
-                new ZenviRen.Presentation.ShowDuelResultMessage { Result = PVPResult.Win }.Dispatch();
+                Assert.Equal(PlayerNo.Player2, PlayDuel().Winner);
                 Wait(() => results.Count == 1, 900);
+                Assert.False(results[0].IsWin);
                 var challenge = results[0].ChallengeResultData;
-                Assert.Equal(1, challenge.Win);
-                Assert.Equal(20, challenge.Score);
-                Assert.Equal(20, challenge.ScoreVariation);
+                Assert.Equal(0, challenge.Win);
+                Assert.Equal(1, challenge.Lose);
+                Assert.Equal(0, challenge.Score);
                 Assert.Equal("AdvancedArena_Bronze", challenge.Tier);
-                Assert.Equal(1, (int)User.Document.Read("challengeRecord", seasonKey)["win"]);
-                // The server has ended the duel: a second report is refused.
+                Assert.Equal(1, (int)User.Document.Read("challengeRecord", seasonKey)["lose"]);
+                // The room has ended the duel: a second report, a win, is refused.
                 bool refused = false;
                 duelModule.Finish(PVPResult.Win, () => { }, () => refused = true);
                 Wait(() => refused);
+                Assert.Equal(0, (int)User.Document.Read("challengeRecord", seasonKey)["win"]);
             }
             finally
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using EvtaRel.Duel;
 using EvtaRel;
@@ -11,19 +12,30 @@ using ZenviRen.DeckEditor;
 using ZenviRen.Presentation;
 using ZenviRen.UI.DeckEditor;
 using ZenviRen.UI.RankingArena;
+using BattlefieldBackground = ZenviRen.DuelScene.BattlefieldBackground;
 
 namespace Program.Tests.Arena
 {
     /// <summary>
     /// Job 13: the laboratory lists its modes, the lab arena with the season the server runs and
-    /// the reward of the season the user played before; the lab arena's ranking is the server's
-    /// order of its players. The slot machine's start leads to the roulette deck's editor and its
-    /// duel.
+    /// the reward of the season the user played before; the lab arena's start leads through its
+    /// deck to the line and the room's duel, whose result counts in the season's record. The lab
+    /// arena's ranking is the server's order of its players. The slot machine's start leads to
+    /// the roulette deck's editor and its duel.
     /// </summary>
     public class LaboratoryTests : ArenaTestBase
     {
+        /// <summary>
+        /// The contents deck editor's scene: its screen, awake with the scene.
+        /// </summary>
+        public LaboratoryTests()
+        {
+            UnityEngine.EngineHost.RegisterScene("ContentsDeckEditorScene", () =>
+                UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("ContentsDeckEditorUI")).GetComponent<ContentsDeckEditorUI>());
+        }
+
         [Fact]
-        public void TheLaboratoryShowsTheLabArenaSeasonFromTheServer()
+        public void TheLabArenaDuelIsPlayedInTheRoomToTheSeasonRecord()
         {
             var season = PVPSeasons.SeasonNumber(ServerClock.Now);
             WriteSeasonRecord(User, "labArena:" + (season - 1), "LabArena_Silver", 150, 4);
@@ -45,10 +57,39 @@ namespace Program.Tests.Arena
             // The scene transition ends once the season is in.
             Assert.Single(waitsFinished);
 
-            // The lab arena's start leads to its deck.
-            var editors = Listen<MVStateModule.SwitchToContentsDeckEditor>();
-            labArena.OnClickStart();
-            Assert.Equal(ZenviRen.DeckEditor.DeckType.Laboratory_Arena, Assert.Single(editors).DeckType);
+            // The lab arena's start leads to its deck, whose start puts the user in line.
+            var editors = Listen<ContentsDeckEditorUI.Initialize>();
+            SwitchAndWait(labArena.OnClickStart, MVStateModule.State.ContentsDeckEditor);
+            Assert.Equal(DuelType.LabArena, Assert.Single(editors).DuelType);
+            SwitchAndWait(() => Click(Shown<ContentsDeckEditorUI>(), "StartButton"), MVStateModule.State.Matching);
+            Wait(() => PVPQueues.IsInQueue(Server, User, "LabArena"));
+            // Back leaves the line for the lab arena's deck again.
+            SwitchAndWait(() => new ZenviRen.UI.UIHistoryModule.PopHistory().Dispatch(), MVStateModule.State.ContentsDeckEditor);
+            Assert.False(PVPQueues.IsInQueue(Server, User, "LabArena"));
+            Assert.Equal(DuelType.LabArena, editors.Last().DuelType);
+            SwitchAndWait(() => Click(Shown<ContentsDeckEditorUI>(), "StartButton"), MVStateModule.State.Matching);
+
+            // Another player with a lab arena deck, not connected: the room plays its side. The
+            // user only ends turns and loses; the finish the client reports counts the loss.
+            LayOutPVPEntrance();
+            // The lab arena's duel shows the laboratory's background, one of the duel scene's.
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                if (scene.name == "DuelScene")
+                    UnityEngine.GameObject.Find("Back Layers/Background").GetComponent<BattlefieldBackground>().Data.Add(
+                        new BattlefieldBackground.TextureData { name = "Laboratory", Elements = new List<BattlefieldBackground.BackgroundElement>() });
+            };
+            var rival = CreateOtherUser();
+            var results = Listen<MVStateModule.SwitchToLabArenaResult>();
+            Server.Call(rival, "LabArena", "Wait", new JObject());
+            SwitchAndWait(() => Server.Call(rival, "LabArena", "Confirm", new JObject()), MVStateModule.State.Duel);
+            Assert.Equal(DuelType.LabArena, PlayDuel().DuelType);
+            Wait(() => results.Count == 1, 900);
+            Assert.False(results[0].IsWin);
+            var record = User.Document.Read("seasonRecord", "labArena:" + season);
+            Assert.Equal(1, (int)record["lose"]);
+            Assert.Equal(0, (int)record["tierScore"]);
+            Wait(() => Entered.Contains(MVStateModule.State.LabArenaResult));
         }
 
         [Fact]
@@ -59,15 +100,17 @@ namespace Program.Tests.Arena
             Wait(() => inits.Count == 1);
 
             // The slot machine's start opens the contents deck editor on the roulette deck, which a
-            // new user has as the starter deck; its event cards are no roulette deck's.
+            // new user has without event cards: the editor lets it start.
             var editors = Listen<ContentsDeckEditorUI.Initialize>();
             var valid = Listen<DeckValidHelper.UpdateDeckValid>();
             SwitchAndWait(inits[0].ContentsDataDic[DuelType.SlotPVP].OnClickStart, MVStateModule.State.ContentsDeckEditor);
             Assert.Equal(DuelType.SlotPVP, Assert.Single(editors).DuelType);
             var deckModule = GameSystem.FindModule<DeckModule>();
             var starterDeck = deckModule.GetDeckInfo(DeckType.Default);
-            Assert.Equal(starterDeck.Cards.Select(card => card.CardName), deckModule.GetDeckInfo(DeckType.Laboratory_Roulette).Cards.Select(card => card.CardName));
-            Assert.Equal(DeckValidType.UnavailableAction, valid.Last().DeckValidType);
+            var rouletteDeck = deckModule.GetDeckInfo(DeckType.Laboratory_Roulette);
+            Assert.Equal(DeckValidType.Valid, valid.Last().DeckValidType);
+            // The starter deck's event cards are no roulette deck's.
+            Assert.Equal(DeckValidType.UnavailableAction, DeckValidHelper.GetDeckValidType(starterDeck.Cards.Select(card => card.CardName).ToList(), DeckType.Laboratory_Roulette));
 
             // A leader the user has just got, picked in the editor, is saved to the roulette deck
             // alone.
@@ -77,14 +120,14 @@ namespace Program.Tests.Arena
             Assert.Equal("BlackPantherTChalla", (string)User.Document.Read("contentsDeck", "Laboratory_Roulette")["leaderName"]);
             Assert.Equal(starterDeck.LeaderCard, deckModule.GetDeckInfo(DeckType.Default).LeaderCard);
 
-            // The editor's start: the slot-machine duel, the user's side playing the roulette deck,
-            // up to its first turn's spin.
-            SwitchAndWait(() => new ContentsDeckEditorUI.StartDuel { DuelType = DuelType.SlotPVE }.Dispatch(), MVStateModule.State.Duel);
+            // The editor's start button: the slot-machine duel, the user's side playing the roulette
+            // deck, up to its first turn's spin.
+            SwitchAndWait(() => Click(Shown<ContentsDeckEditorUI>(), "StartButton"), MVStateModule.State.Duel);
             Wait(() => GameSystem.FindModule<DuelModule>().Duel != null && GameSystem.FindModule<DuelModule>().Duel.Phase == Phase.SlotSpinningPhase);
             var duel = Assert.IsType<SlotMachineDuel>(GameSystem.FindModule<DuelModule>().Duel);
             var me = duel.GetPlayer(PlayerNo.Player1);
             Assert.Equal("BlackPantherTChalla", me.Leader.Name);
-            Assert.Equal(starterDeck.Cards.Select(card => card.CardName).OrderBy(x => x), me.GetDeck().GetCards().Select(card => card.Name).OrderBy(x => x));
+            Assert.Equal(rouletteDeck.Cards.Select(card => card.CardName).OrderBy(x => x), me.GetDeck().GetCards().Select(card => card.Name).OrderBy(x => x));
         }
 
         [Fact]

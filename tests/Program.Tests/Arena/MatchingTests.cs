@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using EvtaRel;
+using EvtaRel.Duel;
 using Melvezo;
 using Newtonsoft.Json.Linq;
 using SilvervineServerEngine.InProcess;
@@ -14,12 +16,18 @@ namespace Program.Tests.Arena
     /// <summary>
     /// Job 14: random PVP from the battle menu puts the user in the server's line with the deck
     /// picked; going back leaves the line; another player in line makes a match, which locks the
-    /// way back and is confirmed.
+    /// way back and is confirmed. The room deals the duel from both decks and plays the other
+    /// player, who isn't connected, to the duel's result.
     /// </summary>
     public class MatchingTests : ArenaTestBase
     {
+        static int Gold(ServerUser user)
+        {
+            return (int)user.Document.Read("money", "Gold")["free"];
+        }
+
         [Fact]
-        public void RandomPVPFindsAMatchAndCancelLeavesTheLine()
+        public void RandomPVPFindsAMatchAndTheRoomPlaysItToTheResult()
         {
             LayOutBattleScene();
             SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.Battle).Dispatch(), MVStateModule.State.Battle);
@@ -54,6 +62,25 @@ namespace Program.Tests.Arena
                 EngineHost.Frame();
             Assert.Empty(states);
             Assert.True(PVPQueues.IsInQueue(Server, rival, "InstantPVP"));
+
+            // The rival confirms too: the room's duel, the user's side first.
+            LayOutPVPEntrance();
+            SwitchAndWait(() => Server.Call(rival, "InstantPVP", "Confirm", new JObject()), MVStateModule.State.Duel);
+            var duel = GameSystem.FindModule<DuelModule>().Duel;
+            Assert.Equal(DuelType.RandomPVP, duel.DuelType);
+            Assert.Equal(PlayerNo.Player1, duel.MyPlayerNo);
+            Assert.Equal((string)rival.Document.Read("deck", "0")["leaderName"], duel.GetPlayer(PlayerNo.Player2).Leader.Name);
+
+            // The user only ends turns: the room's AI wins. The room gives each player the mail of
+            // its result, which the result screen shows: the user's loss gold.
+            var results = Listen<MVStateModule.SwitchToDuelResult>();
+            int gold = Gold(User), rivalGold = Gold(rival);
+            Assert.Equal(PlayerNo.Player2, PlayDuel().Winner);
+            Wait(() => results.Count == 1, 900);
+            Assert.False(results[0].IsWin);
+            Assert.Equal(20, Assert.Single(Assert.Single(results[0].Rewards)).Count);
+            Assert.Equal(gold + 20, Gold(User));
+            Assert.Equal(rivalGold + 100, Gold(rival));
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.Linq;
+using EvtaRel.Duel;
 using Melvezo;
-
+using Newtonsoft.Json.Linq;
 using SilvervineServerEngine.InProcess;
 using Xunit;
 using ZenviRen;
@@ -10,8 +11,9 @@ using ZenviRen.UI.RankingArena;
 namespace Program.Tests.Arena
 {
     /// <summary>
-    /// Job 15: ranked play shows the user's tier and starts matchmaking; at the last tier it is
-    /// the ranking arena, whose ranking the server computes from its players.
+    /// Job 15: ranked play shows the user's tier and starts matchmaking; its match is played in the
+    /// server's room to the rank result, which the room counts in both players' records. At the
+    /// last tier it is the ranking arena, whose ranking the server computes from its players.
     /// </summary>
     public class RankedPlayTests : ArenaTestBase
     {
@@ -32,10 +34,14 @@ namespace Program.Tests.Arena
         }
 
         [Fact]
-        public void BelowTheLastTierRankedPlayShowsTheTierAndLooksForAMatch()
+        public void BelowTheLastTierRankedPlayShowsTheTierAndPlaysTheMatchToTheRankResult()
         {
             Win(4);
             Assert.Equal("RankPVP_Bronze1", ServerData.User.SeasonRecord.ReadByKey("rankingPVP").tier);
+
+            // Back from ranked play leaves it.
+            SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch(), MVStateModule.State.RankStandby);
+            SwitchAndWait(() => new ZenviRen.UI.UIHistoryModule.PopHistory().Dispatch(), MVStateModule.State.MainMenu);
 
             var panels = Listen<RankPVPUI.Initialize>();
             SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch(), MVStateModule.State.RankStandby);
@@ -48,6 +54,24 @@ namespace Program.Tests.Arena
             // The panel's start button: the user is in the ranked line with the current deck.
             SwitchAndWait(() => new RankStandByUI.StartDuel().Dispatch(), MVStateModule.State.Matching);
             Wait(() => PVPQueues.IsInQueue(Server, User, "RankingPVP"));
+
+            // Another player in line, not connected: the room plays its side. The user only ends
+            // turns, and loses: a trophy less, and the rival's first.
+            LayOutPVPEntrance();
+            var rival = CreateOtherUser();
+            var results = Listen<MVStateModule.SwitchToRankResult>();
+            Server.Call(rival, "RankingPVP", "Wait", new JObject { ["deckIndex"] = 0 });
+            SwitchAndWait(() => Server.Call(rival, "RankingPVP", "Confirm", new JObject()), MVStateModule.State.Duel);
+            Assert.Equal(DuelType.RankingPVP, PlayDuel().DuelType);
+            Wait(() => results.Count == 1, 900);
+            Assert.False(results[0].IsWin);
+            // The client has the record the result screen reads.
+            var record = ServerData.User.SeasonRecord.ReadByKey("rankingPVP");
+            Assert.Equal(0, record.tierScore);
+            Assert.False(record.lastWin);
+            Assert.Equal(1, (int)User.Document.Read("seasonRecord", "rankingPVP")["lose"]);
+            Assert.Equal(1, (int)rival.Document.Read("seasonRecord", "rankingPVP")["win"]);
+            Wait(() => Entered.Contains(MVStateModule.State.RankResult));
         }
 
         [Fact]

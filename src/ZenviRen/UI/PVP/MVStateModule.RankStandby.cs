@@ -6,6 +6,5 @@ public partial class MVStateModule
     static partial void CreateRankStandbyStateModules(List<IModule> modules)
     {
         modules.Add(new ZenviRen.UI.PVP.RankStandbySceneModule());
-        modules.Add(new ZenviRen.RankPVPQueueModule());
     }
 }
