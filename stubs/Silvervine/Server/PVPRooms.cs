@@ -58,7 +58,8 @@ namespace SilvervineServerEngine.InProcess
         /// <summary>
         /// Makes a room and deals its duel (RoomDuel.Deal) from the sides' decks (client
         /// DeckInfos); returns the duel as its clients take it up. In a duel between players the
-        /// room plays each side whose user isn't connected, and that side is ready at once.
+        /// room plays each side whose user isn't connected, and that side is ready at once. Its
+        /// users are in a duel ("PVP", or the mode) until it ends.
         /// </summary>
         public static string Open(GameServer server, string mode, string duelType, ServerUser[] users, JObject[] decks, int[] levels, string[] aiModes)
         {
@@ -73,7 +74,7 @@ namespace SilvervineServerEngine.InProcess
                 if (users[side] != null)
                 {
                     Of(server)[users[side]] = room;
-                    users[side].DuelKind = mode;
+                    users[side].DuelKind = room.Duel.IsPvp ? "PVP" : mode;
                 }
             }
             return room.Duel.Serialize();

@@ -220,8 +220,8 @@ namespace SilvervineServerEngine.InProcess
         /// <summary>
         /// The side's main phase played by the engine's AI as AIModule plays it: an AIBrain
         /// picks each action until the phase is over (the phase ends when it picks none, or one
-        /// the duel refuses). The executions of each action, with the phases that follow it by
-        /// themselves.
+        /// the duel refuses; the side stops when the duel refuses that too). The executions of
+        /// each action, with the phases that follow it by themselves.
         /// </summary>
         public List<JArray> PlayMainPhase(int side)
         {
@@ -234,6 +234,10 @@ namespace SilvervineServerEngine.InProcess
                 dynamic brain = New("ZenviRen.DuelScene.AIBrain", (object)duel, playerNo, aiPlayer);
                 RunToEnd(brain.Think());
                 var executions = Run((object)brain.SelectedAction) ?? Run(duel.CreateEndPhaseAction((dynamic)playerNo, duel.Phase, false));
+                if (executions == null)
+                {
+                    break;
+                }
                 executions.Merge(EndAutoPhases());
                 actions.Add(executions);
             }
