@@ -24,7 +24,6 @@ namespace Program.Tests.Modes
 
         void Enter(Func<HomeMenuMap, UnityEngine.UI.Button> button, MVStateModule.State state)
         {
-            CloseAttendancePopup();
             SwitchAndWait(() => button(GameObject.Find("HomeMenuMap").GetComponent<HomeMenuMap>()).onClick.Invoke(), state);
         }
 
@@ -36,6 +35,7 @@ namespace Program.Tests.Modes
         [Fact]
         public void TheMapsButtonsShowTheMissionsAndTheEvents()
         {
+            CloseAttendancePopup();
             Enter(map => map.Button_SpecialMission, MVStateModule.State.SpecialMission);
             var chapter = (ChapterScrollData)Assert.Single(Shown("SpecialMissionCanvas/SpecialMissionUI"));
             Assert.Equal(new[] { 200001, 200002, 200003 }, chapter.ChapterDataList[(int)StageDifficulty.Normal].Missions.Select(x => x.ID));
@@ -57,6 +57,7 @@ namespace Program.Tests.Modes
         [Fact]
         public void TheEventNewsButtonShowsTheAnnouncedEvents()
         {
+            CloseAttendancePopup();
             Enter(map => map.Button_EventNews, MVStateModule.State.EventMode);
             Wait(() => Shown("Root/EventModeCanvas/NotchSupport/EventModeUI").Length == 2);
 
