@@ -115,7 +115,8 @@ namespace ZenviRen.UI
             {
 				foreach (var item in reward)
                 {
-					switch (item.ProductType)
+					// A money reward is told by its name (Gold, Gem, ...), as the mail's readers tell it.
+					switch (EnumImpl<MoneyType>.HasValue(item.ProductName) ? item.ProductName : item.ProductType)
 					{
 						case "Gold":
 							rewardGold += item.Count;

@@ -1,10 +1,15 @@
+using System.Linq;
+using EvtaRel;
+using EvtaRel.Duel;
 using Melvezo;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using ZenviRen;
-using ZenviRen.DuelScene;
 using ZenviRen.UI;
 using ZenviRen.UI.DeulResult;
+using ZenviRen.Worldmap;
+using Campaign = Program.Tests.Story.CampaignTests;
 
 namespace Program.Tests.Duel
 {
@@ -16,45 +21,45 @@ namespace Program.Tests.Duel
     public class DuelResultTests : TestHost
     {
         /// <summary>
-        /// The result scene as its scene file holds it: the result UI with the battlefields'
-        /// backgrounds (the first, the empty one), the profile and the reward row of the main
-        /// layout, the overlay, and the history button.
+        /// A campaign stage with no comics (job 8) starts its duel from the world map; the
+        /// scenario's start popup starts it, and the win (the duel's debug menu) gives the stage's
+        /// first-win reward, which the result screen plays before it leads back to the map.
         /// </summary>
-        static void LayOutDuelResultScene()
-        {
-            EngineHost.RegisterScene("DuelResultScene", () =>
-            {
-                new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-                foreach (var name in new[] { "Root", "MainUILayoutCanvas", "OverlayCanvas", "HistoryButton" })
-                    Object.Instantiate(Resources.Load<GameObject>(name)).name = name;
-                var ui = GameObject.Find("Root").transform.Find("Canvas/ResultUI").GetComponent<DuelResultUI>();
-                ui.transform.Find("battlefieldBackground").GetComponent<BattlefieldBackground>().Data
-                    .Add(new BattlefieldBackground.TextureData { name = "Empty", backgroundPath = "Textures/Battlefield/Empty" });
-                var layout = GameObject.Find("MainUILayoutCanvas").transform;
-                layout.Find("UserProfile");
-                layout.Find("PlayReward/Product");
-                layout.Find("PlayReward/PlusSlot");
-                GameObject.Find("OverlayCanvas").transform.Find("Transition");
-            });
-        }
-
         [Fact]
-        public void TheResultPlaysTheRewardsThenLeadsBackToTheBattleScreen()
+        public void AWonStagesResultPlaysItsRewardsThenLeadsBackToTheWorldmap()
         {
-            LayOutDuelResultScene();
+            Campaign.LayOutStageMapPrefab();
+            Campaign.LayOutDuelSceneBackground();
             CloseAttendancePopup();
             bool played = false;
             GameSystem.Dispatcher.RegisterHandler<PlayRewardModule.ExitPlayReward>(m => played = true);
+            SwitchAndWait(() => new MVStateModule.SwitchToWorldmap().Dispatch(), MVStateModule.State.Worldmap);
 
-            // The AI practice duel, given up from the options as soon as it has started.
-            SwitchAndWait(() => DuelFactory.CreateDuel(900000), MVStateModule.State.Duel);
-            SwitchAndWait(() => GameSystem.FindModule<DuelSceneMainModule>().ExitDuel(true), MVStateModule.State.DuelResult);
+            SwitchAndWait(() => new StageInfoScrollItem.StartCampain { StageID = 100002 }.Dispatch(), MVStateModule.State.Duel);
+            Assert.Equal("story/100002", User.DuelStage);
+            var duelModule = GameSystem.FindModule<DuelModule>();
+            var duel = duelModule.Duel;
+            Assert.Equal(DuelType.CampaignStage, duel.DuelType);
+            // The tutorial's stage picks no deck: the player plays the fallback deck.
+            Assert.Equal(ZenviRen.Data.DB.InitialDeckDataRepository.Get("Sandbag(Test)").LeaderCard, duel.UserPlayer.Leader.Name);
+            Wait(() => Story.TrialTests.StageStartPopup() != null);
+            Click(Story.TrialTests.StageStartPopup(), "ConfirmButton");
+            Wait(() => duel.Phase == Phase.MainPhase && duel.TurnSide == duel.MyPlayerNo, 3000);
+
+            var gold = ServerData.User.Money.ReadByKey(MoneyType.Gold).free;
+            SwitchAndWait(() => duelModule.AddDuelAction(new EvtaRel.Duel.Action.DuelActionForceDuelWinScript(duel.MyPlayerNo)), MVStateModule.State.DuelResult);
+            Assert.Equal(gold + 150, ServerData.User.Money.ReadByKey(MoneyType.Gold).free);
+            Assert.Equal(100002, Campaign.MaxFinished());
             var ui = GameObject.Find("Root/Canvas/ResultUI").GetComponent<DuelResultUI>();
             Assert.False(ui.Interactable);
 
+            // The reward row shows the stage's rewards, money first, each slot faded in.
             Wait(() => played);
+            var slots = GameObject.Find("MainUILayoutCanvas/PlayReward/Product").GetComponentsInChildren<RewardSlot_V2>();
+            Assert.Equal(new[] { "Gold +150", "Exp +50" }, slots.Select(s => s.ProductName + " " + s.transform.Find("CountText").GetComponent<Text>().text));
+            Assert.All(slots, s => Assert.Equal(1f, s.GetComponentInParent<CanvasGroup>().alpha));
             Assert.True(ui.Interactable);
-            SwitchAndWait(() => Click(ui, "GoToMenuButton"), MVStateModule.State.Battle);
+            SwitchAndWait(() => Click(ui, "GoToMenuButton"), MVStateModule.State.Worldmap);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Program.Tests.Story
 {
     /// <summary>
     /// Job 8: the campaign, from the main menu to the world map, a stage's comics and the story
-    /// the server keeps.
+    /// the server keeps; a stage's duel, won, and its result: Duel/DuelResultTests.cs.
     /// </summary>
     public class CampaignTests : IDisposable
     {
@@ -75,7 +75,7 @@ namespace Program.Tests.Story
         /// The world map's page prefab as the asset holds it: its stage list lays out one
         /// StageInfoScrollItem per stage in a row.
         /// </summary>
-        static void LayOutStageMapPrefab()
+        internal static void LayOutStageMapPrefab()
         {
             var stageMap = Resources.Load<StageMap>("Prefabs/CampaignMode/StageMap");
             var scroll = stageMap.transform.Find("scrollRect").GetComponent<MVScrollRect>();
@@ -143,46 +143,10 @@ namespace Program.Tests.Story
         }
 
         /// <summary>
-        /// A stage with no comics starts its duel from the map; the scenario's start popup starts
-        /// it, and the win (the duel's debug menu) gives the stage's first-win reward.
-        /// </summary>
-        [Fact]
-        public void AStageStartsItsDuelFromTheMapAndAWinGivesItsReward()
-        {
-            LayOutStageMapPrefab();
-            LayOutDuelSceneBackground();
-            host.CloseAttendancePopup();
-            host.SwitchAndWait(() => new MVStateModule.SwitchToWorldmap().Dispatch(), MVStateModule.State.Worldmap);
-
-            host.SwitchAndWait(() => new StageInfoScrollItem.StartCampain { StageID = 100002 }.Dispatch(), MVStateModule.State.Duel);
-            Assert.Equal("story/100002", host.User.DuelStage);
-            var duelModule = GameSystem.FindModule<DuelModule>();
-            var duel = duelModule.Duel;
-            Assert.Equal(DuelType.CampaignStage, duel.DuelType);
-            // The tutorial's stage picks no deck: the player plays the fallback deck.
-            Assert.Equal(DB.InitialDeckDataRepository.Get("Sandbag(Test)").LeaderCard, duel.UserPlayer.Leader.Name);
-
-            host.Wait(() => Story.TrialTests.StageStartPopup() != null);
-            TestHost.Click(Story.TrialTests.StageStartPopup(), "ConfirmButton");
-            host.Wait(() => duel.Phase == Phase.MainPhase && duel.TurnSide == duel.MyPlayerNo, 3000);
-
-            var results = new List<MVStateModule.SwitchToDuelResult>();
-            GameSystem.Dispatcher.RegisterHandler<MVStateModule.SwitchToDuelResult>(m => results.Add(m));
-            var gold = host.ServerData.User.Money.ReadByKey(MoneyType.Gold).free;
-            duelModule.AddDuelAction(new EvtaRel.Duel.Action.DuelActionForceDuelWinScript(duel.MyPlayerNo));
-            host.Wait(() => results.Count == 1);
-
-            Assert.True(results[0].IsWin);
-            Assert.Equal(new[] { "Gold 150", "Exp 50" }, results[0].Rewards.SelectMany(w => w).Select(r => r.ProductName + " " + r.Count));
-            Assert.Equal(gold + 150, host.ServerData.User.Money.ReadByKey(MoneyType.Gold).free);
-            Assert.Equal(100002, MaxFinished());
-        }
-
-        /// <summary>
         /// The story row's last stage finished, as StoryHistoryModule answers it; null when it
         /// has none.
         /// </summary>
-        static int? MaxFinished()
+        internal static int? MaxFinished()
         {
             var type = typeof(ComicsBookModule).Assembly.GetType("ZenviRen.StoryHistoryModule+GetMaxFinishedQuery", true);
             var query = (QueryBase)Activator.CreateInstance(type, DuelType.CampaignStage, StageDifficulty.Normal);
