@@ -708,6 +708,18 @@ namespace UnityEngine
             s_PendingDestroys.Add(obj);
         }
 
+        // The object and its children are no longer to be destroyed at the end of the frame.
+        internal static void CancelDestroy(GameObject go)
+        {
+            var objects = new List<GameObject>();
+            CollectHierarchy(go, objects);
+            foreach (GameObject g in objects)
+            {
+                if (g.m_DestroyPending && s_PendingDestroys.Remove(g))
+                    g.m_DestroyPending = false;
+            }
+        }
+
         internal static void DestroyNow(Object obj)
         {
             if (obj.m_Destroyed || obj.m_Destroying)
@@ -862,8 +874,10 @@ namespace UnityEngine
                 return CloneAsset(original);
 
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
+            Placeholders.AsPrefab(source);
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject clone = CloneStructure(source, map);
+            clone.m_ForReference = false;
             foreach (KeyValuePair<Object, Object> pair in map)
             {
                 if (pair.Key is Component src)
@@ -913,6 +927,7 @@ namespace UnityEngine
             go.m_Layer = source.m_Layer;
             go.tag = source.tag;
             go.m_Placeholder = source.m_Placeholder;
+            go.m_ForReference = source.m_ForReference;
             map[source] = go;
             foreach (Component c in source.m_Components)
             {

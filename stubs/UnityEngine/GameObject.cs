@@ -23,6 +23,8 @@ namespace UnityEngine
         [NonSerialized] internal bool m_Placeholder;
         // A prefab asset: in no scene, never active; its copies are.
         [NonSerialized] internal bool m_IsAsset;
+        // A placeholder made for a component's empty reference field (see Placeholders.MakeReference).
+        [NonSerialized] internal bool m_ForReference;
         // The start pass (EngineCore.s_StartPasses) when the object came to be: a placeholder counts
         // from its scene's load or its parent's making (see Placeholders).
         [NonSerialized] internal int m_StartPass = EngineCore.s_StartPasses;

@@ -341,20 +341,49 @@ namespace UnityEngine
                 return EngineCore.AddComponent(go, type, depth + 1);
             }
             if (type == typeof(GameObject))
-                return CreateChild(parent, name).gameObject;
+                return ReferenceChild(parent, name).gameObject;
             if (type == typeof(Transform))
-                return CreateChild(parent, name);
+                return ReferenceChild(parent, name);
             if (type == typeof(RectTransform))
-                return CreateChild(parent, name);
+                return ReferenceChild(parent, name);
             if (typeof(Component).IsAssignableFrom(type))
             {
                 type = ConcreteKind(type, name);
                 if (depth >= MaxFillDepth || !CanAdd(type))
                     return null;
-                Transform child = CreateChild(parent, name);
+                Transform child = ReferenceChild(parent, name);
                 return EngineCore.AddComponent(child.gameObject, type, depth + 1);
             }
             return Resources.MakePlaceholder(type, name);
+        }
+
+        static Transform ReferenceChild(Transform parent, string name)
+        {
+            Transform child = CreateChild(parent, name);
+            child.gameObject.m_ForReference = true;
+            return child;
+        }
+
+        // Instantiate of an object made for a reference: in Unity a field that the game copies from
+        // holds a prefab asset, in no scene, not a child of the object that refers to it. The first
+        // copy shows that the reference was such a field: the placeholder leaves its owner's
+        // hierarchy and is an asset from then on, as if it had been one from the start (so a Destroy
+        // that reached it as one of its owner's children in this frame does not take it).
+        internal static void AsPrefab(GameObject go)
+        {
+            if (!go.m_ForReference || go.m_IsAsset || go.m_Destroyed)
+                return;
+            bool wasActive = go.activeInHierarchy;
+            Transform t = go.transform;
+            if (!ReferenceEquals(t.m_Parent, null))
+            {
+                t.m_Parent.m_Children.Remove(t);
+                t.m_Parent = null;
+            }
+            go.m_IsAsset = true;
+            if (wasActive)
+                EngineCore.OnActivationChanged(go, false);
+            EngineCore.CancelDestroy(go);
         }
 
         // A GameObject or a component that can be added: what a prefab asset is loaded as.

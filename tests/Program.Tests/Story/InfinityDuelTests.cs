@@ -34,6 +34,8 @@ namespace Program.Tests.Story
                 duelModule.AddDuelAction(new EvtaRel.Duel.Action.DuelActionForceDuelWinScript(duel.MyPlayerNo));
                 host.Wait(() => host.User.DuelStage == "infinity/600002");
                 Assert.Equal(600001, (int)host.User.Document.Read("infinityRecord", "")["floor"]);
+                // The next floor's duel is set up in the same scene (its piles built again) and plays.
+                host.Wait(() => duelModule.Duel != duel && duelModule.Duel.StageID == 600002 && duelModule.Duel.Phase == Phase.MainPhase, 3000);
             }
         }
     }
