@@ -37,6 +37,7 @@ namespace Program.Tests
         {
             EngineHost.Reset();
             GameSystem.Cleanup();
+            LayOut();
             bool listening = false;
             // The example's Program class is hidden here by this project's Program namespace.
             Type.GetType("Program, Example", true).GetMethod("LoadStartScene").Invoke(null, null);
@@ -61,6 +62,14 @@ namespace Program.Tests
             ServerData = GameSystem.FindModule<ServerDataModule>();
             Server = GameServer.Find(GameSystem.FindModule<LoginModule>().ServerAddress);
             User = Server.Users.Single(u => u.Id == ServerData.UserId);
+        }
+
+        /// <summary>
+        /// Lays out, before the program starts, what the test's screens read of their authored
+        /// scenes (none here).
+        /// </summary>
+        protected virtual void LayOut()
+        {
         }
 
         public void Dispose()

@@ -1,10 +1,18 @@
+using System;
+using System.Linq;
+using System.Reflection;
 using Melvezo;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using ZenviRen;
 using ZenviRen.DailyMission;
+using ZenviRen.Data;
+using ZenviRen.ReddotIndicator;
 using ZenviRen.UI;
+using ZenviRen.UI.MainMenu;
 
 namespace Program.Tests.Daily
 {
@@ -14,6 +22,27 @@ namespace Program.Tests.Daily
     /// </summary>
     public class LevelUpTests : DailyTestBase
     {
+        /// <summary>
+        /// The main UI's bottom menu holds its buttons, one of each kind, as its scene does: a
+        /// content that a level opens marks its button with a red dot.
+        /// </summary>
+        protected override void LayOut()
+        {
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                if (scene.name != "MainUI")
+                    return;
+                foreach (ButtonType type in Enum.GetValues(typeof(ButtonType)))
+                {
+                    var button = GameObject.Find("MainUILayoutCanvas/BottomMainMenu/Normal/" + type);
+                    button.SetActive(false);
+                    var view = button.AddComponent<GNBButtonView>();
+                    typeof(GNBButtonView).GetField("type", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(view, type);
+                    button.SetActive(true);
+                }
+            };
+        }
+
         [Fact]
         public void AnExpRewardThatEndsTheLevelShowsTheLevelUpPopup()
         {
@@ -52,6 +81,38 @@ namespace Program.Tests.Daily
             new LevelUpPopupMessage().Dispatch();
             Wait(() => Shown<UserLevelUpPopup>() != null);
             Assert.Equal("30", Shown<UserLevelUpPopup>().transform.Find("TopMessageGroup/LevelGroup/NumberText").GetComponent<Text>().text);
+        }
+
+        /// <summary>
+        /// The levels that the test menu's exp reaches give what the unlock table opens at them
+        /// (hard special missions at 10, very hard at 20): the level-up popup lists it, the mode
+        /// is open and the special missions' red dot is on.
+        /// </summary>
+        [Fact]
+        public void TheLevelsReachedOpenTheirContents()
+        {
+            bool Open(string progress)
+            {
+                var query = new UnlockMessage.IsAvailableProgressQuery(progress, false);
+                return query.Query() && query.IsAvailable;
+            }
+            Assert.False(Open("SpecialMissionHard"));
+
+            // To level 15, as the menu's "Set Level" asks it.
+            var table = LevelTableData.GetLevelTableData().levelTable;
+            var level = GameSystem.FindModule<UserLevelDataModule>();
+            GameSystem.FindModule<TestingModule>().AddUserExp(Enumerable.Range(1, 14).Sum(l => table[l].requiredExp));
+            Wait(() => level.Level != 1);
+            Assert.Equal(15, level.Level);
+
+            new LevelUpPopupMessage().Dispatch();
+            Wait(() => Shown<UserLevelUpPopup>() != null);
+            var list = Shown<UserLevelUpPopup>().GetComponentsInChildren<MonoBehaviour>().Single(c => c.GetType().Name == "UnlockContentsController");
+            var listed = list.GetComponentsInChildren<Text>();
+            Assert.Equal(new[] { "Special missions: Hard is open!" }, listed.Select(text => text.text));
+            Assert.True(Open("SpecialMissionHard"));
+            Assert.False(Open("SpecialMissionVeryHard"));
+            Assert.True(GameSystem.FindModule<ReddotIndicatorModule>().GetContentStatus(IndicatorData.SpecialMission));
         }
     }
 }
