@@ -47,7 +47,8 @@ namespace Program.Tests.Story
                 Assert.Equal((string)host.User.Document.Read("deck", "0")["leaderName"], ranking.myInfo.deck.LeaderCard);
 
                 var page = host.Call<Story_ReadTopInfinityRanking.Ret>((rpc, done, fail) => rpc.Story.ReadTopInfinityRankingAsync(2, done, fail));
-                Assert.Equal(new[] { 2 }, page.result.Select(x => x.rank));
+                Assert.Equal(2, page.result[0].rank);
+                Assert.Equal(host.User.Id, page.result[0].userId);
             }
         }
 
