@@ -121,7 +121,7 @@ namespace UnityEngine
         internal static Component Materialize(GameObject go, Type type)
         {
             type = ConcreteKind(type, go.name);
-            if (go.m_Destroyed || !CanAdd(type))
+            if (go.m_Destroyed || !CanAdd(type) || HoldsOtherKind(go, type))
                 return null;
             Component made;
             s_Materializing++;
@@ -136,6 +136,21 @@ namespace UnityEngine
             if (s_Materializing == 0)
                 EngineCore.StartLate();
             return made;
+        }
+
+        // An object holds one kind of each of the game's abstract families (a popup, a shop item...),
+        // as a prefab does: one holding a kind is not given another kind of that family.
+        static bool HoldsOtherKind(GameObject go, Type type)
+        {
+            foreach (Component c in go.m_Components)
+            {
+                Type common = c.GetType();
+                while (!common.IsAssignableFrom(type))
+                    common = common.BaseType;
+                if (!c.m_Destroyed && common.IsAbstract && common.Assembly != s_EngineAssembly)
+                    return true;
+            }
+            return false;
         }
 
         // An abstract component (the engine's: a layout group, a graphic...; or the game's: a card
