@@ -27,7 +27,8 @@ namespace ZenviRen.AssetBundle
     /// bundles are the files in the local bundle folder (persistentDataPath/DLC), each loaded when
     /// first settled; the app and patch bundles of the bundle server's list (config
     /// AssetBundleServer, the server's address) that the folder lacks are downloaded into it at
-    /// the start, once the player agrees.
+    /// the start, once the player agrees, and its additional ones when the player asks for them
+    /// (DownloadAdditional).
     /// </summary>
     public partial class AssetBundleModule
     {
@@ -167,7 +168,9 @@ namespace ZenviRen.AssetBundle
 
         private Dictionary<string, AssetBundleInfo> bundles = new Dictionary<string, AssetBundleInfo>();
         private Dictionary<string, ServedBundle> downloaded = new Dictionary<string, ServedBundle>();
+        private List<ServedBundle> served = new List<ServedBundle>();
         private List<ServedBundle> downloads = new List<ServedBundle>();
+        private UnityWebRequest additionalRequest;
         private long downloadTotalSize = -1;
 
         public Status CurrentStatus { get; private set; }
@@ -361,28 +364,53 @@ namespace ZenviRen.AssetBundle
         }
 
         /// <summary>
-        /// The additional bundles are not downloaded (only the start's download is written), so
-        /// none is offered.
+        /// The bundle server's list has additional bundles that the local bundle folder lacks
+        /// (the simulator asks for no list).
         /// </summary>
         public bool IsNeedDownloadAdditional()
         {
-            return false;
+            return Missing(BundleLevel.Additional).Count > 0;
         }
 
         /// <summary>
-        /// Calls onComplete once the additional bundles are all there, onFailed when they cannot
-        /// be had.
+        /// The download window (the waiting screen's, shown for it) asks the player; once agreed,
+        /// the additional bundles download in the background with DownloadProgress, settle, and
+        /// DownloadAdditionalComplete goes out before onComplete. A cancel, a failed download or a
+        /// stop calls onFailed.
         /// </summary>
         public IEnumerator DownloadAdditional(Action onComplete, Action onFailed)
         {
+            var additional = Missing(BundleLevel.Additional);
+            var size = additional.Sum(entry => entry.size);
+            var waiting = new AssetBundleWaitingModule();
+            GameSystem.RegisterModule(waiting);
+            var confirm = new DownloadConfirmWindowController.DownloadRequest_iOS { DownloadSize = size };
+            yield return WaitFor.Reply(confirm);
+            GameSystem.UnregisterModule(waiting);
+
+            if (confirm.Success)
+            {
+                new BackgroundDownloadIndicatorModule.VisibleIndicatorMessage { Visible = true }.Dispatch();
+                yield return DownloadBundles(additional, size, true);
+                new BackgroundDownloadIndicatorModule.VisibleIndicatorMessage { Visible = false }.Dispatch();
+            }
+            if (!confirm.Success || additional.Count > 0)
+            {
+                if (onFailed != null)
+                    onFailed();
+                yield break;
+            }
+
+            yield return SettleBundles(BundleLevel.Additional);
             new DownloadAdditionalComplete().Dispatch();
             if (onComplete != null)
                 onComplete();
-            yield break;
         }
 
         public void StopDownloadAdditional()
         {
+            if (additionalRequest != null)
+                additionalRequest.Abort();
         }
 
         /// <summary>
@@ -458,8 +486,8 @@ namespace ZenviRen.AssetBundle
 
         /// <summary>
         /// The bundle server's list, asked again through the retry window while it can't be had.
-        /// The app and then the patch bundles of it that the local bundle folder lacks, or holds
-        /// as downloaded at another version, are the ones to download.
+        /// The app and then the patch bundles of it that the local bundle folder lacks are the
+        /// ones to download.
         /// </summary>
         private IEnumerator FetchBundleList()
         {
@@ -473,16 +501,25 @@ namespace ZenviRen.AssetBundle
                         var localList = Path.Combine(LocalBundlePath, BUNDLE_LIST_NAME);
                         if (File.Exists(localList))
                             downloaded = JsonConvert.DeserializeObject<List<ServedBundle>>(File.ReadAllText(localList)).ToDictionary(entry => entry.name);
-                        downloads = JsonConvert.DeserializeObject<List<ServedBundle>>(request.downloadHandler.text)
-                            .Where(entry => (LevelOf(entry.name) is BundleLevel.App or BundleLevel.Patch) && !IsPresent(entry))
-                            .OrderBy(entry => LevelOf(entry.name))
-                            .ToList();
+                        served = JsonConvert.DeserializeObject<List<ServedBundle>>(request.downloadHandler.text);
+                        downloads = Missing(BundleLevel.App, BundleLevel.Patch);
                         yield break;
                     }
                     Debug.LogWarningFormat("The bundle list can't be had from {0}: {1}", request.url, request.error);
                 }
                 yield return AskRetry("Text/Push/AssetDownload/DownloadFailed".TranslateText());
             }
+        }
+
+        /// <summary>
+        /// The bundles of the server's list at these levels that the local bundle folder lacks, or
+        /// holds as downloaded at another version, by level.
+        /// </summary>
+        private List<ServedBundle> Missing(params BundleLevel[] levels)
+        {
+            return served.Where(entry => LevelOf(entry.name) is BundleLevel level && levels.Contains(level) && !IsPresent(entry))
+                .OrderBy(entry => LevelOf(entry.name))
+                .ToList();
         }
 
         private bool IsPresent(ServedBundle entry)
@@ -493,9 +530,7 @@ namespace ZenviRen.AssetBundle
 
         /// <summary>
         /// Once the player agrees (a cancel asks through the retry window and then again), the
-        /// bundles download one by one into the local bundle folder with DownloadProgress; each
-        /// counts as present once its whole file is there. A failed one asks through the retry
-        /// window and the download goes on from it.
+        /// bundles download.
         /// </summary>
         private IEnumerator Download()
         {
@@ -508,11 +543,22 @@ namespace ZenviRen.AssetBundle
                 var description = "Text/Download/DownloadSize/Description".TranslateText();
                 yield return AskRetry(string.Format(description, DownloadConfirmWindowController.FileSizeToText(downloadTotalSize)));
             }
+            yield return DownloadBundles(downloads, downloadTotalSize, false);
+        }
 
+        /// <summary>
+        /// The bundles download one by one into the local bundle folder with DownloadProgress;
+        /// each arrives under a ".part" name and counts as present (and leaves the list) once its
+        /// whole file is there. A failed one asks through the retry window and the download goes on
+        /// from it; an additional one ends the download there, and StopDownloadAdditional aborts
+        /// it.
+        /// </summary>
+        private IEnumerator DownloadBundles(List<ServedBundle> list, long totalSize, bool additional)
+        {
             long downloadedSize = 0;
-            while (downloads.Count > 0)
+            while (list.Count > 0)
             {
-                var entry = downloads[0];
+                var entry = list[0];
                 var path = Path.Combine(LocalBundlePath, entry.name);
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 UnsettleAssetBundle(entry.name);
@@ -521,30 +567,35 @@ namespace ZenviRen.AssetBundle
                 bool success;
                 using (var request = UnityWebRequest.Get(ServerAddress + "/" + entry.name))
                 {
-                    request.downloadHandler = new DownloadHandlerFile(path);
+                    request.downloadHandler = new DownloadHandlerFile(path + ".part");
+                    if (additional)
+                        additionalRequest = request;
                     var operation = request.SendWebRequest();
                     while (!operation.isDone)
                     {
-                        new DownloadProgress { DownloadedSize = downloadedSize + (long)request.downloadedBytes, TotalSize = downloadTotalSize, DescriptionText = entry.name }.Dispatch();
+                        new DownloadProgress { DownloadedSize = downloadedSize + (long)request.downloadedBytes, TotalSize = totalSize, DescriptionText = entry.name }.Dispatch();
                         yield return null;
                     }
-                    success = request.result == UnityWebRequest.Result.Success && new FileInfo(path).Length == entry.size;
+                    success = request.result == UnityWebRequest.Result.Success && new FileInfo(path + ".part").Length == entry.size;
                     if (!success)
                         Debug.LogErrorFormat("Can't download {0}: {1}", request.url, request.error ?? "size mismatch");
                 }
 
                 if (success)
                 {
+                    File.Move(path + ".part", path, true);
                     downloadedSize += entry.size;
                     downloaded[entry.name] = entry;
                     File.WriteAllText(Path.Combine(LocalBundlePath, BUNDLE_LIST_NAME), JsonConvert.SerializeObject(downloaded.Values));
                     AddBundle(entry.name, path);
-                    downloads.RemoveAt(0);
-                    new DownloadProgress { DownloadedSize = downloadedSize, TotalSize = downloadTotalSize, DescriptionText = entry.name }.Dispatch();
+                    list.RemoveAt(0);
+                    new DownloadProgress { DownloadedSize = downloadedSize, TotalSize = totalSize, DescriptionText = entry.name }.Dispatch();
                 }
                 else
                 {
-                    File.Delete(path);
+                    File.Delete(path + ".part");
+                    if (additional)
+                        yield break;
                     yield return AskRetry("Text/Push/AssetDownload/DownloadFailed".TranslateText());
                 }
             }

@@ -8,6 +8,8 @@ using Xunit;
 using ZenviRen.AssetBundle;
 using ZenviRen.AssetBundle.DownloadPresentation;
 using ZenviRen.UI;
+using ZenviRen.UI.Modal;
+using UnityEngine.UI;
 using static Program.Tests.TestHost;
 
 namespace Program.Tests.Assets
@@ -138,6 +140,48 @@ namespace Program.Tests.Assets
             Click("RetryConfirmWindow/Confirm");
             RunUntil(() => entered.Contains(MVStateModule.State.MainMenu), 600);
             Assert.True(File.Exists(Path.Combine(AssetBundleModule.LocalBundlePath, "carddata/ironmantonystark@bundle")));
+        }
+
+        /// <summary>
+        /// The options' additional download button, shown while the server's list has additional
+        /// (`@hq`) bundles that the device lacks: the download window asks; a cancel leaves the
+        /// button, a confirm downloads them in the background and the button goes.
+        /// </summary>
+        [Fact]
+        public void TheOptionsDownloadTheAdditionalBundles()
+        {
+            var hq = new byte[150000];
+            new System.Random(17).NextBytes(hq);
+            Serve("carddatahq/ironmantonystark@hq", 0);
+            File.WriteAllBytes(Path.Combine(served, "carddatahq/ironmantonystark@hq"), hq);
+            var local = Path.Combine(AssetBundleModule.LocalBundlePath, "carddatahq/ironmantonystark@hq");
+            RunToWaitingScreen();
+            RunUntil(() => Shown("DownloadConfirmWindow"));
+            Click("DownloadConfirmWindow/Confirm");
+            RunUntil(() => entered.Contains(MVStateModule.State.MainMenu), 600);
+            Assert.False(AssetBundleManager.IsHQReady);
+
+            // A blank prefab's tab bar holds no tabs: the popup, open and wired, fails on its first.
+            try { new ModalModule.OpenOptionMenu().Dispatch(); } catch (Exception e) { UnityEngine.Debug.LogException(e); }
+            RunUntil(() => TestHost.Shown<OptionPopup>() != null);
+            var button = TestHost.Shown<OptionPopup>().transform.Find("Button_ResourceDownload").GetComponent<Button>();
+            Assert.True(button.gameObject.activeInHierarchy);
+
+            button.onClick.Invoke();
+            RunUntil(() => Shown("DownloadConfirmWindow"));
+            Click("DownloadConfirmWindow/Cancel");
+            RunUntil(() => button.interactable);
+            Assert.True(button.gameObject.activeSelf);
+            Assert.False(File.Exists(local));
+
+            button.onClick.Invoke();
+            RunUntil(() => Shown("DownloadConfirmWindow"));
+            Click("DownloadConfirmWindow/Confirm");
+            RunUntil(() => !button.gameObject.activeSelf, 600);
+            Assert.Equal(hq, File.ReadAllBytes(local));
+            // With the served folder's other additional bundle (5000 bytes).
+            Assert.Equal(hq.Length + 5000, progress[progress.Count - 1]);
+            Assert.True(AssetBundleManager.IsHQReady);
         }
 
         /// <summary>
