@@ -392,6 +392,7 @@ namespace ZenviRen.AssetBundle
             {
                 new BackgroundDownloadIndicatorModule.VisibleIndicatorMessage { Visible = true }.Dispatch();
                 yield return DownloadBundles(additional, size, true);
+                additionalRequest = null;
                 new BackgroundDownloadIndicatorModule.VisibleIndicatorMessage { Visible = false }.Dispatch();
             }
             if (!confirm.Success || additional.Count > 0)
