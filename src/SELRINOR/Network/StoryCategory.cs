@@ -36,6 +36,11 @@ namespace SELRINOR.Network
             Call("StartAIPractice", new Story_StartAIPractice.Arg(deckIndex), callback, errorCallback);
         }
 
+        public void FinishAIPracticeAsync(Action<Story_FinishAIPractice.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("FinishAIPractice", new Story_FinishAIPractice.Arg(), callback, errorCallback);
+        }
+
         public void ResetTrialAsync(Action<Story_ResetTrial.Ret> callback, Action<LogicError> errorCallback)
         {
             Call("ResetTrial", new Story_ResetTrial.Arg(), callback, errorCallback);

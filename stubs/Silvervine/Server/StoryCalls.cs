@@ -13,6 +13,7 @@ namespace SilvervineServerEngine.InProcess
             server.Handle("Story", "Finish", Finish);
             server.Handle("Story", "Cancel", Cancel);
             server.Handle("Story", "StartAIPractice", StartAIPractice);
+            server.Handle("Story", "FinishAIPractice", FinishAIPractice);
             server.Handle("Story", "ReadInfinityRanking", ReadInfinityRanking);
             server.Handle("Story", "ReadTopInfinityRanking", ReadTopInfinityRanking);
         }
@@ -229,6 +230,20 @@ namespace SilvervineServerEngine.InProcess
             Decks.RequireUsable(user, deckIndex);
             user.DuelKind = "AIPractice";
             user.DuelDeckIndex = deckIndex;
+            return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
+        }
+
+        /// <summary>
+        /// {} -> {userPatch}: the practice duel against the AI ends.
+        /// </summary>
+        private static JObject FinishAIPractice(ServerSession session, JObject arg)
+        {
+            var user = session.RequireUser();
+            if (user.DuelKind != "AIPractice")
+            {
+                throw new LogicException("NOT_IN_DUEL");
+            }
+            user.DuelKind = null;
             return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
         }
     }

@@ -68,6 +68,10 @@ namespace Program.Tests.Duel
                 // Each side recruited characters: both were played.
                 foreach (var playerNo in new[] { PlayerNo.Player1, PlayerNo.Player2 })
                     Assert.Contains(duel.GetPlayer(playerNo).UseCardRecords, r => r.StartsWith("CharacterCard:"));
+
+                // The result shows once the server has ended the practice: the user is in no duel.
+                TestHost.RunUntil(() => host.Entered.Contains(MVStateModule.State.DuelResult), 900);
+                Assert.Null(host.User.DuelKind);
             }
         }
 
