@@ -5,6 +5,7 @@ using Newtonsoft.Json.Linq;
 using SELRINOR.Network;
 using ZenviRen.DuelScene;
 using ZenviRen.Protocol;
+using ZenviRen.UI;
 
 namespace ZenviRen
 {
@@ -32,15 +33,32 @@ namespace ZenviRen
         protected abstract void ProcessWait(int deckIndex);
         protected abstract void ProcessConfirm();
 
+        bool historyPopped;
+
         /// <summary>
         /// Leaves the line and goes back to the mode's state; once matched the server refuses,
-        /// and the match goes on.
+        /// and the match goes on. The matching screen's own back goes the history's way, so that
+        /// the module's entry (pushed as it came in, calling back here) goes with it.
         /// </summary>
         public void SwitchToCancelState()
         {
+            if (!historyPopped)
+            {
+                new UIHistoryModule.PopHistory().Dispatch();
+                return;
+            }
             ProcessCancel(
                 () => new MVStateModule.SwitchToState(baseState).Dispatch(),
                 error => Trace.Error("Cancel is Failed: " + error.msg));
+        }
+
+        /// <summary>
+        /// Heard before the history runs the popped entry's OnBack: the entry is the module's.
+        /// </summary>
+        [Handler(HandlerPriority.Early)]
+        void OnHandle(UIHistoryModule.PopHistory msg)
+        {
+            historyPopped = true;
         }
 
         [Handler("Matching")]

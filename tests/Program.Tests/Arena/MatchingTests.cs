@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using ZenviRen;
+using ZenviRen.UI;
 using ZenviRen.UI.Battle;
 using ZenviRen.UI.Modal;
 
@@ -15,9 +16,9 @@ namespace Program.Tests.Arena
 {
     /// <summary>
     /// Job 14: random PVP from the battle menu puts the user in the server's line with the deck
-    /// picked; going back leaves the line; another player in line makes a match, which locks the
-    /// way back and is confirmed. The room deals the duel from both decks and plays the other
-    /// player, who isn't connected, to the duel's result.
+    /// picked; going back leaves the line, and back from the battle menu is the main menu; another
+    /// player in line makes a match, which locks the way back and is confirmed. The room deals the
+    /// duel from both decks and plays the other player, who isn't connected, to the duel's result.
     /// </summary>
     public class MatchingTests : ArenaTestBase
     {
@@ -47,7 +48,10 @@ namespace Program.Tests.Arena
             Part<MatchingSceneMain>("MatchingSceneMain");
             SwitchAndWait(() => GameObject.Find("MatchingSceneMain/Button_Back").GetComponent<Button>().onClick.Invoke(), MVStateModule.State.Battle);
             Assert.False(PVPQueues.IsInQueue(Server, User, "InstantPVP"));
+            // The top bar's back from the battle menu: the main menu.
+            SwitchAndWait(() => new UIHistoryModule.PopHistory().Dispatch(), MVStateModule.State.MainMenu);
 
+            SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.Battle).Dispatch(), MVStateModule.State.Battle);
             EnterMatching();
             var locks = Listen<QueueModuleBase.LockBackButton>();
             var rival = CreateOtherUser();
