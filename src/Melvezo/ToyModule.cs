@@ -174,7 +174,8 @@ namespace Melvezo
         {
             Debug.Log("[Toy] billing policy " + msg.productId + " " + msg.itemLocalName + " " + msg.itemLocalPrice);
             new ZenviRen.UI.Shop.ShopUI.EnableInputBlock().Dispatch();
-            NPBilling.Instance.Purchase(msg.productId, result =>
+            // The store sells the product under the app's prefix joined to its id (ShopItemGroup's key).
+            NPBilling.Instance.Purchase("com.cyletix.melvezo.marvelbattlelines_" + msg.productId, result =>
             {
                 if (!result.IsPaid)
                 {

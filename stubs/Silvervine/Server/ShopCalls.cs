@@ -30,7 +30,7 @@ namespace SilvervineServerEngine.InProcess
                 ""G1_Single"": { ""priceType"": ""Gem"", ""price"": 30, ""sellingType"": ""Fixed"", ""products"": [ [ ""RandomBox"", ""G1"", 1 ] ] },
                 ""G1_Ten"": { ""priceType"": ""Gem"", ""price"": 300, ""sellingType"": ""Fixed"", ""products"": [ [ ""RandomBox"", ""G1"", 11 ] ] },
                 ""Gold1000"": { ""priceType"": ""Gem"", ""price"": 50, ""sellingType"": ""Fixed"", ""products"": [ [ ""Money"", ""Gold"", 1000 ] ] },
-                ""Gem100"": { ""toyProductId"": ""gem_100"", ""sellingType"": ""Fixed"", ""products"": [ [ ""Money"", ""Gem"", 100 ] ] },
+                ""Gem100"": { ""toyProductId"": ""com.cyletix.melvezo.marvelbattlelines_gem_100"", ""sellingType"": ""Fixed"", ""products"": [ [ ""Money"", ""Gem"", 100 ] ] },
                 ""CardByGoldCommon"": { ""priceType"": ""Gold"", ""price"": 100, ""sellingType"": ""Periodic"", ""count"": 20,
                     ""cards"": [ ""WaspJanetVanDyne"", ""WarMachineJamesRhodes"", ""SquirrelGirlDoreenAlleneGreen"" ], ""products"": [ [ ""Card"", ""WaspJanetVanDyne"", 1 ] ] },
                 ""CardByGoldUncommon"": { ""priceType"": ""Gold"", ""price"": 400, ""sellingType"": ""Periodic"", ""count"": 10,

@@ -155,6 +155,8 @@ namespace Program.Tests.Shop
             int gems = Money(MoneyType.Gem);
             var receipts = new List<string>();
             GameSystem.Dispatcher.RegisterHandler<ShopMessage.CompleteBuyShopItem>(m => receipts.Add(m.ProductId));
+            var refreshed = new List<string>();
+            GameSystem.Dispatcher.RegisterHandler<ShopSceneModule.RefreshGroup>(m => refreshed.Add(m.ShopType));
             NPA.NPBilling.Instance.AnswerPaid(true);
             try
             {
@@ -165,7 +167,9 @@ namespace Program.Tests.Shop
             {
                 NPA.NPBilling.Instance.AnswerPaid(false);
             }
-            Assert.Equal(new[] { "gem_100" }, receipts);
+            Assert.Equal(new[] { "com.cyletix.melvezo.marvelbattlelines_gem_100" }, receipts);
+            // The gem group is drawn anew.
+            Wait(() => refreshed.Contains(ShopType.GemRecharge));
             Assert.Contains(ServerData.User.Mail.ReadAll(), mail => mail.template == "SHOP_ITEM_PURCHASED" && mail.args.Contains("Gem100"));
         }
     }
