@@ -175,7 +175,7 @@ namespace Melvezo
             Debug.Log("[Toy] billing policy " + msg.productId + " " + msg.itemLocalName + " " + msg.itemLocalPrice);
             new ZenviRen.UI.Shop.ShopUI.EnableInputBlock().Dispatch();
             // The store sells the product under the app's prefix joined to its id (ShopItemGroup's key).
-            NPBilling.Instance.Purchase("com.cyletix.melvezo.marvelbattlelines_" + msg.productId, result =>
+            NPBilling.Instance.Purchase(ZenviRen.UI.Shop.ShopItemGroup.IN_APP_PURCHASE + msg.productId, result =>
             {
                 if (!result.IsPaid)
                 {

@@ -30,7 +30,7 @@ namespace SilvervineServerEngine.InProcess
                 ""G1_Single"": { ""priceType"": ""Gem"", ""price"": 30, ""sellingType"": ""Fixed"", ""products"": [ [ ""RandomBox"", ""G1"", 1 ] ] },
                 ""G1_Ten"": { ""priceType"": ""Gem"", ""price"": 300, ""sellingType"": ""Fixed"", ""products"": [ [ ""RandomBox"", ""G1"", 11 ] ] },
                 ""Gold1000"": { ""priceType"": ""Gem"", ""price"": 50, ""sellingType"": ""Fixed"", ""products"": [ [ ""Money"", ""Gold"", 1000 ] ] },
-                ""Gem100"": { ""toyProductId"": ""com.cyletix.melvezo.marvelbattlelines_gem_100"", ""sellingType"": ""Fixed"", ""products"": [ [ ""Money"", ""Gem"", 100 ] ] },
+                ""Gem100"": { ""toyProductId"": ""gem_100"", ""sellingType"": ""Fixed"", ""products"": [ [ ""Money"", ""Gem"", 100 ] ] },
                 ""CardByGoldCommon"": { ""priceType"": ""Gold"", ""price"": 100, ""sellingType"": ""Periodic"", ""count"": 20,
                     ""cards"": [ ""WaspJanetVanDyne"", ""WarMachineJamesRhodes"", ""SquirrelGirlDoreenAlleneGreen"" ], ""products"": [ [ ""Card"", ""WaspJanetVanDyne"", 1 ] ] },
                 ""CardByGoldUncommon"": { ""priceType"": ""Gold"", ""price"": 400, ""sellingType"": ""Periodic"", ""count"": 10,
@@ -281,8 +281,8 @@ namespace SilvervineServerEngine.InProcess
 
         /// <summary>
         /// {stamToken, productId, ...} -> {userPatch}: the store's proof of a purchase, checked
-        /// with the store (NPA.NPBilling, once) before the item the store sold as that product is
-        /// given, as a delivered SHOP_ITEM_PURCHASED mail. INVALID_RECEIPT for a proof the store
+        /// with the store (NPA.NPBilling, once) before the item the store sold as that product (the
+        /// app's prefix joined to the item's toyProductId) is given, as a delivered SHOP_ITEM_PURCHASED mail. INVALID_RECEIPT for a proof the store
         /// didn't give for it.
         /// </summary>
         private static JObject DeliverInAppPurchaseData(ServerSession session, JObject arg)
@@ -291,7 +291,7 @@ namespace SilvervineServerEngine.InProcess
             Stock(user);
             var productId = (string)arg["productId"];
             var data = Data;
-            var item = ((JObject)data["items"]).Properties().FirstOrDefault(x => (string)x.Value["toyProductId"] == productId);
+            var item = ((JObject)data["items"]).Properties().FirstOrDefault(x => x.Value["toyProductId"] != null && productId.EndsWith("_" + x.Value["toyProductId"]));
             var name = item == null ? null : item.Name;
             Sellable(user, data, name, true);
             if (!NPA.NPBilling.Instance.Redeem((string)arg["stamToken"], productId))

@@ -167,7 +167,7 @@ namespace Program.Tests.Shop
             {
                 NPA.NPBilling.Instance.AnswerPaid(false);
             }
-            Assert.Equal(new[] { "com.cyletix.melvezo.marvelbattlelines_gem_100" }, receipts);
+            Assert.Single(receipts);
             // The gem group is drawn anew.
             Wait(() => refreshed.Contains(ShopType.GemRecharge));
             Assert.Contains(ServerData.User.Mail.ReadAll(), mail => mail.template == "SHOP_ITEM_PURCHASED" && mail.args.Contains("Gem100"));

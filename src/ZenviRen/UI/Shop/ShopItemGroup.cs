@@ -25,7 +25,7 @@ namespace ZenviRen.UI.Shop
         /// Joined to ToyProductId to form the lookup key for in-app items; that key must equal
         /// CompleteBuyShopItem.ProductId for a purchase to be matched.
         /// </summary>
-        private readonly string IN_APP_PURCHASE = "com.cyletix.melvezo.marvelbattlelines_";
+        internal const string IN_APP_PURCHASE = "com.cyletix.melvezo.marvelbattlelines_";
         [SceneObject("./TitleText")]
         private Text titleText;
         [SceneObject("./CommentText")]
