@@ -125,6 +125,24 @@ namespace ZenviRen
 		}
 
 		/// <summary>
+		/// The max-level decompose popup's confirm: the copies chosen are ground, the particles
+		/// shown from the grind's reward mail, and the deck editor's card refreshed.
+		/// </summary>
+		[Melvezo.Handler]
+		void Handler(UI.SelectDecomposePopup.DecomposeCard msg)
+		{
+			GrindMaxLevelCard(msg.CardName, msg.Count, () =>
+			{
+				new UI.Modal.ModalModule.OpenMailRewardCall
+				{
+					RewardKey = MailTemplate.GRIND_REWARD,
+					RewardDataList = MailModule.GetInstance().PopRewards(MailTemplate.GRIND_REWARD),
+				}.Dispatch();
+				new UI.DeckEditor.DeckEditorMessage.UpdateCard { CardName = msg.CardName.RawValue }.Dispatch();
+			});
+		}
+
+		/// <summary>
 		/// Does nothing until a user is loaded. Duplicates are dropped, and names already in Card
 		/// or SeenCard are filtered out, so ["A","A","B"] with B owned sends only [A].
 		/// </summary>

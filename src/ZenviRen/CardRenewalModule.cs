@@ -36,6 +36,11 @@ namespace ZenviRen
 
         public List<CardInfo> RenewalCards { get; private set; }
 
+        /// <summary>
+        /// The notice was opened since login (the main menu opens it once).
+        /// </summary>
+        public bool IsNoticeShown;
+
         [Handler]
         bool Handler(IsRenewal msg)
         {

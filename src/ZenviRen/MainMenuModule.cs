@@ -25,6 +25,8 @@ namespace ZenviRen
         AttendanceCheckModule attendanceCheckModule;
         [Injection]
         DeckModule deckModule;
+        [Injection]
+        CardRenewalModule cardRenewalModule;
 
         public override void OnRegistered()
         {
@@ -32,6 +34,13 @@ namespace ZenviRen
 
             new ReddotMessage.InitIndicatorMessage().Dispatch();
             new AttendanceCheckModule.AutoRewardCall().Dispatch();
+
+            // The card renewal's notice, once a login, while the renewal is open.
+            if (!cardRenewalModule.IsNoticeShown && cardRenewalModule.IsValidTime(false))
+            {
+                cardRenewalModule.IsNoticeShown = true;
+                cardRenewalModule.OpenDecomposeNoticePopup();
+            }
 
             challengeModule.ReadSeasonInfo((season, schedule) =>
             {

@@ -26,8 +26,8 @@ namespace SilvervineServerEngine.InProcess
         }
 
         /// <summary>
-        /// {token} -> {userId, resyncList}: the session acts for the user from now on; the reply
-        /// carries the user's whole document.
+        /// {token} -> {userId, resyncList}: the session acts for the user from now on (the card
+        /// renewal's rework rows given); the reply carries the user's whole document.
         /// </summary>
         private static JObject LoginSession(ServerSession session, JObject arg)
         {
@@ -37,6 +37,7 @@ namespace SilvervineServerEngine.InProcess
                 throw new LogicException("INVALID_USER_TOKEN");
             }
             session.Server.Login(session, user);
+            CardCalls.Rework(user);
             user.Document.TakePatch();
             return new JObject
             {

@@ -11,7 +11,8 @@ namespace SilvervineServerEngine.InProcess
         /// level]; per rarity, the steps of its level-ups (step 0 raises level 1 to 2) as the
         /// extra copies and the gold they take and the user exp they give; and per rarity, the
         /// particle money that stands in for missing copies (ratio particles a copy) and that a
-        /// ground copy gives (exchange; maxLevelExchange for a copy beyond the maximum level).
+        /// ground copy gives (exchange; maxLevelExchange for a copy beyond the maximum level); and
+        /// the card renewal: the renewed cards, which their owners may grind until its end time.
         /// </summary>
         public static string Json = @"{
             ""cards"": {
@@ -33,7 +34,8 @@ namespace SilvervineServerEngine.InProcess
                 ""Uncommon"": { ""particle"": ""UncommonParticle"", ""ratio"": 5, ""exchange"": 5, ""maxLevelExchange"": 10 },
                 ""Rare"": { ""particle"": ""RareParticle"", ""ratio"": 5, ""exchange"": 5, ""maxLevelExchange"": 10 },
                 ""Epic"": { ""particle"": ""EpicParticle"", ""ratio"": 5, ""exchange"": 5, ""maxLevelExchange"": 10 }
-            }
+            },
+            ""renewal"": { ""endTime"": 4102444800000, ""cards"": [ ""RhinoAlekseiMikhailovichSytsevich"", ""LokiLaufeyson"" ] }
         }";
 
         public static void Register(GameServer server)
@@ -120,9 +122,31 @@ namespace SilvervineServerEngine.InProcess
         }
 
         /// <summary>
+        /// While the renewal lasts, the user gets a rework row for each renewed card they own: its
+        /// copies (the card, those its level-ups took and its extra ones) and the renewal's end
+        /// time.
+        /// </summary>
+        public static void Rework(ServerUser user)
+        {
+            var master = Master();
+            var endTime = (long)master["renewal"]["endTime"];
+            foreach (var cardName in master["renewal"]["cards"].Select(token => (string)token))
+            {
+                var card = user.Document.Read("card", cardName);
+                if (card != null && ServerClock.Now.RawValue <= endTime)
+                {
+                    var steps = (JArray)master["levelUp"][(string)master["cards"][cardName][0]];
+                    var count = 1 + (int)card["extra"] + steps.Take((int)card["level"] - 1).Sum(step => (int)step["count"]);
+                    user.Document.Write("cardRework", cardName, new JObject { ["count"] = count, ["endTime"] = endTime });
+                }
+            }
+        }
+
+        /// <summary>
         /// {cardName} -> {userPatch}: the copies of a reworked card, while its rework lasts
         /// (NOT_REWORKED), are ground: the card and its rework row go, and the user gets its
-        /// rarity's particles for each copy and the gold its level-ups cost.
+        /// rarity's particles for each copy, as a delivered GRIND_REWARD mail, and the gold its
+        /// level-ups cost (the client adds that to the mail's rewards it shows).
         /// </summary>
         private static JObject GrindReworked(ServerSession session, JObject arg)
         {
@@ -150,7 +174,7 @@ namespace SilvervineServerEngine.InProcess
             }
             if (rarityData != null)
             {
-                Earn(user, (string)rarityData["particle"], (int)rework["count"] * (int)rarityData["exchange"]);
+                MailCalls.Send(user, "GRIND_REWARD", new[] { cardName }, new JArray { new JArray("Money", rarityData["particle"], (int)rework["count"] * (int)rarityData["exchange"]) }, true);
             }
             Earn(user, "Gold", gold);
             user.Document.Remove("cardRework", cardName);
@@ -159,7 +183,8 @@ namespace SilvervineServerEngine.InProcess
 
         /// <summary>
         /// {cardName, count} -> {userPatch}: count extra copies of a card at its maximum level
-        /// (NOT_MAX_LEVEL, NOT_ENOUGH_CARD) are ground into its rarity's particles.
+        /// (NOT_MAX_LEVEL, NOT_ENOUGH_CARD) are ground into its rarity's particles, given as a
+        /// delivered GRIND_REWARD mail.
         /// </summary>
         private static JObject GrindMaxLevel(ServerSession session, JObject arg)
         {
@@ -185,7 +210,7 @@ namespace SilvervineServerEngine.InProcess
             card["extra"] = (int)card["extra"] - count;
             card["lastUpdatedAt"] = ServerClock.Now.RawValue;
             user.Document.Write("card", cardName, card);
-            Earn(user, (string)rarityData["particle"], count * (int)rarityData["maxLevelExchange"]);
+            MailCalls.Send(user, "GRIND_REWARD", new[] { cardName }, new JArray { new JArray("Money", rarityData["particle"], count * (int)rarityData["maxLevelExchange"]) }, true);
             return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
         }
 

@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.Linq;
+using EvtaRel;
+using Melvezo;
+using UnityEngine;
+using Xunit;
+using ZenviRen;
+using ZenviRen.DeckEditor;
+using ZenviRen.UI;
+using ZenviRen.UI.DeckEditor;
+using ZenviRen.UI.Modal;
+
+namespace Program.Tests.Cards
+{
+    /// <summary>
+    /// Job 18, decompose at max level: in the deck editor, a max-level card's decompose button
+    /// opens the count's popup; its confirm grinds the copies chosen into the rarity's particles,
+    /// shown in the reward popup, and the card is shown with the copies left. More copies than
+    /// are left are refused.
+    /// </summary>
+    public class MaxLevelDecomposeTests : TestHost
+    {
+        [Fact]
+        public void ExtraCopiesOfAMaxLevelCardAreGroundIntoParticles()
+        {
+            var venom = EnumImpl<CardName>.FromRawValue("VenomEdwardBrock");
+            Call<ZenviRen.Protocol.TestingCard_SetLevel.Ret>((rpc, ok, fail) => rpc.TestingCard.SetLevelAsync(venom, 5, ok, fail));
+            Call<ZenviRen.Protocol.TestingCard_AddMany.Ret>((rpc, ok, fail) => rpc.TestingCard.AddManyAsync(new List<CardName> { venom }, 3, ok, fail));
+            DeckEditorSceneModule.ChangeBinder binder = null;
+            var rewards = new List<ModalModule.OpenMailRewardCall>();
+            GameSystem.Dispatcher.RegisterHandler<DeckEditorSceneModule.ChangeBinder>(m => binder = m);
+            GameSystem.Dispatcher.RegisterHandler<ModalModule.OpenMailRewardCall>(m => rewards.Add(m));
+            SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.DeckEditor).Dispatch(), MVStateModule.State.DeckEditor);
+
+            // The card's decompose button (its detail's, at max level) offers its three extra
+            // copies; one less is chosen.
+            var element = binder.CardElementList.Single(x => x.CardData.name == venom.RawValue);
+            new ModalModule.OpenSelectDecomposePopup { CardName = venom, Level = element.Level, CardCount = element.Extra }.Dispatch();
+            Wait(() => Shown<SelectDecomposePopup>() != null);
+            var before = ServerData.User.Money.ReadByKey(MoneyType.RareParticle)?.free ?? 0;
+            Click(Shown<SelectDecomposePopup>(), "Button_Minus");
+            Click(Shown<SelectDecomposePopup>(), "Button_OK");
+            Wait(() => rewards.Count == 1);
+
+            var particles = 2 * ZenviRen.Data.DB.CardRarityDataRepository.Data[CardRarity.Rare].MaxLevelExtraParticleExchange;
+            Assert.Equal(new[] { ("RareParticle", particles) }, rewards[0].RewardDataList.Select(x => (x.ProductName, x.Count)));
+            Assert.Equal(before + particles, ServerData.User.Money.ReadByKey(MoneyType.RareParticle).free);
+            Wait(() => binder.CardElementList.Single(x => x.CardData.name == venom.RawValue).Extra == 1);
+
+            // Two copies more than the one left: the server refuses, nothing is given or shown.
+            new SelectDecomposePopup.DecomposeCard { CardName = venom, Count = 2 }.Dispatch();
+            // The server answers in turn: once this second ask is refused, so was the popup's.
+            string error = null;
+            Rpc.Card.GrindMaxLevelAsync(venom, 2, r => error = "ground", e => error = e.msg);
+            Wait(() => error != null);
+            Assert.Equal("NOT_ENOUGH_CARD", error);
+            Assert.Single(rewards);
+            Assert.Equal(before + particles, ServerData.User.Money.ReadByKey(MoneyType.RareParticle).free);
+            Assert.Equal(1, ServerData.User.Card.ReadByKey(venom).extra);
+        }
+    }
+}
