@@ -937,6 +937,7 @@ namespace UnityEngine
                 cc.m_GameObject = go;
                 go.m_Components.Add(cc);
                 map[c] = cc;
+                Placeholders.CopyGuess(c, cc);
                 if (cc is Behaviour b)
                     b.m_Enabled = ((Behaviour)c).m_Enabled;
                 if (cc is MonoBehaviour mb)

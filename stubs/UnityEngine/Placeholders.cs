@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -120,6 +121,7 @@ namespace UnityEngine
         // all that is made with it (its references, and what their Awake looks up) has woken.
         internal static Component Materialize(GameObject go, Type type)
         {
+            Type asked = type;
             type = ConcreteKind(type, go.name);
             if (go.m_Destroyed || !CanAdd(type) || HoldsOtherKind(go, type))
                 return null;
@@ -133,17 +135,32 @@ namespace UnityEngine
             {
                 s_Materializing--;
             }
+            if (made != null && type != asked)
+                s_Guessed.Add(made, null);
             if (s_Materializing == 0)
                 EngineCore.StartLate();
             return made;
         }
 
+        // The kinds guessed for an abstract type asked for (ConcreteKind), which the object may not hold.
+        static readonly ConditionalWeakTable<Component, object> s_Guessed = new ConditionalWeakTable<Component, object>();
+
+        // A copy of a guessed kind is guessed too.
+        internal static void CopyGuess(Component original, Component copy)
+        {
+            if (s_Guessed.TryGetValue(original, out _))
+                s_Guessed.Add(copy, null);
+        }
+
         // An object holds one kind of each of the game's abstract families (a popup, a shop item...),
-        // as a prefab does: one holding a kind is not given another kind of that family.
+        // as a prefab does: one holding a kind is not given another kind of that family, unless its
+        // kind was only guessed.
         static bool HoldsOtherKind(GameObject go, Type type)
         {
             foreach (Component c in go.m_Components)
             {
+                if (s_Guessed.TryGetValue(c, out _))
+                    continue;
                 Type common = c.GetType();
                 while (!common.IsAssignableFrom(type))
                     common = common.BaseType;
