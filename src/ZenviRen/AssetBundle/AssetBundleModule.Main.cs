@@ -276,6 +276,7 @@ namespace ZenviRen.AssetBundle
         public void InitRelatedModulesAfterSettleAppBundles()
         {
             FontManager.Initialize();
+            GameSystem.FindModule<Sound.SoundModule>().InitBeforeBundleLoad();
         }
 
         /// <summary>
@@ -283,6 +284,7 @@ namespace ZenviRen.AssetBundle
         /// </summary>
         public void InitRelatedModulesAfterSettleOtherBundles()
         {
+            GameSystem.FindModule<Sound.SoundModule>().Init();
             DB.PostAssetBundleInit();
         }
 

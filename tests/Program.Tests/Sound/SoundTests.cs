@@ -83,6 +83,24 @@ namespace Program.Tests.Sound
         }
 
         /// <summary>
+        /// The start loads the sound groups' table (SoundModule.Init, once the bundles are
+        /// settled): a button's click finds its group there, made from the group's prefab (its
+        /// one variation laid out), and plays it.
+        /// </summary>
+        [Fact]
+        public void AButtonsClickFindsAndPlaysItsSoundGroup()
+        {
+            using (var host = new TestHost())
+            {
+                var prefab = Resources.Load<GameObject>("sounds/prefabs/dynamic/common/ui_btn_hit");
+                new GameObject("ui_btn_hit1").AddComponent<DynamicGroupVariation>().transform.SetParent(prefab.transform, false);
+                Assert.False(MasterAudio.SoundGroupExists("UI_Btn_Hit"));
+                GameObject.Find("HomeMenuMap").GetComponent<ZenviRen.UI.HomeMenu.HomeMenuMap>().Button_Collection.onClick.Invoke();
+                Assert.True(MasterAudio.IsSoundGroupPlaying("UI_Btn_Hit"));
+            }
+        }
+
+        /// <summary>
         /// A timeline's message clip named "PlaySoundGroup" plays its sound group on the first
         /// frame it runs, once, until the timeline's helper is reset.
         /// </summary>
