@@ -216,16 +216,25 @@ namespace Melvezo
             Debug.Log("[Toy] base plate");
         }
 
+        /// <summary>
+        /// The program restarts on the next update, once the click that asked is through; the
+        /// restart clears the saved sign-in, so the next start signs in anew.
+        /// </summary>
         [Handler]
         void OnHandle(LogoutRequest msg)
         {
-            Debug.Log("[Toy] logout");
+            DPCModule.Reserve(0f, IxmeZa.RestartManager.Restart);
         }
 
+        /// <summary>
+        /// What the device keeps of the player goes too (as the test menu's Delete Player wipes
+        /// it), so the next start is a new device's.
+        /// </summary>
         [Handler]
         void OnHandle(UnRegisterToy msg)
         {
-            Debug.Log("[Toy] unregister");
+            PlayerPrefs.DeleteAll();
+            DPCModule.Reserve(0f, IxmeZa.RestartManager.Restart);
         }
 
         [Handler]
