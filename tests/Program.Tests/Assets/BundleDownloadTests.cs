@@ -33,6 +33,9 @@ namespace Program.Tests.Assets
             GameSystem.Cleanup();
             if (Directory.Exists(AssetBundleModule.LocalBundlePath))
                 Directory.Delete(AssetBundleModule.LocalBundlePath, true);
+            // The app's sound bundle, which the sound groups load from before any download.
+            Directory.CreateDirectory(Path.Combine(AssetBundleModule.LocalBundlePath, "sounds/prefabs/dynamic"));
+            File.WriteAllBytes(Path.Combine(AssetBundleModule.LocalBundlePath, "sounds/prefabs/dynamic/common@app"), new byte[10]);
             Serve("data@app", 2000);
             Serve("carddata/spidermanpeterparker@bundle", 100000);
             Serve("carddata/ironmantonystark@bundle", 100000);
