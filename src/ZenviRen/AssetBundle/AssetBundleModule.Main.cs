@@ -279,6 +279,7 @@ namespace ZenviRen.AssetBundle
         public void InitRelatedModulesAfterSettleAppBundles()
         {
             FontManager.Initialize();
+            GameSystem.FindModule<Sound.SoundModule>().InitBeforeBundleLoad();
         }
 
         /// <summary>
@@ -286,6 +287,7 @@ namespace ZenviRen.AssetBundle
         /// </summary>
         public void InitRelatedModulesAfterSettleOtherBundles()
         {
+            GameSystem.FindModule<Sound.SoundModule>().Init();
             DB.PostAssetBundleInit();
         }
 
