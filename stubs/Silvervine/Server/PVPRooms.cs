@@ -175,8 +175,9 @@ namespace SilvervineServerEngine.InProcess
         /// <summary>
         /// Once the duel has ended, the results the clients don't report are counted, for each
         /// user: random PVP gives its win or loss mail (args: the opponent's name), ranked PVP
-        /// counts in the ranked record, the ranking arena in its season's. The lab arena and the
-        /// challenge count theirs when the client reports the finish.
+        /// counts in the ranked record, the ranking arena in its season's, and a win of either
+        /// pays the ranked tier's win reward. The lab arena and the challenge count theirs when
+        /// the client reports the finish.
         /// </summary>
         private static void Settle(GameServer server, PVPRoom room)
         {
@@ -202,13 +203,44 @@ namespace SilvervineServerEngine.InProcess
                             (JArray)JObject.Parse(RandomPVPRewards)[win ? "win" : "lose"], true);
                         break;
                     case "RankingPVP":
+                        PayRankedWin(user, win, room.Users[1 - side]);
                         RankingPVPCalls.Count(user, win);
                         break;
                     case "RankingArena":
+                        PayRankedWin(user, win, room.Users[1 - side]);
                         PVPSeasons.CountScore(user, "rankingArena", win);
                         break;
                 }
             }
+        }
+
+        /// <summary>
+        /// A ranked win pays the reward that the user's ranked tier names (the client's tables:
+        /// PVPTierData.WinRewardName, its RewardData row) as a delivered RANKING_PVP_WIN_REWARD
+        /// mail (args: the opponent's name), which the result screen plays.
+        /// </summary>
+        private static void PayRankedWin(ServerUser user, bool win, ServerUser opponent)
+        {
+            if (win)
+            {
+                var record = user.Document.Read("seasonRecord", PVPSeasons.RankingPVP);
+                var tier = RoomDuel.DB("PVPTierDataRepository").Find(record == null ? PVPSeasons.PVPTiers[0] : (string)record["tier"]);
+                MailCalls.Send(user, "RANKING_PVP_WIN_REWARD", new[] { FriendCalls.Name(opponent) }, Reward((string)tier.WinRewardName), true);
+            }
+        }
+
+        /// <summary>
+        /// The products ([type, name, count]) of the client's RewardData row, as the client lists
+        /// them (RewardData.ToAvailableList).
+        /// </summary>
+        public static JArray Reward(string rewardName)
+        {
+            var products = new JArray();
+            foreach (var product in RoomDuel.DB("RewardDataRepository").GetAvilableRewardList(rewardName))
+            {
+                products.Add(new JArray(product.Type.ToString(), product.Name, product.Count));
+            }
+            return products;
         }
     }
 }

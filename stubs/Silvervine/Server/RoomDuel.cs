@@ -82,7 +82,7 @@ namespace SilvervineServerEngine.InProcess
         /// <summary>
         /// The client's tables (ZenviRen.Data.DB), as the client's duels read them.
         /// </summary>
-        private static dynamic DB(string name)
+        internal static dynamic DB(string name)
         {
             return Static("ZenviRen.Data.DB", name);
         }

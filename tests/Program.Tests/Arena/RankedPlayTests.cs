@@ -1,10 +1,12 @@
 using System.Linq;
+using EvtaRel;
 using EvtaRel.Duel;
 using Melvezo;
 using Newtonsoft.Json.Linq;
 using SilvervineServerEngine.InProcess;
 using Xunit;
 using ZenviRen;
+using ZenviRen.UI;
 using ZenviRen.UI.Rank;
 using ZenviRen.UI.RankingArena;
 
@@ -12,8 +14,9 @@ namespace Program.Tests.Arena
 {
     /// <summary>
     /// Job 15: ranked play shows the user's tier and starts matchmaking; its match is played in the
-    /// server's room to the rank result, which the room counts in both players' records. At the
-    /// last tier it is the ranking arena, whose ranking the server computes from its players.
+    /// server's room to the rank result, which the room counts in both players' records; a win
+    /// pays the tier's win reward, which the result plays. At the last tier it is the ranking
+    /// arena, whose ranking the server computes from its players.
     /// </summary>
     public class RankedPlayTests : ArenaTestBase
     {
@@ -72,6 +75,28 @@ namespace Program.Tests.Arena
             Assert.Equal(1, (int)User.Document.Read("seasonRecord", "rankingPVP")["lose"]);
             Assert.Equal(1, (int)rival.Document.Read("seasonRecord", "rankingPVP")["win"]);
             Wait(() => Entered.Contains(MVStateModule.State.RankResult));
+
+            // Back at ranked play, the next match: the rival's deck now deals no damage (Dummy),
+            // and the user plays a card each turn. The win pays the tier's win reward
+            // (RankPVPWin_Bronze1), which the result screen plays.
+            rival.Document.Write("card", "Dummy", new JObject { ["cardName"] = "Dummy", ["level"] = 1, ["extra"] = 0 });
+            var deck = rival.Document.Read("deck", "0");
+            deck["cardNames"] = new JArray(Enumerable.Repeat("Dummy", 12));
+            rival.Document.Write("deck", "0", deck);
+            var gold = ServerData.User.Money.ReadByKey(MoneyType.Gold).free;
+            SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch(), MVStateModule.State.RankStandby);
+            SwitchAndWait(() => new RankStandByUI.StartDuel().Dispatch(), MVStateModule.State.Matching);
+            Wait(() => PVPQueues.IsInQueue(Server, User, "RankingPVP"));
+            Server.Call(rival, "RankingPVP", "Wait", new JObject { ["deckIndex"] = 0 });
+            SwitchAndWait(() => Server.Call(rival, "RankingPVP", "Confirm", new JObject()), MVStateModule.State.Duel);
+            PlayDuel(playCards: true);
+            Wait(() => Entered.Count(x => x == MVStateModule.State.RankResult) == 2, 900);
+            Assert.True(results[1].IsWin);
+            Assert.Equal(gold + 100, ServerData.User.Money.ReadByKey(MoneyType.Gold).free);
+            var played = Listen<PlayRewardModule.ExitPlayReward>();
+            Wait(() => played.Count == 1);
+            var slots = UnityEngine.GameObject.Find("MainUILayoutCanvas/PlayReward/Product").GetComponentsInChildren<RewardSlot_V2>();
+            Assert.Equal(new[] { "Gold +100", "Exp +30" }, slots.Select(s => s.ProductName + " " + s.transform.Find("CountText").GetComponent<UnityEngine.UI.Text>().text));
         }
 
         [Fact]
