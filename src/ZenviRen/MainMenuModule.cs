@@ -1,3 +1,4 @@
+using System.Linq;
 using Melvezo;
 using ZenviRen.Sound;
 using ZenviRen.UI.HomeMenu;
@@ -8,8 +9,8 @@ namespace ZenviRen
 {
     /// <summary>
     /// The home screen, state MainMenu: the map's buttons lead to the game's modes, states and
-    /// popups, and the challenge button shows its season. Registered only while the main menu is
-    /// current.
+    /// popups, and the challenge and ranked buttons show their seasons. Registered only while the
+    /// main menu is current.
     /// </summary>
     public class MainMenuModule : Module
     {
@@ -25,6 +26,12 @@ namespace ZenviRen
         AttendanceCheckModule attendanceCheckModule;
         [Injection]
         DeckModule deckModule;
+        [Injection]
+        RankingArenaModule rankingArenaModule;
+        [Injection]
+        MailModule mailModule;
+        [Injection]
+        SELRINOR.Network.ServerDataModule serverData;
 
         public override void OnRegistered()
         {
@@ -40,12 +47,47 @@ namespace ZenviRen
                     homeMenuMap.InitChallenge(season, schedule, isAvailable);
                 });
             });
+
+            // The ranked button shows the ranking arena's season, or the reward of an ended one
+            // that the server has mailed.
+            rankingArenaModule.ReadSeasonInfo(result => mailModule.Sync(() =>
+                homeMenuMap.InitRankingArena(result.lastSeason, result.schedule, RankingArenaReward() != null, rankingArenaModule.IsLastTier())));
         }
 
         [Handler]
         void OnHandle(ReceiveChallengeReward msg)
         {
             challengeModule.ReceiveReward(() => homeMenuMap.SetReceivedChallengeReward());
+        }
+
+        /// <summary>
+        /// The ranking arena's season reward: the popup shows the mail's rewards with the ended
+        /// season's tier, rank and score (the mail's args).
+        /// </summary>
+        [Handler]
+        void OnHandle(ReceiveRankingArenaReward msg)
+        {
+            var args = RankingArenaReward().args;
+            new ModalModule.OpenRankingArenaRewardsPopup
+            {
+                PopupData = new RankingArenaRewardsPopup.PopupData
+                {
+                    DuelType = EvtaRel.Duel.DuelType.RankingPVP,
+                    // The popup names the season before the one given.
+                    Season = args[0].ToInt() + 1,
+                    UserName = serverData.UserName,
+                    Leader = deckModule.CurrentDeckInfo.LeaderCard,
+                    TierData = Data.DB.CompetitiveArenaDataRepository.Find(args[1]),
+                    Rank = args[2].ToInt(),
+                    Score = args[3].ToInt(),
+                }
+            }.Dispatch();
+            homeMenuMap.SetReceivedRankingArenaReward();
+        }
+
+        Protocol.MailRow RankingArenaReward()
+        {
+            return mailModule.GetMails().FirstOrDefault(x => x.template == MailTemplate.RANKING_PVP_SEASON_REWARD);
         }
 
         [Handler("GoChallenge")]
