@@ -5,9 +5,9 @@ using ZenviRen.UI.MainMenu;
 
 /// <summary>
 /// The bottom menu over the screens: its additive "MainUI" scene loads with the first state whose
-/// scene shows it, and MainUIModule stays registered from then on. Each switch shows it, with the
-/// state's button selected, or hides it; a duel takes it down and the next state that shows it
-/// loads it again.
+/// scene shows it, or with a duel before any such state (the first-run tutorial's), and
+/// MainUIModule stays registered from then on. Each switch shows it, with the state's button
+/// selected, or hides it; a duel takes it down and the next state that shows it loads it again.
 /// </summary>
 public partial class MVStateModule
 {
@@ -33,6 +33,8 @@ public partial class MVStateModule
         {
             if (connected)
                 mainUI.Disconnect();
+            else if (mainUI == null)
+                wait = LoadMainUI(null, next);
             return;
         }
 
@@ -63,7 +65,10 @@ public partial class MVStateModule
         {
             mainUI.Reconnect();
         }
-        ShowMainUI(mainUI, next);
+        if (next == State.Duel)
+            mainUI.Disconnect();
+        else
+            ShowMainUI(mainUI, next);
     }
 
     static void ShowMainUI(MainUIModule mainUI, State state)

@@ -101,6 +101,9 @@ public partial class MVStateModule
             case State.Reconnect:
                 modules.Add(new ZenviRen.StartSceneModule());
                 break;
+            case State.Registration:
+                modules.Add(new ZenviRen.RegistrationSceneModule());
+                break;
             case State.MainMenu:
                 CreateMainMenuStateModules(modules);
                 modules.Add(new ZenviRen.DailyMission.DailyMissionController());

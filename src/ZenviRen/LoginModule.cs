@@ -7,9 +7,11 @@ using ZenviRen.Protocol;
 namespace ZenviRen
 {
     /// <summary>
-    /// Logs the device's user in to the game server. The user's token is kept in PlayerPrefs;
-    /// without one a new user is made first. A login hands the user's document to
-    /// ServerDataModule, then sends LoginSuccessMessage.
+    /// Logs the device's user in to the game server. The user's token is kept in PlayerPrefs.
+    /// Without one, a new device (its first-run tutorial not FINISHED) plays that tutorial
+    /// (JoinBattleLineModule) as a player not yet registered, who makes the user in the
+    /// Registration state; otherwise a guest user is made at once. A login hands the user's
+    /// document to ServerDataModule, then sends LoginSuccessMessage.
     /// </summary>
     public class LoginModule : Module
     {
@@ -19,6 +21,7 @@ namespace ZenviRen
 
         const string USER_TOKEN_KEY = "UserToken";
         const string NEW_USER_NAME = "Guest";
+        const string TUTORIAL_PROGRESS_KEY = "TutorialProgress";
 
         [Injection]
         RPCModule rpc;
@@ -44,19 +47,26 @@ namespace ZenviRen
             rpc.Connect(address);
 
             var token = PlayerPrefs.GetString(USER_TOKEN_KEY, string.Empty);
-            if (string.IsNullOrEmpty(token))
-            {
-                rpc.Anonymous.NewUserAsync(NEW_USER_NAME, ret =>
-                {
-                    PlayerPrefs.SetString(USER_TOKEN_KEY, ret.token);
-                    PlayerPrefs.Save();
-                    LoginSession(ret.token, onFailed);
-                }, onFailed);
-            }
-            else
-            {
+            if (!string.IsNullOrEmpty(token))
                 LoginSession(token, onFailed);
-            }
+            else if (PlayerPrefs.GetInt(TUTORIAL_PROGRESS_KEY) != (int)JoinBattleLineModule.TutorialProgress.FINISHED)
+                GameSystem.RegisterModule(new JoinBattleLineModule());
+            else
+                NewUser(NEW_USER_NAME + Guid.NewGuid().ToString("N").Substring(0, 8), onFailed);
+        }
+
+        /// <summary>
+        /// Makes a new user with the name on the server of the session, keeps its token and logs
+        /// it in.
+        /// </summary>
+        public void NewUser(string name, Action<LogicError> onFailed)
+        {
+            rpc.Anonymous.NewUserAsync(name, ret =>
+            {
+                PlayerPrefs.SetString(USER_TOKEN_KEY, ret.token);
+                PlayerPrefs.Save();
+                LoginSession(ret.token, onFailed);
+            }, onFailed);
         }
 
         /// <summary>

@@ -39,8 +39,7 @@ namespace Program.Tests
             GameSystem.Cleanup();
             LayOut();
             bool listening = false;
-            // The example's Program class is hidden here by this project's Program namespace.
-            Type.GetType("Program, Example", true).GetMethod("LoadStartScene").Invoke(null, null);
+            LoadStartScene();
             for (int i = 0; i < 600 && !Entered.Contains(MVStateModule.State.MainMenu); ++i)
             {
                 EngineHost.Frame();
@@ -62,6 +61,17 @@ namespace Program.Tests
             ServerData = GameSystem.FindModule<ServerDataModule>();
             Server = GameServer.Find(GameSystem.FindModule<LoginModule>().ServerAddress);
             User = Server.Users.Single(u => u.Id == ServerData.UserId);
+        }
+
+        /// <summary>
+        /// Loads the example's start scene on a device that has finished the first-run tutorial
+        /// (JoinBattleLineModule's saved progress), so the start makes a user at once.
+        /// </summary>
+        public static void LoadStartScene()
+        {
+            PlayerPrefs.SetInt("TutorialProgress", (int)JoinBattleLineModule.TutorialProgress.FINISHED);
+            // The example's Program class is hidden here by this project's Program namespace.
+            Type.GetType("Program, Example", true).GetMethod("LoadStartScene").Invoke(null, null);
         }
 
         /// <summary>
@@ -158,7 +168,7 @@ namespace Program.Tests
         }
 
         /// <summary>
-        /// Gives the program's user a name no other user has (new users are all "Guest"); the
+        /// Gives the program's user a name of the test's own (new users are "Guest" and a suffix); the
         /// client hears of it with its next reply.
         /// </summary>
         public string RenameUser()

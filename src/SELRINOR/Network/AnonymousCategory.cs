@@ -17,6 +17,11 @@ namespace SELRINOR.Network
             Call("NewUser", new Anonymous_NewUser.Arg(name), callback, errorCallback);
         }
 
+        public void IsAvailableNameAsync(string name, Action<Anonymous_IsAvailableName.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("IsAvailableName", new Anonymous_IsAvailableName.Arg(name), callback, errorCallback);
+        }
+
         public void LoginSessionAsync(string token, Action<Anonymous_LoginSession.Ret> callback, Action<LogicError> errorCallback)
         {
             Call("LoginSession", new Anonymous_LoginSession.Arg(token), callback, errorCallback);

@@ -9,15 +9,25 @@ namespace SilvervineServerEngine.InProcess
         {
             server.Handle("Anonymous", "NewUser", NewUser);
             server.Handle("Anonymous", "LoginSession", LoginSession);
+            server.Handle("Anonymous", "IsAvailableName", (session, arg) => new JObject { ["isAvailable"] = IsAvailableName(session, (string)arg["name"]) });
         }
 
         /// <summary>
-        /// {name} -> {userId, token}: a new user with the starting content.
+        /// A name is available when it is not empty and no user has it.
+        /// </summary>
+        private static bool IsAvailableName(ServerSession session, string name)
+        {
+            return !string.IsNullOrEmpty(name) && session.Server.FindUserByName(name) == null;
+        }
+
+        /// <summary>
+        /// {name} -> {userId, token}: a new user with the starting content, under a name no other
+        /// user has.
         /// </summary>
         private static JObject NewUser(ServerSession session, JObject arg)
         {
             var name = (string)arg["name"];
-            if (string.IsNullOrEmpty(name))
+            if (!IsAvailableName(session, name))
             {
                 throw new LogicException("INVALID_NAME");
             }

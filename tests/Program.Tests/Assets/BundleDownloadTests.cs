@@ -38,7 +38,7 @@ namespace Program.Tests.Assets
             Serve("carddata/ironmantonystark@bundle", 100000);
             Serve("carddata/ironmantonystark@hq", 5000);
 
-            Type.GetType("Program, Example", true).GetMethod("LoadStartScene").Invoke(null, null);
+            TestHost.LoadStartScene();
             RunUntil(() => GameSystem.IsInitialized);
             GameSystem.Config.Load("AssetBundleSimulator=false\nAssetBundleServer=http://localhost" + served);
             var dispatcher = GameSystem.Dispatcher;

@@ -37,7 +37,7 @@ namespace Program.Tests.Assets
             var contentsWhileLoading = new List<bool>();
             var completed = new List<MVStateModule.State>();
             bool listening = false;
-            Type.GetType("Program, Example", true).GetMethod("LoadStartScene").Invoke(null, null);
+            TestHost.LoadStartScene();
             for (int i = 0; i < 600 && !completed.Contains(MVStateModule.State.MainMenu); ++i)
             {
                 EngineHost.Frame();

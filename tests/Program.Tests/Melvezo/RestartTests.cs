@@ -49,7 +49,7 @@ namespace Program.Tests.Melvezo
         [Fact]
         public void RestartGoesBackThroughStartSceneAndTheBootstrapComesUpOnce()
         {
-            Type.GetType("Program, Example", true).GetMethod("LoadStartScene").Invoke(null, null);
+            TestHost.LoadStartScene();
             RunToMainMenu();
             var firstExecution = GameObject.Find("Execution");
             var firstLogin = GameSystem.FindModule<LoginModule>();

@@ -33,6 +33,8 @@ namespace Program.Tests.Server
         {
             EngineHost.Reset();
             GameSystem.Cleanup();
+            // A device past the first-run tutorial.
+            PlayerPrefs.SetInt("TutorialProgress", (int)JoinBattleLineModule.TutorialProgress.FINISHED);
             GameSystem.Initialize();
             // As the bootstrap registers them.
             GameSystem.RegisterModule(rpc);
@@ -87,7 +89,7 @@ namespace Program.Tests.Server
             Assert.Equal("localhost", login.ServerAddress);
             var user = FindServerUser();
             Assert.Equal(user.Token, PlayerPrefs.GetString("UserToken"));
-            Assert.Equal("Guest", serverData.UserName);
+            Assert.StartsWith("Guest", serverData.UserName);
             Assert.Equal(1, serverData.User.LevelAndExp.TryRead().level);
             Assert.Equal(1000, serverData.User.Money.ReadByKey(MoneyType.Gold).free);
             Assert.Equal(user.Document.ReadAll("card").Select(row => (string)row["cardName"]).OrderBy(name => name),

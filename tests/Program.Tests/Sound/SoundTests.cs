@@ -44,7 +44,7 @@ namespace Program.Tests.Sound
 
         static void StartProgram()
         {
-            Type.GetType("Program, Example", true).GetMethod("LoadStartScene").Invoke(null, null);
+            TestHost.LoadStartScene();
             RunUntil(() => GameSystem.IsInitialized);
         }
 

@@ -35,7 +35,7 @@ namespace Program.Tests.Story
         /// The comics scene as the engine loads it: the book with its pages, the camera, and the
         /// buttons and transition images the comics modules look up.
         /// </summary>
-        static void LayOutComicsScene(int pageCount)
+        internal static void LayOutComicsScene(int pageCount)
         {
             var root = new GameObject("Root");
             new GameObject("ComicsCamera", typeof(Camera)).transform.SetParent(root.transform);
@@ -188,7 +188,7 @@ namespace Program.Tests.Story
 
             Assert.Null(MaxFinished());
             Assert.Null(GameSystem.FindModule<ServerDataModule>().User.StoryHistory.ReadByKey("100001"));
-            Assert.Equal(100001, DB.CampaignStageDataManager.GetSucceedingStageID());
+            Assert.Equal(DB.CampaignStageDataManager.GetFirstStageID(), DB.CampaignStageDataManager.GetSucceedingStageID());
         }
     }
 }
