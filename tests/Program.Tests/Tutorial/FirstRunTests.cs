@@ -37,6 +37,9 @@ namespace Program.Tests.Tutorial
 
         public void Dispose()
         {
+            // A test may leave a duel playing: the presentation's scheduler is static, and only the
+            // duel scene's module clears it, as it goes.
+            ZenviRen.Presentation.Scheduler.Clear();
             GameSystem.Cleanup();
             EngineHost.Reset();
         }
