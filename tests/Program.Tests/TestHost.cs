@@ -1,13 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using IxmeZa;
 using Melvezo;
 using SELRINOR.Network;
 using SilvervineServerEngine.InProcess;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using ZenviRen;
+using ZenviRen.UI.MainMenu;
 
 namespace Program.Tests
 {
@@ -80,6 +83,25 @@ namespace Program.Tests
         /// </summary>
         protected virtual void LayOut()
         {
+        }
+
+        /// <summary>
+        /// The main UI's bottom menu holds its buttons, one of each kind, as its scene does.
+        /// </summary>
+        protected static void LayOutBottomMenu()
+        {
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                if (scene.name != "MainUI")
+                    return;
+                foreach (ButtonType type in Enum.GetValues(typeof(ButtonType)))
+                {
+                    var button = GameObject.Find("MainUILayoutCanvas/BottomMainMenu/Normal/" + type);
+                    button.SetActive(false);
+                    typeof(GNBButtonView).GetField("type", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(button.AddComponent<GNBButtonView>(), type);
+                    button.SetActive(true);
+                }
+            };
         }
 
         public void Dispose()

@@ -21,23 +21,11 @@ namespace Program.Tests.Arena
     public class RankingArenaSeasonTests : ArenaTestBase
     {
         /// <summary>
-        /// The main UI's bottom menu holds its buttons, as its scene does: the main menu, come
-        /// back to, shows their red dots.
+        /// The main menu, come back to, shows its bottom menu buttons' red dots.
         /// </summary>
         protected override void LayOut()
         {
-            SceneManager.sceneLoaded += (scene, mode) =>
-            {
-                if (scene.name != "MainUI")
-                    return;
-                foreach (ButtonType type in Enum.GetValues(typeof(ButtonType)))
-                {
-                    var button = GameObject.Find("MainUILayoutCanvas/BottomMainMenu/Normal/" + type);
-                    button.SetActive(false);
-                    typeof(GNBButtonView).GetField("type", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(button.AddComponent<GNBButtonView>(), type);
-                    button.SetActive(true);
-                }
-            };
+            LayOutBottomMenu();
         }
 
         [Fact]

@@ -23,24 +23,11 @@ namespace Program.Tests.Daily
     public class LevelUpTests : DailyTestBase
     {
         /// <summary>
-        /// The main UI's bottom menu holds its buttons, one of each kind, as its scene does: a
-        /// content that a level opens marks its button with a red dot.
+        /// A content that a level opens marks its bottom menu button with a red dot.
         /// </summary>
         protected override void LayOut()
         {
-            SceneManager.sceneLoaded += (scene, mode) =>
-            {
-                if (scene.name != "MainUI")
-                    return;
-                foreach (ButtonType type in Enum.GetValues(typeof(ButtonType)))
-                {
-                    var button = GameObject.Find("MainUILayoutCanvas/BottomMainMenu/Normal/" + type);
-                    button.SetActive(false);
-                    var view = button.AddComponent<GNBButtonView>();
-                    typeof(GNBButtonView).GetField("type", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(view, type);
-                    button.SetActive(true);
-                }
-            };
+            LayOutBottomMenu();
         }
 
         [Fact]
