@@ -1,4 +1,5 @@
 using System;
+using EvtaRel;
 using ZenviRen.Protocol;
 
 namespace SELRINOR.Network
@@ -43,6 +44,11 @@ namespace SELRINOR.Network
         public void ConfirmAsync(Action<RankingArena_Confirm.Ret> callback, Action<LogicError> errorCallback)
         {
             Call("Confirm", new RankingArena_Confirm.Arg(), callback, errorCallback);
+        }
+
+        public void FinishDuelAsync(DuelFinishRecord finishRecord, Action<RankingArena_FinishDuel.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("FinishDuel", new RankingArena_FinishDuel.Arg(finishRecord), callback, errorCallback);
         }
     }
 }

@@ -100,6 +100,17 @@ namespace SilvervineServerEngine.InProcess
             return room;
         }
 
+        /// <summary>
+        /// {finishRecord} -> {userPatch}: the user's client reports the finish of the mode's duel,
+        /// whose result the room has counted already (Settle).
+        /// </summary>
+        public static JObject Finish(ServerSession session, string mode)
+        {
+            var user = session.RequireUser();
+            TakeEnded(session.Server, user, mode);
+            return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
+        }
+
         private static PVPRoom RoomOf(ServerSession session)
         {
             PVPRoom room;

@@ -18,6 +18,7 @@ namespace SilvervineServerEngine.InProcess
             server.Handle("RankingArena", "Wait", Wait);
             server.Handle("RankingArena", "Cancel", (session, arg) => { PVPQueues.Cancel(session.Server, session.RequireUser(), Queue); return new JObject(); });
             server.Handle("RankingArena", "Confirm", (session, arg) => { PVPQueues.Confirm(session.Server, session.RequireUser(), Queue); return new JObject(); });
+            server.Handle("RankingArena", "FinishDuel", (session, arg) => PVPRooms.Finish(session, Queue));
         }
 
         /// <summary>

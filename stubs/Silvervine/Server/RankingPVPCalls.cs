@@ -13,6 +13,7 @@ namespace SilvervineServerEngine.InProcess
             server.Handle("RankingPVP", "Wait", Wait);
             server.Handle("RankingPVP", "Cancel", Cancel);
             server.Handle("RankingPVP", "Confirm", Confirm);
+            server.Handle("RankingPVP", "FinishDuel", (session, arg) => PVPRooms.Finish(session, Queue));
             server.Handle("Testing", "IncreaseRankingPVPWin", IncreaseWin);
             server.Handle("Testing", "IncreaseRankingPVPLose", IncreaseLose);
             server.Handle("Testing", "ClearRankingPVPRecord", ClearRecord);

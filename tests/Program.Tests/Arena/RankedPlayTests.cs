@@ -1,6 +1,7 @@
 using System.Linq;
 using EvtaRel;
 using EvtaRel.Duel;
+using EvtaRel.Duel.Action;
 using Melvezo;
 using Newtonsoft.Json.Linq;
 using SilvervineServerEngine.InProcess;
@@ -14,9 +15,9 @@ namespace Program.Tests.Arena
 {
     /// <summary>
     /// Job 15: ranked play shows the user's tier and starts matchmaking; its match is played in the
-    /// server's room to the rank result, which the room counts in both players' records; a win
-    /// pays the tier's win reward, which the result plays. At the last tier it is the ranking
-    /// arena, whose ranking the server computes from its players.
+    /// server's room to the rank result, which the room counts in both players' records; a win,
+    /// also by the rival's concession, pays the tier's win reward, which the result plays. At
+    /// the last tier it is the ranking arena, whose ranking the server computes from its players.
     /// </summary>
     public class RankedPlayTests : ArenaTestBase
     {
@@ -97,6 +98,22 @@ namespace Program.Tests.Arena
             Wait(() => played.Count == 1);
             var slots = UnityEngine.GameObject.Find("MainUILayoutCanvas/PlayReward/Product").GetComponentsInChildren<RewardSlot_V2>();
             Assert.Equal(new[] { "Gold +100", "Exp +30" }, slots.Select(s => s.ProductName + " " + s.transform.Find("CountText").GetComponent<UnityEngine.UI.Text>().text));
+
+            // The next match the rival concedes from its own client: the win is settled in the
+            // rival's call, and the user's client gets its record and reward at its finish.
+            var score = ServerData.User.SeasonRecord.ReadByKey("rankingPVP").tierScore;
+            SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch(), MVStateModule.State.RankStandby);
+            SwitchAndWait(() => new RankStandByUI.StartDuel().Dispatch(), MVStateModule.State.Matching);
+            Wait(() => PVPQueues.IsInQueue(Server, User, "RankingPVP"));
+            Server.Call(rival, "RankingPVP", "Wait", new JObject { ["deckIndex"] = 0 });
+            SwitchAndWait(() => Server.Call(rival, "RankingPVP", "Confirm", new JObject()), MVStateModule.State.Duel);
+            RunUntil(() => Shown<EndTurnButton>() != null && Shown<EndTurnButton>().Interactable);
+            var concede = new DuelActionGiveUpDuel(GameSystem.FindModule<DuelModule>().Duel.MyPlayerNo.GetOppositePlayerNo());
+            Server.Call(rival, "PVPRoom", "ExecuteAction", new JObject { ["actionName"] = concede.GetType().Name, ["actionData"] = Newtonsoft.Json.JsonConvert.SerializeObject(concede, EvtaRel.Duel.Duel.SerializerSettings) });
+            Wait(() => Entered.Count(x => x == MVStateModule.State.RankResult) == 3, 900);
+            Assert.True(results[2].IsWin);
+            Assert.Equal(score + 1, ServerData.User.SeasonRecord.ReadByKey("rankingPVP").tierScore);
+            Wait(() => played.Count == 2);
         }
 
         [Fact]
