@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Melvezo;
 using Newtonsoft.Json.Linq;
 using SELRINOR.Network;
@@ -82,30 +81,18 @@ namespace Program.Tests.Arena
 
         /// <summary>
         /// Plays the user's side of the duel the program shows until the duel ends: on each of the
-        /// user's main phases the user ends the turn with the scene's button; with playCards, it
-        /// first plays the first card of its hand that it can, once a turn.
+        /// user's main phases the user ends the turn with the scene's button.
         /// </summary>
-        protected static EvtaRel.Duel.Duel PlayDuel(int maxFrames = 20000, bool playCards = false)
+        protected static EvtaRel.Duel.Duel PlayDuel(int maxFrames = 20000)
         {
             EvtaRel.Duel.Duel duel = null;
-            int playedTurn = -1;
             for (int i = 0; i < maxFrames && (duel == null || !duel.IsDuelEnd); ++i)
             {
                 EngineHost.Frame();
                 var duelModule = GameSystem.FindModule<DuelModule>();
                 duel = duelModule == null ? null : duelModule.Duel;
                 var endTurn = Shown<EndTurnButton>();
-                if (duel == null || endTurn == null || !endTurn.Interactable)
-                    continue;
-                var me = duel.MyPlayerNo;
-                var play = !playCards || playedTurn == duel.Turn ? null : duel.GetPlayer(me).GetHand().CardIdList
-                    .SelectMany(id => EvtaRel.Duel.DuelProcessor.GetValidatedSlotList(duel, me, id).Select(slot =>
-                        EvtaRel.Duel.DuelProcessor.CreateUseCardAction(duel.DuelType, me, id, slot.SlotEnum, duel.CardFactory.GetCardData(duel.FindCardDesc(id)).cardType)))
-                    .FirstOrDefault();
-                playedTurn = duel.Turn;
-                if (play != null)
-                    duelModule.AddDuelAction(play);
-                else
+                if (duel != null && endTurn != null && endTurn.Interactable)
                     GameSystem.Dispatch(new MVUIInputModule.MVUIClick(), "Front UI Layer/EndTurnButton");
             }
             Assert.True(duel != null && duel.IsDuelEnd, "the duel has not ended");

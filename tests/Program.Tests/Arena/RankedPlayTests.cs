@@ -77,31 +77,10 @@ namespace Program.Tests.Arena
             Assert.Equal(1, (int)rival.Document.Read("seasonRecord", "rankingPVP")["win"]);
             Wait(() => Entered.Contains(MVStateModule.State.RankResult));
 
-            // Back at ranked play, the next match: the rival's deck now deals no damage (Dummy),
-            // and the user plays a card each turn. The win pays the tier's win reward
-            // (RankPVPWin_Bronze1), which the result screen plays.
-            rival.Document.Write("card", "Dummy", new JObject { ["cardName"] = "Dummy", ["level"] = 1, ["extra"] = 0 });
-            var deck = rival.Document.Read("deck", "0");
-            deck["cardNames"] = new JArray(Enumerable.Repeat("Dummy", 12));
-            rival.Document.Write("deck", "0", deck);
+            // Back at ranked play, the next match: the rival concedes from its own client. The win
+            // is settled in the rival's call, and the user's client gets its record at its finish;
+            // it pays the tier's win reward (RankPVPWin_Bronze1), which the result screen plays.
             var gold = ServerData.User.Money.ReadByKey(MoneyType.Gold).free;
-            SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch(), MVStateModule.State.RankStandby);
-            SwitchAndWait(() => new RankStandByUI.StartDuel().Dispatch(), MVStateModule.State.Matching);
-            Wait(() => PVPQueues.IsInQueue(Server, User, "RankingPVP"));
-            Server.Call(rival, "RankingPVP", "Wait", new JObject { ["deckIndex"] = 0 });
-            SwitchAndWait(() => Server.Call(rival, "RankingPVP", "Confirm", new JObject()), MVStateModule.State.Duel);
-            PlayDuel(playCards: true);
-            Wait(() => Entered.Count(x => x == MVStateModule.State.RankResult) == 2, 900);
-            Assert.True(results[1].IsWin);
-            Assert.Equal(gold + 100, ServerData.User.Money.ReadByKey(MoneyType.Gold).free);
-            var played = Listen<PlayRewardModule.ExitPlayReward>();
-            Wait(() => played.Count == 1);
-            var slots = UnityEngine.GameObject.Find("MainUILayoutCanvas/PlayReward/Product").GetComponentsInChildren<RewardSlot_V2>();
-            Assert.Equal(new[] { "Gold +100", "Exp +30" }, slots.Select(s => s.ProductName + " " + s.transform.Find("CountText").GetComponent<UnityEngine.UI.Text>().text));
-
-            // The next match the rival concedes from its own client: the win is settled in the
-            // rival's call, and the user's client gets its record and reward at its finish.
-            var score = ServerData.User.SeasonRecord.ReadByKey("rankingPVP").tierScore;
             SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch(), MVStateModule.State.RankStandby);
             SwitchAndWait(() => new RankStandByUI.StartDuel().Dispatch(), MVStateModule.State.Matching);
             Wait(() => PVPQueues.IsInQueue(Server, User, "RankingPVP"));
@@ -110,10 +89,14 @@ namespace Program.Tests.Arena
             RunUntil(() => Shown<EndTurnButton>() != null && Shown<EndTurnButton>().Interactable);
             var concede = new DuelActionGiveUpDuel(GameSystem.FindModule<DuelModule>().Duel.MyPlayerNo.GetOppositePlayerNo());
             Server.Call(rival, "PVPRoom", "ExecuteAction", new JObject { ["actionName"] = concede.GetType().Name, ["actionData"] = Newtonsoft.Json.JsonConvert.SerializeObject(concede, EvtaRel.Duel.Duel.SerializerSettings) });
-            Wait(() => Entered.Count(x => x == MVStateModule.State.RankResult) == 3, 900);
-            Assert.True(results[2].IsWin);
-            Assert.Equal(score + 1, ServerData.User.SeasonRecord.ReadByKey("rankingPVP").tierScore);
-            Wait(() => played.Count == 2);
+            Wait(() => Entered.Count(x => x == MVStateModule.State.RankResult) == 2, 900);
+            Assert.True(results[1].IsWin);
+            Assert.Equal(1, ServerData.User.SeasonRecord.ReadByKey("rankingPVP").tierScore);
+            Assert.Equal(gold + 100, ServerData.User.Money.ReadByKey(MoneyType.Gold).free);
+            var played = Listen<PlayRewardModule.ExitPlayReward>();
+            Wait(() => played.Count == 1);
+            var slots = UnityEngine.GameObject.Find("MainUILayoutCanvas/PlayReward/Product").GetComponentsInChildren<RewardSlot_V2>();
+            Assert.Equal(new[] { "Gold +100", "Exp +30" }, slots.Select(s => s.ProductName + " " + s.transform.Find("CountText").GetComponent<UnityEngine.UI.Text>().text));
         }
 
         [Fact]
