@@ -7,6 +7,12 @@ namespace SilvervineServerEngine.InProcess
     {
         private const string TicketMoneyType = "InfinityEntranceTicket";
 
+        /// <summary>
+        /// The gems that pay an entrance when the user holds no ticket: the purchase popup's price
+        /// (the client's CommonConstants InfinityEntranceTicketPrice).
+        /// </summary>
+        private const int TicketGemPrice = 1;
+
         public static void Register(GameServer server)
         {
             server.Handle("Story", "ResetInfinity", ResetInfinity);
@@ -14,24 +20,60 @@ namespace SilvervineServerEngine.InProcess
 
         /// <summary>
         /// {isUseTicket} -> {userPatch}: a new run begins today from the first floor (the story
-        /// row "infinity" starts over), for an entrance ticket when asked: NOT_ENOUGH_MONEY
-        /// without one. The user's "infinity" row keeps which chapters were ever played.
+        /// row "infinity" starts over), for an entrance ticket when asked, or its price in gems
+        /// when the user holds none: NOT_ENOUGH_MONEY without either. The user's "infinity" row
+        /// keeps which chapters were ever played.
         /// </summary>
         private static JObject ResetInfinity(ServerSession session, JObject arg)
         {
             var user = session.RequireUser();
             if ((bool)arg["isUseTicket"])
             {
-                ShopCalls.Pay(user, TicketMoneyType, 1);
+                var ticket = user.Document.Read("money", TicketMoneyType);
+                if (ticket != null && (int)ticket["free"] + (int)ticket["cash"] > 0)
+                {
+                    ShopCalls.Pay(user, TicketMoneyType, 1);
+                }
+                else
+                {
+                    ShopCalls.Pay(user, "Gem", TicketGemPrice);
+                }
             }
 
+            Play(user, false);
+            user.Document.Remove("story", "infinity");
+            return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
+        }
+
+        /// <summary>
+        /// The user's "infinity" row, as the infinity screen reads it: a run played today (a new
+        /// one, or a floor of it started: Story.Start) is playing and not finished. A floor
+        /// started also ends the user's first play, which the screen counts until chapters 0 and
+        /// 1 are played: the floors here are one chapter, played as both.
+        /// </summary>
+        internal static void Play(ServerUser user, bool floorStarted)
+        {
             var row = user.Document.Read("infinity", "") ?? new JObject { ["chapter0Played"] = false, ["chapter1Played"] = false };
             row["date"] = AccountCalls.Today(user);
             row["isPlaying"] = true;
             row["isFinished"] = false;
+            if (floorStarted)
+            {
+                row["chapter0Played"] = true;
+                row["chapter1Played"] = true;
+            }
             user.Document.Write("infinity", "", row);
-            user.Document.Remove("story", "infinity");
-            return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
+        }
+
+        /// <summary>
+        /// A floor lost (Story.Finish) ends the run: finished, no longer playing.
+        /// </summary>
+        internal static void Lose(ServerUser user)
+        {
+            var row = user.Document.Read("infinity", "");
+            row["isPlaying"] = false;
+            row["isFinished"] = true;
+            user.Document.Write("infinity", "", row);
         }
     }
 }

@@ -20,7 +20,8 @@ namespace SilvervineServerEngine.InProcess
 
         /// <summary>
         /// {stageType, stageId, deckIndex} -> {userPatch}: the stage's duel starts; the story row
-        /// of the stage type records it as the last played.
+        /// of the stage type records it as the last played; an infinity floor's also marks the
+        /// user's run as played today (InfinityCalls.Play).
         /// </summary>
         private static JObject Start(ServerSession session, JObject arg)
         {
@@ -39,6 +40,10 @@ namespace SilvervineServerEngine.InProcess
             story["lastPlayed"] = stageId;
             story["lastUpdateTime"] = ServerClock.Now.RawValue;
             user.Document.Write("story", stageType, story);
+            if (stageType == InfinityStageType)
+            {
+                InfinityCalls.Play(user, true);
+            }
 
             user.DuelKind = "Story";
             user.DuelDeckIndex = deckIndex;
@@ -89,6 +94,10 @@ namespace SilvervineServerEngine.InProcess
                 {
                     RecordInfinity(user, stageId, record);
                 }
+            }
+            else if (stageType == InfinityStageType)
+            {
+                InfinityCalls.Lose(user);
             }
             return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
         }
