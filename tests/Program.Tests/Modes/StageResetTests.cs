@@ -46,7 +46,6 @@ namespace Program.Tests.Modes
                 string Reset(bool useTicket) => host.Call((done, fail) => host.Rpc.Story.ResetInfinityAsync(useTicket, r => done(), e => fail(e.msg)));
 
                 Assert.Null(host.Call((done, fail) => host.Rpc.Testing.SetStoryProgressAsync("infinity", "600002", r => done(), e => fail(e.msg))));
-                Assert.Equal("NOT_ENOUGH_MONEY", Reset(true));
                 Assert.Null(Reset(false));
                 var run = host.ServerData.User.Infinity.TryRead();
                 Assert.True(run.isPlaying);

@@ -2,14 +2,20 @@ using EvtaRel;
 using EvtaRel.Duel;
 using Melvezo;
 using Xunit;
+using UnityEngine;
+using UnityEngine.UI;
 using ZenviRen;
+using ZenviRen.UI;
+using ZenviRen.UI.DeulResult;
 using ZenviRen.UI.InfinityMode;
 
 namespace Program.Tests.Story
 {
     /// <summary>
     /// Job 12: the infinity screen's start plays the first floor's duel with its stage scenario;
-    /// a win is reported to the server, which ranks it, and the next floor starts.
+    /// a win is reported to the server, which ranks it, and the next floor starts. The day's first
+    /// entry is free; another that day takes an entrance ticket, bought with gems when the user
+    /// holds none.
     /// </summary>
     public class InfinityDuelTests
     {
@@ -36,6 +42,52 @@ namespace Program.Tests.Story
                 Assert.Equal(600001, (int)host.User.Document.Read("infinityRecord", "")["floor"]);
                 // The next floor's duel is set up in the same scene (its piles built again) and plays.
                 host.Wait(() => duelModule.Duel != duel && duelModule.Duel.StageID == 600002 && duelModule.Duel.Phase == Phase.MainPhase, 3000);
+            }
+        }
+        [Fact]
+        public void ASecondEntryTheSameDayIsBoughtWithGemsWithoutATicket()
+        {
+            using (var host = new TestHost())
+            {
+                CampaignTests.LayOutDuelSceneBackground();
+                host.CloseAttendancePopup();
+                host.SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.Infinity).Dispatch(), MVStateModule.State.Infinity);
+                // The first entry plays free; its duel is lost (the debug menu's win for the
+                // opponent) and the result leads back to the screen.
+                host.SwitchAndWait(() => new InfinityModeSceneUI.StartDuel().Dispatch(), MVStateModule.State.Duel);
+                var duelModule = GameSystem.FindModule<DuelModule>();
+                var duel = duelModule.Duel;
+                host.Wait(() => duel.Phase == Phase.MainPhase && duel.TurnSide == duel.MyPlayerNo, 3000);
+                host.SwitchAndWait(() => duelModule.AddDuelAction(new EvtaRel.Duel.Action.DuelActionForceDuelWinScript(duel.MyPlayerNo.GetOppositePlayerNo())), MVStateModule.State.DuelResult);
+                var ui = GameObject.Find("Root/Canvas/ResultUI").GetComponent<DuelResultUI>();
+                host.Wait(() => ui.Interactable);
+                host.SwitchAndWait(() => TestHost.Click(ui, "GoToMenuButton"), MVStateModule.State.Infinity);
+
+                // Again today, with no ticket and too few gems: the purchase popup's Buy is off,
+                // and what it sends is refused.
+                var gems = host.ServerData.User.Money.ReadByKey(MoneyType.Gem).free;
+                Assert.Null(host.Call((done, fail) => host.Rpc.Testing.ConsumeMoneyAsync("Gem", gems, r => done(), e => fail(e.msg))));
+                new InfinityModeSceneUI.StartDuel().Dispatch();
+                host.Wait(() => TestHost.Shown<StageTicketPurchasePopup>() != null);
+                var popup = TestHost.Shown<StageTicketPurchasePopup>();
+                Assert.False(popup.transform.Find("BuyButton").GetComponent<Button>().interactable);
+                TestHost.Click(popup, "BuyButton");
+                // The server answers in turn: once this ask is refused, so was the Buy's.
+                Assert.Equal("NOT_ENOUGH_MONEY", host.Call((done, fail) => host.Rpc.Story.ResetInfinityAsync(true, r => done(), e => fail(e.msg))));
+                Assert.Equal(MVStateModule.State.Infinity, GameSystem.FindModule<MVStateModule>().CurrentState);
+                Assert.Null(host.User.DuelStage);
+
+                // With the price in gems, Buy takes them and the run starts.
+                var price = ZenviRen.Data.DB.CommonConstants["InfinityEntranceTicketPrice"];
+                Assert.Null(host.Call((done, fail) => host.Rpc.Testing.AddMoneyAsync("Gem", price, r => done(), e => fail(e.msg))));
+                new InfinityModeSceneUI.StartDuel().Dispatch();
+                host.Wait(() => TestHost.Shown<StageTicketPurchasePopup>() != null);
+                popup = TestHost.Shown<StageTicketPurchasePopup>();
+                Assert.True(popup.transform.Find("BuyButton").GetComponent<Button>().interactable);
+                host.SwitchAndWait(() => TestHost.Click(popup, "BuyButton"), MVStateModule.State.Duel);
+                Assert.Equal("infinity/600001", host.User.DuelStage);
+                Assert.Equal(0, host.ServerData.User.Money.ReadByKey(MoneyType.Gem).free);
+                Assert.True(host.ServerData.User.Infinity.TryRead().isPlaying);
             }
         }
     }
