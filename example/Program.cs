@@ -65,7 +65,9 @@ public static class Program
         manager.AddComponent<SoundInspector>();
         foreach (string bus in new[] { "Voice", "Ambient", "MenuUI" })
             masterAudio.groupBuses.Add(new GroupBus { busName = bus });
-        foreach (string name in new[] { "MainMenuScene", "DeckEditor", "WorldMapScene", "CombatTheme1", "Shop" })
+        foreach (string name in new[] { "MainMenuScene", "DeckEditor", "WorldMapScene", "CombatTheme1", "Shop", "CombatTheme2",
+                     "OriginalComicsScene", "CampaignScene", "MyWinning", "MyEmergency", "DuelVictory", "DuelDefeat", "CardGeneration",
+                     "CardUpgrade", "CardUpgradeWaitingLoop", "RandomBoxIntro", "RandomBoxLoop", "RandomBoxWaitingLoop" })
         {
             var playlist = new MasterAudio.Playlist { playlistName = name };
             playlist.MusicSettings.Add(new MusicSetting { songName = name + "1", clip = Resources.Load<AudioClip>("Sounds/Music/" + name + "1") });
