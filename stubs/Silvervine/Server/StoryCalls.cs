@@ -64,7 +64,7 @@ namespace SilvervineServerEngine.InProcess
             user.DuelStage = null;
 
             var record = arg["finishRecord"] as JObject;
-            if (record != null && (bool?)record["isWin"] == true)
+            if (record != null && ((bool?)record["isWin"] == true || IsComicsStage(stageType, stageId)))
             {
                 var story = user.Document.Read("story", stageType);
                 story["maxFinished"] = Max((string)story["maxFinished"], stageId);
@@ -107,6 +107,16 @@ namespace SilvervineServerEngine.InProcess
             user.DuelKind = null;
             user.DuelStage = null;
             return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
+        }
+
+        /// <summary>
+        /// A campaign stage of comics alone (the client's CampaignStageData, IsBattle false): it has
+        /// no duel to win, and its finish counts as a win.
+        /// </summary>
+        private static bool IsComicsStage(string stageType, string stageId)
+        {
+            var stage = stageType == "story" ? RoomDuel.DB("CampaignStageDataManager").GetStageDataByID(int.Parse(stageId)) : null;
+            return stage != null && !stage.IsBattle;
         }
 
         private static string Max(string a, string b)

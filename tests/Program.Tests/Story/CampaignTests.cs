@@ -100,6 +100,8 @@ namespace Program.Tests.Story
         {
             LayOutStageMapPrefab();
             EngineHost.RegisterScene("StoryCH1Comics_P2", () => LayOutComicsScene(2));
+            // The stages before it cleared, as the first-run tutorial leaves them.
+            Assert.Null(host.Call((done, fail) => host.Rpc.Testing.SetStoryProgressAsync("story", "100002", r => done(), e => fail(e.msg))));
 
             host.SwitchAndWait(() => new MVStateModule.SwitchToWorldmap().Dispatch(), MVStateModule.State.Worldmap);
             Assert.Equal("WorldmapScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
@@ -119,6 +121,9 @@ namespace Program.Tests.Story
 
             Assert.Null(host.User.DuelKind);
             Assert.Equal("100003", (string)host.User.Document.Read("story", "story")["lastPlayed"]);
+            // The comics stage, which has no duel to win, is cleared: the world map's next stage opens.
+            Assert.Equal(StageState.Cleared, DB.CampaignStageDataManager.GetStageDataByID(100003).ClearData.State);
+            Assert.Equal(StageState.ToClear, DB.CampaignStageDataManager.GetStageDataByID(100004).ClearData.State);
         }
 
         /// <summary>
