@@ -11,8 +11,9 @@ namespace SilvervineServerEngine.InProcess
         /// level]; per rarity, the steps of its level-ups (step 0 raises level 1 to 2) as the
         /// extra copies and the gold they take and the user exp they give; and per rarity, the
         /// particle money that stands in for missing copies (ratio particles a copy) and that a
-        /// ground copy gives (exchange; maxLevelExchange for a copy beyond the maximum level); and
-        /// the card renewal: the renewed cards, which their owners may grind until its end time.
+        /// ground copy gives (exchange; maxLevelExchange for a copy beyond the maximum level, but
+        /// a renewed card's while the renewal lasts); and the card renewal: the renewed cards,
+        /// which their owners may grind until its end time.
         /// </summary>
         public static string Json = @"{
             ""cards"": {
@@ -184,7 +185,8 @@ namespace SilvervineServerEngine.InProcess
         /// <summary>
         /// {cardName, count} -> {userPatch}: count extra copies of a card at its maximum level
         /// (NOT_MAX_LEVEL, NOT_ENOUGH_CARD) are ground into its rarity's particles, given as a
-        /// delivered GRIND_REWARD mail.
+        /// delivered GRIND_REWARD mail: maxLevelExchange a copy, or exchange for a renewed card
+        /// while the renewal lasts, as the client's grind popup shows.
         /// </summary>
         private static JObject GrindMaxLevel(ServerSession session, JObject arg)
         {
@@ -210,7 +212,8 @@ namespace SilvervineServerEngine.InProcess
             card["extra"] = (int)card["extra"] - count;
             card["lastUpdatedAt"] = ServerClock.Now.RawValue;
             user.Document.Write("card", cardName, card);
-            MailCalls.Send(user, "GRIND_REWARD", new[] { cardName }, new JArray { new JArray("Money", rarityData["particle"], count * (int)rarityData["maxLevelExchange"]) }, true);
+            var renewed = master["renewal"]["cards"].Any(token => (string)token == cardName) && ServerClock.Now.RawValue <= (long)master["renewal"]["endTime"];
+            MailCalls.Send(user, "GRIND_REWARD", new[] { cardName }, new JArray { new JArray("Money", rarityData["particle"], count * (int)rarityData[renewed ? "exchange" : "maxLevelExchange"]) }, true);
             return new JObject { ["userPatch"] = JObject.FromObject(user.Document.TakePatch()) };
         }
 

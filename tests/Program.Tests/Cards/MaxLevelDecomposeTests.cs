@@ -16,7 +16,7 @@ namespace Program.Tests.Cards
     /// Job 18, decompose at max level: in the deck editor, a max-level card's decompose button
     /// opens the count's popup; its confirm grinds the copies chosen into the rarity's particles,
     /// shown in the reward popup, and the card is shown with the copies left. More copies than
-    /// are left are refused.
+    /// are left are refused. A renewed card's copies give what its popup shows.
     /// </summary>
     public class MaxLevelDecomposeTests : TestHost
     {
@@ -57,6 +57,21 @@ namespace Program.Tests.Cards
             Assert.Single(rewards);
             Assert.Equal(before + particles, ServerData.User.Money.ReadByKey(MoneyType.RareParticle).free);
             Assert.Equal(1, ServerData.User.Card.ReadByKey(venom).extra);
+
+            // A renewed card (Loki, two extra copies): the popup shows its rarity's exchange a
+            // copy, and the grind gives what it shows.
+            var loki = EnumImpl<CardName>.FromRawValue("LokiLaufeyson");
+            Call<ZenviRen.Protocol.TestingCard_SetLevel.Ret>((rpc, ok, fail) => rpc.TestingCard.SetLevelAsync(loki, 5, ok, fail));
+            Call<ZenviRen.Protocol.TestingCard_AddMany.Ret>((rpc, ok, fail) => rpc.TestingCard.AddManyAsync(new List<CardName> { loki }, 2, ok, fail));
+            new ModalModule.OpenSelectDecomposePopup { CardName = loki, Level = 5, CardCount = 2 }.Dispatch();
+            Wait(() => Shown<SelectDecomposePopup>() != null);
+            var renewed = 2 * ZenviRen.Data.DB.CardRarityDataRepository.Data[CardRarity.Rare].ParticleExchange;
+            var preview = Shown<SelectDecomposePopup>().GetComponentInChildren<RewardSlot_V2>();
+            Assert.Equal("+" + renewed, preview.transform.Find("CountText").GetComponent<UnityEngine.UI.Text>().text);
+            Click(Shown<SelectDecomposePopup>(), "Button_OK");
+            Wait(() => rewards.Count == 2);
+            Assert.Equal(new[] { ("RareParticle", renewed) }, rewards[1].RewardDataList.Select(x => (x.ProductName, x.Count)));
+            Assert.Equal(before + particles + renewed, ServerData.User.Money.ReadByKey(MoneyType.RareParticle).free);
         }
     }
 }
