@@ -29,6 +29,8 @@ namespace ZenviRen
         [Injection]
         CardRenewalModule cardRenewalModule;
         [Injection]
+        TutorialModule tutorialModule;
+        [Injection]
         RankingArenaModule rankingArenaModule;
         [Injection]
         MailModule mailModule;
@@ -42,8 +44,9 @@ namespace ZenviRen
             new ReddotMessage.InitIndicatorMessage().Dispatch();
             new AttendanceCheckModule.AutoRewardCall().Dispatch();
 
-            // The card renewal's notice, once a login, while the renewal is open.
-            if (!cardRenewalModule.IsNoticeShown && cardRenewalModule.IsValidTime(false))
+            // The card renewal's notice, once a login, while the renewal is open; as the
+            // attendance popup, it waits for the main menu's guide.
+            if (tutorialModule.AttendanceCheckEnabled && !cardRenewalModule.IsNoticeShown && cardRenewalModule.IsValidTime(false))
             {
                 cardRenewalModule.IsNoticeShown = true;
                 cardRenewalModule.OpenDecomposeNoticePopup();

@@ -12,8 +12,8 @@ namespace Program.Tests.Tutorial
 {
     /// <summary>
     /// Job 24: a new user's first main menu plays the tutorial's first guide, on the tutorial
-    /// canvas, before the attendance popup; the guide finished is kept on the server, so the next
-    /// run's main menu goes on without it.
+    /// canvas, before the attendance popup and the card renewal's notice; the guide finished is
+    /// kept on the server, so the next run's main menu goes on without it.
     /// </summary>
     public class TutorialTests : TestHost
     {
@@ -40,6 +40,7 @@ namespace Program.Tests.Tutorial
             Assert.True(Says("Text/Tutorial/MainMenuScene/Campaign"));
             Assert.Contains(campaign, GameObject.Find("UITutorialCanvas").GetComponentsInChildren<Button>());
             Assert.Null(Shown<AttendanceCheckPopup_new>());
+            Assert.Null(Shown<DecomposeNoticePopup>());
 
             // Its click opens the campaign and ends the guide; the world map's comes next.
             SwitchAndWait(() => campaign.onClick.Invoke(), MVStateModule.State.Worldmap);
@@ -47,9 +48,11 @@ namespace Program.Tests.Tutorial
             Assert.True(tutorial.IsPlaying);
             Assert.True(Says("Text/Tutorial/WorldmapScene/Stage"));
 
-            // The next run's main menu has no guide: the attendance popup opens.
+            // The next run's main menu has no guide: the attendance popup opens, and the card
+            // renewal's notice.
             Restart();
             Assert.False(GameSystem.FindModule<TutorialModule>().IsPlaying);
+            Wait(() => Shown<DecomposeNoticePopup>() != null);
             CloseAttendancePopup();
         }
     }
