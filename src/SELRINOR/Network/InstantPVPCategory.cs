@@ -1,4 +1,5 @@
 using System;
+using EvtaRel;
 using ZenviRen.Protocol;
 
 namespace SELRINOR.Network
@@ -22,6 +23,11 @@ namespace SELRINOR.Network
         public void ConfirmAsync(Action<InstantPVP_Confirm.Ret> callback, Action<LogicError> errorCallback)
         {
             Call("Confirm", new InstantPVP_Confirm.Arg(), callback, errorCallback);
+        }
+
+        public void FinishDuelAsync(DuelFinishRecord finishRecord, Action<InstantPVP_FinishDuel.Ret> callback, Action<LogicError> errorCallback)
+        {
+            Call("FinishDuel", new InstantPVP_FinishDuel.Arg(finishRecord), callback, errorCallback);
         }
     }
 }

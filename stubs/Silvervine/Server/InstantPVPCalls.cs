@@ -1,4 +1,4 @@
-// Stand-in for the game's server: random PVP matchmaking (category "InstantPVP").
+// Stand-in for the game's server: random PVP matchmaking and its finish (category "InstantPVP").
 using Newtonsoft.Json.Linq;
 
 namespace SilvervineServerEngine.InProcess
@@ -12,6 +12,7 @@ namespace SilvervineServerEngine.InProcess
             server.Handle("InstantPVP", "Wait", Wait);
             server.Handle("InstantPVP", "Cancel", Cancel);
             server.Handle("InstantPVP", "Confirm", Confirm);
+            server.Handle("InstantPVP", "FinishDuel", (session, arg) => PVPRooms.Finish(session, Queue));
         }
 
         /// <summary>
