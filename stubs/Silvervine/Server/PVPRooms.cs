@@ -59,7 +59,8 @@ namespace SilvervineServerEngine.InProcess
         /// Makes a room and deals its duel (RoomDuel.Deal) from the sides' decks (client
         /// DeckInfos); returns the duel as its clients take it up. In a duel between players the
         /// room plays each side whose user isn't connected, and that side is ready at once. Its
-        /// users are in a duel ("PVP", or the mode) until it ends.
+        /// users are in a duel ("PVP", or the mode) until it ends; a ranked or ranking arena duel
+        /// is their last arena play (lastPlayTime.arena).
         /// </summary>
         public static string Open(GameServer server, string mode, string duelType, ServerUser[] users, JObject[] decks, int[] levels, string[] aiModes)
         {
@@ -75,6 +76,12 @@ namespace SilvervineServerEngine.InProcess
                 {
                     Of(server)[users[side]] = room;
                     users[side].DuelKind = room.Duel.IsPvp ? "PVP" : mode;
+                    if (mode == "RankingPVP" || mode == "RankingArena")
+                    {
+                        var lastPlayTime = users[side].Document.Read("lastPlayTime", "") ?? new JObject();
+                        lastPlayTime["arena"] = ServerClock.Now.RawValue;
+                        users[side].Document.Write("lastPlayTime", "", lastPlayTime);
+                    }
                 }
             }
             return room.Duel.Serialize();

@@ -55,8 +55,9 @@ namespace SilvervineServerEngine.InProcess
         }
 
         /// <summary>
-        /// A win: a trophy more, and at the tier's trophy count the next tier with none; the last
-        /// tier keeps its trophies. A loss: a trophy less, never below none.
+        /// A win: a trophy more, and at the tier's trophy count the next tier with none, which
+        /// pays its promotion reward; the last tier keeps its trophies. A loss: a trophy less,
+        /// never below none.
         /// </summary>
         public static void Count(ServerUser user, bool win)
         {
@@ -75,9 +76,22 @@ namespace SilvervineServerEngine.InProcess
                 {
                     record["tier"] = PVPSeasons.PVPTiers[index + 1];
                     record["tierScore"] = 0;
+                    PayPromotion(user, PVPSeasons.PVPTiers[index + 1]);
                 }
             }
             user.Document.Write("seasonRecord", PVPSeasons.RankingPVP, record);
+        }
+
+        /// <summary>
+        /// The reward that the tier reached names (the client's tables:
+        /// PVPTierData.PromoteRewardName, its RewardData row) as a delivered
+        /// RANKING_PVP_PROMOTE_REWARD mail (args: the tier), which the rank result's
+        /// congratulations popup gives.
+        /// </summary>
+        private static void PayPromotion(ServerUser user, string tier)
+        {
+            var row = RoomDuel.DB("PVPTierDataRepository").Find(tier);
+            MailCalls.Send(user, "RANKING_PVP_PROMOTE_REWARD", new[] { tier }, PVPRooms.Reward((string)row.PromoteRewardName), true);
         }
 
         private static JObject ClearRecord(ServerSession session, JObject arg)

@@ -8,6 +8,7 @@ using SilvervineServerEngine.InProcess;
 using Xunit;
 using ZenviRen;
 using ZenviRen.UI;
+using ZenviRen.UI.Modal;
 using ZenviRen.UI.Rank;
 using ZenviRen.UI.RankingArena;
 
@@ -16,7 +17,8 @@ namespace Program.Tests.Arena
     /// <summary>
     /// Job 15: ranked play shows the user's tier and starts matchmaking; its match is played in the
     /// server's room to the rank result, which the room counts in both players' records; a win,
-    /// also by the rival's concession, pays the tier's win reward, which the result plays. At
+    /// also by the rival's concession, pays the tier's win reward, which the result plays, and a
+    /// promotion the reached tier's reward, which the result's congratulations popup gives. At
     /// the last tier it is the ranking arena, whose ranking the server computes from its players.
     /// </summary>
     public class RankedPlayTests : ArenaTestBase
@@ -97,6 +99,29 @@ namespace Program.Tests.Arena
             Wait(() => played.Count == 1);
             var slots = UnityEngine.GameObject.Find("MainUILayoutCanvas/PlayReward/Product").GetComponentsInChildren<RewardSlot_V2>();
             Assert.Equal(new[] { "Gold +100", "Exp +30" }, slots.Select(s => s.ProductName + " " + s.transform.Find("CountText").GetComponent<UnityEngine.UI.Text>().text));
+
+            // A trophy short of the next tier, the next conceded match promotes the user: the
+            // reached tier pays its promotion reward (RankPVPPromote_Silver), which the rank
+            // result's congratulations popup gives with its reward button.
+            Win(1);
+            gold = ServerData.User.Money.ReadByKey(MoneyType.Gold).free;
+            var rewards = Listen<ModalModule.OpenMailRewardCall>();
+            SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch(), MVStateModule.State.RankStandby);
+            SwitchAndWait(() => new RankStandByUI.StartDuel().Dispatch(), MVStateModule.State.Matching);
+            Wait(() => PVPQueues.IsInQueue(Server, User, "RankingPVP"));
+            Server.Call(rival, "RankingPVP", "Wait", new JObject { ["deckIndex"] = 0 });
+            SwitchAndWait(() => Server.Call(rival, "RankingPVP", "Confirm", new JObject()), MVStateModule.State.Duel);
+            RunUntil(() => Shown<EndTurnButton>() != null && Shown<EndTurnButton>().Interactable);
+            concede = new DuelActionGiveUpDuel(GameSystem.FindModule<DuelModule>().Duel.MyPlayerNo.GetOppositePlayerNo());
+            Server.Call(rival, "PVPRoom", "ExecuteAction", new JObject { ["actionName"] = concede.GetType().Name, ["actionData"] = Newtonsoft.Json.JsonConvert.SerializeObject(concede, EvtaRel.Duel.Duel.SerializerSettings) });
+            Wait(() => Shown<CongratulationsPopup>() != null, 900);
+            Assert.Equal("RankPVP_Silver", ServerData.User.SeasonRecord.ReadByKey("rankingPVP").tier);
+            Assert.Equal(gold + 100 + 300, ServerData.User.Money.ReadByKey(MoneyType.Gold).free);
+            Click(Shown<CongratulationsPopup>(), "Button_GetRewards");
+            Wait(() => rewards.Count == 1);
+            Assert.Equal(MailTemplate.RANKING_PVP_PROMOTE_REWARD, rewards[0].RewardKey);
+            Assert.Equal(new[] { ("Gold", 300), ("Gem", 10) }, rewards[0].RewardDataList.Select(x => (x.ProductName, x.Count)));
+            Wait(() => Shown<MailRewardPopup>() != null);
         }
 
         [Fact]
