@@ -69,7 +69,7 @@ public partial class MVStateModule
     /// modules (DuelFactory.CreateDuelModules for its type), the event cards' use guide and the end
     /// module, which take the others in, and the duel's debug menu (its button opens the options).
     /// Once they are in, the duel is made (or the one that came whole is set) and the entrance
-    /// starts it.
+    /// starts it, unless it came past its start.
     /// </summary>
     static partial void CreateDuelStateModules(MessageBase msg, List<IModule> modules, ref Action onEntered)
     {
@@ -122,7 +122,10 @@ public partial class MVStateModule
             else
                 DuelFactory.InitDuel(duelParameter, duelSceneParameter);
 
-            GameSystem.FindModule<DuelSceneMainModule>().ShowDuelStartPresentation(DuelFactory.StartDuel);
+            // A saved duel taken up past its start (DuelSnapshot.LoadJsonDuel) goes on where it
+            // stood: the entrance shows its hand and does not start it again.
+            GameSystem.FindModule<DuelSceneMainModule>().ShowDuelStartPresentation(duel != null && duel.Turn > 0
+                ? GameSystem.FindModule<ZenviRen.DuelModule>().InitializeDrawMyHand : (Action)DuelFactory.StartDuel);
         };
     }
 

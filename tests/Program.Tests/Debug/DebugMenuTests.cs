@@ -6,14 +6,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using ZenviRen;
-using Campaign = Program.Tests.Story.CampaignTests;
+using ZenviRen.DuelScene;
 
 namespace Program.Tests.Debug
 {
     /// <summary>
-    /// Job 30, the in-duel debug menu: a campaign stage's duel (debug usable) saved from the menu,
-    /// then loaded, opens the duel scene again on the duel as it was saved, and the click closes
-    /// the menu that it was made from.
+    /// Job 30, the in-duel debug menu: an AI practice duel (debug usable) saved from the menu past
+    /// its first turn, then loaded, opens the duel scene again on the duel as it was saved, not
+    /// started again, and the click closes the menu that it was made from.
     /// </summary>
     public class DebugMenuTests : TestHost
     {
@@ -25,21 +25,21 @@ namespace Program.Tests.Debug
         [Fact]
         public void LoadDuelTakesUpTheSavedDuel()
         {
-            Campaign.LayOutStageMapPrefab();
-            Campaign.LayOutDuelSceneBackground();
             CloseAttendancePopup();
-            SwitchAndWait(() => new MVStateModule.SwitchToWorldmap().Dispatch(), MVStateModule.State.Worldmap);
-            SwitchAndWait(() => new ZenviRen.Worldmap.StageInfoScrollItem.StartCampain { StageID = 100002 }.Dispatch(), MVStateModule.State.Duel);
+            // The AI practice's deck popup, once a deck is picked.
+            SwitchAndWait(() => DuelFactory.CreateDuel(JoinBattleLineModule.TUTORIAL_AI_PRACTICE_ID), MVStateModule.State.Duel);
             var duel = GameSystem.FindModule<DuelModule>().Duel;
-            Wait(() => Story.TrialTests.StageStartPopup() != null);
-            Click(Story.TrialTests.StageStartPopup(), "ConfirmButton");
             Wait(() => duel.Phase == Phase.MainPhase && duel.TurnSide == duel.MyPlayerNo, 3000);
+            ClickMenu("Turn End");
+            Wait(() => duel.Turn == 2 && duel.Phase == Phase.MainPhase && duel.TurnSide == duel.MyPlayerNo, 3000);
+            ClickMenu("Add Resource 10");
 
             ClickMenu("Save Duel(F2)");
             SwitchAndWait(() => ClickMenu("Load Duel(F3)"), MVStateModule.State.Duel);
             var loaded = GameSystem.FindModule<DuelModule>().Duel;
             Assert.NotSame(duel, loaded);
-            Assert.Equal(duel.Turn, loaded.Turn);
+            Assert.Equal(2, loaded.Turn);
+            Assert.Equal(duel.UserPlayer.ResourceCount, loaded.UserPlayer.ResourceCount);
             Assert.Equal(duel.OpponentPlayer.HP, loaded.OpponentPlayer.HP);
         }
     }
