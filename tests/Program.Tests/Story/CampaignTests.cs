@@ -68,7 +68,10 @@ namespace Program.Tests.Story
             bottom.transform.SetParent(ui.transform);
             var changeView = new GameObject("ChangeViewButton", typeof(RectTransform), typeof(Button));
             changeView.transform.SetParent(bottom.transform);
-            new GameObject("Text", typeof(RectTransform), typeof(Text)).transform.SetParent(changeView.transform);
+            // The button's label, in a font as an authored Text has one.
+            var label = new GameObject("Text", typeof(RectTransform), typeof(Text));
+            label.GetComponent<Text>().font = Resources.Load<Font>("Fonts/NotoSans-Medium");
+            label.transform.SetParent(changeView.transform);
         }
 
         /// <summary>
