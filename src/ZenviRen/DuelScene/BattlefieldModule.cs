@@ -196,18 +196,22 @@ namespace ZenviRen.DuelScene
 
         public void ShowLibraryAndUsedZone()
         {
-            myLibrary.SetActive(true);
-            opponentLibrary.SetActive(true);
-            myUsedZone.SetActive(true);
-            opponentUsedZone.SetActive(true);
+            SetLibraryAndUsedZoneAlpha(1f);
         }
 
+        /// <summary>
+        /// Only their look goes: the zones stay active, so a card sent to a hidden zone (a whole
+        /// campaign duel keeps them hidden) is still made there and settles.
+        /// </summary>
         public void HideLibraryAndUsedZone(bool direct)
         {
-            myLibrary.SetActive(false);
-            opponentLibrary.SetActive(false);
-            myUsedZone.SetActive(false);
-            opponentUsedZone.SetActive(false);
+            SetLibraryAndUsedZoneAlpha(0f);
+        }
+
+        void SetLibraryAndUsedZoneAlpha(float alpha)
+        {
+            foreach (Component zone in new Component[] { myLibrary, opponentLibrary, myUsedZone, opponentUsedZone })
+                zone.GetOrAddComponent<CanvasGroup>().alpha = alpha;
         }
 
         /// <summary>
