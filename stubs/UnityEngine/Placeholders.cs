@@ -137,6 +137,8 @@ namespace UnityEngine
             }
             if (made != null && type != asked)
                 s_Guessed.Add(made, null);
+            else if (made != null && go.m_IsAsset && !go.m_ForReference)
+                s_Prefabs.Add(made, null);
             if (s_Materializing == 0)
                 EngineCore.StartLate();
             return made;
@@ -145,16 +147,24 @@ namespace UnityEngine
         // The kinds guessed for an abstract type asked for (ConcreteKind), which the object may not hold.
         static readonly ConditionalWeakTable<Component, object> s_Guessed = new ConditionalWeakTable<Component, object>();
 
-        // A copy of a guessed kind is guessed too.
+        // The kinds made for a missing prefab itself (CreatePrefab), and their copies.
+        static readonly ConditionalWeakTable<Component, object> s_Prefabs = new ConditionalWeakTable<Component, object>();
+
+        // A copy of a guessed kind is guessed too; a copy of a prefab's kind is the prefab's kind.
         internal static void CopyGuess(Component original, Component copy)
         {
             if (s_Guessed.TryGetValue(original, out _))
                 s_Guessed.Add(copy, null);
+            if (s_Prefabs.TryGetValue(original, out _))
+                s_Prefabs.Add(copy, null);
         }
 
         // An object holds one kind of each of the game's abstract families (a popup, a shop item...),
         // as a prefab does: one holding a kind is not given another kind of that family, unless its
-        // kind was only guessed.
+        // kind was only guessed. A kind made for a missing prefab (the one its loader asked of it: a
+        // popup's) is the prefab's: neither it nor its copies are given another kind of any of the
+        // game's families it is in, abstract or not (a notice is no test menu, though both are only
+        // the game's UI parts).
         static bool HoldsOtherKind(GameObject go, Type type)
         {
             foreach (Component c in go.m_Components)
@@ -164,7 +174,7 @@ namespace UnityEngine
                 Type common = c.GetType();
                 while (!common.IsAssignableFrom(type))
                     common = common.BaseType;
-                if (!c.m_Destroyed && common.IsAbstract && common.Assembly != s_EngineAssembly)
+                if (!c.m_Destroyed && (common.IsAbstract || s_Prefabs.TryGetValue(c, out _)) && common.Assembly != s_EngineAssembly)
                     return true;
             }
             return false;

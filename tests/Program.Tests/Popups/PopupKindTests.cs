@@ -58,4 +58,24 @@ namespace Program.Tests.Popups
             Assert.Same(options, Shown<OptionPopup>());
         }
     }
+
+    /// <summary>
+    /// Job 30: the options' test menu button opens the test menu over another open popup (the
+    /// renewal's notice), with the debug features on.
+    /// </summary>
+    public class OptionsTestMenuTests : Daily.DailyTestBase
+    {
+        [Fact]
+        public void WithTheRenewalsNoticeOpenTheOptionsTestMenuOpens()
+        {
+            Wait(() => Shown<DecomposeNoticePopup>() != null);
+            var notice = Shown<DecomposeNoticePopup>();
+            GameSystem.Config.Load("FeatureMatrix=Dev");
+            AsClick(() => new ModalModule.OpenOptionMenu().Dispatch());
+            Wait(() => Shown<OptionPopup>() != null);
+            Click(Shown<OptionPopup>(), "Button_DevMenu");
+            Wait(() => Shown<TestMenuPopup>() != null);
+            Assert.NotSame(notice.gameObject, Shown<TestMenuPopup>().gameObject);
+        }
+    }
 }
