@@ -193,11 +193,11 @@ namespace ZenviRen.AssetBundle
         }
 
         /// <summary>
-        /// The additional bundles are there: every bundle is, in the simulator.
+        /// The additional bundles are there, all of the list's: every bundle is, in the simulator.
         /// </summary>
         public bool IsHQReady
         {
-            get { return IsSimulator || bundles.Values.Any(info => info.Level == BundleLevel.Additional); }
+            get { return IsSimulator || bundles.Values.Any(info => info.Level == BundleLevel.Additional) && !IsNeedDownloadAdditional(); }
         }
 
         public override void OnRegistered()

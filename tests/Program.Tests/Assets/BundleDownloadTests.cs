@@ -177,13 +177,24 @@ namespace Program.Tests.Assets
             Assert.True(button.gameObject.activeSelf);
             Assert.False(File.Exists(local));
 
+            // The server loses the second of the two: the download fails halfway, with the first
+            // (the served folder's other additional bundle, 5000 bytes) there.
+            File.Move(Path.Combine(served, "carddatahq/ironmantonystark@hq"), Path.Combine(served, "lost"));
+            button.onClick.Invoke();
+            RunUntil(() => Shown("DownloadConfirmWindow"));
+            Click("DownloadConfirmWindow/Confirm");
+            RunUntil(() => button.interactable, 600);
+            Assert.True(button.gameObject.activeSelf);
+            Assert.True(File.Exists(Path.Combine(AssetBundleModule.LocalBundlePath, "carddata/ironmantonystark@hq")));
+            Assert.False(AssetBundleManager.IsHQReady);
+
+            File.Move(Path.Combine(served, "lost"), Path.Combine(served, "carddatahq/ironmantonystark@hq"));
             button.onClick.Invoke();
             RunUntil(() => Shown("DownloadConfirmWindow"));
             Click("DownloadConfirmWindow/Confirm");
             RunUntil(() => !button.gameObject.activeSelf, 600);
             Assert.Equal(hq, File.ReadAllBytes(local));
-            // With the served folder's other additional bundle (5000 bytes).
-            Assert.Equal(hq.Length + 5000, progress[progress.Count - 1]);
+            Assert.Equal(hq.Length, progress[progress.Count - 1]);
             Assert.True(AssetBundleManager.IsHQReady);
         }
 
