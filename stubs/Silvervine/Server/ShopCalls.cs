@@ -282,7 +282,8 @@ namespace SilvervineServerEngine.InProcess
         /// <summary>
         /// {stamToken, productId, ...} -> {userPatch}: the store's proof of a purchase, checked
         /// with the store (NPA.NPBilling, once) before the item the store sold as that product (the
-        /// app's prefix joined to the item's toyProductId) is given, as a delivered SHOP_ITEM_PURCHASED mail. INVALID_RECEIPT for a proof the store
+        /// app's prefix joined to the item's toyProductId) is sent as a SHOP_ITEM_PURCHASED mail
+        /// that waits in the box, where the player takes it. INVALID_RECEIPT for a proof the store
         /// didn't give for it.
         /// </summary>
         private static JObject DeliverInAppPurchaseData(ServerSession session, JObject arg)
@@ -298,7 +299,7 @@ namespace SilvervineServerEngine.InProcess
             {
                 throw new LogicException("INVALID_RECEIPT");
             }
-            GiveAsMail(user, data, name, (JArray)item.Value["products"]);
+            MailCalls.Send(user, SHOP_ITEM_PURCHASED, new[] { name }, (JArray)item.Value["products"], false);
             return Patch(user);
         }
 

@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using ZenviRen;
+using ZenviRen.UI;
 using ZenviRen.UI.Shop;
 
 namespace Program.Tests.Shop
@@ -17,7 +18,7 @@ namespace Program.Tests.Shop
     /// own popup, ShopModule and the server (the money and the cards follow); the gems and the
     /// free box's time as the server checks them; and a gem pack sold for real money, which the
     /// store takes no payment for unless a test makes it, and which the server gives only for the
-    /// store's receipt.
+    /// store's receipt, as a mail that waits in the mailbox.
     /// </summary>
     public class ShopTests : TestHost
     {
@@ -161,7 +162,7 @@ namespace Program.Tests.Shop
             try
             {
                 BuyGemPack();
-                Wait(() => Money(MoneyType.Gem) == gems + 100);
+                Wait(() => Shown<MailBoxPopup>() != null);
             }
             finally
             {
@@ -170,7 +171,19 @@ namespace Program.Tests.Shop
             Assert.Single(receipts);
             // The gem group is drawn anew.
             Wait(() => refreshed.Contains(ShopType.GemRecharge));
-            Assert.Contains(ServerData.User.Mail.ReadAll(), mail => mail.template == "SHOP_ITEM_PURCHASED" && mail.args.Contains("Gem100"));
+
+            // The mailbox that opened lists the gems, which the player takes there, once.
+            Assert.Equal(gems, Money(MoneyType.Gem));
+            var box = new MailBoxUIMessage.GetMailDataList();
+            Assert.True(box.Query());
+            var mail = Assert.Single(box.MailDataList, x => ServerData.User.Mail.ReadByKey(x.ID).template == "SHOP_ITEM_PURCHASED");
+            Assert.Equal(("Gem", 100), (mail.FirstProductName, mail.FirstProductCount));
+            var updates = new List<MailBoxUIMessage.UpdateMailDataList>();
+            GameSystem.Dispatcher.RegisterHandler<MailBoxUIMessage.UpdateMailDataList>(m => updates.Add(m));
+            new MailBoxUIMessage.RequestMailReward { MailUIData = mail }.Dispatch();
+            Wait(() => updates.Count == 1);
+            Assert.Equal(gems + 100, Money(MoneyType.Gem));
+            Assert.DoesNotContain(updates[0].MailDataList, x => x.ID == mail.ID);
         }
     }
 }
