@@ -83,14 +83,7 @@ namespace Program.Tests.Arena
             // is settled in the rival's call, and the user's client gets its record at its finish;
             // it pays the tier's win reward (RankPVPWin_Bronze1), which the result screen plays.
             var gold = ServerData.User.Money.ReadByKey(MoneyType.Gold).free;
-            SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch(), MVStateModule.State.RankStandby);
-            SwitchAndWait(() => new RankStandByUI.StartDuel().Dispatch(), MVStateModule.State.Matching);
-            Wait(() => PVPQueues.IsInQueue(Server, User, "RankingPVP"));
-            Server.Call(rival, "RankingPVP", "Wait", new JObject { ["deckIndex"] = 0 });
-            SwitchAndWait(() => Server.Call(rival, "RankingPVP", "Confirm", new JObject()), MVStateModule.State.Duel);
-            RunUntil(() => Shown<EndTurnButton>() != null && Shown<EndTurnButton>().Interactable);
-            var concede = new DuelActionGiveUpDuel(GameSystem.FindModule<DuelModule>().Duel.MyPlayerNo.GetOppositePlayerNo());
-            Server.Call(rival, "PVPRoom", "ExecuteAction", new JObject { ["actionName"] = concede.GetType().Name, ["actionData"] = Newtonsoft.Json.JsonConvert.SerializeObject(concede, EvtaRel.Duel.Duel.SerializerSettings) });
+            MatchThatTheRivalConcedes();
             Wait(() => Entered.Count(x => x == MVStateModule.State.RankResult) == 2, 900);
             Assert.True(results[1].IsWin);
             Assert.Equal(1, ServerData.User.SeasonRecord.ReadByKey("rankingPVP").tierScore);
@@ -106,14 +99,7 @@ namespace Program.Tests.Arena
             Win(1);
             gold = ServerData.User.Money.ReadByKey(MoneyType.Gold).free;
             var rewards = Listen<ModalModule.OpenMailRewardCall>();
-            SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch(), MVStateModule.State.RankStandby);
-            SwitchAndWait(() => new RankStandByUI.StartDuel().Dispatch(), MVStateModule.State.Matching);
-            Wait(() => PVPQueues.IsInQueue(Server, User, "RankingPVP"));
-            Server.Call(rival, "RankingPVP", "Wait", new JObject { ["deckIndex"] = 0 });
-            SwitchAndWait(() => Server.Call(rival, "RankingPVP", "Confirm", new JObject()), MVStateModule.State.Duel);
-            RunUntil(() => Shown<EndTurnButton>() != null && Shown<EndTurnButton>().Interactable);
-            concede = new DuelActionGiveUpDuel(GameSystem.FindModule<DuelModule>().Duel.MyPlayerNo.GetOppositePlayerNo());
-            Server.Call(rival, "PVPRoom", "ExecuteAction", new JObject { ["actionName"] = concede.GetType().Name, ["actionData"] = Newtonsoft.Json.JsonConvert.SerializeObject(concede, EvtaRel.Duel.Duel.SerializerSettings) });
+            MatchThatTheRivalConcedes();
             Wait(() => Shown<CongratulationsPopup>() != null, 900);
             Assert.Equal("RankPVP_Silver", ServerData.User.SeasonRecord.ReadByKey("rankingPVP").tier);
             Assert.Equal(gold + 100 + 300, ServerData.User.Money.ReadByKey(MoneyType.Gold).free);
@@ -122,6 +108,18 @@ namespace Program.Tests.Arena
             Assert.Equal(MailTemplate.RANKING_PVP_PROMOTE_REWARD, rewards[0].RewardKey);
             Assert.Equal(new[] { ("Gold", 300), ("Gem", 10) }, rewards[0].RewardDataList.Select(x => (x.ProductName, x.Count)));
             Wait(() => Shown<MailRewardPopup>() != null);
+
+            void MatchThatTheRivalConcedes()
+            {
+                SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.RankStandby).Dispatch(), MVStateModule.State.RankStandby);
+                SwitchAndWait(() => new RankStandByUI.StartDuel().Dispatch(), MVStateModule.State.Matching);
+                Wait(() => PVPQueues.IsInQueue(Server, User, "RankingPVP"));
+                Server.Call(rival, "RankingPVP", "Wait", new JObject { ["deckIndex"] = 0 });
+                SwitchAndWait(() => Server.Call(rival, "RankingPVP", "Confirm", new JObject()), MVStateModule.State.Duel);
+                RunUntil(() => Shown<EndTurnButton>() != null && Shown<EndTurnButton>().Interactable);
+                var concede = new DuelActionGiveUpDuel(GameSystem.FindModule<DuelModule>().Duel.MyPlayerNo.GetOppositePlayerNo());
+                Server.Call(rival, "PVPRoom", "ExecuteAction", new JObject { ["actionName"] = concede.GetType().Name, ["actionData"] = Newtonsoft.Json.JsonConvert.SerializeObject(concede, EvtaRel.Duel.Duel.SerializerSettings) });
+            }
         }
 
         [Fact]
