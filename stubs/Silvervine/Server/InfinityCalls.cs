@@ -7,12 +7,6 @@ namespace SilvervineServerEngine.InProcess
     {
         private const string TicketMoneyType = "InfinityEntranceTicket";
 
-        /// <summary>
-        /// The gems that pay an entrance when the user holds no ticket: the purchase popup's price
-        /// (the client's CommonConstants InfinityEntranceTicketPrice).
-        /// </summary>
-        private const int TicketGemPrice = 1;
-
         public static void Register(GameServer server)
         {
             server.Handle("Story", "ResetInfinity", ResetInfinity);
@@ -36,7 +30,8 @@ namespace SilvervineServerEngine.InProcess
                 }
                 else
                 {
-                    ShopCalls.Pay(user, "Gem", TicketGemPrice);
+                    // The purchase popup's price, read from the client's tables.
+                    ShopCalls.Pay(user, "Gem", (int)RoomDuel.DB("CommonConstants")["InfinityEntranceTicketPrice"]);
                 }
             }
 

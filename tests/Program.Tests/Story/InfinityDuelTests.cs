@@ -44,6 +44,7 @@ namespace Program.Tests.Story
                 host.Wait(() => duelModule.Duel != duel && duelModule.Duel.StageID == 600002 && duelModule.Duel.Phase == Phase.MainPhase, 3000);
             }
         }
+
         [Fact]
         public void ASecondEntryTheSameDayIsBoughtWithGemsWithoutATicket()
         {
