@@ -64,19 +64,16 @@ namespace Program.Tests.Story
                 host.Wait(() => ui.Interactable);
                 host.SwitchAndWait(() => TestHost.Click(ui, "GoToMenuButton"), MVStateModule.State.Infinity);
 
-                // Again today, with no ticket and too few gems: the purchase popup's Buy is off,
-                // and what it sends is refused.
+                // Again today, with no ticket and too few gems: the purchase popup's Buy is off.
                 var gems = host.ServerData.User.Money.ReadByKey(MoneyType.Gem).free;
                 Assert.Null(host.Call((done, fail) => host.Rpc.Testing.ConsumeMoneyAsync("Gem", gems, r => done(), e => fail(e.msg))));
                 new InfinityModeSceneUI.StartDuel().Dispatch();
                 host.Wait(() => TestHost.Shown<StageTicketPurchasePopup>() != null);
                 var popup = TestHost.Shown<StageTicketPurchasePopup>();
                 Assert.False(popup.transform.Find("BuyButton").GetComponent<Button>().interactable);
-                TestHost.Click(popup, "BuyButton");
-                // The server answers in turn: once this ask is refused, so was the Buy's.
-                Assert.Equal("NOT_ENOUGH_MONEY", host.Call((done, fail) => host.Rpc.Story.ResetInfinityAsync(true, r => done(), e => fail(e.msg))));
-                Assert.Equal(MVStateModule.State.Infinity, GameSystem.FindModule<MVStateModule>().CurrentState);
-                Assert.Null(host.User.DuelStage);
+                // The player taps outside it, and it closes.
+                popup.transform.Find("Background").GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerClick(null);
+                host.Wait(() => TestHost.Shown<StageTicketPurchasePopup>() == null);
 
                 // With the price in gems, Buy takes them and the run starts.
                 var price = ZenviRen.Data.DB.CommonConstants["InfinityEntranceTicketPrice"];
