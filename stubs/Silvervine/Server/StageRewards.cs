@@ -12,7 +12,6 @@ namespace SilvervineServerEngine.InProcess
         public static string Json = @"{
             ""100001"": { ""first"": [ [ ""Money"", ""Gold"", 100 ], [ ""Exp"", ""Exp"", 50 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 50 ], [ ""Exp"", ""Exp"", 20 ] ] },
             ""100002"": { ""first"": [ [ ""Money"", ""Gold"", 150 ], [ ""Exp"", ""Exp"", 50 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 50 ], [ ""Exp"", ""Exp"", 20 ] ] },
-            ""100004"": { ""first"": [ [ ""Money"", ""Gold"", 150 ], [ ""Exp"", ""Exp"", 50 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 50 ], [ ""Exp"", ""Exp"", 20 ] ] },
             ""200001"": { ""first"": [ [ ""Money"", ""Gold"", 200 ], [ ""Exp"", ""Exp"", 100 ], [ ""Money"", ""InstantCompleteTicket"", 1 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 100 ], [ ""Exp"", ""Exp"", 50 ] ] },
             ""200002"": { ""first"": [ [ ""Money"", ""Gold"", 200 ], [ ""Exp"", ""Exp"", 100 ], [ ""Money"", ""InstantCompleteTicket"", 1 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 100 ], [ ""Exp"", ""Exp"", 50 ] ] },
             ""200003"": { ""first"": [ [ ""Money"", ""Gold"", 200 ], [ ""Exp"", ""Exp"", 100 ], [ ""Money"", ""InstantCompleteTicket"", 1 ] ], ""repeat"": [ [ ""Money"", ""Gold"", 100 ], [ ""Exp"", ""Exp"", 50 ] ] },

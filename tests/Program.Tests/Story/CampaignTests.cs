@@ -124,9 +124,12 @@ namespace Program.Tests.Story
 
             Assert.Null(host.User.DuelKind);
             Assert.Equal("100003", (string)host.User.Document.Read("story", "story")["lastPlayed"]);
-            // The comics stage, which has no duel to win, is cleared: the world map's next stage opens.
+            // The comics stage, which has no duel to win, is cleared. It is the campaign's last: the
+            // world map opens again on its page, with no stage left to clear.
             Assert.Equal(StageState.Cleared, DB.CampaignStageDataManager.GetStageDataByID(100003).ClearData.State);
-            Assert.Equal(StageState.ToClear, DB.CampaignStageDataManager.GetStageDataByID(100004).ClearData.State);
+            var map = TestHost.Shown<StageMap>();
+            Assert.Equal(1, map.Data.Page);
+            Assert.DoesNotContain(map.Data.Stages, x => x.ClearData.State == StageState.ToClear);
         }
 
         /// <summary>
