@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using DarkTonic.MasterAudio;
 using EvtaRel;
 using EvtaRel.Duel;
 using Melvezo;
@@ -23,7 +25,9 @@ namespace Program.Tests.Duel
         /// <summary>
         /// A campaign stage with no comics (job 8) starts its duel from the world map; the
         /// scenario's start popup starts it, and the win (the duel's debug menu) gives the stage's
-        /// first-win reward, which the result screen plays before it leads back to the map.
+        /// first-win reward, which the result screen plays before it leads back to the map. The
+        /// duel's sounds are found by their groups' names (job 27): a turn with the rival behind and
+        /// under its share of HP plays the winning playlist, and the result the victory's.
         /// </summary>
         [Fact]
         public void AWonStagesResultPlaysItsRewardsThenLeadsBackToTheWorldmap()
@@ -31,6 +35,13 @@ namespace Program.Tests.Duel
             Campaign.LayOutStageMapPrefab();
             Campaign.LayOutDuelSceneBackground();
             CloseAttendancePopup();
+            var missing = new List<string>();
+            Application.LogCallback log = (message, stack, type) =>
+            {
+                if (message.StartsWith("Cannot find"))
+                    missing.Add(message);
+            };
+            Application.logMessageReceived += log;
             bool played = false;
             GameSystem.Dispatcher.RegisterHandler<PlayRewardModule.ExitPlayReward>(m => played = true);
             SwitchAndWait(() => new MVStateModule.SwitchToWorldmap().Dispatch(), MVStateModule.State.Worldmap);
@@ -45,11 +56,20 @@ namespace Program.Tests.Duel
             Wait(() => Story.TrialTests.StageStartPopup() != null);
             Click(Story.TrialTests.StageStartPopup(), "ConfirmButton");
             Wait(() => duel.Phase == Phase.MainPhase && duel.TurnSide == duel.MyPlayerNo, 3000);
+            Assert.True(MasterAudio.SoundGroupExists("Bf_System_MyTurn"));
+
+            // The rival is behind and under its share of HP: the next turn plays the winning music.
+            duel.OpponentPlayer.SetHp(1);
+            duelModule.AddDuelAction(duel.CreateEndPhaseAction());
+            Wait(() => MasterAudio.OnlyPlaylistController.PlaylistName == "MyWinning", 3000);
 
             var gold = ServerData.User.Money.ReadByKey(MoneyType.Gold).free;
             SwitchAndWait(() => duelModule.AddDuelAction(new EvtaRel.Duel.Action.DuelActionForceDuelWinScript(duel.MyPlayerNo)), MVStateModule.State.DuelResult);
             Assert.Equal(gold + 150, ServerData.User.Money.ReadByKey(MoneyType.Gold).free);
             Assert.Equal(100002, Campaign.MaxFinished());
+            Application.logMessageReceived -= log;
+            Assert.Equal("DuelVictory", MasterAudio.OnlyPlaylistController.PlaylistName);
+            Assert.Empty(missing);
             var ui = GameObject.Find("Root/Canvas/ResultUI").GetComponent<DuelResultUI>();
             Assert.False(ui.Interactable);
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DarkTonic.MasterAudio;
-using EvtaRel;
-using EvtaRel.Duel.Action;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.Playables;
@@ -11,9 +9,7 @@ using Xunit;
 using ZenviRen;
 using ZenviRen.Presentation;
 using ZenviRen.Sound;
-using ZenviRen.Worldmap;
 using static Program.Tests.TestHost;
-using Campaign = Program.Tests.Story.CampaignTests;
 
 namespace Program.Tests.Sound
 {
@@ -101,42 +97,6 @@ namespace Program.Tests.Sound
                 Assert.False(MasterAudio.SoundGroupExists("UI_Btn_Hit"));
                 GameObject.Find("HomeMenuMap").GetComponent<ZenviRen.UI.HomeMenu.HomeMenuMap>().Button_Collection.onClick.Invoke();
                 Assert.True(MasterAudio.IsSoundGroupPlaying("UI_Btn_Hit"));
-            }
-        }
-
-        /// <summary>
-        /// A campaign stage's duel (job 8) plays its sounds by their groups' names: the player's
-        /// turn finds its group in the table and makes it, the won duel's result finds its
-        /// playlist, and no group or playlist of the duel is missing.
-        /// </summary>
-        [Fact]
-        public void ADuelsSoundsAreFoundInTheTable()
-        {
-            using (var host = new TestHost())
-            {
-                var missing = new List<string>();
-                Application.LogCallback log = (message, stack, type) =>
-                {
-                    if (message.StartsWith("Cannot find"))
-                        missing.Add(message);
-                };
-                Application.logMessageReceived += log;
-                Campaign.LayOutStageMapPrefab();
-                Campaign.LayOutDuelSceneBackground();
-                host.CloseAttendancePopup();
-                host.SwitchAndWait(() => new MVStateModule.SwitchToWorldmap().Dispatch(), MVStateModule.State.Worldmap);
-                host.SwitchAndWait(() => new StageInfoScrollItem.StartCampain { StageID = 100002 }.Dispatch(), MVStateModule.State.Duel);
-                var duel = GameSystem.FindModule<DuelModule>().Duel;
-                host.Wait(() => Story.TrialTests.StageStartPopup() != null);
-                Click(Story.TrialTests.StageStartPopup(), "ConfirmButton");
-                host.Wait(() => duel.Phase == Phase.MainPhase && duel.TurnSide == duel.MyPlayerNo, 3000);
-                Assert.True(MasterAudio.SoundGroupExists("Bf_System_MyTurn"));
-
-                // The won duel's result plays the victory's music.
-                host.SwitchAndWait(() => GameSystem.FindModule<DuelModule>().AddDuelAction(new DuelActionForceDuelWinScript(duel.MyPlayerNo)), MVStateModule.State.DuelResult);
-                Application.logMessageReceived -= log;
-                Assert.Equal("DuelVictory", MasterAudio.OnlyPlaylistController.PlaylistName);
-                Assert.Empty(missing);
             }
         }
 
