@@ -60,7 +60,8 @@ namespace SilvervineServerEngine.InProcess
         /// DeckInfos); returns the duel as its clients take it up. In a duel between players the
         /// room plays each side whose user isn't connected, and that side is ready at once. Its
         /// users are in a duel ("PVP", or the mode) until it ends; a ranked or ranking arena duel
-        /// is their last arena play (lastPlayTime.arena).
+        /// is their last arena play (lastPlayTime.arena), a lab arena duel their last lab arena
+        /// play (lastPlayTime.labArena).
         /// </summary>
         public static string Open(GameServer server, string mode, string duelType, ServerUser[] users, JObject[] decks, int[] levels, string[] aiModes)
         {
@@ -76,10 +77,10 @@ namespace SilvervineServerEngine.InProcess
                 {
                     Of(server)[users[side]] = room;
                     users[side].DuelKind = room.Duel.IsPvp ? "PVP" : mode;
-                    if (mode == "RankingPVP" || mode == "RankingArena")
+                    if (mode == "RankingPVP" || mode == "RankingArena" || mode == "LabArena")
                     {
                         var lastPlayTime = users[side].Document.Read("lastPlayTime", "") ?? new JObject();
-                        lastPlayTime["arena"] = ServerClock.Now.RawValue;
+                        lastPlayTime[mode == "LabArena" ? "labArena" : "arena"] = ServerClock.Now.RawValue;
                         users[side].Document.Write("lastPlayTime", "", lastPlayTime);
                     }
                 }

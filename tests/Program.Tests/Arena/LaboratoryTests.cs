@@ -90,6 +90,8 @@ namespace Program.Tests.Arena
             Assert.Equal(1, (int)record["lose"]);
             Assert.Equal(0, (int)record["tierScore"]);
             Wait(() => Entered.Contains(MVStateModule.State.LabArenaResult));
+            // The result looks the season's promotion mails up from the last lab arena play.
+            Assert.NotNull(ServerData.User.LastPlayTime.TryRead().labArena);
         }
 
         [Fact]

@@ -1,10 +1,15 @@
 using System.Linq;
+using System.Reflection;
 using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.Action;
 using Melvezo;
 using Newtonsoft.Json.Linq;
 using SilvervineServerEngine.InProcess;
+using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.Timeline;
+using UnityEngine.UI;
 using Xunit;
 using ZenviRen;
 using ZenviRen.UI;
@@ -18,8 +23,9 @@ namespace Program.Tests.Arena
     /// Job 15: ranked play shows the user's tier and starts matchmaking; its match is played in the
     /// server's room to the rank result, which the room counts in both players' records; a win,
     /// also by the rival's concession, pays the tier's win reward, which the result plays, and a
-    /// promotion the reached tier's reward, which the result's congratulations popup gives. At
-    /// the last tier it is the ranking arena, whose ranking the server computes from its players.
+    /// promotion the reached tier's reward, which the result's congratulations popup gives, also
+    /// into the last tier. At the last tier it is the ranking arena, whose ranking the server
+    /// computes from its players.
     /// </summary>
     public class RankedPlayTests : ArenaTestBase
     {
@@ -108,6 +114,26 @@ namespace Program.Tests.Arena
             Assert.Equal(MailTemplate.RANKING_PVP_PROMOTE_REWARD, rewards[0].RewardKey);
             Assert.Equal(new[] { ("Gold", 300), ("Gem", 10) }, rewards[0].RewardDataList.Select(x => (x.ProductName, x.Count)));
             Wait(() => Shown<MailRewardPopup>() != null);
+
+            // Two trophies on, the next conceded match promotes the user into the last tier, whose
+            // ranking arena tiers rank above the ranked ones: the result congratulates with the
+            // Master reward (RankPVPPromote_Master). The popup's prefab holds the medal's timeline
+            // of each tier group, its glow's material and its icon's sprite.
+            var popup = Resources.Load<GameObject>("Prefabs/UI/CongratulationsPopup").transform;
+            typeof(CongratulationsPopup).GetField("challengeTier", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(popup.GetComponent<CongratulationsPopup>(),
+                Enumerable.Range(0, 5).Select(_ => (PlayableAsset)ScriptableObject.CreateInstance<TimelineAsset>()).ToList());
+            popup.Find("MedalTypeGroup/Fx_MedalGlow").GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            popup.Find("MedalTypeGroup/Medal/Medal_V2/Icon").GetComponent<Image>().sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            Win(2);
+            MatchThatTheRivalConcedes();
+            // The matches' exp has ended the user's level: its popup comes first.
+            Wait(() => Shown<UserLevelUpPopup>() != null, 900);
+            Click(Shown<UserLevelUpPopup>(), "ConfirmButton");
+            Wait(() => Shown<CongratulationsPopup>() != null);
+            Assert.Equal("RankPVP_Master", ServerData.User.SeasonRecord.ReadByKey("rankingPVP").tier);
+            Click(Shown<CongratulationsPopup>(), "Button_GetRewards");
+            Wait(() => rewards.Count == 2);
+            Assert.Equal(new[] { ("Gold", 500), ("Gem", 20) }, rewards[1].RewardDataList.Select(x => (x.ProductName, x.Count)));
 
             void MatchThatTheRivalConcedes()
             {
