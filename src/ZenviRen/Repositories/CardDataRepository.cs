@@ -7,7 +7,8 @@ using IxmeZa;
 namespace ZenviRen.Repositories
 {
     /// <summary>
-    /// Every card row, keyed by card name. A name missing from the table gives null.
+    /// Every card row, keyed by card name. A name missing from the table gives null; an empty
+    /// name (a card view with no card yet) gives the default card's row.
     /// </summary>
     public partial class CardDataRepository : ICardFactory
     {
@@ -22,7 +23,7 @@ namespace ZenviRen.Repositories
         public CardData GetCardData(string name)
         {
             CardData cardData;
-            if (name != null && cardDataTable.TryGetValue(name, out cardData))
+            if (name != null && cardDataTable.TryGetValue(name == string.Empty ? DEFAULT_CARD_NAME : name, out cardData))
             {
                 return cardData;
             }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using EvtaRel;
 using EvtaRel.Duel;
 using EvtaRel.Duel.AI;
@@ -117,6 +119,7 @@ namespace Program.Tests.Duel
                 }.Dispatch();
 
                 int opponentWheel = -1;
+                var wheelCards = new Dictionary<PlayerNo, List<string>>();
                 DuelSceneEndModule.DuelEndMessage end;
                 // Both machines spin on either side's turn: the user presses the scene's slot
                 // machine button (a press sends MVUIDown) whenever it is shown.
@@ -124,7 +127,11 @@ namespace Program.Tests.Duel
                 {
                     var slotDuel = (SlotMachineDuel)d;
                     if (opponentWheel < 0)
+                    {
                         opponentWheel = slotDuel.GetCardWheel(PlayerNo.Player2).GetCardList().Count;
+                        foreach (var playerNo in EvtaRel.Duel.Duel.GetPlayerNoList())
+                            wheelCards[playerNo] = slotDuel.GetCardWheel(playerNo).GetCardList().Select(c => c.Name).ToList();
+                    }
                     if (!d.IsDuelEnd && d.Phase == Phase.SlotSpinningPhase && UnityEngine.Object.FindObjectOfType<SlotMachineButton>() != null)
                         GameSystem.Dispatch(new MVUIInputModule.MVUIDown(), "Front UI Layer/SlotMachineButton");
                 });
@@ -133,6 +140,14 @@ namespace Program.Tests.Duel
                 Assert.True(duel.GetPlayer(duel.Winner.GetOppositePlayerNo()).HP <= 0);
                 // Only the AI module stops Player2's machine: each stop recruits from its wheel.
                 Assert.True(((SlotMachineDuel)duel).GetCardWheel(PlayerNo.Player2).GetCardList().Count < opponentWheel);
+                // The scene's two wheels took their side's cards from SetCardWheelMessage.
+                var wheels = UnityEngine.Object.FindObjectsOfType(typeof(ZenviRen.DuelScene.CardWheel)).Cast<ZenviRen.DuelScene.CardWheel>().ToList();
+                Assert.Equal(2, wheels.Count);
+                foreach (var wheel in wheels)
+                {
+                    var side = wheel.name == "MyWheel" ? duel.MyPlayerNo : duel.MyPlayerNo.GetOppositePlayerNo();
+                    Assert.All(wheel.GetComponentsInChildren<CardWheelSlot>(), slot => Assert.Contains(slot.CardName, wheelCards[side]));
+                }
             }
         }
     }
