@@ -9,7 +9,7 @@ namespace ZenviRen.DuelScene
     {
         [SerializeField] int slotCount = 7;
         [SerializeField] float slotGap = 20f;
-        [SerializeField] float spinSpeed = 3000f;
+        [SerializeField] float spinSpeed = 250f;
         [SerializeField] bool isLeftSpin;
 
         PlayerNo playerNo;

@@ -65,6 +65,19 @@ namespace ZenviRen.DuelScene
             duration += PresentationDataRepository.Data.SlotMachineData.WheelShakeDuration;
         }
 
+        /// <summary>
+        /// The shots that follow (the picked cards leaving the wheels) wait until every wheel has
+        /// stopped at its card: each stop's callback ends one of the interrupts begun here.
+        /// </summary>
+        public override float Build()
+        {
+            foreach (var stop in messages.Select(pair => pair.Value).OfType<StopWheelAtMessage>())
+            {
+                Scheduler.BeginInterrupt();
+            }
+            return duration;
+        }
+
         private void AddStop(PlayerNo playerNo, List<SlotMachineSelectedCardInfo> infos)
         {
             if (infos.Count == 0)
@@ -72,7 +85,7 @@ namespace ZenviRen.DuelScene
                 return;
             }
 
-            messages.Add(duration, new StopWheelAtMessage { Player = playerNo, CardName = infos[0].CardName });
+            messages.Add(duration, new StopWheelAtMessage { Player = playerNo, CardName = infos[0].CardName, OnStopWheel = Scheduler.EndInterrupt });
             foreach (var info in infos)
             {
                 messages.Add(duration, new SelectCharacterFromCardWheelMessage { Player = playerNo, CardName = info.CardName, IsCenter = true });

@@ -8,6 +8,7 @@ using Melvezo;
 using Xunit;
 using ZenviRen;
 using ZenviRen.DuelScene;
+using ZenviRen.Presentation;
 
 namespace Program.Tests.Duel
 {
@@ -120,6 +121,17 @@ namespace Program.Tests.Duel
 
                 int opponentWheel = -1;
                 var wheelCards = new Dictionary<PlayerNo, List<string>>();
+                // Each pick leaves its wheel only once the wheel has stopped at it: the card at the
+                // wheel's centre and its end shake over.
+                var picks = new List<bool>();
+                GameSystem.Dispatcher.RegisterHandler<RemoveCharacterFromCardWheelMessage>(m =>
+                {
+                    var mine = m.Player == GameSystem.FindModule<DuelModule>().Duel.MyPlayerNo;
+                    var wheel = UnityEngine.Object.FindObjectsOfType(typeof(ZenviRen.DuelScene.CardWheel)).Cast<ZenviRen.DuelScene.CardWheel>().Single(w => (w.name == "MyWheel") == mine);
+                    var centre = wheel.transform.FindChildByName<UnityEngine.RectTransform>("CenterPivot").anchoredPosition.x;
+                    picks.Add(!DG.Tweening.DOTween.IsTweening(wheel.gameObject.FindChild<UnityEngine.RectTransform>("CardSlotPivot"))
+                        && wheel.GetComponentsInChildren<CardWheelSlot>().Any(s => s.CardName == m.CardName && Math.Abs(s.Rect.anchoredPosition.x - centre) < 0.1f));
+                }, priority: HandlerPriority.VeryEarly);
                 DuelSceneEndModule.DuelEndMessage end;
                 // Both machines spin on either side's turn: the user presses the scene's slot
                 // machine button (a press sends MVUIDown) whenever it is shown.
@@ -148,6 +160,8 @@ namespace Program.Tests.Duel
                     var side = wheel.name == "MyWheel" ? duel.MyPlayerNo : duel.MyPlayerNo.GetOppositePlayerNo();
                     Assert.All(wheel.GetComponentsInChildren<CardWheelSlot>(), slot => Assert.Contains(slot.CardName, wheelCards[side]));
                 }
+                Assert.NotEmpty(picks);
+                Assert.All(picks, Assert.True);
             }
         }
     }
