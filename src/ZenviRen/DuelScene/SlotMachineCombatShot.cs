@@ -58,23 +58,25 @@ namespace ZenviRen.DuelScene
     /// </summary>
     public class RecruitCharacterFromSlotMachineShot : PresentationShotBase
     {
+        readonly List<SlotMachineSelectedCardInfo> player1SelectedCardInfos;
+        readonly List<SlotMachineSelectedCardInfo> player2SelectedCardInfos;
+
         public RecruitCharacterFromSlotMachineShot(Duel duel, List<SlotMachineSelectedCardInfo> player1SelectedCardInfos, List<SlotMachineSelectedCardInfo> player2SelectedCardInfos)
         {
-            AddStop(PlayerNo.Player1, player1SelectedCardInfos);
-            AddStop(PlayerNo.Player2, player2SelectedCardInfos);
-            duration += PresentationDataRepository.Data.SlotMachineData.WheelShakeDuration;
+            this.player1SelectedCardInfos = player1SelectedCardInfos;
+            this.player2SelectedCardInfos = player2SelectedCardInfos;
         }
 
         /// <summary>
         /// The shots that follow (the picked cards leaving the wheels) wait until every wheel has
-        /// stopped at its card: each stop's callback ends one of the interrupts begun here.
+        /// stopped at its card: each stop begins an interrupt as the shot is built, which the stop's
+        /// callback ends.
         /// </summary>
         public override float Build()
         {
-            foreach (var stop in messages.Select(pair => pair.Value).OfType<StopWheelAtMessage>())
-            {
-                Scheduler.BeginInterrupt();
-            }
+            AddStop(PlayerNo.Player1, player1SelectedCardInfos);
+            AddStop(PlayerNo.Player2, player2SelectedCardInfos);
+            duration += PresentationDataRepository.Data.SlotMachineData.WheelShakeDuration;
             return duration;
         }
 
@@ -85,6 +87,7 @@ namespace ZenviRen.DuelScene
                 return;
             }
 
+            Scheduler.BeginInterrupt();
             messages.Add(duration, new StopWheelAtMessage { Player = playerNo, CardName = infos[0].CardName, OnStopWheel = Scheduler.EndInterrupt });
             foreach (var info in infos)
             {
