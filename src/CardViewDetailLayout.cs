@@ -264,8 +264,9 @@ public class CardViewDetailLayout : CardViewLayout
         // away.
         IsBackSide = false;
 
-        if (GameSystem.IsConfigOn("SetDetailCardEffect"))
+        if (GameSystem.IsConfigOn("SetDetailCardEffect") && effectSpawned == false)
         {
+            effectSpawned = true;
             SetEffect();
         }
 
@@ -296,6 +297,7 @@ public class CardViewDetailLayout : CardViewLayout
     }
 
     Material lastBgMaterial;
+    bool effectSpawned;
     [UnityHandler]
     void OnDespawn()
     {
