@@ -282,6 +282,7 @@ public partial class CardViewImageCache
         if (!System.IO.File.Exists(filePath))
         {
             Debug.LogErrorFormat("Fail load textures... name = {0}, card = {1}", Name, slot.Name);
+            slot.Texture = null;
             return null;
         }
 
