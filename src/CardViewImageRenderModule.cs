@@ -155,7 +155,7 @@ public partial class CardViewImageRenderModule : Melvezo.Module
 
 		// A current cache entry at the same or higher resolution is answered at once, without
 		// queuing.
-		if (cache.ExistImage(name, level, dataHash, dataTranslateHash, viewHash, size) && cache.IsHigherOrEqualResolutionTo(name, renderRes))
+		if (cache != null && cache.ExistImage(name, level, dataHash, dataTranslateHash, viewHash, size) && cache.IsHigherOrEqualResolutionTo(name, renderRes))
 		{
 			cache.GetImage(name, out req.Texture);
 			req.ReplyResult(true);
