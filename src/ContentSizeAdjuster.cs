@@ -132,10 +132,10 @@ public class ContentSizeAdjuster : UnityEngine.EventSystems.UIBehaviour, ILayout
 
     private float GetAdjustedSize(int axis, float min, float max)
     {
-        // A negative minimum counts as 0, and a maximum below the minimum is raised to it. With
+        // A negative minimum counts as 0, and a nonzero maximum below the minimum is raised to it. With
         // min 100 and max 50 the size is fixed at 100.
         min = Mathf.Max(0, min);
-        max = Mathf.Max(min, max);
+        max = Mathf.Approximately(max, 0f) ? 0f : Mathf.Max(min, max);
 
         var preferredSize = LayoutUtility.GetPreferredSize(rectTransform, axis);
 
