@@ -54,7 +54,7 @@ namespace EvtaRel.Data
 		{
 			foreach (var synergy in SynergyDataTable.Values)
 			{
-				if (synergy.CardNameList.Contains(characterName))
+				if (synergy.CardNameList != null && synergy.CardNameList.Contains(characterName))
 				{
 					return synergy;
 				}
