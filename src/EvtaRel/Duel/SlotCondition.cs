@@ -269,7 +269,7 @@ namespace EvtaRel.Duel
 
         public override object Clone()
         {
-            return new SlotShieldCondition(SourceId, ConditionId, Duration);
+            return new SlotShieldCondition(SourceId, ConditionId, Duration) { ElapsedTurn = ElapsedTurn };
         }
     }
 
@@ -326,6 +326,7 @@ namespace EvtaRel.Duel
         {
             HealOverTimeSlotCondition condition = new HealOverTimeSlotCondition(SourceId, ConditionId, Duration, Heal);
             condition.ProcessTurn = ProcessTurn;
+            condition.ElapsedTurn = ElapsedTurn;
             return condition;
         }
     }
