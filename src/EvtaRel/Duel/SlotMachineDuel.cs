@@ -87,10 +87,11 @@ namespace EvtaRel.Duel
 
         public override Phase GetNextPhase(Phase p)
         {
-            // SlotSpinningPhase leads to SlotActionCardPhase, then SlotMainPhase, then
-            // SlotBeginPhase. Every other phase maps to SlotMainPhase.
+            // SlotBeginPhase leads to SlotSpinningPhase, then SlotActionCardPhase, then
+            // SlotMainPhase, then SlotBeginPhase. Every other phase maps to SlotMainPhase.
             switch (p)
             {
+                case Phase.SlotBeginPhase: return Phase.SlotSpinningPhase;
                 case Phase.SlotSpinningPhase: return Phase.SlotActionCardPhase;
                 case Phase.SlotActionCardPhase: return Phase.SlotMainPhase;
                 case Phase.SlotMainPhase: return Phase.SlotBeginPhase;
