@@ -75,7 +75,7 @@ namespace EvtaRel
 
         public static bool IsCross(this SlotEnum thisSlot, SlotEnum otherSlot)
         {
-            return SlotEnumHelper.IsCrossNeighborSlotEnum(thisSlot, otherSlot);
+            return SlotEnumHelper.IsCrossSlotEnum(thisSlot, otherSlot);
         }
 
         public static bool IsNeighbor(this SlotEnum thisSlot, SlotEnum otherSlot)
