@@ -125,13 +125,14 @@ public static class GraphicRenderTextureHelper
 
 			// For Alpha8 textures the sample-add colour makes RGB white, so only alpha comes from
 			// the texture.
-			var texture = (Texture2D)graphic.mainTexture;
+			var texture = graphic.mainTexture;
+			var texture2D = texture as Texture2D;
 
 			mat.SetTexture("_MainTex", texture);
 			// override alpha
 			mat.SetColor(
 				"_TextureSampleAdd",
-				texture.format != TextureFormat.Alpha8
+				texture2D == null || texture2D.format != TextureFormat.Alpha8
 				? Color.clear
 				: new Color(1f, 1f, 1f, 0f)
 			);
