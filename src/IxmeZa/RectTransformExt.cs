@@ -90,6 +90,7 @@ namespace IxmeZa
 
 			Vector3 normal = Vector3.Cross(A, B).normalized;
 			float dist = (-Vector3.Dot(ray.origin, normal) + Vector3.Dot(v0, normal)) / Vector3.Dot(ray.direction, normal);
+			if (dist < 0.0f) return false;
 			Vector3 pointOnTriangle = ray.origin + dist * ray.direction;
 
 			Vector3 C = pointOnTriangle - v0;
