@@ -150,8 +150,8 @@ public partial class LeaderGetEndPresentation : MonoBehaviour
         leaderRearEffectLayer = gameObject.FindChild("RearEffectLayer");
 
         leaderSelectButton = (Button)gameObject.FindChildByName(typeof(Button), "LeaderSelectButton");
-        // The button stays disabled after a click and is enabled again only if the submit fails,
-        // so one click makes one submission.
+        // The button stays disabled after a click and is enabled again if the submit fails or on
+        // the next Setup, so one click makes one submission.
         leaderSelectButton.onClick.AddListener(() =>
         {
             leaderSelectButton.interactable = false;
@@ -204,6 +204,7 @@ public partial class LeaderGetEndPresentation : MonoBehaviour
         directorHelper.Reset();
 
         inputGo.SetActive(false);
+        leaderSelectButton.interactable = true;
 
         var leaderRectTransform = leaderAnchorGo.GetComponent<RectTransform>();
         // Setup calls Reset before AdjustScreenRatio, so the ratio offset starts from the default
