@@ -87,6 +87,7 @@ public class MaskedImage : ResizableImage, IMaterialModifier
     {
       imageScale = value;
       SetVerticesDirty();
+      SetMaterialDirty();
     }
   }
 
