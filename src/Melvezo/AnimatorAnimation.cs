@@ -946,7 +946,7 @@ namespace Melvezo
 
 		private void TransitToDelaying()
 		{
-			StopGraph();
+			StartGraph();
 			this.State = PlayState.Delaying;
 		}
 
