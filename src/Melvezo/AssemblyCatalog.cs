@@ -191,9 +191,10 @@ namespace Melvezo
 			Dictionary<string, Type> dict = prefixedTypes.GetOrDefault(prefix);
 			if (dict == null) { return null; }
 
-			// The key is the plain concatenation, so name is the part after the prefix: prefix
-			// "Ui" with name "Menu" looks up "UiMenu".
-			return dict.GetOrDefault<string, Type>(prefix + name);
+			// The short type name is the plain concatenation, so name is the part after the prefix:
+			// prefix "Ui" with name "Menu" looks up "UiMenu".
+			string typeName = prefix + name;
+			return dict.Values.FirstOrDefault(t => t.Name == typeName);
 		}
 		public T CreatePrefixed<T>(string prefix, string name) where T : class
 		{
@@ -212,8 +213,9 @@ namespace Melvezo
 			Dictionary<string, Type> dict = postfixedTypes.GetOrDefault(postfix);
 			if (dict == null) { return null; }
 
-			// The key is name followed by postfix, so "Menu" with "View" looks up "MenuView".
-			return dict.GetOrDefault<string, Type>(name + postfix);
+			// The short type name is name followed by postfix, so "Menu" with "View" looks up "MenuView".
+			string typeName = name + postfix;
+			return dict.Values.FirstOrDefault(t => t.Name == typeName);
 		}
 		public T CreatePostfixed<T>(string name, string postfix) where T : class
 		{
