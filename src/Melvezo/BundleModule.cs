@@ -291,8 +291,8 @@ namespace Melvezo
         }
 
         /// <summary>
-        /// This load is synchronous, and each call adds one reference. Each known direct dependency
-        /// gains a reference as well, through a recursive call if it is not loaded yet.
+        /// This load is synchronous, and each call adds one reference. Each known dependency, direct
+        /// or transitive, gains a reference as well, through a recursive call if it is not loaded yet.
         /// </summary>
         public bool SettleBundle(string bundleName)
         {
@@ -303,7 +303,7 @@ namespace Melvezo
                 return false;
             }
 
-            foreach (var dep in info.DirectDependencies)
+            foreach (var dep in info.Dependencies)
             {
                 var depInfo = bundleInfoes.GetOrDefault(dep);
                 if (depInfo != null)
@@ -317,6 +317,18 @@ namespace Melvezo
 
             if (info.Bundle == null)
                 info.Bundle = AssetBundle.LoadFromFile(info.Path);
+
+            if (info.Bundle == null)
+            {
+                Debug.LogError($"BundleModule.SettleBundle(): Load Failed: {bundleName}");
+                foreach (var dep in info.Dependencies)
+                {
+                    var depInfo = bundleInfoes.GetOrDefault(dep);
+                    if (depInfo != null && depInfo.Bundle != null)
+                        UnsettleBundle(depInfo);
+                }
+                return false;
+            }
 
             if (info.LoadedOnce == false)
             {
@@ -365,6 +377,16 @@ namespace Melvezo
             var path = UnityPath.PlatformCombine(BaseFullPath, PlatformString());
             var zipReq = AssetBundle.LoadFromFileAsync(path);
             yield return WaitFor.Async(zipReq);
+
+            if (zipReq.assetBundle == null)
+            {
+                IsInitialized = false;
+                new Initialized()
+                {
+                    Success = false
+                }.Dispatch();
+                yield break;
+            }
 
             // "AssetBundleManifest" is the fixed name Unity gives the manifest inside the index
             // bundle.
@@ -480,6 +502,19 @@ namespace Melvezo
             yield return WaitFor.Async(loadReq);
 
             info.Bundle = loadReq.assetBundle;
+
+            if (info.Bundle == null)
+            {
+                for (int j = 0; j < info.Dependencies.Count; j++)
+                {
+                    var loadedDepInfo = bundleInfoes.GetOrDefault(info.Dependencies[j]);
+                    UnsettleBundle(loadedDepInfo);
+                }
+
+                FinishSettleRequest(info);
+
+                yield break;
+            }
             
             if (info.LoadedOnce == false)
             {
@@ -572,7 +607,9 @@ namespace Melvezo
 
             if (info.Bundle != null)
             {
-                SceneManager.LoadScene(req.SceneName, req.Additive == false ? LoadSceneMode.Single : LoadSceneMode.Additive);
+                var sceneReq = SceneManager.LoadSceneAsync(req.SceneName, req.Additive == false ? LoadSceneMode.Single : LoadSceneMode.Additive);
+                if (sceneReq != null)
+                    yield return WaitFor.Async(sceneReq);
             }
 
             req.Success = info.Bundle != null;
@@ -610,7 +647,8 @@ namespace Melvezo
             if (info.Bundle != null)
             {
                 var go = info.Bundle.LoadAsset<GameObject>(req.PrefabName);
-                req.GameObject = UnityEngine.Object.Instantiate(go);
+                if (go != null)
+                    req.GameObject = UnityEngine.Object.Instantiate(go);
             }
             
             req.Reply();
@@ -809,7 +847,7 @@ namespace Melvezo
                 {
                     var dep = info.Dependencies[i];
                     var depInfo = bundleInfoes.GetOrDefault(dep);
-                    ReleaseBundle(depInfo);
+                    UnsettleBundle(depInfo);
                 }
                 return true;
             }
