@@ -80,7 +80,7 @@ namespace Melvezo {
 				this.RegisterHandler<T>(replyHandler, req, HandlerPriority.Default, DispatchKind.Reply, true);
 			var result = DoDispatch(null, req, filter, DispatchKind.Request);
 			if (!result.IsHandled && replyHandler != null)
-				this.UnregisterHandler<T>(replyHandler, req, HandlerPriority.Default);
+				this.UnregisterHandler<T>(replyHandler, req, HandlerPriority.Default, DispatchKind.Reply);
 			return result.IsHandled;
 		}
 
@@ -115,7 +115,7 @@ namespace Melvezo {
 		/// </summary>
 		public bool CancelReplyHandler<T>(T req, Action<T> replyHandler) where T : RequestBase {
 			var filter = req.ReplyAs ?? req;
-			return UnregisterHandler<T>(replyHandler, filter);
+			return UnregisterHandler<T>(replyHandler, filter, HandlerPriority.Default, DispatchKind.Reply);
 		}
 
 		public bool CancelReplyHandlers<T>(T req) where T : RequestBase {

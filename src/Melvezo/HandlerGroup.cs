@@ -107,8 +107,7 @@ namespace Melvezo
         }
 
         /// <summary>
-        /// Matches by target, method and filter. The kind and priority in desc are not compared,
-        /// because reply handlers are cancelled with the default descriptor.
+        /// Matches by target, method and filter. The kind and priority in desc are not compared.
         /// </summary>
         public bool Unregister(DelegateInfo dgInfo, object filter, HandlerDesc desc)
         {
