@@ -84,7 +84,7 @@ namespace Melvezo
 			}
 			set
 			{
-				FlagValue = (FlagValue & ~(Flag.TrackerIdMask)) | (Flag)(((uint)value & 0x1F) << 24); // 문맥에 따라서 값이 Id가 될 수도 있고 자동으로 할당된 Index가 될 수 있다.
+				FlagValue = (FlagValue & ~(Flag.TrackerIdMask)) | (Flag)(((uint)value & 0x0F) << 24); // 문맥에 따라서 값이 Id가 될 수도 있고 자동으로 할당된 Index가 될 수 있다.
 			}
 		}
 		public int FlagRequestId
