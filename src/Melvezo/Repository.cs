@@ -199,7 +199,8 @@ namespace Melvezo
                 for (int i = 0; i < objList.Objects.Count; ++i)
                 {
                     UnityObject obj = objList.Objects[i];
-                    AddName(obj);
+                    if (obj != null)
+                        AddName(obj);
                 }
             }
 
