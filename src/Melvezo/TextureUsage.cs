@@ -30,7 +30,7 @@ namespace Melvezo
                 Texture texture = textures[i];
                 
                 Item item = new Item();
-                item.Id = texture.GetNativeTexturePtr().ToInt32();
+                item.Id = unchecked((int)texture.GetNativeTexturePtr().ToInt64());
                 item.Name = texture.name;
                 item.Width = texture.width;
                 item.Height = texture.height;
