@@ -526,6 +526,8 @@ public class ReadableText : UIBehaviour, ILayoutSelfController, ILayoutControlle
             var word = splitedWords[wordIndex];
 
             int charIndex = 0;
+            // Breaks are applied after the scan so indices keep matching the generator's characters.
+            var breaks = new List<System.Tuple<int, int, string>>();
             for (int i = 0; i < textGenerator.characterCount; i++, charIndex++)
             {
                 // Advance to the next word once the current one is used up. The last word stays
@@ -567,11 +569,8 @@ public class ReadableText : UIBehaviour, ILayoutSelfController, ILayoutControlle
                         i--;
                         if (lineWidth >= maxWidth)
                         {
-                            slicedText = slicedText.Insert(i, "\n");
-                            if (IsBlank(slicedText[i - 1]))
-                            {
-                                slicedText = slicedText.Remove(i - 1, 1);
-                            }
+                            var isBlankBefore = IsBlank(slicedText[i - 1]);
+                            breaks.Add(System.Tuple.Create(isBlankBefore ? i - 1 : i, isBlankBefore ? 1 : 0, "\n"));
                             lineWidth = 0;
                         }
 
@@ -589,21 +588,23 @@ public class ReadableText : UIBehaviour, ILayoutSelfController, ILayoutControlle
                     // preceding blank.
                     if (isHyphen && isWordNow && isLastWord)
                     {
-                        slicedText = slicedText.Insert(i, "-\n");
+                        breaks.Add(System.Tuple.Create(i, 0, "-\n"));
                         // The character before the break moves to the new line together with the
                         // current one.
                         lineWidth = textGenerator.characters[i - 1].charWidth + textGenerator.characters[i].charWidth;
                     }
                     else
                     {
-                        slicedText = slicedText.Insert(i, "\n");
-                        if (IsBlank(slicedText[i - 1]))
-                        {
-                            slicedText = slicedText.Remove(i - 1, 1);
-                        }
+                        var isBlankBefore = IsBlank(slicedText[i - 1]);
+                        breaks.Add(System.Tuple.Create(isBlankBefore ? i - 1 : i, isBlankBefore ? 1 : 0, "\n"));
                         lineWidth = textGenerator.characters[i].charWidth;
                     }
                 }
+            }
+
+            for (var b = breaks.Count - 1; b >= 0; b--)
+            {
+                slicedText = slicedText.Remove(breaks[b].Item1, breaks[b].Item2).Insert(breaks[b].Item1, breaks[b].Item3);
             }
 
             return slicedText;
