@@ -222,6 +222,7 @@ public class RelativeLayout : UIBehaviour, ILayoutSelfController
 		Vector3 rightAnchorLocalPosition = CalculateLocalPoint(this.RightAnchorTarget, this.RightAnchorPoint);
 		Vector3 topAnchorLocalPosition = CalculateLocalPoint(this.TopAnchorTarget, this.TopAnchorPoint);
 		Vector3 bottomAnchorLocalPosition = CalculateLocalPoint(this.BottomAnchorTarget, this.BottomAnchorPoint);
+		Vector3 centerAnchorLocalPosition = CalculateLocalPoint(this.CenterAnchorTarget, this.CenterAnchorPoint);
 
 		if (this.LeftAnchorTarget)
 		{
@@ -282,6 +283,10 @@ public class RelativeLayout : UIBehaviour, ILayoutSelfController
 		{
 			offsetPosition.x = rightAnchorLocalPosition.x - rectTransformOffsetMax.x;
 		}
+		else if (this.CenterAnchorTarget)
+		{
+			offsetPosition.x = centerAnchorLocalPosition.x + this.CenterAnchorOffset.x / lossyScale.x - (rectTransformOffsetMin.x + size.x * 0.5f);
+		}
 
 		if (this.BottomAnchorTarget)
 		{
@@ -290,6 +295,10 @@ public class RelativeLayout : UIBehaviour, ILayoutSelfController
 		else if (this.TopAnchorTarget)
 		{
 			offsetPosition.y = topAnchorLocalPosition.y - rectTransformOffsetMax.y;
+		}
+		else if (this.CenterAnchorTarget)
+		{
+			offsetPosition.y = centerAnchorLocalPosition.y + this.CenterAnchorOffset.y / lossyScale.y - (rectTransformOffsetMin.y + size.y * 0.5f);
 		}
 
 		positionChanged = !offsetPosition.Approximately(Vector3.zero);
