@@ -23,6 +23,7 @@ namespace UnityEngine
         public float length { get { return m_Length; } }
         public float frameRate { get { return m_FrameRate; } set { m_FrameRate = value; } }
         public override bool isLooping { get { return m_Looping; } }
+        public AnimationEvent[] events { get { return m_Events.ToArray(); } }
 
         public void AddEvent(AnimationEvent evt)
         {

@@ -72,6 +72,12 @@ namespace ZenviRen.Animation
         {
             foreach (var clip in animator.runtimeAnimatorController.animationClips)
             {
+                // A shared clip already given its events by another instance is skipped.
+                if (System.Array.Exists(clip.events, e => e.functionName == "OnBegin"))
+                {
+                    continue;
+                }
+
                 // DontRequireReceiver stops Unity from logging an error when no receiver handles
                 // the event.
                 var begin = new AnimationEvent()
