@@ -63,11 +63,13 @@ namespace ZenviRen.AssetBundle
                 }
             }
             var control = WaitFor.Return<T>(loader);
+            yield return ChoreReturn.Control(control);
             // A null value here replaces the request with the same card's default-resolution
             // bundle.
             if (control.Value == null)
             {
                 control = WaitFor.Return<T>(LoadDefaultResolutionCardAssetAsync<T>(cardName, assetName, showErrorLog));
+                yield return ChoreReturn.Control(control);
             }
             // Still null, so it falls back to the card that CardDataRepository.GetDefaultCardName
             // gives for this card.
@@ -75,9 +77,9 @@ namespace ZenviRen.AssetBundle
             {
                 string defaultName = CardDataRepository.GetDefaultCardName(cardName);
                 control = WaitFor.Return<T>(LoadDefaultResolutionCardAssetAsync<T>(defaultName, assetName, showErrorLog));
+                yield return ChoreReturn.Control(control);
             }
-            // Only the last control chosen is yielded and run.
-            yield return ChoreReturn.Control(control);
+            // Each control is yielded and run before its value is read.
             yield return ChoreReturn.Return<T>(control.Value);
         }
 
