@@ -42,7 +42,8 @@ namespace ZenviRen.AssetBundle
                 // allAssets is read only after this wait completes.
                 yield return ChoreReturn.Control(WaitFor.Async(assetLoadRequest));
 
-                assetList = (T[])assetLoadRequest.allAssets;
+                UnityEngine.Object[] loadedAssets = assetLoadRequest.allAssets;
+                assetList = loadedAssets == null ? null : Array.ConvertAll(loadedAssets, asset => asset as T);
 
                 // An empty result is logged only when showErrorLog is true. The array is returned
                 // either way.
