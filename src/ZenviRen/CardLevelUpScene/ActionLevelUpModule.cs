@@ -236,6 +236,8 @@ namespace ZenviRen.CardLevelUpScene
             backgroundRoot = detailCard.FindChildByName<Transform>("BackGroup");
             // 500x800 ARGB32 with no depth buffer. Each run takes a new temporary texture into
             // backgroundRT.
+            if (backgroundRT != null)
+                RenderTexture.ReleaseTemporary(backgroundRT);
             backgroundRT = RenderTexture.GetTemporary(500, 800, 0, RenderTextureFormat.ARGB32);
             GraphicRenderTextureHelper.RenderGraphicNow(backgroundRT, (RectTransform)backgroundRoot);
 
