@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using ZenviRen.DuelScene;
 using Melvezo;
 using DG.Tweening;
@@ -14,6 +15,8 @@ namespace ZenviRen.CommonTools
     /// </summary>
     public static class EffectTool
     {
+        private static readonly Dictionary<GameObject, object> PendingDelayed = new Dictionary<GameObject, object>();
+
         // 이펙트 재생의 중심
         private static GameObject PlayInternal(
             Func<GameObject> spawnFromPoolFunc,
@@ -46,9 +49,14 @@ namespace ZenviRen.CommonTools
                 // caller gets an inactive object and initAction and sounds wait until the delay
                 // elapses.
                 effectObject.SetActive(false);
+                object delayToken = new object();
+                PendingDelayed[effectObject] = delayToken;
                 
                 DOVirtualEx.DelayedCallFix(delay, () =>
                 {
+                    if (!PendingDelayed.TryGetValue(effectObject, out object current) || current != delayToken)
+                        return;
+                    PendingDelayed.Remove(effectObject);
                     effectObject.SetActive(true);
                     initAction?.Invoke(effectObject);
 
@@ -84,6 +92,7 @@ namespace ZenviRen.CommonTools
         public static void Destroy(GameObject effectObj)
         {
             Holder.Remove(effectObj.GetComponent<EffectController>());
+            PendingDelayed.Remove(effectObj);
             
             Sound.SoundTag soundTag = effectObj.GetComponent<Sound.SoundTag>();
             if (soundTag != null)
