@@ -758,8 +758,12 @@ namespace ZenviRen.Cutscene
 		{
 			yield return WaitFor.FixedUpdate();
 
-			baseOfOperationGroupHeight = baseOfOperationGroup.GetComponent<RectTransform>().sizeDelta.y;
-			powersGroupHeight = powersGroup.GetComponent<RectTransform>().sizeDelta.y;
+			baseOfOperationGroupHeight = LocalizationDataRepository.Contains(cardData.siteKey)
+				? baseOfOperationGroup.GetComponent<RectTransform>().sizeDelta.y
+				: 0f;
+			powersGroupHeight = LocalizationDataRepository.Contains(cardData.powersKey)
+				? powersGroup.GetComponent<RectTransform>().sizeDelta.y
+				: 0f;
 		}
 
 		/// <summary>
