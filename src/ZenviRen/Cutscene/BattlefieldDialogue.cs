@@ -212,7 +212,7 @@ namespace ZenviRen.Cutscene
             if (key == "OpponentLifeGauge")
             {
                 Vector3 worldPosition = duelScene.OpponentPlayerHUD.GetLifeGaugeCenterPosition();
-                return parentCanvas.GetCanvasPosition(worldPosition);
+                return this.transform.InverseTransformPoint(worldPosition);
             }
 
             // 나머지 슬롯과 캐릭터.
