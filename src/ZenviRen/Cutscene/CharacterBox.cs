@@ -608,7 +608,7 @@ namespace ZenviRen.Cutscene
             command.CardName = Name;
             command.IsRelativeCardPopup = true;
             command.OnCloseAction = () => {
-                if (cutsceneController != null && cutsceneController.AutoContinueTimer != null)
+                if (cutsceneController != null)
                 {
                     if (cutsceneController.AutoContinueTimer != null)
                     {
