@@ -14,8 +14,8 @@ namespace ZenviRen.Cutscene
         public static Vector2 [] pivots = {
             new Vector2(0,1),
             new Vector2(1,1),
-            new Vector2(0,1),
-            new Vector2(1,1)
+            new Vector2(0,0),
+            new Vector2(1,0)
             };
     }
 }
