@@ -579,6 +579,8 @@ namespace ZenviRen.Cutscene
             // instead of playing that page.
             System.Action PlayStartDelgate = () =>
             {
+                if (fsm.CurrentState == ComicsPageState.None)
+                    return;
                 ToNextPage();
                 if (IsLastPageNow())
                 {
@@ -767,6 +769,7 @@ namespace ZenviRen.Cutscene
                         if(fsm.CurrentState == ComicsPageState.Transiting)
                         {
                             onEndComics();
+                            fsm.SwitchTo(ComicsPageState.None);
                         }
                         else
                         {
