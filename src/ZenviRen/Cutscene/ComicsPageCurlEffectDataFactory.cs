@@ -49,7 +49,7 @@ namespace ZenviRen.Cutscene
                 DG.Tweening.Core.TweenerCore<float, float, DG.Tweening.Plugins.Options.FloatOptions> tweener = DOTween.To(() => easedProgress, v => easedProgress = v, 1.0f, data.Duration).SetEase(pageCurlEaseType);
                 // Starts the eased tween at the position given by CurrentProgress and keeps it
                 // playing, so a page released mid-drag continues instead of restarting.
-                tweener.Goto(data.CurrentProgress, true);
+                tweener.Goto(data.CurrentProgress * data.Duration, true);
 
                 // A negative near plane keeps curled vertices that move in z from being clipped.
                 // Nothing changes when there is no main camera.
