@@ -1070,9 +1070,11 @@ namespace ZenviRen.Cutscene
             if (beginIndex < endIndex && beginIndex > 0)
             {
                 string option = speech.Substring(beginIndex, endIndex - beginIndex);
-                var tokens = option.Split(PUNCTUATION_MARKS, StringSplitOptions.RemoveEmptyEntries);
+                var tokens = Regex.Split(option, @"[，．？！、。・,?!]|\.(?!\d)|(?<!\d)\.");
                 foreach (var token in tokens)
                 {
+                    if (token.Length == 0)
+                        continue;
                     // Tokens apply in order: a number sets the hold time, and anything else resets
                     // it to 2 and sets the type.
                     bool parsed = float.TryParse(token, out holdDuration);
