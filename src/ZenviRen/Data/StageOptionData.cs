@@ -9,7 +9,9 @@ namespace ZenviRen.Data
     [JsonObject(MemberSerialization.OptOut)]
     public class StageOptionData
     {
+        [JsonProperty]
         public readonly bool My;
+        [JsonProperty]
         public readonly bool Opponent;
     }
 }
