@@ -145,7 +145,7 @@ namespace ZenviRen.DebugMenu
 
             for (int i = 0; i < EvtaRel.Duel.Battlefield.Size; i++)
             {
-                if( originCounts[i] != dropdowns[i].value )
+                if( dropdowns[i].interactable && originCounts[i] != dropdowns[i].value )
                 {
                     int count = dropdowns[i].value;
                     duelModule.AddDuelAction( new ChangeCosmicCubeScript( duel.MyPlayerNo, (EvtaRel.SlotEnum)i, count ) );
