@@ -108,6 +108,7 @@ namespace ZenviRen.DebugMenu
             if (step < 2)
             {
                 UnityEngine.Debug.Log("올라가려면 2층 이상으로 이동해야 합니다.");
+                return;
             }
 
             var DuelSceneModule = GameSystem.FindModule<DuelSceneMainModule>();
