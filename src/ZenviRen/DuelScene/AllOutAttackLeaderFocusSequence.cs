@@ -270,8 +270,9 @@ namespace ZenviRen.DuelScene
             // The list is always created, even when effects are skipped, so DestroySelf and the
             // delayed fade always have a list.
             effectGameObjects = new List<GameObject>();
-            // Effects appear only for a leader found in the repository whose skill is usable.
-            if (this.leaderData == null || this.leaderData.LeaderSkillUsable == false)
+            // Effects appear only for a leader found in the repository whose skill is usable and
+            // whose card has leader presentation data.
+            if (this.leaderData == null || this.leaderData.LeaderSkillUsable == false || this.leaderPresentationData == null)
                 return;
 
             this.SpawnEffectPrefabs();
