@@ -232,6 +232,10 @@ namespace ZenviRen.DuelScene
             // Tweens must be killed before the children are cleared, or they would keep running on
             // destroyed objects.
             KillTweenOfBGImages();
+            foreach (Transform t in this.layerBackContainer.GetComponentsInChildren<Transform>())
+            {
+                t.DOKill();
+            }
             this.layerContainer.ClearChildren();
             this.layerBackContainer.ClearChildren();
         }
@@ -403,7 +407,7 @@ namespace ZenviRen.DuelScene
 
 
             // Legacy background presentation system
-            if (data.PresentationType == PresentationType.Static)
+            if (data.UseLegacyPresentation)
             {
                 ChangeBackgroundInternalLegacy(data, enableMotion);
                 return;
@@ -505,8 +509,7 @@ namespace ZenviRen.DuelScene
                 this.layerContainerObj.SetActive(true);
                 this.layerBackContainerObj.SetActive(true);
 
-                this.layerContainer.ClearChildren();
-                this.layerBackContainer.ClearChildren();
+                ClearExistBGImageObject();
 
                 // The back copy of Elements[0] starts at that element's target scale, under the
                 // front layers.
@@ -527,6 +530,7 @@ namespace ZenviRen.DuelScene
                 bgRT.localPosition = this.image1.rectTransform.localPosition;
 
                 Sequence seq = DOTween.Sequence();
+                ActiveTweenPool.Instance.Add(this.layerContainer.GetHashCode(), seq);
 
                 for (int i = 0; i < data.Elements.Count; i++)
                 {
