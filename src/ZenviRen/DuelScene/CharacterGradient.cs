@@ -65,7 +65,7 @@ namespace ZenviRen.DuelScene
                 return;
 
             // Removing the only entry fades the gradient out completely.
-            if (gradientList.Count == 1)
+            if (gradientList.Count == 1 && (gradientType is null || CurrentGradientType == gradientType))
             {
                 ClearGradient();
             }
