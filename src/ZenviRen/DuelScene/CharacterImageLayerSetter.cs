@@ -230,6 +230,9 @@ namespace ZenviRen.DuelScene {
         /// Reads Fx[fxNumber - 1], so the view data must hold at least FxCount entries.
         /// </summary>
         private void SetFxLocalScale(string characterName,UnityEngine.UI.Image fxImageComponent,AssetBundle.CardDataImageResolution fxImageResolution,int fxNumber) {
+            if (CharacterImageComponent.sprite == null) {
+                return;
+            }
             // Texture sizes are divided by each resolution's scale so both images are compared in
             // the same units. For example, a 2048x2048 character at scale 2 and a 1024x512 effect
             // at scale 1 give a ratio of (1, 0.5).
