@@ -202,11 +202,11 @@ namespace ZenviRen.DuelScene
 
             if (multiplier > baseRatio)
             {
-                cameraComponent.fieldOfView =  multiplier / baseRatio * _fov;
+                CameraComponent.fieldOfView =  multiplier / baseRatio * _fov;
                 return;
             }
 
-            cameraComponent.fieldOfView = _fov;
+            CameraComponent.fieldOfView = _fov;
         }
 
         /// <summary>
