@@ -33,9 +33,10 @@ namespace ZenviRen.DuelScene
 
         private void OnEnable()
         {
-            // Multipliers scale the current values, not the snapshot. Only the config-change
-            // handler rolls back first, so each re-enable scales again. Example: a rate of 20 at
-            // 0.5 becomes 10, then 5.
+            // Multipliers scale the current values, not the snapshot, so emissions roll back
+            // first and each re-enable scales from the original values. Example: a rate of 20 at
+            // 0.5 becomes 10 every time.
+            RollBackEmissions();
             Process(ForceUseParticleMinimum);
         }
 
