@@ -84,7 +84,7 @@ namespace ZenviRen.DuelScene
 			}
 			else if (displayCount > libraryCount)
 			{
-				this.AddLibraryCards(displayCount - libraryCount);
+				this.AddLibraryCards(displayCount);
 			}
 		}
 
