@@ -640,12 +640,12 @@ namespace ZenviRen.DuelScene
 
         private void Discard(HandCardBehaviour target)
         {
-            // Card swaps are blocked while this flag is set. It is cleared only when the copy
-            // reaches the library.
+            // Card swaps are blocked while this flag is set. It is cleared when the copy reaches
+            // the library, or when there is no library card to copy.
             isDiscardingSomething = true;
 
             Library lib = GameSystem.FindModule<BattlefieldModule>().MyLibrary;
-            Transform libraryCard = lib.GetBottomTransform();
+            Transform libraryCard = lib.GetLibraryCount() > 0 ? lib.GetBottomTransform() : null;
 
             PlayerHandPresentationData handData = DB.PresentationDataRepository.Data.PlayerHand;
 
@@ -678,6 +678,9 @@ namespace ZenviRen.DuelScene
             {
                 if (libraryCard == null)
                 {
+                    isDiscardingSomething = false;
+                    cardPool.DespawnCard(target.CardView.gameObject.name, target.CardView);
+                    GameObject.Destroy(target.gameObject);
                     return;
                 }
 
