@@ -439,7 +439,7 @@ namespace ZenviRen.DuelScene {
 					      false,
 					      !IsObserveMode,
 					      cardData.IsAbleToReplace && !HasFlag(DuelFlag.DisableCardReplace) && !IsObserveMode && !HasFlag(PlayerFlag.CantNotDiscard),
-					      msg.GameObject.transform.TransformPoint(msg.GameObject.transform.position));
+					      msg.GameObject.transform.position);
 
 				    card.SetDetail();
 			  }
