@@ -76,7 +76,7 @@ namespace ZenviRen.DuelScene
 
             var pieceTween = DOTweenEx.ToFloat(0, 1, duration, (t) => { action(t); });
             pieceTween.SetEase(ease["PieceEase"]);
-            pieceTween.OnComplete(Despawn);
+            pieceTween.OnComplete(() => { onArrive?.Invoke(); Despawn(); });
         }
 
         /// <summary>
