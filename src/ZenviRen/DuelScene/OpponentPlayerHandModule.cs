@@ -538,6 +538,7 @@ namespace ZenviRen.DuelScene
 
             var instance = cardDictionary[cardId];
             cardDictionary.Remove(cardId);
+            instance.transform.SetParent(null);
             GameObject.Destroy(instance.gameObject);
             MakePositionTween();
         }
@@ -1065,7 +1066,7 @@ namespace ZenviRen.DuelScene
             foreach (Transform tr in transform)
             {
                 var hce = tr.GetComponent<SELRINOR.UI.HandCardElement>();
-                if (hce.GetCardID() == cardID)
+                if (hce != null && hce.GetCardID() == cardID)
                 {
                     return hce;
                 }
