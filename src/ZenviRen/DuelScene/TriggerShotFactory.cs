@@ -217,7 +217,7 @@ namespace ZenviRen.DuelScene
         {
             // Low quality always uses LowQualityDefault with null trigger data, so that routine
             // must not depend on Trigger.
-            shots.Add(this.CreateTriggerShot(te, duel, this.lowQualityDefault, null));
+            shots.AddIfNotNull(this.CreateTriggerShot(te, duel, this.lowQualityDefault, null));
 
             // InnerExecutions
             shots.AddRange(this.RequestPresentationShots(te.Executions, duel));
@@ -456,7 +456,7 @@ namespace ZenviRen.DuelScene
             // This runs inside CreateTriggerShot, before the caller requests the inner execution
             // shots. Removing it here keeps the battle log execution from being presented again on
             // its own.
-            execution.Executions.Remove(execShowBattleLog);
+            execution.Executions.RemoveAll(e => e is ShowTriggerBattleLogByIndex);
         }
 
         private void AppendTriggerShotEndMessage(PresentationShotBase shot)
