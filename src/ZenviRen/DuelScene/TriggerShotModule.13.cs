@@ -725,10 +725,12 @@ namespace ZenviRen.DuelScene
 
             DelayedCall(timing["ShakeStartTime"], () =>
             {
-                // Unlike the fire loop, this loop does not check for empty slots.
+                // Like the fire loop, this loop skips empty slots.
                 foreach (var to in msg.Targets)
                 {
                     var character = to.Character;
+                    if (character == null)
+                        continue;
 
                     character.FigureImageTransform.DOShakePosition(timing["ShakeDuration"],
                         timing["ShakeStrength"],
