@@ -114,7 +114,7 @@ namespace ZenviRen.DuelScene
 							.SetEase(easing["DisappearEasing"])
 							.SetRelative();
 						defenderMove.OnComplete(
-							() => { character.transform.position = new Vector3(0f, 10f, 0f); });
+							() => { target.Character.transform.position = new Vector3(0f, 10f, 0f); });
 					}
 				});
 			}
