@@ -23,8 +23,8 @@ namespace ZenviRen.DuelScene
 
             var shootPivot = this.GetPivotPositionAt(msg.From, prefab["Muzzle"]);
 
-            var leftPos = msg.Leader.transform.TransformPoint(msg.Leader.transform.position + Vector3.left * 1.0f);
-            var rightPos = msg.Leader.transform.TransformPoint(msg.Leader.transform.position + Vector3.right * 1.0f);
+            var leftPos = msg.Leader.transform.TransformPoint(Vector3.left * 1.0f);
+            var rightPos = msg.Leader.transform.TransformPoint(Vector3.right * 1.0f);
 
             Action<Vector3, Vector3> a_ApplyBar = (from, to) =>
             {
