@@ -200,6 +200,7 @@ namespace ZenviRen.DuelScene
 
             CallAfter(1.8f, () =>
             {
+                if (msg.From == null) return;
                 FireResourceToBoard(
                 msg.SetPlayerResourceCount,
                 msg.From.PlayerNo,
@@ -613,7 +614,7 @@ namespace ZenviRen.DuelScene
 
                 var effectGo = EffectPrefabPool.Spawn("Prefabs/FX/Fx_Duel_Meteorite", Root);
                 effectGo.transform.position = fromPos;
-                effectGo.transform.LookAt(fromPos);
+                effectGo.transform.LookAt(toPos);
 
                 var controller = effectGo.GetComponent<ProjectileController>();
 
