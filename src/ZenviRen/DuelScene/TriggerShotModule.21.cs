@@ -205,10 +205,9 @@ namespace ZenviRen.DuelScene {
                 IxmeZa.DOTweenEx.AppendCallbackFix(seq, () => {
                     GameObject eff = this.PlayPrefab(slot, prefab["Box"]);
 
-                    Vector3 originPos = eff.transform.position + offset;
-                    // The box ends 10 units above its spawn point, but its start height is forced
-                    // to world Y 10 first. A box spawned at Y 0.2 therefore drops from Y 10 to Y
-                    // 10.2.
+                    Vector3 originPos = eff.transform.position;
+                    // The box ends at its spawn point, but its start height is forced to world Y
+                    // 10 first. A box spawned at Y 0.2 therefore drops from Y 10 to Y 0.2.
                     eff.transform.position = originPos;
                     helperList.AddIfNotNull(eff.GetComponent<Presentation.PlayableDirectorHelper>());
                     eff.transform.position = eff.transform.position.OverrideY(10f);
@@ -566,10 +565,10 @@ namespace ZenviRen.DuelScene {
                 }
             }
             
-            // Both fades start on the same image at once. The scanline material is assigned only
-            // when the fade to full opacity completes.
+            // The fade to full opacity starts when the fade to zero ends. The scanline material is
+            // assigned only when the fade to full opacity completes.
             fromImage.DOFade(0f, timing["ToZeroDuration"]).SetEase(Ease.Linear);
-            fromImage.DOFade(1f, timing["ToOneDuration"]).SetEase(Ease.Linear).OnComplete(() => {
+            fromImage.DOFade(1f, timing["ToOneDuration"]).SetEase(Ease.Linear).SetDelay(timing["ToZeroDuration"]).OnComplete(() => {
                 fromImage.material = mat;
             });                
         }
