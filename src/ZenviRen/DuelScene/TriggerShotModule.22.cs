@@ -299,9 +299,6 @@ namespace ZenviRen.DuelScene {
             IxmeZa.DOTweenEx.AppendCallbackFix(sequence, () => {
                 FireResourceToBoard(message.SetResource, message.MyLeader.PlayerNo, handPos);
             });
-            IxmeZa.DOTweenEx.AppendCallbackFix(sequence, () => {
-                EffectPrefabPool.Despawn(web);
-            });
         }
 
         void CallbackBlackPantherLeaderSkillTriggerMessage(MessageHandle msg) {
