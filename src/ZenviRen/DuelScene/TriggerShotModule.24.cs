@@ -197,6 +197,7 @@ namespace ZenviRen.DuelScene
 			// three missiles, and so does 2.5.
 			for (int i = 0; i < timing["ProjectileCount"]; i++)
 			{
+				int missileIndex = missileCount;
 				AppendCallbackFix(seq, () =>
 				{
 					// Only WarMachineJamesRhodes launches from the left and right pivots. Every
@@ -206,9 +207,9 @@ namespace ZenviRen.DuelScene
 						BaseProjectile proj = ProjectileFactory.CreateProjectile(projData);
 						Vector3 stPos = fromBillboard.transform.position;
 
-						if(missileCount % 2 == 0)
+						if(missileIndex % 2 == 0)
 							stPos = GetPivotPositionAt(fromCharacter, prefab["LeftPivot"]);
-						if (missileCount % 2 == 1)
+						if (missileIndex % 2 == 1)
 							stPos = GetPivotPositionAt(fromCharacter, prefab["RightPivot"]);
 
 						proj.Fire(stPos, targetPosition, () => {
@@ -371,6 +372,10 @@ namespace ZenviRen.DuelScene
 				foreach (var slot in msg.Targets)
 				{
 					Character character = slot.Character;
+					if (character == null)
+					{
+						continue;
+					}
 					// RoundToInt turns a vibrato of 9.6 into 10. The other shakes in this file
 					// cast with (int) and would give 9.
 					character.FigureImageTransform.DOShakePosition(timing["ShakeDuration"], timing["ShakeStrength"], Mathf.RoundToInt(timing["ShakeVibrato"]), 90f, false, true);
