@@ -43,7 +43,7 @@ namespace ZenviRen.DuelScene
 
                 Tween tween = DOTween.Sequence()
                     .Append(DOTween.To(() => image.color, (value) => { image.color = value; }, endColor, duration))
-                    .Join(DOTween.To(() => font, (value) => { image.color.SetMaterialNormal(0); }, endFont, duration * 0.7f))
+                    .Join(DOTween.To(() => font, (value) => { image.color.SetMaterialNormal(value); }, endFont, duration * 0.7f))
                     .AppendInterval(duration * 0.3f);
 
                 return tween;
@@ -119,7 +119,7 @@ namespace ZenviRen.DuelScene
 
                 Tween tween = DOTween.Sequence()
                     .Append(DOTween.To(() => image.color, (value) => { image.color = value; }, endColor, duration))
-                    .Join(DOTween.To(() => font, (value) => { image.color.SetMaterialNormal(0); }, endFont, duration * 0.7f))
+                    .Join(DOTween.To(() => font, (value) => { image.color.SetMaterialNormal(value); }, endFont, duration * 0.7f))
                     .AppendInterval(duration * 0.3f);
 
                 return tween;
@@ -222,8 +222,6 @@ namespace ZenviRen.DuelScene
                      GatherResourceSequence.AppendCallbackFix(() => hud.SetResource(msg.ShardCount, msg.ChangeShardCount));
 
                  })
-                .AppendCallback(() => { hud.GatherResource(resourcePos, msg.ShardCount, msg.ChangeShardCount, msg.IsBattleLineAttack); })
-                .AppendCallback(() => hud.SetResource(msg.ShardCount, msg.ChangeShardCount))
                 .Play();
         }
 
