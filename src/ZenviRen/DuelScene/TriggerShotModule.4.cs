@@ -346,7 +346,7 @@ namespace ZenviRen.DuelScene
             DelayedCall(timing["EffectStartTime"], () =>
             {
                 var effect = PlayPrefab(msg.From, prefab["Start"]);
-                effect.transform.localPosition = GetPivotPositionAt(msg.From.Character, prefab["Pivot"]);
+                effect.transform.position = GetPivotPositionAt(msg.From.Character, prefab["Pivot"]);
             });
         }
 
