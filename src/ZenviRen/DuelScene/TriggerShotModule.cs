@@ -343,8 +343,8 @@ namespace ZenviRen.DuelScene {
             // The effect is mirrored by 180 when the XZ angle lies strictly between 40 and 200.
             var xAngle = (40f < angle && angle < 200f) ? 180 : 0;
             // Z is zero when slot and target share the same z. Otherwise it is ±90, following the
-            // sign of Mathf.Cos(angle).
-            var zAngle = Mathf.Approximately(slotPos.z, targetPos.z) ? 0.0f : Mathf.Sign(Mathf.Cos(angle)) * 90.0f;
+            // sign of the cosine of angle.
+            var zAngle = Mathf.Approximately(slotPos.z, targetPos.z) ? 0.0f : Mathf.Sign(Mathf.Cos(angle * Mathf.Deg2Rad)) * 90.0f;
             var effAngle = new Vector3(0, xAngle, zAngle);
             Debug.Log(effAngle);
 
@@ -408,7 +408,7 @@ namespace ZenviRen.DuelScene {
             var slotPos = msg.From.transform.position;
             var targetPos = msg.TargetPosition;
             var angle = helper.CalculateAngle(slotPos, targetPos, helper.GetAxis());
-            var xAngle = 230f < angle && 80f < angle ? 0 : 180;
+            var xAngle = 80f < angle && angle < 230f ? 0 : 180;
             // The effect is turned 180 on Y when the angle is under 170.
             var yAngle = angle < 170f ? 180 : 0;
             helper.transform.localEulerAngles = new Vector3(xAngle, yAngle, 0);
