@@ -197,7 +197,7 @@ namespace ZenviRen.DuelScene
                     var target = slot;
                     var character = target.Character;
                     if (character == null)
-                        return;
+                        continue;
                     var pivotList = new List<Vector3>();
                     // The holder is spawned under the billboard only to read its children's world
                     // positions, then returned to the pool at once.
