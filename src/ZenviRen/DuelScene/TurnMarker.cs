@@ -20,6 +20,11 @@ namespace ZenviRen.DuelScene
             GameSystem.UnregisterObject(this);
         }
 
+        private void OnDestroy()
+        {
+            Destroy();
+        }
+
         private void OnDisable()
         {
             ClearAllEffects();
