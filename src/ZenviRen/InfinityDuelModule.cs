@@ -178,8 +178,9 @@ namespace ZenviRen
 
             }, () =>
             {
-                // On failure only an error is logged; neither finish nor the next stage runs.
+                // On failure an error is logged and the duel ends through finish.
                 Trace.Error("StoryModule.StartStory() is Failed");
+                finish();
             });
         }
 
