@@ -44,9 +44,13 @@ namespace ZenviRen
 		/// </summary>
 		Chore remainTimeChore;
 
+		string remainTimeFormat;
+
 		protected override void Awake()
 		{
 			base.Awake();
+
+			remainTimeFormat = remainTimeText.text;
 
 			startButton.onClick.AddListener(() =>
 			{
@@ -166,28 +170,28 @@ namespace ZenviRen
 				if (remainTime.Days > 0)
 				{
 					remainTimeSelector.Set("Days");
-					remainTimeText.CheckDefaultFont().text = string.Format(remainTimeText.text, remainTime.Days);
+					remainTimeText.CheckDefaultFont().text = string.Format(remainTimeFormat, remainTime.Days);
 
 					yield return WaitFor.Seconds(1 * 24 * 60 * 60);
 				}
 				else if (remainTime.Hours > 0)
 				{
 					remainTimeSelector.Set("Hours");
-					remainTimeText.CheckDefaultFont().text = string.Format(remainTimeText.text, remainTime.Hours);
+					remainTimeText.CheckDefaultFont().text = string.Format(remainTimeFormat, remainTime.Hours);
 
 					yield return WaitFor.Seconds(60 * 60);
 				}
 				else if (remainTime.Minutes > 0)
 				{
 					remainTimeSelector.Set("Mins");
-					remainTimeText.CheckDefaultFont().text = string.Format(remainTimeText.text, remainTime.Minutes);
+					remainTimeText.CheckDefaultFont().text = string.Format(remainTimeFormat, remainTime.Minutes);
 
 					yield return WaitFor.Seconds(60);
 				}
 				else
 				{
 					remainTimeSelector.Set("Mins");
-					remainTimeText.CheckDefaultFont().text = string.Format(remainTimeText.text, 1);
+					remainTimeText.CheckDefaultFont().text = string.Format(remainTimeFormat, 1);
 
 					yield return null;
 				}
