@@ -49,7 +49,7 @@ namespace ZenviRen.PVPEntranceScene
 			if (!isInitialized)
 			{
 				UnityEngine.Debug.LogError("SlotEffect 초기화 이전에 Play를 호출합니다");
-				isInitialized = true;
+				return;
 			}
 			else
 			{
