@@ -57,7 +57,7 @@ namespace ZenviRen.Presentation
 			{
 				// Animator.Play reads this value as normalized time, where 1 is the end of the
 				// state.
-				this.animator.Play(currentClip.name, 0, seconds);
+				this.animator.Play(currentClip.name, 0, seconds / currentClip.length);
 			}
 		}
 
