@@ -90,6 +90,10 @@ namespace ZenviRen.Presentation
 		[Melvezo.Handler]
 		void OnHandle(PresentationInterrupted msg)
 		{
+			var change = new ChangeCamera();
+			change.CameraState = CameraState.GameCamera;
+			change.Dispatch();
+			
 			SafeEnd();
 		}
 		
