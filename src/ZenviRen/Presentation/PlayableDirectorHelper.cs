@@ -639,12 +639,13 @@ namespace ZenviRen.Presentation
             for (int i = 0; i < tracks.Count; i++)
             {
                 //트랙에 할당된 캐릭터의 이름을 비교해서, 해당 트랙에 할당된 캐릭터를 바꿉니다.
-                if (objects[i].name == oldName)
+                var boundObject = director.GetGenericBinding(tracks[i].sourceObject) as GameObject;
+                if (boundObject != null && boundObject.name == oldName)
                 {
                     director.SetGenericBinding(tracks[i].sourceObject, replacementGameObject);
-                    // Destroy takes effect at the end of the frame, so objects stays usable for
+                    // Destroy takes effect at the end of the frame, so bound objects stay usable for
                     // the rest of this loop.
-                    Destroy(objects[i]);
+                    Destroy(boundObject);
                 }
             }
 
