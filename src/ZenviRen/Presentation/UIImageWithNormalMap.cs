@@ -11,8 +11,11 @@ namespace ZenviRen.Presentation
 	{
 		void SetMaterialDirty()
 		{
-			// The material is loaded again each time, before the Image is told to rebuild.
-			replacingMaterial = BundleResources.Load<Material>("Materials/UI_Default_Normal");
+			// The material is loaded if missing, before the Image is told to rebuild.
+			if (replacingMaterial == null)
+			{
+				replacingMaterial = new Material(BundleResources.Load<Material>("Materials/UI_Default_Normal"));
+			}
 			GetComponent<Image>().SetMaterialDirty();
 		}
 
@@ -25,7 +28,7 @@ namespace ZenviRen.Presentation
 
 			if (replacingMaterial == null)
 			{
-				replacingMaterial = BundleResources.Load<Material>("Materials/UI_Default_Normal");
+				replacingMaterial = new Material(BundleResources.Load<Material>("Materials/UI_Default_Normal"));
 			}
 			this.SyncMaterial();
 			this.SetMaterialDirty();
@@ -43,6 +46,15 @@ namespace ZenviRen.Presentation
 			this.SetMaterialDirty();
 		}
 
+		[Melvezo.UnityHandler]
+		private void OnDestroy()
+		{
+			if (Application.isPlaying)
+				Destroy(replacingMaterial);
+			else
+				DestroyImmediate(replacingMaterial);
+		}
+
 		private void SyncMaterial()
 		{
 			Material mat = GetComponent<Image>().material ?? GetComponent<Image>().defaultMaterial;
@@ -58,9 +70,9 @@ namespace ZenviRen.Presentation
 
 		public Material GetModifiedMaterial(Material baseMaterial)
 		{
-			// Only materials using UI/Default are replaced. Any other shader passes through
+			// Only materials using UI/Default are replaced, and only while enabled. Any other shader passes through
 			// unchanged.
-			if (baseMaterial.shader.name != "UI/Default")
+			if (!isActiveAndEnabled || baseMaterial.shader.name != "UI/Default")
 			{
 				return baseMaterial;
 			}
