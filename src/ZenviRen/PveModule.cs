@@ -75,7 +75,7 @@ namespace ZenviRen
                 if (duelLogicIndex != null)
                 {
                     var duelLogics = executionList.GetRange(0, duelLogicIndex.Value);
-                    interpreter.AddPresentation(duelLogics);
+                    interpreter?.AddPresentation(duelLogics);
                     executionList.RemoveRange(0, duelLogicIndex.Value);
                 }
                 else
