@@ -40,7 +40,7 @@ namespace ZenviRen
 
 		public static void StaticInit()
 		{
-			// Seeded from Screen, then replaced by SetResolution through RefreshDeviceResolution.
+			// Seeded from Screen, then replaced on Android by SetResolution through RefreshDeviceResolution.
 			DeviceHeight = Screen.height;
 			DeviceWidth = Screen.width;
 
@@ -50,7 +50,8 @@ namespace ZenviRen
 		public static void SetResolution(int w, int h, bool full)
 		{
 			// Device size is refreshed first because the aspect correction below divides by it.
-			RefreshDeviceResolution(full);
+			if (UnityPlatform.IsAndroid)
+				RefreshDeviceResolution(full);
 
 			float width = w;
 			float height = h;
