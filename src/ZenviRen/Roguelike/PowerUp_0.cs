@@ -73,6 +73,7 @@ namespace ZenviRen.Roguelike
 
 		public override IPower[] CreatePowers()
 		{
+			isApplied = true;
 			return new IPower[] { new HigherCardRarity() };
 		}
 	}
