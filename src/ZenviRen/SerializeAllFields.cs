@@ -63,6 +63,7 @@ namespace ZenviRen
                         .GetProperties(System.Reflection.BindingFlags.Public |
                                        System.Reflection.BindingFlags.NonPublic |
                                        System.Reflection.BindingFlags.Instance)
+                        .Where(p => p.GetIndexParameters().Length == 0)
                         .Select(p => CreateProperty(p, memberSerialization))
                         .Union(type
                                .GetFields(System.Reflection.BindingFlags.Public |
