@@ -57,6 +57,7 @@ namespace ZenviRen
             {
                 myTurnMarker.ReadyForCountDown();
             }
+            updateTimer.CancelIfNotOnStack();
             spinningPhaseEndTime = msg.EndTime;
             updateTimer = Chore.Create(UpdateTurnTimerText(msg.Player, msg.StopAction));
             updateTimer.Execute();
