@@ -180,7 +180,7 @@ namespace ZenviRen.Sound
             // Without the repository no group can be resolved by name, so nothing else is loaded.
             if (!LoadSoundGroupData()) return;
 
-            dynamicCache.Add(FOR_ESSENTIAL, new HashSet<string>());
+            if (!dynamicCache.ContainsKey(FOR_ESSENTIAL)) dynamicCache.Add(FOR_ESSENTIAL, new HashSet<string>());
 
             var assetBundleModule = GameSystem.FindModule<AssetBundleModule>();
 
