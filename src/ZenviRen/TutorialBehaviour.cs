@@ -19,6 +19,8 @@ namespace ZenviRen
 {
 	internal partial class TutorialBehaviour : MonoBehaviour
 	{
+		private readonly List<(Toggle, UnityAction<bool>)> toggleWaitListeners = new List<(Toggle, UnityAction<bool>)>();
+
 		// Life Cycle
 
 		private void Awake()
@@ -214,10 +216,12 @@ namespace ZenviRen
 				}
 
 				Toggle[] toggles = originalObject.GetComponentsInChildren<Toggle>();
+				UnityAction<bool> onToggle = OnToggle;
 
 				foreach (var toggle in toggles)
 				{
-					toggle.onValueChanged.AddListener(OnToggle);
+					toggle.onValueChanged.AddListener(onToggle);
+					toggleWaitListeners.Add((toggle, onToggle));
 				}
 
 				void OnToggle(bool isOn)
@@ -276,6 +280,13 @@ namespace ZenviRen
 			inputBlock.onClick.RemoveAllListeners();
 			upperInputBlockObj.SetActive(false);
 			upperInputBlock.onClick.RemoveAllListeners();
+
+			foreach (var (toggle, listener) in toggleWaitListeners)
+			{
+				toggle.onValueChanged.RemoveListener(listener);
+			}
+
+			toggleWaitListeners.Clear();
 
 			waitActive = null;
 			waitInactive = null;
