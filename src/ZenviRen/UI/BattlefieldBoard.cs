@@ -421,7 +421,10 @@ namespace ZenviRen.UI
             // wait on it.
             seq.AppendCallbackFix(() =>
             {
-                ActiveTweenPool.Instance.Kill(GetHashCode());
+                if (ActiveTweenPool.Instance.FindTween(GetHashCode()) == seq)
+                {
+                    ActiveTweenPool.Instance.Kill(GetHashCode());
+                }
             });
             
             // A resource tween still pending for this board goes first, so successive resource
@@ -432,8 +435,12 @@ namespace ZenviRen.UI
                 Sequence wrapperSeq = DOTween.Sequence();
                 wrapperSeq.Append(tween);
                 wrapperSeq.Append(seq);
+                ActiveTweenPool.Instance.Add(GetHashCode(), wrapperSeq);
                 wrapperSeq.AppendCallbackFix(()=>{
-                    ActiveTweenPool.Instance.Add(GetHashCode(), wrapperSeq);
+                    if (ActiveTweenPool.Instance.FindTween(GetHashCode()) == wrapperSeq)
+                    {
+                        ActiveTweenPool.Instance.Kill(GetHashCode());
+                    }
                 });
             }
             else
