@@ -146,7 +146,7 @@ namespace ZenviRen.UI
                 pos.x = lightEffectParentWidth * (foreBar.fillAmount);
                 lightEffect.transform.localPosition = pos;
 
-                if (isCurrentToMax)
+                if (isCurrentToMax && !isHideHp)
                     lifeText.CheckDefaultFont().text = Mathf.Round(targetMax).ToString();
             });
             maxTweener.Play();
