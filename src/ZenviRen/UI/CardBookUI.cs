@@ -299,7 +299,7 @@ namespace ZenviRen.UI
 
             // Leaves room for the final slot at index periodRewardCount, which must stay inside
             // rewardList.
-            if (periodRewardCount > rewardList.Count)
+            if (periodRewardCount > rewardList.Count || (periodRewardCount == rewardList.Count && max % period != 0))
             {
                 periodRewardCount = rewardList.Count - 1;
             }
