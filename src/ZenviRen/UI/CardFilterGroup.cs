@@ -113,11 +113,11 @@ namespace ZenviRen.UI
             Toggle onToggle = null;
             toggleList.ForEach(toggle =>
             {
+                toggle.interactable = true;
                 if (toggle.isOn)
                 {
                     ++onCount;
                     onToggle = toggle;
-                    onToggle.interactable = true;
                 }
             });
 
