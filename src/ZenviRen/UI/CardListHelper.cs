@@ -155,10 +155,11 @@ namespace ZenviRen.UI
                         string aName = a.currentAliasKey.TranslateText();
                         string bName = b.currentAliasKey.TranslateText();
 
-                        if (aName.IsNullOrEmpty())
-                            return 1;
-                        if (bName.IsNullOrEmpty())
-                            return 0;
+                        if (aName.IsNullOrEmpty() || bName.IsNullOrEmpty())
+                        {
+                            comparison = aName.IsNullOrEmpty().CompareTo(bName.IsNullOrEmpty());
+                            break;
+                        }
 
                         // Culture-sensitive ascending comparison of translated names.
                         comparison = aName.CompareTo(bName);
