@@ -267,8 +267,8 @@ namespace ZenviRen.UI
 		/// <summary>
 		/// up is true when velocity.y &gt; 0. Up releases row startRow-2 and fills rows
 		/// endRow-1..endRow+2. Down releases rows endRow+1..endRow+2 and fills rows
-		/// startRow-3..startRow. A range that starts below index 0 is skipped whole, because the
-		/// loop breaks on the first index.
+		/// startRow-3..startRow. The down fill starts no lower than index 0. Any other range that
+		/// starts below index 0 is skipped whole, because the loop breaks on the first index.
 		/// </summary>
 		private void UpdateSlot(int startRow, int endRow, bool up)
 		{
@@ -296,7 +296,7 @@ namespace ZenviRen.UI
 						break;
 					RemoveSlot(i);
 				}
-				for (int i = (startRow - 3) * 5; i < (startRow + 1) * 5; ++i)
+				for (int i = Mathf.Max(0, (startRow - 3) * 5); i < (startRow + 1) * 5; ++i)
 				{
 					if (i < 0 || i >= content.childCount)
 						break;
@@ -368,7 +368,7 @@ namespace ZenviRen.UI
 			var count = max / period;
 			var gaugeValue = data.HaveCardNameList.Count;
 
-			if (count > rewardList.Count)
+			if (count > rewardList.Count || (count == rewardList.Count && max % period != 0))
 			{
 				// Keeps rewardList[count] within the list for the complete entry.
 				count = rewardList.Count - 1;
