@@ -198,8 +198,10 @@ namespace ZenviRen.UI
                     // never a sprite assigned from elsewhere.
                     if (spriteImage.sprite != null && spriteImage.sprite.name.StartsWith("<web>"))
                     {
+                        UnityObjectEx.DestroySelf(spriteImage.sprite.texture);
                         spriteImage.sprite.DestroySelf();
                     }
+                    spriteImage.enabled = true;
                     spriteImage.DOColor(Color.white, 0.1f);
                     // The rect covers the whole texture with a centered pivot. SetNativeSize then
                     // sizes the Image to the texture's pixel size.
