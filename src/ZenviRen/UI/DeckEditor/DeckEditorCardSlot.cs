@@ -181,7 +181,7 @@ namespace ZenviRen.UI.DeckEditor
 
             OpenDeckEditorDetailCardPopup msg = new OpenDeckEditorDetailCardPopup();
             msg.CardElement = cardElement;
-            msg.StartPosition = transform.TransformPoint(transform.position);
+            msg.StartPosition = transform.position;
             msg.Dispatch();
             SoundModule.PlayUISound(UISound.Click, cardButton.gameObject);
         }
