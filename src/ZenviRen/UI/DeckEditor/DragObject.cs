@@ -149,7 +149,7 @@ namespace ZenviRen.UI.DeckEditor
 			{
 				selectedCard.SetActive(true);
 				selectedCard.Set(cardData, level);
-				transform.localPosition = startPos;
+				transform.position = startPos;
 				transform.localScale = Vector3.one * enter_scale;
 				canvasGroup.alpha = enter_alpha;
 			});
