@@ -42,8 +42,8 @@ namespace ZenviRen.UI.DuelResult
             turnText.text = turn.ToString();
 
             rankNewRecord.SetActive(rankRecord);
-            turnNewRecord.SetActive(waveRecord);
-            waveNewRecord.SetActive(turnRecord);
+            turnNewRecord.SetActive(turnRecord);
+            waveNewRecord.SetActive(waveRecord);
             
             // totalRewardList must not be null. An empty list hides the button, so the popup can
             // never open with no rewards.
