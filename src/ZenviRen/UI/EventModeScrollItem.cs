@@ -118,6 +118,9 @@ namespace ZenviRen.UI
             this.eventModeScrollData = null;
             this.eventNewsScrollData = null;
 
+            if (remainTimeChore != null)
+                remainTimeChore.Cancel();
+
             if (scrollData is EventModeScrollData)
             {
                 SetData(scrollData as EventModeScrollData);
@@ -131,6 +134,8 @@ namespace ZenviRen.UI
         private void SetData(EventModeScrollData data)
         {
             eventModeScrollData = data;
+            startButton.interactable = true;
+            remainTimeText.SetActive(true);
             EventModeStageGroupData stageGroupData = data.StageGroupData;
 
             // Completed versus Progress is decided only while the group is available at the
@@ -191,6 +196,8 @@ namespace ZenviRen.UI
         private void SetData(EventNewsScrollData data)
         {
             eventNewsScrollData = data;
+            startButton.interactable = true;
+            remainTimeText.SetActive(true);
             EventNewsItem eventNewsItem = data.EventNewsItem;
 
             // Times arrive as UTC. A missing end time becomes DateTime.MaxValue, so the event
