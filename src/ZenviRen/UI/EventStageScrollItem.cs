@@ -142,6 +142,7 @@ namespace ZenviRen.UI
 				if (remainCount)
 				{
 					selector.Set("ToClear");
+					this.startButton.interactable = true;
 				}
 				else
 				{
