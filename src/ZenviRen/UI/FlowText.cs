@@ -51,7 +51,7 @@ namespace ZenviRen.UI
 			base.Awake();
 
 			sample.GetComponent<Text>().CheckDefaultFont().text = string.Empty;
-			viewport.pivot.Set(0.5f, 0.5f);
+			viewport.pivot = new Vector2(0.5f, 0.5f);
 
 			flowChore = Chore.Create(IFlowText);
 		}
@@ -92,10 +92,10 @@ namespace ZenviRen.UI
 			switch (direction)
 			{
 				case Direction.RightToLeft:
-					sample.pivot.Set(0f, 0.5f);
+					sample.pivot = new Vector2(0f, 0.5f);
 					break;
 				case Direction.LeftToRight:
-					sample.pivot.Set(1f, 0.5f);
+					sample.pivot = new Vector2(1f, 0.5f);
 					break;
 			}
 		}
@@ -123,6 +123,8 @@ namespace ZenviRen.UI
 				ActiveTweenPool.Instance.Kill(t.GetHashCode());
 				Despawn(t.rectTransform);
 			}
+
+			text = null;
 		}
 
 		private IEnumerator IFlowText()
