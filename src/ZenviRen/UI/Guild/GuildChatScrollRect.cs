@@ -197,7 +197,8 @@ namespace ZenviRen.UI.Guild
             if (slot != null)
             {
                 ScrollItem item = slot.GetComponentInChildren<ScrollItem>();
-                item.SetData(data);
+                if (item != null)
+                    item.SetData(data);
             }
         }
         private IEnumerator SlotCreateChore()
@@ -207,7 +208,8 @@ namespace ZenviRen.UI.Guild
                 if (slotCreateQueue.Count > 0)
                 {
                     List<Transform> childList = new List<Transform>();
-                    foreach (var data in slotCreateQueue.Dequeue().DataList)
+                    ScrollItemCreateData createData = slotCreateQueue.Dequeue();
+                    foreach (var data in createData.DataList)
                     {
                         ScrollItem item = itemPool.Dequeue(data.ChatType);
                         long chatIndex = data.ChatIndex;
@@ -221,15 +223,16 @@ namespace ZenviRen.UI.Guild
                         // Size is read by CreateSlot only after SetData and activation.
                         item.SetActive(true); // call awake
                         Transform slot = CreateSlot(chatIndex, ((IHeight)item).Height);
-                        AddChatScrollItem(item, chatIndex, true);
+                        AddChatScrollItem(item, chatIndex, createData.Insert);
                         childList.Add(slot);
                         // Yields after each message so a large batch is spread across frames.
                         yield return WaitFor.Update();
                     }
-                    // Each slot is moved to the front in batch order, so the batch's last message
-                    // ends up as the first child.
-                    foreach (var slot in childList)
-                        slot.SetAsFirstSibling();
+                    // For an insert batch, each slot is moved to the front in batch order, so the
+                    // batch's last message ends up as the first child.
+                    if (createData.Insert)
+                        foreach (var slot in childList)
+                            slot.SetAsFirstSibling();
                 }
 
                 yield return WaitFor.Update();
@@ -237,7 +240,7 @@ namespace ZenviRen.UI.Guild
         }
         private Transform CreateSlot(long index, float height)
         {
-            Transform slot = Instantiate(slotSample);
+            Transform slot = Instantiate(slotSample, content);
             slot.SetActive(true);
             RectTransform rt = slot as RectTransform;
             if (rt != null)
@@ -248,7 +251,7 @@ namespace ZenviRen.UI.Guild
         private void AddChatScrollItem(ScrollItem item, long chatIndex, bool insert)
         {
             Transform tf = item.transform;
-            tf.SetParent(content);
+            tf.SetParent(content.FindChildByName(chatIndex.ToString()));
             tf.localPosition = Vector3.zero;
             tf.localScale = Vector3.one;
             if (insert)
