@@ -296,7 +296,7 @@ namespace ZenviRen.UI.Guild
                         // stands for.
                         limitType = (LimitType)toggle.transform.GetSiblingIndex();
                         levelLimitSlider.interactable = limitType == LimitType.Level;
-                        if(limitType == LimitType.Level) InitLevelLimitSlider();
+                        if(limitType == LimitType.Level) levelLimitText.CheckDefaultFont().text = $"{levelLimitSlider.LeftValue}~{levelLimitSlider.RightValue}";
                         if (muteSound == false) SoundModule.PlayToggleSound(isOn);
                     }
                 });
