@@ -435,6 +435,8 @@ namespace ZenviRen.UI.HomeMenu
         {
             ActiveTweenPool.Instance.Kill(GetHashCode());
 
+            isTargetScrolling = false;
+
             // This flag stays set until the tween completes, which makes ShowEntryScroll skip its
             // own scroll while the overview runs.
             isOverviewScrolling = true;
@@ -466,6 +468,8 @@ namespace ZenviRen.UI.HomeMenu
             if (target != null)
             {
                 ActiveTweenPool.Instance.Kill(GetHashCode());
+
+                isOverviewScrolling = false;
 
                 // The flag is set before the 0.5-second delay, so ShowEntryScroll also yields
                 // during that delay.
