@@ -251,6 +251,7 @@ namespace ZenviRen.UI
 
             vh.Clear();
             clippableMesh.FillTo(vh);
+            if (Application.isPlaying) Destroy(mesh); else DestroyImmediate(mesh);
 		}
 	}
 }
