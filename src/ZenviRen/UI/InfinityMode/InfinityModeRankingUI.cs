@@ -157,7 +157,7 @@ namespace ZenviRen.UI.InfinityMode
                 if (top100ScrollRect.velocity == Vector2.zero)
                 {
                     Vector2 contentPos = top100ScrollRect.content.anchoredPosition;
-                    if (contentPos.y + top100ScrollRect.viewport.rect.height > top100ScrollRect.content.sizeDelta.y)
+                    if (contentPos.y + top100ScrollRect.viewport.rect.height >= top100ScrollRect.content.sizeDelta.y)
                     {
                         endDrag = true;
                     }
