@@ -97,8 +97,8 @@ namespace ZenviRen.UI
 				{
 					child.transform.localPosition = new Vector3(currentX + childPivotX, currentY - childPivotY, child.transform.localPosition.z);
 					currentX = currentX + childWidth + spacing.x;
+					totalHeight += Mathf.Max(0f, childHeight - maxHeight);
 					maxHeight = Mathf.Max(maxHeight, childHeight);
-					totalHeight = Mathf.Max(totalHeight, childHeight);
 				}
 
 				// Space left on this row. Example: width 400, padding 10 and 10, spacing 5, one
