@@ -68,7 +68,7 @@ namespace ZenviRen.UI.MVLayoutGroup
 		{
 			/* 좌측 상단 시작점 계산*/
 			// 본문에서만 사용하는 기준 너비!
-			var remainingWidth = rectTransform.rect.width;
+			var remainingWidth = rectTransform.rect.width - padding.left - padding.right;
 			// 왼쪽의 시작!
 			var startX = (rectTransform.rect.width * -rectTransform.pivot.x) + padding.left;
 			// 윗 쪽의 시작!
@@ -138,10 +138,10 @@ namespace ZenviRen.UI.MVLayoutGroup
 
 				// Wrapping happens before placement, so the finished row is aligned with its own
 				// width and the counters restart for the new row.
-				if( lineWidth + childWidth > rectTransform.rect.width)
+				if( lineWidth + spacing.x + childWidth > remainingWidth)
 				{
 					// 시작위치 전환 필요시, 정렬을 실시하고 초기화!
-					UpdateHorizontalLineAlign(currentLineRectTransforms, lineWidth, rectTransform.rect.width, dirX);
+					UpdateHorizontalLineAlign(currentLineRectTransforms, lineWidth, remainingWidth, dirX);
 					currentX = startX;
 					currentY = currentY - lineHeight - spacing.y;
 					trueWidth = -spacing.x;
@@ -160,7 +160,7 @@ namespace ZenviRen.UI.MVLayoutGroup
 			}
 
 			// 정렬의 맨 마지막 줄 정렬
-			UpdateHorizontalLineAlign(currentLineRectTransforms, lineWidth, rectTransform.rect.width, dirX);
+			UpdateHorizontalLineAlign(currentLineRectTransforms, lineWidth, remainingWidth, dirX);
 			// Adds the last row. Example: rows 50 and 60 tall with spacing 10 give -10 + 60 + 70 =
 			// 120.
 			trueHeight += lineHeight + spacing.y;
@@ -176,7 +176,7 @@ namespace ZenviRen.UI.MVLayoutGroup
 		{
 			/* 좌측 상단 시작점 계산*/
 			// 본문에서만, 사용하는 기준 높이!
-			var remainingHeight = rectTransform.rect.height;
+			var remainingHeight = rectTransform.rect.height - padding.top - padding.bottom;
 			// 왼쪽의 시작
 			var startX = (rectTransform.rect.width * -rectTransform.pivot.x) + padding.left;
 			// 윗 쪽의 시작
@@ -240,10 +240,10 @@ namespace ZenviRen.UI.MVLayoutGroup
 				var childPivotX = child.rect.width * (child.pivot.x - dirX);
 				var childPivotY = child.rect.height * (1f - child.pivot.y);
 
-				if (lineHeight + childHeight > rectTransform.rect.height)
+				if (lineHeight + spacing.y + childHeight > remainingHeight)
 				{
 					// 시작위치 전환 필요시, 정렬을 실시하고 초기화!
-					UpdateVerticalLineAlign(currentLineRectTransforms, lineHeight, rectTransform.rect.height, 1f - dirY);
+					UpdateVerticalLineAlign(currentLineRectTransforms, lineHeight, remainingHeight, 1f - dirY);
 					// The next column starts right of the widest child of the previous one.
 					currentX = currentX + lineWidth + spacing.x;
 					currentY = startY;
@@ -263,7 +263,7 @@ namespace ZenviRen.UI.MVLayoutGroup
 			}
 
 			// 정렬의 맨 마지막 줄 정렬
-			UpdateVerticalLineAlign(currentLineRectTransforms, lineHeight, rectTransform.rect.height, 1f - dirY);
+			UpdateVerticalLineAlign(currentLineRectTransforms, lineHeight, remainingHeight, 1f - dirY);
 			trueWidth += lineWidth + spacing.x;
 
 			// 가로 길이에 따른 사이즈 조정
