@@ -91,7 +91,7 @@ namespace ZenviRen.UI.MVLayoutGroup
 				float num = width * child.pivot.x;
 				// Vertical offset that puts the child's top, middle or bottom edge on the dirY
 				// line.
-				float num2 = height * (1f - child.pivot.y - dirY2);
+				float num2 = height * (child.pivot.y - dirY2);
 				child.transform.localPosition = new Vector3(tempX + num, dirY + num2, child.transform.localPosition.z);
 				tempX += width + spacing;
 				groupWidth += width + spacing;
@@ -120,7 +120,7 @@ namespace ZenviRen.UI.MVLayoutGroup
 		{
 			// Leftover width times 0, 0.5 or 1. With parent 200, group 170 and centre alignment,
 			// every child moves right by 15.
-			float dis = (parentWidth - groupWidth) * dirX;
+			float dis = (parentWidth - padding.left - padding.right - groupWidth) * dirX;
 			foreach (RectTransform item in list)
 			{
 				item.localPosition = item.localPosition.OverrideX(item.localPosition.x + dis);
