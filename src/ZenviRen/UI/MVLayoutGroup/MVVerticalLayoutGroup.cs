@@ -118,7 +118,7 @@ namespace ZenviRen.UI.MVLayoutGroup
 		{
 			// With parent 300, group 200 and lower alignment, dis is 100, so every child moves
 			// down by 100.
-			float dis = (parentHeight - groupHeight) * dirY;
+			float dis = (parentHeight - padding.top - padding.bottom - groupHeight) * dirY;
 			foreach (RectTransform item in list)
 			{
 				item.localPosition = item.localPosition.OverrideY(item.localPosition.y - dis);
