@@ -58,7 +58,7 @@ namespace ZenviRen.UI
                         progressImage.rectTransform.pivot = progressImage.rectTransform.pivot.OverrideX(0);
                         if (Value > 0.0f)
                         {
-                            float minWidth = progressImage.sprite.border.x + progressImage.sprite.border.z; 
+                            float minWidth = progressImage.sprite != null ? progressImage.sprite.border.x + progressImage.sprite.border.z : 0.0f;
                             // Example: Value 0.5, maxWidth 200 and padding 3 give 103. The width
                             // is capped at maxWidth, then raised to the sprite's left plus right
                             // border so sliced ends fit; that minimum wins even over maxWidth.
