@@ -216,10 +216,10 @@ namespace ZenviRen.UI
 			// + spacing) * index moves down the list.
 			slotSize = new Vector2(slotRect.width, -slotRect.height);
 			spacing = new Vector2(1f, -1f) * contentLayoutGroup.spacing;
-			padding = new Vector2(contentLayoutGroup.padding.left, contentLayoutGroup.padding.top);
+			padding = new Vector2(contentLayoutGroup.padding.left, -contentLayoutGroup.padding.top);
 			// This is the offset from the viewport pivot to its center, in the same sign
-			// convention as slotSize. A 400x300 viewport with pivot (0, 1) gives (200, 150).
-			viewPos = new Vector2(viewRect.rect.width * (0.5f - viewRect.pivot.x), -viewRect.rect.height * (0.5f - viewRect.pivot.y));
+			// convention as slotSize. A 400x300 viewport with pivot (0, 1) gives (200, -150).
+			viewPos = new Vector2(viewRect.rect.width * (0.5f - viewRect.pivot.x), viewRect.rect.height * (0.5f - viewRect.pivot.y));
 		}
 
 		public List<ScrollItem> GetItemList()
@@ -334,8 +334,17 @@ namespace ZenviRen.UI
 			var count = slotList.Count;
 			for (int i = 0; i < count - maxIndex && slotList.Count > 0; i++)
 			{
-				var slot = slotList[0];
+				var slot = slotList[slotList.Count - 1];
 				slotList.Remove(slot);
+				var slotItem = slot.GetComponentInChildren<ScrollItem>();
+				if (slotItem != null)
+				{
+					slotItem.transform.SetParent(content);
+					slotItem.SetActive(false);
+					slotItem.Index = -1;
+					itemList.Remove(slotItem);
+					ItemPool.Enqueue(slotItem);
+				}
 				DestroyObject(slot);
 			}
 
