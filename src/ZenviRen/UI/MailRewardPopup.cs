@@ -93,7 +93,7 @@ namespace ZenviRen.UI
         protected override void Awake()
         {
             base.Awake();
-            bgTrigger.AddListener(closeCallBack);
+            bgTrigger.AddListener(() => closeCallBack());
             bgTrigger.AddListener(() => SoundModule.PlayUISound(UISound.Cancel, bgTrigger.gameObject));
 
             // The lambda reads the field at click time, so it also runs the handlers added later
