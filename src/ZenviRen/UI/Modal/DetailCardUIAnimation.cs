@@ -83,7 +83,7 @@ namespace ZenviRen.UI.Modal
 			sequence.Join(card.DOScale(Vector3.one, duration * 0.9f).SetEase(Ease.OutBack));
 			sequence.OnComplete(() =>
 			{
-				card.localRotation = new Quaternion(0, 0, 0, 0);
+				card.localRotation = Quaternion.identity;
 			});
 			sequence.Play();
 			ActiveTweenPool.Instance.Add(GetHashCode(), sequence);
