@@ -67,6 +67,9 @@ namespace ZenviRen.UI
             if (currentPointer != null && prefabName == currentPointer.name)
                 return;
 
+            if (currentPointer != null)
+                currentPointer.SetActive(false);
+
             currentPointer = pointerPool.ContainsKey(prefabName) == false ? Initialize(prefabName) : pointerPool[prefabName];
             currentPointer.SetActive(true);
         }
