@@ -121,10 +121,10 @@ namespace ZenviRen.UI
         {
             base.OnDestroy();
 
-            // This removes only entries already reported dead. A live entry stays.
+            // This removes this instance's entry and entries already reported dead.
             for (int i = 0; i < instances.Count; i++)
             {
-                if (!instances[i].IsAlive)
+                if (!instances[i].IsAlive || ReferenceEquals(instances[i].Target, this))
                 {
                     instances.SwitchingRemoveAt(i--);
                 }
@@ -141,6 +141,8 @@ namespace ZenviRen.UI
 
                 SetPortrait(Input.deviceOrientation);
             }
+
+            flipTracker = null;
         }
 
         protected override void OnEnable()
