@@ -89,10 +89,11 @@ namespace ZenviRen.UI.Operation
             int minute = parsedResetTime.Minute;
 
             // 12-hour text, e.g. 15:05 shows "PM 03:05" and 09:30 shows "AM 09:30".
-            if (parsedResetTime.Hour > 12)
+            if (parsedResetTime.Hour >= 12)
             {
                 suffix = "PM";
-                hour -= 12;
+                if (hour > 12)
+                    hour -= 12;
             }
 
             FontManager.CheckDefaultFont(resetTimeText).text = $"{suffix} {hour:00}:{minute:00}";
