@@ -70,7 +70,7 @@ namespace ZenviRen.UI.PVP
                 TopUsers.Add(new PVPUserData());
 
             // In this case NearUsers becomes the same list object as TopUsers, not a copy.
-            if (userRank == null || !topRankers.Any(item => { return item.rank == userRank.Value; }))
+            if (userRank == null || topRankers.Any(item => { return item.rank == userRank.Value; }))
             {
                 NearUsers = TopUsers;
                 return;
