@@ -169,6 +169,9 @@ namespace ZenviRen.UI
 
         private void InitEvent()
         {
+            confirmButton.onClick.RemoveAllListeners();
+            hitBox.onClick.RemoveAllListeners();
+            button.onClick.RemoveAllListeners();
             confirmButton.onClick.AddListener(() =>
             {
                 Hide();
@@ -188,6 +191,10 @@ namespace ZenviRen.UI
         private void OpenBox()
         {
             Debug.Log("### Open");
+            
+            if (!hitBox.interactable)
+                return;
+            hitBox.interactable = false;
             
             ShowCards();
         }
