@@ -18,13 +18,22 @@ namespace ZenviRen.UI.Rank
         [SceneObject("./ConfirmButton")] 
         private Button confirmButton;
 
+        private System.Action completeCallback;
+
 
         protected override void Awake()
         {
             base.Awake();
             
             bgTrigger.AddListener(Close);
+            bgTrigger.AddListener(InvokeComplete);
             confirmButton.onClick.AddListener(Close);
+            confirmButton.onClick.AddListener(InvokeComplete);
+        }
+
+        private void InvokeComplete()
+        {
+            completeCallback?.Invoke();
         }
         
         protected override void Start()
@@ -37,13 +46,9 @@ namespace ZenviRen.UI.Rank
         {
             Open();
             
-            if (onComplete != null)
-            {
-                // Close was registered in Awake, so it runs before onComplete on both the
-                // background and the confirm button.
-                bgTrigger.AddListener(onComplete);
-                confirmButton.onClick.AddListener(() => onComplete());
-            }
+            // Close was registered in Awake, so it runs before onComplete on both the
+            // background and the confirm button.
+            completeCallback = onComplete;
             
             // With a null tier the popup still opens and the callbacks are still wired, but the
             // icon and text keep whatever they showed before.
