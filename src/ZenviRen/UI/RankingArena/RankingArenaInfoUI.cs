@@ -71,6 +71,7 @@ namespace ZenviRen.UI.RankingArena
             // ToDictionary throws on a duplicate Rank. The SortedDictionary keeps Values in
             // ascending rank order, so Values.Last() is always the highest rank held.
             top100Ranks = new SortedDictionary<int, ArenaScrollData>(msg.Top100RankList.ToDictionary(x => x.Rank, x => x));
+            top100ScrollRect.SetData(top100Ranks.Values.ToList());
 
             // Push History
             new UIHistoryModule.PushHistory()
@@ -117,8 +118,8 @@ namespace ZenviRen.UI.RankingArena
             switch ((Tab)index)
             {
                 case Tab.Top100:
-                    // Each list is filled only on the first visit to its tab. Later visits only
-                    // scroll back to the first item.
+                    // The Top100 list is refilled on each Show, the Reward list only on the first
+                    // visit to its tab. Later visits only scroll back to the first item.
                     if (top100ScrollRect.GetData().Count == 0)
                     {
                         top100ScrollRect.SetData(top100Ranks.Values.ToList());
