@@ -174,7 +174,11 @@ namespace ZenviRen.UI
             }
             else
             {
-                DefaultCaptureForSaving(saveImageToGallery);
+                DefaultCaptureForSaving((tex) =>
+                {
+                    saveImageToGallery(tex);
+                    Destroy(tex);
+                });
             }
 
             button.interactable = true;
