@@ -242,6 +242,8 @@ namespace ZenviRen.UI.Shop
                 moneyIconSelector.Set("Cash");
                 priceText.SetActive(false);
             }
+            else
+                priceText.SetActive(true);
         }
 
         public void UpdateNewIndicator()
