@@ -48,7 +48,7 @@ namespace ZenviRen.UI.Shop
             set
             {
                 //position update.
-                transform.position = CalculatePosition(value);
+                transform.localPosition = CalculatePosition(value);
                 currentAngle = value; // and angle update.
             }
         }

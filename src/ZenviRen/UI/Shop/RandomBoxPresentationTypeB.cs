@@ -189,7 +189,7 @@ namespace ZenviRen.UI.Shop
         {
             //to angle
             float deltaTheta = DistanceToAngle(MoveXDistance);
-            // The CurrentAngle setter also moves the card at once, in world position.
+            // The CurrentAngle setter also moves the card at once, in local position.
             currentCard.CurrentAngle = currentCard.CurrentAngle - deltaTheta;  //angle update
 
             // A sign of 1 means the finger moved left (start x greater than end x); a zero
