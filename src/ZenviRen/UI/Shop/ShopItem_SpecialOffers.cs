@@ -158,6 +158,7 @@ namespace ZenviRen.UI.Shop
                 // Once items have no closing time, so the label is hidden.
                 case SellingType.Once:
                     // 마감 시간 표시 없음
+                    nextDay = null;
                     remainTimeText.SetActive(false);
                     break;
             }
@@ -166,7 +167,11 @@ namespace ZenviRen.UI.Shop
             if (isNewBundle)
             {
                 // These bundles use a single view with the first product's icon and no name. Its
-                // count and bonus texts are not set here.
+                // count text is cleared and its bonus text hidden.
+                for (var i = 1 ; i < productViewList.Count ; ++i)
+                    productViewList[i].Root.SetActive(false);
+                productViewList[0].CountText.CheckDefaultFont().text = string.Empty;
+                productViewList[0].BonusText.SetActive(false);
                 productViewList[0].Root.SetActive(true);
                 productViewList[0].IconImage.sprite = IxmeZa.BundleResources.Load<Sprite>(data.ShopItemData.GetFirst().Image);
                 productViewList[0].NameText.SetActive(!isNewBundle);
