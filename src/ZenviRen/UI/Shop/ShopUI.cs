@@ -73,7 +73,6 @@ namespace ZenviRen.UI.Shop
         {
             public string Name;
             [QueryReply] public string Path;
-            [QueryReply] public GameObject Item;
         }
 
         public class AskShopItemExist : SuccessRequestBase
@@ -268,7 +267,6 @@ namespace ZenviRen.UI.Shop
                         path = "/" + item.name + path;
                     }
 
-                    msg.Item = item;
                     msg.Path = path;
                     return true;
                 }
@@ -285,7 +283,10 @@ namespace ZenviRen.UI.Shop
             while (true)
             {
                 if (shopItemGroups != null && shopItemGroups.ContainsKey(request.ShopType))
+                {
                     yield return request.ReplyResult(true);
+                    yield break;
+                }
 
                 yield return null;
             }
