@@ -121,7 +121,7 @@ namespace ZenviRen.UI
             OpenDetailCardPopup evt = new OpenDetailCardPopup();
             evt.CardData = CardDataRepository.GetCardData(cardInfo.CardName);
             evt.Level = cardInfo.Level;
-            evt.StartPosition = transform.TransformPoint(transform.position);
+            evt.StartPosition = transform.position;
             evt.Dispatch();
             SoundModule.PlayUISound(UISound.Click, gameObject);
         }
