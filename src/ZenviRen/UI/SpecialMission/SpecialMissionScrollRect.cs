@@ -106,6 +106,7 @@ namespace ZenviRen.UI.SpecialMission
 			base.OnBeginDrag(eventData);
 			StopTweener();
 			velocityX = 0;
+			prevPositionX = content.anchoredPosition.x;
 		}
 
 		public override void OnEndDrag(UnityEngine.EventSystems.PointerEventData eventData)
