@@ -206,6 +206,8 @@ namespace ZenviRen.UI.StateSelector
                 if (x.Loops < 0)
                 {
                     var tw = x.GetTweener();
+                    if (tw == null)
+                        return;
                     tw.Pause();
                     list.Add(tw);
                     // The tweener is also added to the returned list, so it can be killed with the
