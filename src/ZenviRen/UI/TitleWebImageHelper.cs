@@ -14,6 +14,8 @@ namespace ZenviRen.UI
     [RequireComponent(typeof(Image))]
     public class TitleWebImageHelper : MonoBehaviour
     {
+        private static Sprite cachedSprite;
+
         private void Awake()
         {
             Load(GetComponent<Image>());
@@ -51,6 +53,13 @@ namespace ZenviRen.UI
                                                Vector2.one * 0.5f);
                     sprite.name = "<web>";
                     sprite.hideFlags = HideFlags.HideAndDontSave;
+
+                    if (cachedSprite != null)
+                    {
+                        Destroy(cachedSprite.texture);
+                        Destroy(cachedSprite);
+                    }
+                    cachedSprite = sprite;
 
                     titleImage.sprite = sprite;
                     titleImage.color = Color.white;
