@@ -56,6 +56,7 @@ namespace ZenviRen.UI
 
 		protected override void OnEnable()
 		{
+			base.OnEnable();
 			ResetTargetState();
 			Lock();
 		}
@@ -63,6 +64,7 @@ namespace ZenviRen.UI
 		protected override void OnDisable()
 		{
 			Unlock();
+			base.OnDisable();
 		}
 
 		/// <summary>
@@ -91,12 +93,14 @@ namespace ZenviRen.UI
 			{
 				Mesh mesh = new Mesh();
 				vh.FillMesh(mesh);
-				if (mesh.vertices.Length == 0)
+				Vector3[] vertices = mesh.vertices;
+				DestroyImmediate(mesh);
+				if (vertices.Length == 0)
 					return;
 
-				Rect bounds = new Rect(mesh.vertices[0], Vector2.zero);
-				for (int i = 1; i < mesh.vertices.Length; ++i)
-					bounds = bounds.ExpandTo(mesh.vertices[i]);
+				Rect bounds = new Rect(vertices[0], Vector2.zero);
+				for (int i = 1; i < vertices.Length; ++i)
+					bounds = bounds.ExpandTo(vertices[i]);
 				this.bounds = bounds;
 			}
 		}
