@@ -160,8 +160,8 @@ namespace ZenviRen.UI
             //경험치 획득버튼 함수
             activityPointButton.onClick.AddListener(() =>
             {
-                // Blocks further claim requests while one is pending. Only the success callback
-                // clears the flag.
+                // Blocks further claim requests while one is pending. Both the success and the
+                // failure callbacks clear the flag.
                 if(this.isReceiveExtraExp == true)
                 {
                     return;
@@ -195,6 +195,7 @@ namespace ZenviRen.UI
 
                 }, (LogicError result) =>
                 {
+                    this.isReceiveExtraExp = false;
                     Trace.Error($"ReceiveExtraExpRewardAsync is Failed: {result.msg}");
                 });
             });
