@@ -40,10 +40,17 @@ namespace ZenviRen.UI
             SetArea();
             // Hides the static text so only the reels show until the roll ends.
             GetComponent<Text>().enabled = false;
+            if (animData.Count == 0)
+            {
+                OnTextIncreaseComplete();
+                return;
+            }
             if (movingDigits >= 2)
             {
                 // The top moving digit is not started here; the digits below run and carry into
                 // it. It is Stopable from the start because nothing above it moves.
+                for (int i = movingDigits + 1; i < animData.Count; i++)
+                    animData[i].IsComplete = true;
                 animData[movingDigits].Stopable = true;
                 for (int i = 0; i < movingDigits; i++)
                     RunAnimationUp(animData[i]);
