@@ -216,7 +216,9 @@ namespace ZenviRen.UI
 					}
 					if (obj != null)
 					{
+						Texture2D oldTexture = obj.texture;
 						obj.DestroySelf();
+						oldTexture.DestroySelf();
 					}
 				}
 				else if (this.defaultFallback != null)
