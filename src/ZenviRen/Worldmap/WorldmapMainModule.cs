@@ -220,12 +220,12 @@ namespace ZenviRen.Worldmap
                     currentRegion = node.Region.gameObject;
 
 
-                    UnityEngine.Object.Destroy(node.Region.gameObject);
                     yield return new WaitForSeconds(1f);
 
 
                 }
             }
+            onCompleteAction?.Invoke();
         }
         /// <summary>
         /// Captures the old look (next hidden) and the new look (next shown) into the two render
@@ -327,6 +327,8 @@ namespace ZenviRen.Worldmap
         [Handler]
         bool OnQuery(FindStageObjectQuery query)
         {
+            if (currentStageMap != null)
+                UnityEngine.Object.Destroy(currentStageMap.gameObject);
             Initialize(null);
 
             var item = currentStageMap.FindStageItem(query.StageNumber);
