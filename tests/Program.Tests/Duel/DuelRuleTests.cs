@@ -238,6 +238,35 @@ namespace Program.Tests.Duel
         }
 
         [Fact]
+        public void SlotHealLandsAtEachTurnBeginUntilItsDurationIsOver()
+        {
+            var duel = DuelBoard.StartInMainPhase();
+            var thor = DuelBoard.Place(duel, PlayerNo.Player1, SlotEnum.Slot5, "ThorThorOdinson");
+            DuelProcessor.ProcessDuelExecution(duel, new SetCharacterHp(thor.CardId, 1, 0));
+            var heal = SlotConditionFactory.Create(duel, -1, duel.GetNextConditionId(), new Dictionary<string, string>
+            {
+                { "Condition", "HealOverTimeSlotCondntion" }, { "HpEnhance", "1" }, { "Duration", "3" },
+            });
+            DuelProcessor.ProcessDuelExecution(duel, new RegisterConditionId(heal.ConditionId));
+            foreach (var execution in SlotConditionFactory.CreateSetSlotConditionExecution(duel, SlotEnum.Slot5, heal))
+            {
+                DuelProcessor.ProcessDuelExecution(duel, execution);
+            }
+
+            // Each side's turn begin heals once; the third ends the condition.
+            for (int turnBegins = 1; turnBegins <= 3; turnBegins++)
+            {
+                var side = duel.TurnSide.GetOppositePlayerNo();
+                while (!(duel.Phase == Phase.EveryTurnTriggerPhase && duel.TurnSide == side))
+                {
+                    DuelProcessor.ExecuteAction(duel, duel.CreateEndPhaseAction(false));
+                }
+                Assert.Equal(1 + turnBegins, thor.GetHp());
+            }
+            Assert.Null(duel.Battlefield.GetSlot(SlotEnum.Slot5).FindConditionById(heal.ConditionId));
+        }
+
+        [Fact]
         public void SerializedDuelResumesWhereItStood()
         {
             var duel = DuelBoard.StartInMainPhase();
