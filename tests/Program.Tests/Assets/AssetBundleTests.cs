@@ -57,5 +57,23 @@ namespace Program.Tests.Assets
             var indicator = Array.Find(Resources.FindObjectsOfTypeAll<GameObject>(), go => go.name == "BackgroundDownloadIndicator" && go.scene.isLoaded);
             Assert.False(indicator.activeSelf);
         }
+
+        [Fact]
+        public void ACardAssetComesFromTheCardsOwnBundle()
+        {
+            Type.GetType("Program, Example", true).GetMethod("LoadStartScene").Invoke(null, null);
+            RunUntil(() => GameSystem.IsInitialized);
+            var bundles = GameSystem.FindModule<AssetBundleModule>();
+            RunUntil(() => bundles.CurrentStatus == AssetBundleModule.Status.ReadyFully);
+
+            // A card view's character mask, loaded as CardViewLayout loads it.
+            var mask = WaitFor.Return(AssetBundleManager.LoadCardAssetAsync<Texture2D>("SquirrelGirlDoreenAlleneGreen", "character_mask", false));
+            var load = Chore.Execute(mask);
+            RunUntil(() => load.IsDone);
+
+            // The same asset as the card's synchronous load, not the default card's.
+            Assert.NotNull(mask.Value);
+            Assert.Same(AssetBundleManager.LoadCardAsset<Texture2D>("SquirrelGirlDoreenAlleneGreen", "character_mask"), mask.Value);
+        }
     }
 }
