@@ -9,19 +9,19 @@ namespace ZenviRen.Data
     [JsonObject(MemberSerialization.OptOut)]
     public class SpeechAvailabilityData
     {
-        public readonly bool AllowMatchingScene;
-        public readonly bool AllowStartOfTurn;
-        public readonly bool AllowAttackMove;
-        public readonly bool AllowFinishingAttack;
-        public readonly bool AllowMatchLoss;
-        public readonly bool AllowMatchWin;
-        public readonly bool AllowUsingActionCard;
-        public readonly bool AllowFirstShard;
-        public readonly bool AllowShardObtainA;
-        public readonly bool AllowShardObtainB;
-        public readonly bool AllowShardObtainC;
-        public readonly bool AllowMaximumShards;
-        public readonly bool AllowInsufficientShards;
-        public readonly bool AllowCardSwitch;
+        [JsonProperty] public readonly bool AllowMatchingScene;
+        [JsonProperty] public readonly bool AllowStartOfTurn;
+        [JsonProperty] public readonly bool AllowAttackMove;
+        [JsonProperty] public readonly bool AllowFinishingAttack;
+        [JsonProperty] public readonly bool AllowMatchLoss;
+        [JsonProperty] public readonly bool AllowMatchWin;
+        [JsonProperty] public readonly bool AllowUsingActionCard;
+        [JsonProperty] public readonly bool AllowFirstShard;
+        [JsonProperty] public readonly bool AllowShardObtainA;
+        [JsonProperty] public readonly bool AllowShardObtainB;
+        [JsonProperty] public readonly bool AllowShardObtainC;
+        [JsonProperty] public readonly bool AllowMaximumShards;
+        [JsonProperty] public readonly bool AllowInsufficientShards;
+        [JsonProperty] public readonly bool AllowCardSwitch;
     }
 }
