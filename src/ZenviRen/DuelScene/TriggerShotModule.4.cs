@@ -639,7 +639,7 @@ namespace ZenviRen.DuelScene
                 var fromPos = toPos + offSet;
                 var obj = EffectPrefabPool.Spawn("Prefabs/FX/Fx_Duel_Meteorite", Root, null);
                 obj.transform.position = fromPos;
-                obj.transform.LookAt(fromPos);
+                obj.transform.LookAt(toPos);
                 var controller = obj.GetComponent<ProjectileController>();
                 SoundModule.PlayTagSound(obj);
                 obj.transform.DOMove(toPos, timing["MoveDuration"]).SetEase(easing["MoveEasing"]).OnComplete(() =>
