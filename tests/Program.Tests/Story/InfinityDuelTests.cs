@@ -46,6 +46,32 @@ namespace Program.Tests.Story
         }
 
         [Fact]
+        public void AWinWhoseNextFloorTheServerRefusesEndsInTheResult()
+        {
+            using (var host = new TestHost())
+            {
+                CampaignTests.LayOutDuelSceneBackground();
+                host.CloseAttendancePopup();
+                host.SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.Infinity).Dispatch(), MVStateModule.State.Infinity);
+                host.SwitchAndWait(() => new InfinityModeSceneUI.StartDuel().Dispatch(), MVStateModule.State.Duel);
+                var duelModule = GameSystem.FindModule<DuelModule>();
+                var duel = duelModule.Duel;
+                host.Wait(() => duel.Phase == Phase.MainPhase && duel.TurnSide == duel.MyPlayerNo, 3000);
+
+                // The server refuses the next floor's start; the won duel still ends in its result.
+                host.Server.Handle("Story", "Start", (session, arg) => throw new SilvervineServerEngine.InProcess.LogicException("INVALID_STAGE"));
+                try
+                {
+                    host.SwitchAndWait(() => duelModule.AddDuelAction(new EvtaRel.Duel.Action.DuelActionForceDuelWinScript(duel.MyPlayerNo)), MVStateModule.State.DuelResult);
+                }
+                finally
+                {
+                    SilvervineServerEngine.InProcess.StoryCalls.Register(host.Server);
+                }
+            }
+        }
+
+        [Fact]
         public void ASecondEntryTheSameDayIsBoughtWithGemsWithoutATicket()
         {
             using (var host = new TestHost())
