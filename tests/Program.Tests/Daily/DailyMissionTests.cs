@@ -36,6 +36,17 @@ namespace Program.Tests.Daily
         }
 
         [Fact]
+        public void TheRewardPopupClosesWhenTappedOutside()
+        {
+            Wait(() => Row("DailyAttendance") != null && Row("DailyAttendance").progress == 1);
+            new OpenMissionRewards { Name = "DailyAttendance" }.Dispatch();
+            Wait(() => Shown<MailRewardPopup>() != null);
+
+            Shown<MailRewardPopup>().transform.Find("Background").GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerClick(null);
+            Wait(() => Shown<MailRewardPopup>() == null);
+        }
+
+        [Fact]
         public void ARewardIsTakenOnceAndTakingTwoReachesTheCompletionMission()
         {
             Wait(() => Row("DailyAttendance") != null && Row("DailyAttendance").progress == 1);
