@@ -89,6 +89,23 @@ namespace Program.Tests.Social
         }
 
         [Fact]
+        public void TheChatShowsEachMessageInItsSlotOldestFirst()
+        {
+            EnterGuild();
+            CreateGuild("Guild_" + System.Guid.NewGuid().ToString("N").Substring(0, 6));
+            new GuildMessage.ChangeTab { Tab = GuildTabUI.Tab.Chat }.Dispatch();
+            GameObject.Find("GuildMain Canvas/GuildChatUI/ChatInputField").GetComponent<InputField>().onEndEdit.Invoke("Hello guild");
+            Wait(() => received.Count == 1);
+
+            // Each message gets a slot under the content, named by its chat index, with its item.
+            var content = Object.FindObjectOfType<GuildChatScrollRect>().content;
+            var chat = ReadChat();
+            Wait(() => content.childCount >= chat.Count && content.GetChild(content.childCount - 1).GetComponentInChildren<ZenviRen.UI.ScrollItem>() != null);
+            Assert.Equal(chat.Select(c => c.ChatIndex.ToString()), Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i).name));
+            Assert.All(Enumerable.Range(0, content.childCount), i => Assert.NotNull(content.GetChild(i).GetComponentInChildren<ZenviRen.UI.ScrollItem>()));
+        }
+
+        [Fact]
         public void ACardAskedForIsGivenByAnotherMember()
         {
             EnterGuild();
