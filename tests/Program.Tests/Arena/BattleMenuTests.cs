@@ -8,7 +8,7 @@ using ZenviRen.UI.Battle;
 namespace Program.Tests.Arena
 {
     /// <summary>
-    /// Job 5: the battle menu shows the arena's and ranked play's seasons as the server runs
+    /// The battle menu shows the arena's and ranked play's seasons as the server runs
     /// them, orders its modes, and leads to ranked play.
     /// </summary>
     public class BattleMenuTests : ArenaTestBase

@@ -16,7 +16,7 @@ using ZenviRen.UI.Battle;
 namespace Program.Tests.Arena
 {
     /// <summary>
-    /// Job 16: the arena screen's start has the server pick an opponent and deal the duel in a
+    /// The arena screen's start has the server pick an opponent and deal the duel in a
     /// room, which opens as a challenge duel against that player's deck; the AI plays it through
     /// the room to the end, and the room's result counts in the season's record that the result
     /// screen shows.

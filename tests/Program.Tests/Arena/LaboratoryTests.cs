@@ -17,7 +17,7 @@ using BattlefieldBackground = ZenviRen.DuelScene.BattlefieldBackground;
 namespace Program.Tests.Arena
 {
     /// <summary>
-    /// Job 13: the laboratory lists its modes, the lab arena with the season the server runs and
+    /// The laboratory lists its modes, the lab arena with the season the server runs and
     /// the reward of the season the user played before; the lab arena's start leads through its
     /// deck to the line and the room's duel, whose result counts in the season's record. The lab
     /// arena's ranking is the server's order of its players. The slot machine's start leads to

@@ -17,7 +17,7 @@ using ZenviRen.UI.Modal;
 namespace Program.Tests.Arena
 {
     /// <summary>
-    /// Job 14: random PVP from the battle menu puts the user in the server's line with the deck
+    /// Random PVP from the battle menu puts the user in the server's line with the deck
     /// picked; going back leaves the line, and back from the battle menu is the main menu; another
     /// player in line makes a match, which locks the way back and is confirmed. The room deals the
     /// duel from both decks and plays the other player, who isn't connected, to the duel's result;

@@ -20,7 +20,7 @@ using ZenviRen.UI.RankingArena;
 namespace Program.Tests.Arena
 {
     /// <summary>
-    /// Job 15: ranked play shows the user's tier and starts matchmaking; its match is played in the
+    /// Ranked play shows the user's tier and starts matchmaking; its match is played in the
     /// server's room to the rank result, which the room counts in both players' records; a win,
     /// also by the rival's concession, pays the tier's win reward, which the result plays, and a
     /// promotion the reached tier's reward, which the result's congratulations popup gives, also

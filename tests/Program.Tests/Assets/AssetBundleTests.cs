@@ -10,7 +10,7 @@ using static Program.Tests.TestHost;
 namespace Program.Tests.Assets
 {
     /// <summary>
-    /// Job 2: the start (StartSceneModule) settles the asset bundles through the AssetBundleModule
+    /// The start (StartSceneModule) settles the asset bundles through the AssetBundleModule
     /// the bootstrap registers; with the AssetBundleSimulator (the default) nothing is downloaded,
     /// the loading steps report their progress, the tables load and the play starts.
     /// </summary>

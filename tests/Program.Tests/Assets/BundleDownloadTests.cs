@@ -15,7 +15,7 @@ using static Program.Tests.TestHost;
 namespace Program.Tests.Assets
 {
     /// <summary>
-    /// Job 2 as a device build runs it (config AssetBundleSimulator off): the start downloads the
+    /// As a device build runs the start (config AssetBundleSimulator off), it downloads the
     /// app and patch bundles of the bundle server's list (the stand-in, serving a folder of this
     /// machine at the config's AssetBundleServer) that the local bundle folder lacks, once the
     /// download window's confirm is clicked; a cancel or a failed download asks through the retry

@@ -9,7 +9,7 @@ using ZenviRen.AssetBundle;
 namespace Program.Tests.Assets
 {
     /// <summary>
-    /// Job 2: the Start state shows the download screen over the bundle step and takes it away
+    /// The Start state shows the download screen over the bundle step and takes it away
     /// once the bundles are settled, before the login leads to the main menu.
     /// </summary>
     public class WaitingScreenTests : IDisposable

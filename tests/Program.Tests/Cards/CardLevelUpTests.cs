@@ -10,7 +10,7 @@ using ZenviRen.UI.Modal;
 namespace Program.Tests.Cards
 {
     /// <summary>
-    /// Job 18: from the main menu to the card book, a card's detail is opened with its level-up
+    /// From the main menu to the card book, a card's detail is opened with its level-up
     /// part and levelled up: CardLevelUpModule asks the server, which spends the extra copies and
     /// the gold; the level-up presentation plays and, tapped through, shows the card at its new
     /// level.

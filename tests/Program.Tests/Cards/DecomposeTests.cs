@@ -10,7 +10,7 @@ using ZenviRen.UI.Modal;
 namespace Program.Tests.Cards
 {
     /// <summary>
-    /// Job 18, decompose: in the renewal table's open period the main menu shows its notice once a
+    /// Decompose: in the renewal table's open period the main menu shows its notice once a
     /// login, which leads to the decompose screen, listing the renewed cards at the user's levels;
     /// a card opens its change log (its row before the renewal beside its row now), from which it
     /// is ground for particles and the gold of its level-ups.

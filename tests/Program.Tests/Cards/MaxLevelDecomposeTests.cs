@@ -13,7 +13,7 @@ using ZenviRen.UI.Modal;
 namespace Program.Tests.Cards
 {
     /// <summary>
-    /// Job 18, decompose at max level: in the deck editor, a max-level card's decompose button
+    /// Decompose at max level: in the deck editor, a max-level card's decompose button
     /// opens the count's popup; its confirm grinds the copies chosen into the rarity's particles,
     /// shown in the reward popup, and the card is shown with the copies left. More copies than
     /// are left are refused. A renewed card's copies give what its popup shows.

@@ -8,7 +8,7 @@ using ZenviRen.UI.Modal;
 namespace Program.Tests.Daily
 {
     /// <summary>
-    /// Job 25, the options' account buttons (wired by the popup; shown for a platform sign-in,
+    /// The options' account buttons (wired by the popup; shown for a platform sign-in,
     /// which the plain account SDK never has): logout restarts the program, which signs in again
     /// as the device's user; leaving also drops what the device keeps (its saved user), so the
     /// restarted program starts as a new device's, in the first-run tutorial.

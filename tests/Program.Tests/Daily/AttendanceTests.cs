@@ -9,7 +9,7 @@ using ZenviRen.UI;
 namespace Program.Tests.Daily
 {
     /// <summary>
-    /// Job 23, attendance: at the main menu the attendance popup opens with today's rewards
+    /// Attendance: at the main menu the attendance popup opens with today's rewards
     /// unclaimed; the day's reward is claimed once and shown.
     /// </summary>
     public class AttendanceTests : DailyTestBase

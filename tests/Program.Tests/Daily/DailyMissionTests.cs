@@ -11,7 +11,7 @@ using ZenviRen.UI;
 namespace Program.Tests.Daily
 {
     /// <summary>
-    /// Job 23: at the main menu the user opens the daily missions and takes the reward of one
+    /// At the main menu the user opens the daily missions and takes the reward of one
     /// whose goal is reached; the server gives it as a mail that the reward popup shows.
     /// </summary>
     public class DailyMissionTests : DailyTestBase

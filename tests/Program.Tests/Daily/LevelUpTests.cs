@@ -17,7 +17,7 @@ using ZenviRen.UI.MainMenu;
 namespace Program.Tests.Daily
 {
     /// <summary>
-    /// Job 23, level-up: a reward of exp that ends the user's level raises it; once the reward
+    /// Level-up: a reward of exp that ends the user's level raises it; once the reward
     /// popup is closed the level-up popup shows the new level.
     /// </summary>
     public class LevelUpTests : DailyTestBase

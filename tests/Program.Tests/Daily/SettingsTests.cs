@@ -10,7 +10,7 @@ using ZenviRen.UI.Modal;
 namespace Program.Tests.Daily
 {
     /// <summary>
-    /// Job 25: in the options the user picks the low graphics quality and turns the duel
+    /// In the options the user picks the low graphics quality and turns the duel
     /// vibration off; both are kept across a restart (PlayerPrefs) and shown when the options
     /// open again. A language chosen restarts the game in it. A coupon gives its items.
     /// </summary>

@@ -11,7 +11,7 @@ using ZenviRen.DuelScene;
 namespace Program.Tests.Debug
 {
     /// <summary>
-    /// Job 30, the in-duel debug menu: an AI practice duel (debug usable) saved from the menu past
+    /// The in-duel debug menu: an AI practice duel (debug usable) saved from the menu past
     /// its first turn, then loaded, opens the duel scene again on the duel as it was saved, not
     /// started again, and the click closes the menu that it was made from.
     /// </summary>

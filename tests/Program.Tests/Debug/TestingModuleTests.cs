@@ -7,7 +7,7 @@ using ZenviRen.Data;
 namespace Program.Tests.Debug
 {
     /// <summary>
-    /// Job 30: the test menu's money buttons, with the debug features on (FeatureMatrix=Dev),
+    /// The test menu's money buttons, with the debug features on (FeatureMatrix=Dev),
     /// change the user's money through TestingModule and the server's test calls; the user's
     /// gold follows what the server keeps. The level is set as the menu sets it: the exp of the
     /// levels between, by the client's level table, or the level itself when lower.

@@ -11,7 +11,7 @@ using ZenviRen.UI.DeckEditor;
 namespace Program.Tests.Deck
 {
     /// <summary>
-    /// Job 17: from the main menu to the deck editor; a new deck is made, a card is put in it and
+    /// From the main menu to the deck editor; a new deck is made, a card is put in it and
     /// the deck is saved to the server; DeckModule reads it back. A deck code of the starter deck
     /// fills the new deck with the same cards.
     /// </summary>

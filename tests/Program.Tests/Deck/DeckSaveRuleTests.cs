@@ -8,7 +8,7 @@ using ZenviRen;
 namespace Program.Tests.Deck
 {
     /// <summary>
-    /// Saving a deck (job 17): the server keeps only a deck the game's rules allow — at most 12
+    /// Saving a deck: the server keeps only a deck the game's rules allow — at most 12
     /// slots, each card once, every card and the leader the user's own — and a refused save leaves
     /// the saved deck as it was. An unfinished deck is kept, its empty slots as empty names.
     /// </summary>

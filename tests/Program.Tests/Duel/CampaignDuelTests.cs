@@ -14,7 +14,7 @@ using UsedZone = ZenviRen.DuelScene.UsedZone;
 namespace Program.Tests.Duel
 {
     /// <summary>
-    /// Job 7 in a campaign duel (job 8): the stage keeps the libraries and used zones hidden for
+    /// A campaign duel: the stage keeps the libraries and used zones hidden for
     /// the whole duel.
     /// </summary>
     public class CampaignDuelTests : TestHost

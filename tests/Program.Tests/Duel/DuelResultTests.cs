@@ -16,17 +16,17 @@ using Campaign = Program.Tests.Story.CampaignTests;
 namespace Program.Tests.Duel
 {
     /// <summary>
-    /// Job 7, the result after a duel: the result screen plays the duel's rewards (PlayRewardModule)
+    /// The result after a duel: the result screen plays the duel's rewards (PlayRewardModule)
     /// and, once they are shown, takes the player's touch; its menu button leads back to where the
     /// duel was started.
     /// </summary>
     public class DuelResultTests : TestHost
     {
         /// <summary>
-        /// A campaign stage with no comics (job 8) starts its duel from the world map; the
+        /// A campaign stage with no comics starts its duel from the world map; the
         /// scenario's start popup starts it, and the win (the duel's debug menu) gives the stage's
         /// first-win reward, which the result screen plays before it leads back to the map. The
-        /// duel's sounds are found by their groups' names (job 27): a turn with the rival behind and
+        /// duel's sounds are found by their groups' names: a turn with the rival behind and
         /// under its share of HP plays the winning playlist, and the result the victory's.
         /// </summary>
         [Fact]

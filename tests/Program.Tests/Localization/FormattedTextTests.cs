@@ -10,7 +10,7 @@ using ZenviRen.UI.Guild;
 namespace Program.Tests.Localization
 {
     /// <summary>
-    /// Job 26 where a screen formats a text of the table: the guild chat counts down the user's
+    /// Where a screen formats a text of the table: the guild chat counts down the user's
     /// card request in the table's time texts, and a guild notice names a member's new grade.
     /// </summary>
     public class FormattedTextTests : TestHost

@@ -9,7 +9,7 @@ using ZenviRen.Localization;
 namespace Program.Tests.Localization
 {
     /// <summary>
-    /// Job 26: a Text given a key through SetTextTranslator shows the key's text in the target
+    /// A Text given a key through SetTextTranslator shows the key's text in the target
     /// language, and in the language's font, and follows each language switch.
     /// </summary>
     public class LocalizationTests : IDisposable

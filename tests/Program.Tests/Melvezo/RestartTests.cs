@@ -11,7 +11,7 @@ using ZenviRen;
 namespace Program.Tests.Melvezo
 {
     /// <summary>
-    /// Job 1, the restart: RestartManager drops everything the run made, the kept objects too,
+    /// The restart: RestartManager drops everything the run made, the kept objects too,
     /// and loads StartScene again, whose splash loader brings the bootstrap back up.
     /// </summary>
     public class RestartTests : IDisposable

@@ -8,7 +8,7 @@ using ZenviRen;
 namespace Program.Tests.Melvezo
 {
     /// <summary>
-    /// Job 1: StartScene's splash loader makes FirstAwake on frame 15, which makes the Execution
+    /// StartScene's splash loader makes FirstAwake on frame 15, which makes the Execution
     /// object, whose bootstrap starts GameSystem and the game's modules; from then on every frame
     /// reaches the modules.
     /// </summary>

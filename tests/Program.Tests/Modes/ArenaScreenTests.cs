@@ -8,7 +8,7 @@ using ZenviRen.UI.Battle;
 namespace Program.Tests.Modes
 {
     /// <summary>
-    /// Job 16 joined: from the battle menu the arena button enters the arena screen while its
+    /// From the battle menu the arena button enters the arena screen while its
     /// season runs; the screen gets the player's record and deck, and its first tab the top
     /// rankers.
     /// </summary>

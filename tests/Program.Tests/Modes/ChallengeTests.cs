@@ -7,7 +7,7 @@ using ZenviRen;
 namespace Program.Tests.Modes
 {
     /// <summary>
-    /// Job 16: the advanced arena's season, the player's record and the ranking come through
+    /// The advanced arena's season, the player's record and the ranking come through
     /// ChallengeModule from the server; a player who hasn't played starts at the first tier,
     /// unranked, and one who has is ranked by score among everyone of the season.
     /// </summary>

@@ -10,7 +10,7 @@ using ZenviRen.Data;
 namespace Program.Tests.Modes
 {
     /// <summary>
-    /// Job 11: an event stage's duel starts and ends through the event mode module and the
+    /// An event stage's duel starts and ends through the event mode module and the
     /// server. A stage gives a number of plays; a win counts one, gives the stage's rewards as a
     /// mail the result pops, and opens the next stage; once the plays are used, one more is bought
     /// with gold. Clearing stages counts toward the event's quests, whose rewards are claimed once

@@ -11,7 +11,7 @@ using ZenviRen.UI.SpecialMission;
 namespace Program.Tests.Modes
 {
     /// <summary>
-    /// Jobs 10 and 11 joined: the home map's buttons enter the special missions and the event
+    /// The home map's buttons enter the special missions and the event
     /// portal (its daily events, or the events announced), whose screens, in their scenes as loaded
     /// with no layout, show the tables' chapters and events.
     /// </summary>

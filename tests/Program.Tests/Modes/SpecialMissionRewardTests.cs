@@ -11,7 +11,7 @@ using ZenviRen.UI.SpecialMission;
 namespace Program.Tests.Modes
 {
     /// <summary>
-    /// Job 10: a chapter's collection rewards. The reward popup shows the chapter's card and star
+    /// A chapter's collection rewards. The reward popup shows the chapter's card and star
     /// collections; the star reward is taken once every sub-mission of the chapter is cleared.
     /// </summary>
     public class SpecialMissionRewardTests

@@ -9,7 +9,7 @@ using ZenviRen.Data;
 namespace Program.Tests.Modes
 {
     /// <summary>
-    /// Job 10: the missions' chapters and progress come from the mission tables and the user's
+    /// The missions' chapters and progress come from the mission tables and the user's
     /// story rows; a mission won with its three stars is won again with instant-complete tickets,
     /// one each, its rewards coming as mails that the result pops.
     /// </summary>

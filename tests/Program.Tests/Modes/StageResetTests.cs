@@ -12,7 +12,7 @@ using ZenviRen.Protocol;
 namespace Program.Tests.Modes
 {
     /// <summary>
-    /// Jobs 9 and 12: the trial's period and an infinity run begin anew on the server. A new
+    /// The trial's period and an infinity run begin anew on the server. A new
     /// trial period deals the opponents and starts the ladder over; a new infinity run starts from
     /// the first floor, for an entrance ticket when asked.
     /// </summary>

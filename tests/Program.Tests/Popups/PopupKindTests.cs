@@ -60,7 +60,7 @@ namespace Program.Tests.Popups
     }
 
     /// <summary>
-    /// Job 30: the options' test menu button opens the test menu over another open popup (the
+    /// The options' test menu button opens the test menu over another open popup (the
     /// renewal's notice), with the debug features on.
     /// </summary>
     public class OptionsTestMenuTests : Daily.DailyTestBase

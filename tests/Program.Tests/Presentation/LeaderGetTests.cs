@@ -10,7 +10,7 @@ using ZenviRen.Presentation;
 namespace Program.Tests.Presentation
 {
     /// <summary>
-    /// A leader got (job 19): the leader-get presentation plays its opening and closing scenes;
+    /// A leader got: the leader-get presentation plays its opening and closing scenes;
     /// choosing the new leader there saves the current deck with that leader and the same cards,
     /// and the presentation ends, running the caller's OnComplete.
     /// </summary>

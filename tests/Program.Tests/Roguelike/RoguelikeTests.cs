@@ -70,7 +70,7 @@ namespace Program.Tests.Roguelike
         }
 
         /// <summary>
-        /// Job 29: from the main menu into a roguelike run; its first page's duel, fought with the
+        /// From the main menu into a roguelike run; its first page's duel, fought with the
         /// run's deck and HP, and back on the next page a won duel's reward swaps a deck card.
         /// </summary>
         [Fact]

@@ -16,7 +16,7 @@ using KickReason = SilvervineServerEngine.KickReason;
 namespace Program.Tests.Server
 {
     /// <summary>
-    /// Job 3: the start scene's module logs the device's user in to the in-process server through
+    /// The start scene's module logs the device's user in to the in-process server through
     /// the whole-run modules, which keep the user's server data in step with every reply; a kick
     /// reaches the program, and the start module, run again as the Reconnect state runs it, gets
     /// the user back.

@@ -11,7 +11,7 @@ using KickReason = SilvervineServerEngine.KickReason;
 namespace Program.Tests.Server
 {
     /// <summary>
-    /// Job 3: a server error reaches the player. The program runs from the example's start scene
+    /// A server error reaches the player. The program runs from the example's start scene
     /// to the main menu; the server then kicks the session, NoticeBoardModule shows its notice in
     /// ModalModule's popup, and the player's confirm reconnects through the Reconnect state back to
     /// the main menu.

@@ -14,7 +14,7 @@ using ZenviRen.UI.Shop;
 namespace Program.Tests.Shop
 {
     /// <summary>
-    /// Job 19: from the main menu to the shop; a random box bought with gems through the shop's
+    /// From the main menu to the shop; a random box bought with gems through the shop's
     /// own popup, ShopModule and the server (the money and the cards follow); the gems and the
     /// free box's time as the server checks them; and a gem pack sold for real money, which the
     /// store takes no payment for unless a test makes it, and which the server gives only for the

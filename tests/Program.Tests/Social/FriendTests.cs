@@ -9,7 +9,7 @@ using ZenviRen.UI.Friend;
 namespace Program.Tests.Social
 {
     /// <summary>
-    /// Job 21: from the main menu, the friend screen's requests go through the friend modules to
+    /// From the main menu, the friend screen's requests go through the friend modules to
     /// the server; a request sent is accepted by the other player, one received is accepted here,
     /// and the friend list shows both.
     /// </summary>

@@ -10,7 +10,7 @@ using ZenviRen.UI.Guild;
 namespace Program.Tests.Social
 {
     /// <summary>
-    /// Job 20: from the main menu to the guild screen; outside a guild the user makes one, a
+    /// From the main menu to the guild screen; outside a guild the user makes one, a
     /// message typed in the chat reaches the guild and is read back with another member's, and a
     /// card asked for is given by that member.
     /// </summary>

@@ -11,7 +11,7 @@ using ZenviRen.UI.Modal;
 namespace Program.Tests.Social
 {
     /// <summary>
-    /// Job 22 through the mail box's controller: the box lists the mails waiting, taking one
+    /// Through the mail box's controller: the box lists the mails waiting, taking one
     /// opens the reward popup with what it gave and leaves the rest in the box.
     /// </summary>
     public class MailBoxTests : TestHost

@@ -13,7 +13,7 @@ using ZenviRen.UI;
 namespace Program.Tests.Social
 {
     /// <summary>
-    /// Job 22: the program started and at the main menu, the server mails the user; the mail
+    /// The program started and at the main menu, the server mails the user; the mail
     /// module syncs the box, and delivering the mail puts its reward into the user's data. The
     /// rewards the server gives at once come as delivered mails that the screens pop.
     /// </summary>

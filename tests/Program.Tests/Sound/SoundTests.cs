@@ -14,7 +14,7 @@ using static Program.Tests.TestHost;
 namespace Program.Tests.Sound
 {
     /// <summary>
-    /// Job 27: the sound manager of the start scene lives for the whole run, and on each
+    /// The sound manager of the start scene lives for the whole run, and on each
     /// state switch SoundModule starts the state's playlist on it.
     /// </summary>
     public class SoundTests : IDisposable

@@ -10,7 +10,7 @@ using ZenviRen.UI.MainMenu;
 namespace Program.Tests.States
 {
     /// <summary>
-    /// Job 4: the program runs from the example's start scene to the home screen, whose modules
+    /// The program runs from the example's start scene to the home screen, whose modules
     /// come with the MainMenu state, with its red dots, and whose bottom menu shows over it; a map
     /// button leads to another state and the back step of the history returns to the home screen.
     /// </summary>

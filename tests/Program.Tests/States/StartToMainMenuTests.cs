@@ -6,7 +6,7 @@ using ZenviRen;
 namespace Program.Tests.States
 {
     /// <summary>
-    /// Jobs 1 and 4 joined: from the example's start scene the Start state's module logs in to the
+    /// From the example's start scene the Start state's module logs in to the
     /// server and the game goes on to the MainMenu state.
     /// </summary>
     public class StartToMainMenuTests : TestHost

@@ -9,7 +9,7 @@ using static Program.Tests.TestHost;
 namespace Program.Tests.States
 {
     /// <summary>
-    /// Job 4: the screens change through MVStateModule, as the bootstrap registers it from the
+    /// The screens change through MVStateModule, as the bootstrap registers it from the
     /// start scene: each switch loads the state's scene and announces the state, and a state
     /// entered again gets the steps taken on its screen replayed.
     /// </summary>

@@ -19,7 +19,7 @@ using ZenviRen.Worldmap;
 namespace Program.Tests.Story
 {
     /// <summary>
-    /// Job 8: the campaign, from the main menu to the world map, a stage's comics and the story
+    /// The campaign, from the main menu to the world map, a stage's comics and the story
     /// the server keeps; a stage's duel, won, and its result: Duel/DuelResultTests.cs.
     /// </summary>
     public class CampaignTests : IDisposable

@@ -12,7 +12,7 @@ using ZenviRen.UI.InfinityMode;
 namespace Program.Tests.Story
 {
     /// <summary>
-    /// Job 12: the infinity screen's start plays the first floor's duel with its stage scenario;
+    /// The infinity screen's start plays the first floor's duel with its stage scenario;
     /// a win is reported to the server, which ranks it, and the next floor starts. The day's first
     /// entry is free; another that day takes an entrance ticket, bought with gems when the user
     /// holds none.

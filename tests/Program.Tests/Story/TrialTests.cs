@@ -13,7 +13,7 @@ using ZenviRen.UI.Modal;
 namespace Program.Tests.Story
 {
     /// <summary>
-    /// Job 9: the trial screen's stage popup starts the stage's duel against the ladder's
+    /// The trial screen's stage popup starts the stage's duel against the ladder's
     /// opponent; the duel, played by the AI on both sides, reports its result to the server.
     /// </summary>
     public class TrialTests

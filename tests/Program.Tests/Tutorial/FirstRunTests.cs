@@ -20,7 +20,7 @@ using State = MVStateModule.State;
 namespace Program.Tests.Tutorial
 {
     /// <summary>
-    /// Job 24, the first-run tutorial (JoinBattleLineModule): a new device (no saved user, the
+    /// The first-run tutorial (JoinBattleLineModule): a new device (no saved user, the
     /// tutorial not FINISHED) starts as a player not yet registered, whose name the Registration
     /// state takes to make the user.
     /// </summary>

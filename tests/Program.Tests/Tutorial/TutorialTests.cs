@@ -11,7 +11,7 @@ using ZenviRen.UI.HomeMenu;
 namespace Program.Tests.Tutorial
 {
     /// <summary>
-    /// Job 24: a new user's first main menu plays the tutorial's first guide, on the tutorial
+    /// A new user's first main menu plays the tutorial's first guide, on the tutorial
     /// canvas, before the attendance popup and the card renewal's notice; the guide finished is
     /// kept on the server, so the next run's main menu goes on without it.
     /// </summary>
