@@ -193,8 +193,7 @@ namespace UnityEngine.Playables
             PlayableExtensions.SetInputCountOf(data, inputCount);
             T behaviour = template ?? new T();
             data.Behaviour = behaviour as PlayableBehaviour;
-            var playable = new ScriptPlayable<T>(data);
-            return playable;
+            return new ScriptPlayable<T>(data);
         }
 
         public PlayableHandle GetHandle() { return m_Handle; }
