@@ -19,6 +19,21 @@ namespace Program.Tests.Story
     /// </summary>
     public class InfinityDuelTests
     {
+        /// <summary>
+        /// Enters the infinity screen and starts the first floor's duel, up to the player's first
+        /// main phase.
+        /// </summary>
+        static EvtaRel.Duel.Duel StartTheFirstFloor(TestHost host)
+        {
+            CampaignTests.LayOutDuelSceneBackground();
+            host.CloseAttendancePopup();
+            host.SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.Infinity).Dispatch(), MVStateModule.State.Infinity);
+            host.SwitchAndWait(() => new InfinityModeSceneUI.StartDuel().Dispatch(), MVStateModule.State.Duel);
+            var duel = GameSystem.FindModule<DuelModule>().Duel;
+            host.Wait(() => duel.Phase == Phase.MainPhase && duel.TurnSide == duel.MyPlayerNo, 3000);
+            return duel;
+        }
+
         [Fact]
         public void TheScreensStartPlaysTheFirstFloorAndAWinGoesOnToTheNext()
         {
@@ -50,13 +65,8 @@ namespace Program.Tests.Story
         {
             using (var host = new TestHost())
             {
-                CampaignTests.LayOutDuelSceneBackground();
-                host.CloseAttendancePopup();
-                host.SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.Infinity).Dispatch(), MVStateModule.State.Infinity);
-                host.SwitchAndWait(() => new InfinityModeSceneUI.StartDuel().Dispatch(), MVStateModule.State.Duel);
+                var duel = StartTheFirstFloor(host);
                 var duelModule = GameSystem.FindModule<DuelModule>();
-                var duel = duelModule.Duel;
-                host.Wait(() => duel.Phase == Phase.MainPhase && duel.TurnSide == duel.MyPlayerNo, 3000);
 
                 // The server refuses the next floor's start; the won duel still ends in its result.
                 host.Server.Handle("Story", "Start", (session, arg) => throw new SilvervineServerEngine.InProcess.LogicException("INVALID_STAGE"));
@@ -76,15 +86,10 @@ namespace Program.Tests.Story
         {
             using (var host = new TestHost())
             {
-                CampaignTests.LayOutDuelSceneBackground();
-                host.CloseAttendancePopup();
-                host.SwitchAndWait(() => new MVStateModule.SwitchToState(MVStateModule.State.Infinity).Dispatch(), MVStateModule.State.Infinity);
                 // The first entry plays free; its duel is lost (the debug menu's win for the
                 // opponent) and the result leads back to the screen.
-                host.SwitchAndWait(() => new InfinityModeSceneUI.StartDuel().Dispatch(), MVStateModule.State.Duel);
+                var duel = StartTheFirstFloor(host);
                 var duelModule = GameSystem.FindModule<DuelModule>();
-                var duel = duelModule.Duel;
-                host.Wait(() => duel.Phase == Phase.MainPhase && duel.TurnSide == duel.MyPlayerNo, 3000);
                 host.SwitchAndWait(() => duelModule.AddDuelAction(new EvtaRel.Duel.Action.DuelActionForceDuelWinScript(duel.MyPlayerNo.GetOppositePlayerNo())), MVStateModule.State.DuelResult);
                 var ui = GameObject.Find("Root/Canvas/ResultUI").GetComponent<DuelResultUI>();
                 host.Wait(() => ui.Interactable);
