@@ -50,8 +50,7 @@ namespace ZenviRen
 		public static void SetResolution(int w, int h, bool full)
 		{
 			// Device size is refreshed first because the aspect correction below divides by it.
-			if (UnityPlatform.IsAndroid)
-				RefreshDeviceResolution(full);
+			RefreshDeviceResolution(full);
 
 			float width = w;
 			float height = h;
@@ -152,6 +151,10 @@ namespace ZenviRen
 
 		public static void RefreshDeviceResolution(bool fullscreen)
 		{
+			// The device's metrics are read from Android; elsewhere the sizes seeded from Screen stay.
+			if (!UnityPlatform.IsAndroid)
+				return;
+
 			using var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 			using var dpObject = new AndroidJavaObject("android.util.DisplayMetrics");
 			using var uPlayer = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity")

@@ -463,8 +463,7 @@ public partial class OptionPopup : BasePopup
         FontManager.CheckDefaultFont(versionText).text = "CLIENT VERSION " + Application.version;
 
         //  화면에 맞춰 전체화면을 사용할지 판단한다.
-        if (UnityPlatform.IsAndroid)
-            ResolutionModule.RefreshDeviceResolution(ResolutionModule.FullScreen);
+        ResolutionModule.RefreshDeviceResolution(ResolutionModule.FullScreen);
 
         if (ResolutionModule.HasSoftKeyArea)
         {
