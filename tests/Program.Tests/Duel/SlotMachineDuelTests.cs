@@ -54,5 +54,26 @@ namespace Program.Tests.Duel
             Assert.True(duel.IsDuelEnd);
             Assert.True(duel.GetPlayer(duel.Winner.GetOppositePlayerNo()).HP <= 0);
         }
+
+        [Fact]
+        public void OnlyTheTurnPlayerEndsTheSlotMainPhase()
+        {
+            var duel = DuelTestHelper.CreateSlotMachineDuel(DuelTestHelper.CreateParameter(DuelType.SlotPVE, "SampleDeck1", "SampleDeck2", 3));
+            DuelProcessor.ExecuteAction(duel, new SlotMachineStartDuel(duel.MyPlayerNo));
+            foreach (var playerNo in EvtaRel.Duel.Duel.GetPlayerNoList().Where(p => SlotMachineDuelCalculator.CheckRecruitAble(duel, p)))
+            {
+                if (duel.Phase == Phase.SlotSpinningPhase) StopMachine(duel, playerNo);
+            }
+            foreach (var playerNo in EvtaRel.Duel.Duel.GetPlayerNoList())
+            {
+                DuelProcessor.ExecuteAction(duel, duel.CreateEndPhaseAction(playerNo, Phase.SlotActionCardPhase, false));
+            }
+            Assert.Equal(Phase.SlotMainPhase, duel.Phase);
+
+            var turnSide = duel.TurnSide;
+            Assert.Empty(DuelProcessor.ExecuteAction(duel, duel.CreateEndPhaseAction(turnSide.GetOppositePlayerNo(), duel.Phase, false)));
+            Assert.NotEmpty(DuelProcessor.ExecuteAction(duel, duel.CreateEndPhaseAction(false)));
+            Assert.Equal(turnSide.GetOppositePlayerNo(), duel.TurnSide);
+        }
     }
 }

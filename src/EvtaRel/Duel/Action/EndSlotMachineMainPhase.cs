@@ -20,7 +20,11 @@ namespace EvtaRel.Duel.Action {
     /// <param name="duel">Duel</param>
     /// <returns>実行するとエラーが起こるならfalseを返す</returns>
     public override bool Validate(Duel duel) {
-      // Either player may end main phase. Turn side is not checked.
+      // Only the turn player can end main phase.
+      if (duel.TurnSide != playerNo) {
+        return false;
+      }
+
       if (duel.Phase != Phase.SlotMainPhase) {
         return false;
       }
