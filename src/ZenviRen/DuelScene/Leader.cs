@@ -778,8 +778,6 @@ namespace ZenviRen.DuelScene
         [Handler]
         private void OnHandleCutsceneSpeech(LeaderCutsceneSpeech msg)
         {
-            isCutsceneSpeech = true;
-
             // 상대(Target)가 맞나?
             var relativeTarget = IsOpponent ? SpeechTarget.Opponent : SpeechTarget.Me;
             var isTarget = msg.SpeechTarget == relativeTarget || msg.SpeechTarget == SpeechTarget.Both;
@@ -805,6 +803,7 @@ namespace ZenviRen.DuelScene
             lastCursceneSpeechMsg = msg;
 
             // 말하는 중 연출 시작
+            isCutsceneSpeech = true;
             isSpeakingInQueue = true;
 
             Sequence sequen = DOTween.Sequence();
