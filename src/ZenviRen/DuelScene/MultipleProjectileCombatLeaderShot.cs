@@ -18,6 +18,9 @@ namespace ZenviRen.DuelScene
         {
             var prefab = data.Prefab;
             var timings = data.Timing;
+            // This assignment replaces any AttackStartTime set by the base instead of adding to
+            // it. A missing key gives 0. It comes first, so the OnFireStart read below includes it.
+            AttackStartTime = timings.GetOrDefault("AttackStartTime", 0f);
 
             // 빔 시작 연출이 있다면 시작
             if (prefab.ContainsKey("Start"))
@@ -33,10 +36,6 @@ namespace ZenviRen.DuelScene
                         Pivot = data.Prefab.GetOrDefault("Pivot", (TriggerPrefab) null)
                     });
             }
-
-            // This assignment replaces any AttackStartTime set by the base instead of adding to
-            // it. A missing key gives 0.
-            AttackStartTime = timings.GetOrDefault("AttackStartTime", 0f);
         }
 
         protected override void CreateProjectileMessage(float fireTiming)

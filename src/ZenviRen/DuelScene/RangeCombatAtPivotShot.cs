@@ -11,6 +11,8 @@ namespace ZenviRen.DuelScene
         {
             var prefab = data.Prefab;
             var timing = data.Timing;
+            // Set first, so the OnFireStart and OnHitStart read below include it.
+            AttackStartTime = timing.GetOrDefault( "AttackStartTime" );
             // Same steps as ShouLaoCombatLeaderShot, but the start effect plays at a pivot.
             if ( prefab.ContainsKey( "Start" ) )
             {
@@ -20,8 +22,6 @@ namespace ZenviRen.DuelScene
                 TriggerMessage.PlayPrefabAt( messages, timingEffectStart, attacker, prefab[ "Start" ], pivot );
             }
 
-            // Overwrites AttackStartTime before OnHitStart is read for the hit effect.
-            AttackStartTime = timing.GetOrDefault( "AttackStartTime" );
             TriggerMessage.PlayPrefab( messages, OnHitStart, defender, data.Prefab[ "Hit" ] );
         }
     }

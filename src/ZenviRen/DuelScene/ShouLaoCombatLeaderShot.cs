@@ -11,6 +11,9 @@ namespace ZenviRen.DuelScene
         {
             var prefab = data.Prefab;
             var timing = data.Timing;
+            // Overwrites AttackStartTime rather than adding to it, before OnFireStart and
+            // OnHitStart are read below.
+            AttackStartTime = timing.GetOrDefault( "AttackStartTime" );
 
             // Start is optional; without it, no start effect is queued.
             if ( prefab.ContainsKey( "Start" ) )
@@ -24,9 +27,6 @@ namespace ZenviRen.DuelScene
                 } );
             }
 
-            // Overwrites AttackStartTime rather than adding to it, before OnHitStart is read
-            // below.
-            AttackStartTime = timing.GetOrDefault( "AttackStartTime" );
             TriggerMessage.PlayPrefab( messages, OnHitStart, defender, data.Prefab[ "Hit" ] );
         }
     }

@@ -16,6 +16,9 @@ namespace ZenviRen.DuelScene
         {
             var prefab = data.Prefab;
             var timings = data.Timing;
+            // This assignment replaces the base value instead of adding to it. It is 0 when the
+            // key is missing. It comes first, so the OnFireStart read below includes it.
+            AttackStartTime = timings.GetOrDefault("AttackStartTime", 0f);
 
             // 빔 시작 연출이 있다면 시작
             if (prefab.ContainsKey("Start"))
@@ -30,10 +33,6 @@ namespace ZenviRen.DuelScene
                     Pivot = data.Prefab.GetOrDefault("Pivot", (TriggerPrefab) null)
                 });
             }
-
-            // This assignment replaces the base value instead of adding to it. It is 0 when the
-            // key is missing.
-            AttackStartTime = timings.GetOrDefault("AttackStartTime", 0f);
         }
         /// <summary>
         /// Unlike most leader shots here, the hit timing comes from OnHitStart, not from a timing

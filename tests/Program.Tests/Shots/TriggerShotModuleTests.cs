@@ -46,6 +46,30 @@ namespace Program.Tests.Shots
             Assert.False(hitOnAttacker);
         }
 
+        [Theory]
+        [InlineData("RangeCombatAtPivotShot")]
+        [InlineData("ShouLaoCombatLeaderShot")]
+        [InlineData("ThrowMultipleKnifeCombatLeaderShot")]
+        [InlineData("MultipleProjectileCombatLeaderShot")]
+        public void ARangedAttackWithAStartDelayPlaysItsStartEffectWhenItFires(string shotName)
+        {
+            var data = new CombatPresentationData { Type = CombatPresentationType.Range, ShotName = shotName, ProjectileData = new ProjectileData() };
+            data.ProjectileData.Projectiles[ProjectileType.Default] = new ProjectileBaseData { Duration = 0.3f };
+            data.RangeAttackData.Backstep.BackstepDuration = 0.5f;
+            data.Timing["AttackStartTime"] = 1f;
+            data.Prefab["Start"] = SlotEffect("Prefabs/FX/Fx_Test_Start");
+            data.Prefab["Hit"] = SlotEffect("Prefabs/FX/Fx_Test_Hit");
+
+            var shot = GameSystem.FindModule<CombatShotFactory>().CreateShot(new CombatTargetData(GetSlot(SlotEnum.Slot1)), new CombatTargetData(GetSlot(SlotEnum.Slot8)), data);
+            shot.Build();
+
+            var messages = shot.GetMessages().ToList();
+            float start = messages.Single(p => p.Value is PlayPrefabCombatMessage m && m.Prefab == data.Prefab["Start"]).Key;
+            float fire = messages.Single(p => p.Value is FireCombatProjectileMessage || p.Value is FireMultipleProjectileCombatLeaderMessage).Key;
+            Assert.Equal(1.5f, fire, 3);
+            Assert.Equal(fire, start, 3);
+        }
+
         [Fact]
         public void AnEffectMessageWithNoTargetOrPrefabPlaysNothing()
         {
