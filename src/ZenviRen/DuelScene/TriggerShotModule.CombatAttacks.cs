@@ -525,6 +525,7 @@ namespace ZenviRen.DuelScene
             {
                 var targetPosModify = targetPos + new Vector3(Random.Range(-projData.FloatData["RandomOffsetX"], projData.FloatData["RandomOffsetX"]),
                     Random.Range(-projData.FloatData["RandomOffsetY"], projData.FloatData["RandomOffsetY"]), 0);
+                seq.AppendCallbackFix(() => ProjectileFactory.CreateProjectile(msg.Data.ProjectileData).Fire(startPos, targetPosModify));
                 seq.AppendIntervalFix(delay);
             }
         }

@@ -71,6 +71,32 @@ namespace Program.Tests.Shots
         }
 
         [Fact]
+        public void DeathloksLeaderAttackFiresItsCountOfMissiles()
+        {
+            var from = GetSlot(SlotEnum.Slot1);
+            Slot.Link(from, UnityEngine.Object.Instantiate(IxmeZa.BundleResources.Load<Character>("Prefabs/UI/Character")));
+            var leader = GameObject.Find("Root/Battlefield/SlotLayer/OpponentLeaderTargets/OpponentLeader").GetOrAddComponent<Leader>();
+            var data = new CombatPresentationData { ProjectileData = new ProjectileData { ProjectileType = ProjectileType.Missile } };
+            data.ProjectileData.Projectiles[ProjectileType.Missile] = new ProjectileBaseData
+            {
+                ProjectilePrefab = "Prefabs/FX/Fx_Test_Missile", Duration = 0.5f,
+                FloatData = { ["Count"] = 3, ["Delay"] = 0.1f, ["RandomOffsetX"] = 0f, ["RandomOffsetY"] = 0f },
+            };
+            data.Prefab["Pivot"] = SlotEffect("Prefabs/FX/Fx_Test_Pivot");
+
+            new DeathlokCombatLeaderMessage { From = from, Leader = leader, Data = data }.Dispatch();
+
+            var missiles = new System.Collections.Generic.HashSet<GameObject>();
+            for (int frame = 0; frame < 60; frame++)
+            {
+                EngineHost.Frame();
+                missiles.UnionWith(UnityEngine.Object.FindObjectsOfType(typeof(ParticleSystem)).Cast<ParticleSystem>().Where(p => p.name.Contains("Fx_Test_Missile")).Select(p => p.gameObject));
+            }
+
+            Assert.Equal(3, missiles.Count);
+        }
+
+        [Fact]
         public void AnEffectMessageWithNoTargetOrPrefabPlaysNothing()
         {
             var slot = GetSlot(SlotEnum.Slot1);
