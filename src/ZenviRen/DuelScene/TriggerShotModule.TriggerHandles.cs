@@ -291,7 +291,7 @@ namespace ZenviRen.DuelScene
 
                     target.Character.transform.DOMove(disappear, timing["DisappearDuration"])
                         .SetEase(easing["DisappearEasing"]).SetRelative()
-                        .OnComplete(() => character.transform.position = new Vector3(0, 10, 0));
+                        .OnComplete(() => target.Character.transform.position = new Vector3(0, 10, 0));
                 })
                 
                 .Play();
