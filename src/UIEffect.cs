@@ -88,10 +88,11 @@ public class UIEffect : UIBehaviour
 		base.OnEnable();
 		
 		InitGraphic();
-		SetMaterial();
 
-		// Re-apply the effect material whenever the graphic marks its material dirty.
+		// Re-apply the effect material whenever the graphic marks its material dirty. SetMaterial
+		// swaps this registration for its own, so one stands for OnDisable to remove.
 		graphic.RegisterDirtyMaterialCallback(SetMaterial);
+		SetMaterial();
 	}
 
 	protected override void OnDisable()

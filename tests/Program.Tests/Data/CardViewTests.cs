@@ -1,5 +1,6 @@
 using EvtaRel.Data;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using ZenviRen.Data;
 
@@ -28,6 +29,18 @@ namespace Program.Tests.Data
             Assert.Contains("Thor:ThorThorOdinson", characters);
             Assert.DoesNotContain(characters, x => x.EndsWith(":SpiderManPeterParker") || x.EndsWith(":MassiveEarthquake"));
             Assert.Contains(cards.GetAllLocalizedCardNames(), x => x.EndsWith(":MassiveEarthquake"));
+        }
+
+        [Fact]
+        public void ACardImageDrawsPlainOnceItsEffectIsTurnedOff()
+        {
+            // A card image with its effect, as the card view prefabs hold it.
+            var image = new GameObject("Character", typeof(RectTransform)).AddComponent<Image>();
+            var effect = image.gameObject.AddComponent<UIEffect>();
+            Assert.NotSame(Graphic.defaultGraphicMaterial, image.material);
+
+            effect.enabled = false;
+            Assert.Same(Graphic.defaultGraphicMaterial, image.material);
         }
     }
 }
