@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using ZenviRen.Data;
+using ZenviRen.UI.MVLayoutGroup;
 
 namespace Program.Tests.Data
 {
@@ -41,6 +42,38 @@ namespace Program.Tests.Data
 
             effect.enabled = false;
             Assert.Same(Graphic.defaultGraphicMaterial, image.material);
+        }
+
+        [Fact]
+        public void ACardBookRowMakesRoomWhenItsTeamGroupWidens()
+        {
+            // A row 200 wide, like a card book item's team row: a team group that fits its width to
+            // its 30-wide icons, and a 20-wide part after it.
+            var row = new GameObject("Row", typeof(RectTransform));
+            row.SetActive(false);
+            ((RectTransform)row.transform).sizeDelta = new Vector2(200f, 30f);
+            row.AddComponent<MVHorizontalLayoutGroup>();
+            var team = RowPart("TeamGroup", row.transform, 0f);
+            var teamGroup = team.gameObject.AddComponent<MVHorizontalLayoutGroup>();
+            typeof(MVHorizontalLayoutGroup).GetField("updateHorizontalFit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(teamGroup, true);
+            RowPart("Icon", team, 30f);
+            var next = RowPart("Next", row.transform, 20f);
+            row.SetActive(true);
+            Assert.Equal(-100f + 30f + 10f, next.localPosition.x);
+
+            // A second icon widens the team, and the part after it moves right by as much.
+            RowPart("Icon", team, 30f);
+            teamGroup.UpdateAlign();
+            Assert.Equal(60f, team.sizeDelta.x);
+            Assert.Equal(-100f + 60f + 10f, next.localPosition.x);
+        }
+
+        static RectTransform RowPart(string name, Transform parent, float width)
+        {
+            var part = (RectTransform)new GameObject(name, typeof(RectTransform)).transform;
+            part.SetParent(parent, false);
+            part.sizeDelta = new Vector2(width, 30f);
+            return part;
         }
     }
 }

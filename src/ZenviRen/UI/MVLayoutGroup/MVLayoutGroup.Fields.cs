@@ -6,8 +6,8 @@ namespace ZenviRen.UI.MVLayoutGroup
 	public partial class MVLayoutGroup
 	{
 		/// <summary>
-		/// Each child with the height it was last given.
+		/// Each child with the size it last reported.
 		/// </summary>
-		List<KeyValuePair<GameObject, float>> childList;
+		List<KeyValuePair<GameObject, Vector2>> childList;
 	}
 }

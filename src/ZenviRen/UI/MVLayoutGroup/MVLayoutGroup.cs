@@ -10,7 +10,7 @@ namespace ZenviRen.UI.MVLayoutGroup
 	{
 		public MVLayoutGroup()
 		{
-			childList = new List<KeyValuePair<GameObject, float>>();
+			childList = new List<KeyValuePair<GameObject, Vector2>>();
 		}
 
 		protected override void Awake()
@@ -37,27 +37,27 @@ namespace ZenviRen.UI.MVLayoutGroup
 				MVLayoutGroup component = base.transform.parent.GetComponent<MVLayoutGroup>();
 				if (component != null)
 				{
-					// Reports this group's height so that an enclosing MVLayoutGroup can re-align
+					// Reports this group's size so that an enclosing MVLayoutGroup can re-align
 					// around it.
-					component.UpdateAlignByChild(base.gameObject, base.rectTransform.sizeDelta.y);
+					component.UpdateAlignByChild(base.gameObject, base.rectTransform.sizeDelta);
 				}
 			}
 		}
 
-		private void UpdateAlignByChild(GameObject child, float height)
+		private void UpdateAlignByChild(GameObject child, Vector2 size)
 		{
 			// A missing child yields a default pair whose Key is null. The parent re-aligns only
-			// for a new child or a changed height, so reporting the same height again does
+			// for a new child or a changed size, so reporting the same size again does
 			// nothing.
-			KeyValuePair<GameObject, float> keyValuePair = childList.FirstOrDefault((KeyValuePair<GameObject, float> x) => x.Key == child);
+			KeyValuePair<GameObject, Vector2> keyValuePair = childList.FirstOrDefault((KeyValuePair<GameObject, Vector2> x) => x.Key == child);
 			if (keyValuePair.Key == null)
 			{
-				childList.Add(new KeyValuePair<GameObject, float>(child, height));
+				childList.Add(new KeyValuePair<GameObject, Vector2>(child, size));
 				UpdateAlign();
 			}
-			else if (keyValuePair.Value != height)
+			else if (keyValuePair.Value != size)
 			{
-				childList[childList.IndexOf(keyValuePair)] = new KeyValuePair<GameObject, float>(child, height);
+				childList[childList.IndexOf(keyValuePair)] = new KeyValuePair<GameObject, Vector2>(child, size);
 				UpdateAlign();
 			}
 		}
