@@ -198,7 +198,7 @@ namespace ZenviRen.Presentation
             }
 
             // Scene object fields are filled per transition. Clear runs when the transition
-            // finishes, or right away for None.
+            // finishes, or once the load completes for None.
             injectionHelper.Fill(this);
             sceneTransition.SetActive(false);
             // The overlay must outlive the scene unload, or the captured screen would vanish
@@ -257,9 +257,8 @@ namespace ZenviRen.Presentation
             if (msg.TransitionType == Transition.EffectType.None) // 트랜지션 타입이 없다면 그냥 씬 로드.
             {
                 // No overlay and no playingData: the load just starts and both callbacks fire
-                // together on completion.
-                NoneTransit(msg.NextSceneName, msg.OnLoadComplete, msg.OnTransitComplete);
-                injectionHelper.Clear(this);
+                // together on completion, then the fields are cleared.
+                NoneTransit(msg.NextSceneName, msg.OnLoadComplete, msg.OnTransitComplete + (() => injectionHelper.Clear(this)));
             }
             else // 아니라면 트랜지션
             {

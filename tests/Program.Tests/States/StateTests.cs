@@ -101,6 +101,23 @@ namespace Program.Tests.States
         }
 
         [Fact]
+        public void ASceneLoadWithoutTransitionEffectRunsBothCallbacks()
+        {
+            int loaded = 0, transited = 0;
+            new ZenviRen.Presentation.SceneTransition.TransitSceneMessage
+            {
+                NextSceneName = "MainMenuScene",
+                TransitionType = ZenviRen.Presentation.Transition.EffectType.None,
+                OnLoadComplete = () => ++loaded,
+                OnTransitComplete = () => ++transited,
+            }.Dispatch();
+
+            RunUntil(() => transited == 1);
+            Assert.Equal(1, loaded);
+            Assert.Equal("MainMenuScene", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
         public void ASwitchAskedDuringAnotherFollowsIt()
         {
             new MVStateModule.SwitchToState(MVStateModule.State.MainMenu).Dispatch();
