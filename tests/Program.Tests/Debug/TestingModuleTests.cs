@@ -1,8 +1,12 @@
 using System.Linq;
 using Melvezo;
+using SilvervineServerEngine.InProcess;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using ZenviRen;
 using ZenviRen.Data;
+using ZenviRen.UI.Modal;
 
 namespace Program.Tests.Debug
 {
@@ -53,6 +57,39 @@ namespace Program.Tests.Debug
 
                 testing.SetUserLevel(2);
                 host.Wait(() => host.ServerData.User.LevelAndExp.TryRead().level == 2);
+            }
+        }
+
+        static void ClickTestMenu(string caption)
+        {
+            TestHost.Shown<TestMenuPopup>().GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<Text>().text == caption).onClick.Invoke();
+        }
+
+        [Fact]
+        public void AtTheLastTierTheArenaWinButtonCountsAnArenaWinAndTheLoseButtonNothing()
+        {
+            using (var host = new TestHost())
+            {
+                GameSystem.Config.Load("FeatureMatrix=Dev");
+                GameSystem.FindModule<TestingModule>().SetRankingPVPTier(DB.PVPTierDataRepository.Last().Name, 0);
+                host.Wait(() => GameSystem.FindModule<RankingArenaModule>().IsLastTier());
+                // The menu's button as its prefab holds it: the caption, then the submenu mark.
+                var button = Resources.Load<GameObject>("Prefabs/UI/TestMenuItemButton").transform;
+                button.Find("Text").GetComponent<Text>();
+                button.Find("PopupIcon").GetComponent<Text>();
+                new ModalModule.OpenTestMenu().Dispatch();
+                host.Wait(() => TestHost.Shown<TestMenuPopup>() != null);
+                ClickTestMenu("Arena");
+
+                ClickTestMenu("Arena PVP Win +1");
+                host.Wait(() => (int)PVPSeasons.RunningRecord(host.User, "rankingArena")["win"] == 1);
+
+                // The loss sends nothing: the next win is the arena's second, and ranked PVP has no loss.
+                ClickTestMenu("Arena PVP Lose +1");
+                ClickTestMenu("Arena PVP Win +1");
+                host.Wait(() => (int)PVPSeasons.RunningRecord(host.User, "rankingArena")["win"] >= 2);
+                Assert.Equal(2, (int)PVPSeasons.RunningRecord(host.User, "rankingArena")["win"]);
+                Assert.Equal(0, (int)host.User.Document.Read("seasonRecord", PVPSeasons.RankingPVP)["lose"]);
             }
         }
     }

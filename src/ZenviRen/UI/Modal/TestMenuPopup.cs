@@ -1770,9 +1770,12 @@ namespace ZenviRen.UI.Modal
         {
             // The ranking arena module is looked up each time the button is pressed.
             RankingArenaModule rankingArenaModule = GameSystem.FindModule<RankingArenaModule>();
-            // At the last tier, nothing is sent. Only the result text is shown.
+            // At the last tier, the testing module's arena win call is used instead of the ranked
+            // win call.
             if (rankingArenaModule.IsLastTier())
             {
+                // test only! - Adjust win count without increasing trophy
+                testingModule.IncreaseRankingArenaWin();
             }
             else
             {
@@ -1788,12 +1791,10 @@ namespace ZenviRen.UI.Modal
         {
             // can decrease star, increase defeat
             RankingArenaModule rankingArenaModule = GameSystem.FindModule<RankingArenaModule>();
-            // At the last tier, the testing module's arena win call is used instead of a lose
-            // call.
+            // At the last tier, nothing is sent (there is no arena loss call). Only the result
+            // text is shown.
             if (rankingArenaModule.IsLastTier())
             {
-                // test only! - Adjust win count without increasing trophy
-                testingModule.IncreaseRankingArenaWin();
             }
             else
             {
