@@ -211,7 +211,7 @@ namespace ZenviRen.Localization
             string translated = DB.LocalizationDataRepository.TranslateText(key, effectiveLanguage);
 
             UnityEngine.UI.Text text = GetComponent<UnityEngine.UI.Text>();
-            string fontName = textData.font.name;
+            string fontName = textData?.font.name;
             FontEnum fontEnum = FontManager.FindFontEnum(fontName);
 
             // The font is switched before the placeholder check, so a rejected translation still

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Melvezo;
 using UnityEngine;
 using UnityEngine.UI;
@@ -52,6 +53,21 @@ namespace Program.Tests.Localization
 
             DB.LocalizationDataRepository.TargetLanguage = Language.Japanese;
             Assert.Equal("確認", text.text);
+        }
+
+        [Fact]
+        public void TextMeshLabelFollowsTheLanguage()
+        {
+            PlayerPrefs.SetInt("TargetLanguage", (int)Language.English);
+            DB.PreAssetBundleInit();
+
+            // A 3D label: a TextMesh and no Text, its translator's key laid out as in the scene.
+            var label = new GameObject("Label").AddComponent<TextMesh>();
+            var translator = label.gameObject.AddComponent<TextTranslator>();
+            typeof(TextTranslator).GetField("key", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(translator, "Text/Button/Confirm");
+
+            DB.LocalizationDataRepository.TargetLanguage = Language.Korean;
+            Assert.Equal("확인", label.text);
         }
 
         [Fact]
