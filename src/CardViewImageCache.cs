@@ -185,7 +185,8 @@ public partial class CardViewImageCache
 
         if (slots.TryGetValue(name, out slot))
         {
-            // Slots hold only a weak reference, so a collected texture is reloaded from its JPEG.
+            // Slots hold only a weak reference and Unity unloads textures nothing else uses, so a
+            // collected or unloaded texture is reloaded from its JPEG.
             if (slot.Texture == null || !slot.Texture.IsAlive)
                 texture = LoadTexture(slot);
             else
@@ -268,7 +269,7 @@ public partial class CardViewImageCache
         // RGB24 has no alpha, matching the JPEG on disk.
         var texture = new Texture2D(ImageSize.X, ImageSize.Y, TextureFormat.RGB24, mipChain: false, linear: false) 
         { 
-            hideFlags = HideFlags.HideAndDontSave 
+            hideFlags = HideFlags.HideAndDontSave & ~HideFlags.DontUnloadUnusedAsset 
         };
 
         slot.Texture = new IxmeZa.WeakReference<Texture2D>(texture);
@@ -298,7 +299,7 @@ public partial class CardViewImageCache
     {
         var texture = new Texture2D(ImageSize.X, ImageSize.Y, TextureFormat.RGB24, mipChain: false, linear: false) 
         { 
-            hideFlags = HideFlags.HideAndDontSave 
+            hideFlags = HideFlags.HideAndDontSave & ~HideFlags.DontUnloadUnusedAsset 
         };
 
         slot.Texture = new IxmeZa.WeakReference<Texture2D>(texture);
