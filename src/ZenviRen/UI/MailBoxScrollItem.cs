@@ -72,7 +72,8 @@ namespace ZenviRen.UI
                 remainTimeText.CheckDefaultFont().text = string.Format("{0:00}:{1:00}", minute, second);
             }
 
-            // A mail with no reward gets a Confirm button and hides its reward icon and count.
+            // A mail with no reward gets a Confirm button and hides its reward icon and count; a
+            // mail with rewards shows them again on a reused row.
             if (!this.mailUIData.RewardData.Any())
             {
                 var text = this.rewardButton.gameObject.FindChildByName<Text>("RewardText");
@@ -86,8 +87,10 @@ namespace ZenviRen.UI
             {
                 // Only the first product is shown, even when the mail holds several.
                 this.rewardIcon.SetData(this.mailUIData.FirstProductType, this.mailUIData.FirstProductName);
+                this.rewardIcon.SetActive(true);
 
                 countText.CheckDefaultFont().text = this.mailUIData.FirstProductCount.ToString();
+                this.countText.SetActive(true);
             }
         }
 

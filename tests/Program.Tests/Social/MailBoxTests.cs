@@ -1,8 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Melvezo;
 using Newtonsoft.Json.Linq;
 using SilvervineServerEngine.InProcess;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using ZenviRen;
 using ZenviRen.UI;
@@ -57,6 +60,45 @@ namespace Program.Tests.Social
             Assert.Single(rewards);
             Assert.Equal(gem, ServerData.User.Money.ReadByKey(EvtaRel.MoneyType.Gem).free);
             Assert.Single(User.Document.ReadAll("mail"));
+        }
+    
+
+        [Fact]
+        public void ARowThatShowedAMailWithNoRewardShowsTheNextMailsReward()
+        {
+            // The box's list as its prefab holds it: a slot per mail under the content, each
+            // holding a mail row.
+            var scroll = Resources.Load<MailBoxPopup>("Prefabs/UI/Modal/MailBoxPopup").transform.Find("ScrollRect").GetComponent<MVScrollRect>();
+            var viewport = new GameObject("Viewport", typeof(RectTransform));
+            viewport.transform.SetParent(scroll.transform);
+            scroll.viewport = (RectTransform)viewport.transform;
+            var content = new GameObject("Content", typeof(RectTransform));
+            content.transform.SetParent(viewport.transform);
+            scroll.content = (RectTransform)content.transform;
+            typeof(MVScrollRect).GetField("contentLayoutGroup", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(scroll, content.AddComponent<VerticalLayoutGroup>());
+            var slot = new GameObject("slotSample", typeof(RectTransform));
+            slot.transform.SetParent(scroll.transform);
+            typeof(MVScrollRect).GetField("slotSample", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(scroll, slot);
+            scroll.transform.Find("itemSample").GetComponent<MailBoxScrollItem>();
+
+            MailCalls.Send(User, MailTemplate.COUPON_REWARD, new string[0], new JArray(), false);
+            MailCalls.Send(User, MailTemplate.COUPON_REWARD, new string[0], new JArray { new JArray("Money", "Gold", 300) }, false);
+            new ZenviRen.UI.Modal.ModalModule.OpenMailBoxPopup().Dispatch();
+            Wait(() => Shown<MailBoxPopup>() != null);
+            var rows = Shown<MailBoxPopup>().transform.Find("ScrollRect").GetComponent<MVScrollRect>();
+            Wait(() => rows.GetItemList().Count == 2);
+
+            // The mail with no reward is taken; its row is reused for the mail left, which shows
+            // its reward.
+            var row = rows.GetItemList()[0];
+            Assert.False(row.transform.Find("RewardIcon").gameObject.activeSelf);
+            Click(row, "RewardButton");
+            Wait(() => rows.GetItemList().Count == 1);
+            Assert.Same(row, rows.GetItemList().Single());
+            Assert.True(row.transform.Find("RewardIcon").gameObject.activeSelf);
+            Assert.True(row.transform.Find("ValueText").gameObject.activeSelf);
+            Assert.Equal("300", row.transform.Find("ValueText").GetComponent<Text>().text);
         }
     }
 }
