@@ -84,6 +84,9 @@ namespace ZenviRen.UI.Friend
 
         private void InitUser()
         {
+            // A row reused from the AI row gets its delete button back before the tab's state
+            // applies.
+            deleteButton.gameObject.SetActive(true);
             // The selector state is named after the tab, for example "Friends".
             selector.Set(data.FriendTab.ToString());
 
