@@ -215,9 +215,6 @@ namespace ZenviRen.UI.RankingArena
         IEnumerator AddTop100List()
         {
             var haveToLoad = false;
-            // Waits until scrolling stops before measuring the overscroll.
-            while (top100ScrollRect.velocity != Vector2.zero) { yield return null; }
-
             var endPosition = top100ScrollRect.content.anchoredPosition;
             // Loads when the list is pulled more than 70 units past its end. For example, with
             // content 1000 high and a viewport 600 high, y = 480 gives 1080 > 1070, so it loads.
@@ -225,6 +222,10 @@ namespace ZenviRen.UI.RankingArena
             {
                 haveToLoad = true;
             }
+
+            // The pull is measured at release, before the elastic scroll brings the list back.
+            // Loading waits until scrolling stops.
+            while (top100ScrollRect.velocity != Vector2.zero) { yield return null; }
 
             yield return null;
             if (!haveToLoad)
