@@ -630,10 +630,10 @@ namespace ZenviRen.DuelScene
             var columnMax = halfColumn * slotSize.y;
 
             Func<float> range = () => UnityEngine.Random.Range(0f, 360f);
-            Action<int, int> makeMeteorStrikeOnSection = (row, column) =>
+            Action<float, float> makeMeteorStrikeOnSection = (row, column) =>
             {
                 // Offsets are 0.7 of the half board extent per unit of row or column. With
-                // Battlefield.Row 4 and slot width 100, row 1 gives 140.
+                // Battlefield.Row 4 and slot width 100, row 0.5 gives 70.
                 var currRow = row * (rowMax * 0.7f);
                 var currColumn = column * (columnMax * 0.7f);
 
@@ -668,7 +668,7 @@ namespace ZenviRen.DuelScene
                 {
                         for (var row = -0.5f; row <= 0.5; row += 0.25f)
                         {
-                            makeMeteorStrikeOnSection((int)row, (int)column);
+                            makeMeteorStrikeOnSection(row, column);
                         }
                 }
             });

@@ -1,4 +1,5 @@
 using System.Linq;
+using DG.Tweening;
 using EvtaRel;
 using UnityEngine;
 using Xunit;
@@ -40,6 +41,33 @@ namespace Program.Tests.Shots
 
             Assert.True(firstSeen >= 0.5f, "the start effect played at " + firstSeen + "s, before its start time");
             Assert.True(firstSeen < 1f, "the start effect did not play by 1s");
+        }
+
+        [Fact]
+        public void AMeteorStrikeSpreadsItsIndicatorsOverTheBoard()
+        {
+            var trigger = new TriggerPresentationData("MeteorStrike") { Duration = 2f };
+            trigger.TriggerTiming["IndleTime"] = 0.2f;
+            trigger.TriggerTiming["MeteorStartTime"] = 0.2f;
+            trigger.TriggerTiming["HitStartTime"] = 0.5f;
+            trigger.TriggerEasing["MeteorEasing"] = Ease.Linear;
+
+            new MeteorStrikeTriggerMessage { From = GetSlot(SlotEnum.Slot2), Trigger = trigger }.Dispatch();
+            Play(1f);
+
+            var spots = GameObject.Find("Root").GetComponentsInChildren<Transform>(true)
+                .Where(t => t.name.Contains("Fx_Duel_MeteorStrike_Indi")).Select(t => t.localPosition).ToList();
+            Assert.Equal(25, spots.Count);
+            Assert.Equal(25, spots.Distinct().Count());
+        }
+
+        private static void Play(float seconds)
+        {
+            for (float time = 0f; time < seconds; time += 1f / 30)
+            {
+                Scheduler.Update(1f / 30);
+                EngineHost.Frame();
+            }
         }
     }
 }
