@@ -113,14 +113,14 @@ namespace ZenviRen.DuelScene
             {
                 // The two left bombs launch together. The first right bomb follows after
                 // Interval2, and the next after a further Interval2, but only when the right group
-                // has a third slot.
+                // has a second slot.
                 var makeBombRight = timing["Interval2"];
                 makeBomb(null, leftTargets[0], false);
                 makeBomb(null, leftTargets[1], false);
                 DelayedCall(makeBombRight, () =>
                 {
                     makeBomb(null, rightTargets[0], true);
-                    DelayedCall(timing["Interval2"], () => makeBomb(null, (2 < rightTargets.Count) ? rightTargets[2] : null, true));
+                    DelayedCall(timing["Interval2"], () => makeBomb(null, (1 < rightTargets.Count) ? rightTargets[1] : null, true));
                 });
             });
         }

@@ -1,6 +1,7 @@
 using System.Linq;
 using DG.Tweening;
 using EvtaRel;
+using IxmeZa;
 using UnityEngine;
 using Xunit;
 using ZenviRen.Data;
@@ -59,6 +60,43 @@ namespace Program.Tests.Shots
                 .Where(t => t.name.Contains("Fx_Duel_MeteorStrike_Indi")).Select(t => t.localPosition).ToList();
             Assert.Equal(25, spots.Count);
             Assert.Equal(25, spots.Distinct().Count());
+        }
+
+        [Fact]
+        public void APumpkinBombThrownAtTwoColumnsKnocksOutEveryTarget()
+        {
+            // Two targets in column 0 and two in column 1, all at 0 HP; the thrower stands behind.
+            var thrower = Seat(SlotEnum.Slot11);
+            var targets = new[] { SlotEnum.Slot1, SlotEnum.Slot4, SlotEnum.Slot2, SlotEnum.Slot5 }.Select(Seat).ToList();
+            var trigger = new TriggerPresentationData("PumpkinBombDelivery") { Duration = 2f };
+            foreach (var key in new[] { "EffectStartTime", "Top", "InsideSafety", "DownSafety", "Interval2" })
+            {
+                trigger.TriggerTiming[key] = 0.2f;
+            }
+            trigger.TriggerPrefab["Pivot"] = SlotEffect("Prefabs/FX/Fx_Test_Pivot");
+            trigger.TriggerPrefab["Bomb"] = SlotEffect("Prefabs/FX/Fx_Test_Bomb");
+            trigger.TriggerPrefab["BoomDirector"] = SlotEffect("Prefabs/FX/Fx_Test_Boom");
+
+            new PumpkinBombDeliveryTriggerMessage { From = thrower, Targets = targets, Trigger = trigger }.Dispatch();
+            Play(12f);
+
+            Assert.All(targets, slot => Assert.Null(slot.Character));
+        }
+
+        /// <summary>
+        /// A character (its gauge at 0 HP) recruited on the slot, which stands 300 units apart from
+        /// its neighbours.
+        /// </summary>
+        private static Slot Seat(SlotEnum slotEnum)
+        {
+            var slot = GetSlot(slotEnum);
+            slot.Initialize((int)slotEnum, PlayerNo.Player1);
+            slot.transform.position = new Vector3(slot.Column * 300f, slot.Row * 300f, 0f);
+            var character = Object.Instantiate(BundleResources.Load<Character>("Prefabs/UI/Character"), GameObject.Find("Root/Battlefield/CharacterLayer").transform);
+            character.Initialize(new CardDesc("Hulk", 100 + (int)slotEnum, 1, PlayerNo.Player1, 1), true);
+            character.transform.position = slot.transform.position;
+            Slot.Link(slot, character);
+            return slot;
         }
 
         private static void Play(float seconds)
