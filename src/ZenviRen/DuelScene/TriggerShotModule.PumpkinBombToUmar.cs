@@ -86,7 +86,7 @@ namespace ZenviRen.DuelScene
                 {
                     // Move, rotation and scale share DownSafety and InSine so they end together.
                     // The interval after them waits exactly that long.
-                    bomb.transform.DOMove(startPos, timing["DownSafety"]).SetEase(Ease.InSine);
+                    bomb.transform.DOMove(destination, timing["DownSafety"]).SetEase(Ease.InSine);
                     bomb.transform.DORotate(BundleResources.Load<GameObject>(msg.Trigger.TriggerPrefab["BoomDirector"].Prefab).transform.eulerAngles, timing["DownSafety"]).SetEase(Ease.InSine);
                     bomb.transform.DOScale(Vector3.one, timing["DownSafety"]).SetEase(Ease.InSine);
                 });
