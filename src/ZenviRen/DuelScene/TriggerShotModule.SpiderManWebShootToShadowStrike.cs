@@ -146,8 +146,8 @@ namespace ZenviRen.DuelScene
             {
                 var slot = msg.Targets[0];
                 var speedlineEffect = EffectTool.PlayOnce(prefabs["Speedline"].Prefab, slot.transform, true);
-                speedlineEffect.transform.SetParent(this.Root);
                 speedlineEffect.transform.localPosition = Vector3.zero;
+                speedlineEffect.transform.SetParent(this.Root);
                 speedlineEffect.transform.localScale = Vector3.one;
                 helperList.Add(speedlineEffect.GetComponent<PlayableDirectorHelper>());
             });
@@ -158,9 +158,9 @@ namespace ZenviRen.DuelScene
                 {
                     var recruitEffect = EffectTool.PlayOnce(prefabs["Recruit"].Prefab, slot.transform, true);
                     recruitEffect.transform.SetParent(this.Root);
-                    // The same offset is applied to every recruit effect after it is reparented to
-                    // Root.
-                    recruitEffect.transform.localPosition = offset;
+                    // Each recruit effect keeps its slot's position after it is reparented to Root,
+                    // moved by the same offset.
+                    recruitEffect.transform.localPosition += offset;
                     helperList.Add(recruitEffect.GetComponent<PlayableDirectorHelper>());
                 }
             });

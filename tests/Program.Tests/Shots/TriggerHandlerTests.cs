@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using EvtaRel;
@@ -81,6 +82,44 @@ namespace Program.Tests.Shots
             Play(12f);
 
             Assert.All(targets, slot => Assert.Null(slot.Character));
+        }
+
+        [Fact]
+        public void ATacticalRetrievalPlaysItsEffectsOnItsTargetSlots()
+        {
+            var targets = new List<Slot> { GetSlot(SlotEnum.Slot1), GetSlot(SlotEnum.Slot6) };
+            targets[0].transform.position = new Vector3(-300f, 0f, 0f);
+            targets[1].transform.position = new Vector3(300f, 300f, 0f);
+            var trigger = new TriggerPresentationData("TacticalRetrieval") { Duration = 2f };
+            foreach (var key in new[] { "DroneStartTime", "BoxDropStartTime", "BoxDropShakeDuration", "BoxDropDuration", "SpeedlineStartTime", "BoxOpenStartTime" })
+            {
+                trigger.TriggerTiming[key] = 0.2f;
+            }
+            // The resources fly to the board after what is watched here.
+            trigger.TriggerTiming["GetResourceStartTime"] = 5f;
+            trigger.TriggerEasing["BoxDropShakeEasing"] = Ease.Linear;
+            foreach (var key in new[] { "Drone", "BoxDrop", "Speedline", "Recruit" })
+            {
+                trigger.TriggerPrefab[key] = SlotEffect("Prefabs/FX/Fx_Test_" + key);
+            }
+
+            new TacticalRetrievalTriggerMessage_Remake { From = GetSlot(SlotEnum.Slot11), Targets = targets, Trigger = trigger }.Dispatch();
+
+            // The effects are blank timelines that last no time: each is seen on the frame it plays.
+            var recruits = new List<Vector3>();
+            var speedlines = new List<Vector3>();
+            for (int frame = 0; frame < 30; frame++)
+            {
+                Scheduler.Update(1f / 30);
+                EngineHost.Frame();
+                var effects = GameObject.Find("Root").GetComponentsInChildren<Transform>();
+                recruits.AddRange(effects.Where(t => t.name.Contains("Fx_Test_Recruit")).Select(t => t.position));
+                speedlines.AddRange(effects.Where(t => t.name.Contains("Fx_Test_Speedline")).Select(t => t.position));
+            }
+
+            var offset = new Vector3(-0.3f, -1f, 0f);
+            Assert.Equal(targets.Select(slot => slot.transform.position + offset).OrderBy(p => p.x), recruits.OrderBy(p => p.x));
+            Assert.Contains(Assert.Single(speedlines), targets.Select(slot => slot.transform.position));
         }
 
         /// <summary>
