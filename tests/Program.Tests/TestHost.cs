@@ -229,5 +229,21 @@ namespace Program.Tests
         {
             popup.transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
+
+        /// <summary>
+        /// A scroll list as its prefab holds it: a viewport, and under it the content with the
+        /// layout group that places the rows.
+        /// </summary>
+        internal static void LayOutScrollList<TLayout>(ZenviRen.UI.MVScrollRect scroll) where TLayout : UnityEngine.UI.LayoutGroup
+        {
+            var viewport = new GameObject("Viewport", typeof(RectTransform));
+            viewport.transform.SetParent(scroll.transform);
+            scroll.viewport = (RectTransform)viewport.transform;
+            var content = new GameObject("Content", typeof(RectTransform));
+            content.transform.SetParent(viewport.transform);
+            scroll.content = (RectTransform)content.transform;
+            typeof(ZenviRen.UI.MVScrollRect).GetField("contentLayoutGroup", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(scroll, content.AddComponent<TLayout>());
+        }
     }
 }

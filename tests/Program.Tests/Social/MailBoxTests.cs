@@ -69,14 +69,7 @@ namespace Program.Tests.Social
             // The box's list as its prefab holds it: a slot per mail under the content, each
             // holding a mail row.
             var scroll = Resources.Load<MailBoxPopup>("Prefabs/UI/Modal/MailBoxPopup").transform.Find("ScrollRect").GetComponent<MVScrollRect>();
-            var viewport = new GameObject("Viewport", typeof(RectTransform));
-            viewport.transform.SetParent(scroll.transform);
-            scroll.viewport = (RectTransform)viewport.transform;
-            var content = new GameObject("Content", typeof(RectTransform));
-            content.transform.SetParent(viewport.transform);
-            scroll.content = (RectTransform)content.transform;
-            typeof(MVScrollRect).GetField("contentLayoutGroup", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(scroll, content.AddComponent<VerticalLayoutGroup>());
+            LayOutScrollList<VerticalLayoutGroup>(scroll);
             var slot = new GameObject("slotSample", typeof(RectTransform));
             slot.transform.SetParent(scroll.transform);
             typeof(MVScrollRect).GetField("slotSample", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(scroll, slot);

@@ -82,14 +82,7 @@ namespace Program.Tests.Story
         {
             var stageMap = Resources.Load<StageMap>("Prefabs/CampaignMode/StageMap");
             var scroll = stageMap.transform.Find("scrollRect").GetComponent<MVScrollRect>();
-            var viewport = new GameObject("Viewport", typeof(RectTransform));
-            viewport.transform.SetParent(scroll.transform);
-            scroll.viewport = (RectTransform)viewport.transform;
-            var content = new GameObject("Content", typeof(RectTransform));
-            content.transform.SetParent(viewport.transform);
-            scroll.content = (RectTransform)content.transform;
-            typeof(MVScrollRect).GetField("contentLayoutGroup", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(scroll, content.AddComponent<HorizontalLayoutGroup>());
+            TestHost.LayOutScrollList<HorizontalLayoutGroup>(scroll);
             // The item's parts that the prefab holds as concrete kinds: the character's image and
             // the opponent leader's card.
             var item = scroll.transform.Find("itemSample");
